@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.Jobs;
+using Unity.Jobs;
+using Unity.Collections;
+
+public class BandScaleJob : MonoBehaviour
+{
+ 
+}

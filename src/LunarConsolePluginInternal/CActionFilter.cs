@@ -1,0 +1,7 @@
+namespace LunarConsolePluginInternal
+{
+    /// <summary>
+    /// Predicate over a CAction; internal to this assembly.
+    /// </summary>
+    internal delegate bool CActionFilter(CAction action);
+}

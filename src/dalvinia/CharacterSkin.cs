@@ -1,0 +1,22 @@
+using UnityEngine;
+
+namespace dalvinia
+{
+    public class CharacterSkin : MonoBehaviour
+    {
+
+        public GameObject skinPrefab;
+
+        [HideInInspector]
+        public GameObject spawnedSkinObject;
+
+        [HideInInspector]
+        public Animator animator;
+
+        public void Awake()
+        {
+            spawnedSkinObject = GameObject.Instantiate(skinPrefab, transform);
+            animator = spawnedSkinObject.GetComponent<Animator>();
+        }
+    }
+}

@@ -1,0 +1,99 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using PlayFab.ClientModels;
+using api;
+
+namespace dalvinia
+{
+	public class UISellInventoryItemInfo : MonoBehaviour
+	{
+		public UIItemCollection itemCollection;
+		public UICardFusionCollection cardCollection;
+
+		/// <summary>
+		/// Selected items take priority; cards are sold only when no item is selected.
+		/// </summary>
+		public void SellSelectedItems()
+		{
+			if (itemCollection && itemCollection.selectedItems != null && itemCollection.selectedItems.Count > 0) 
+			{
+				if (PlayFabTesting.instance) 
+				{
+					int ct = 0;
+					string str = string.Empty;
+					foreach (UIInventoryItem item in itemCollection.selectedItems)
+					{
+						foreach (var inv_item in PlayFabTesting.instance.playerInventory.Inventory)
+     					{
+						 if (inv_item.ItemId == item.data.itemID) {
+							int int_qual = 0;
+							// A missing Quality key throws, and an unparsable value leaves quality
+							// 0.
+							int.TryParse(inv_item.CustomData["Quality"],out int_qual);
+							if(item.data.item_quality == int_qual)
+							{
+								ct++;
+								if(ct == 1)
+								{
+									str+=inv_item.ItemInstanceId;
+								}else{
+									str+="," + inv_item.ItemInstanceId;	
+								}
+								// With one selection, only the first matching instance is sold.
+								// With several, every instance matching both ID and quality is
+								// added.
+								if(itemCollection.selectedItems.Count == 1)
+								{
+									break;
+								}
+							}
+						}
+     					}
+					}
+					// Instance IDs are comma-joined, e.g. "a,b". One ID uses the single-item call;
+					// any other count uses the batch call.
+					if(ct == 1)
+					{
+						PlayFabTesting.instance.SellInventoryItem(str);
+					}else{
+						PlayFabTesting.instance.SellInventoryItems(str);
+					}
+				}
+			}
+			else if(cardCollection && cardCollection.selectedCards != null && cardCollection.selectedCards.Count > 0)
+			{
+				if (PlayFabTesting.instance) 
+				{
+					int ct = 0;
+					string str = string.Empty;
+					foreach (UIInventoryCard  card in cardCollection.selectedCards)
+					{
+						foreach (var inv_item in PlayFabTesting.instance.playerInventory.Inventory)
+     					{
+						 if (inv_item.ItemId == card.cardData.cardID) {
+							ct++;
+							if(ct == 1)
+							{
+								str+=inv_item.ItemInstanceId;
+							}else{
+								str+="," + inv_item.ItemInstanceId;	
+							}
+							if(cardCollection.selectedCards.Count == 1)
+							{
+								break;
+							}
+						}
+     					}
+					}
+					if(ct == 1)
+					{
+						PlayFabTesting.instance.SellInventoryItem(str);
+					}else{
+						PlayFabTesting.instance.SellInventoryItems(str);
+					}
+				}
+			}
+		}
+	}
+}
