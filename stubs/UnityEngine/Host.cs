@@ -274,6 +274,14 @@ namespace UnityEngine
             if (!(c is Transform)) c.gameObject.components.Remove(c);
         }
 
+        /// <summary>The destroys asked for during the frame, then the scene loads, then what the new scene's Awake destroyed.</summary>
+        static void EndOfFrame()
+        {
+            ProcessDestroys();
+            SceneManager.ProcessLoads();
+            ProcessDestroys();
+        }
+
         static void ProcessDestroys()
         {
             var due = destroyQueue.Where(d => d.Value <= Time.time + 1e-5f).ToList();
@@ -323,8 +331,7 @@ namespace UnityEngine
             RunStarts();
             Call("LateUpdate");
             Coroutines.Resume(Coroutines.Phase.EndOfFrame);
-            ProcessDestroys();
-            SceneManager.ProcessLoads();
+            EndOfFrame();
             Input.EndFrame();
         }
 
@@ -353,7 +360,7 @@ namespace UnityEngine
         public static void Run(TextReader input)
         {
             SceneManager.LoadScene(0);
-            SceneManager.ProcessLoads();
+            EndOfFrame();
             string line;
             while (!QuitRequested && (line = input.ReadLine()) != null)
             {
