@@ -125,23 +125,11 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getPitch(out float pitch)
-        {
-            pitch = Live != null ? state.pitch : 0f;
-            return Live != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
         public RESULT setVolume(float volume)
         {
             if (Live == null) return RESULT.ERR_INVALID_HANDLE;
             state.volume = volume;
             return RESULT.OK;
-        }
-
-        public RESULT getVolume(out float volume)
-        {
-            volume = Live != null ? state.volume : 0f;
-            return Live != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
 
         public RESULT set3DAttributes(ATTRIBUTES_3D attributes)
@@ -151,23 +139,11 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT get3DAttributes(out ATTRIBUTES_3D attributes)
-        {
-            attributes = Live != null ? state.attributes : default(ATTRIBUTES_3D);
-            return Live != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
         public RESULT setParameterValue(string name, float value)
         {
             if (Live == null) return RESULT.ERR_INVALID_HANDLE;
             state.Parameter(name).value = value;
             return RESULT.OK;
-        }
-
-        public RESULT getParameterValue(string name, out float value)
-        {
-            value = Live != null ? state.Parameter(name).value : 0f;
-            return Live != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
 
         public RESULT getParameter(string name, out ParameterInstance instance)
@@ -201,12 +177,6 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getValue(out float value)
-        {
-            value = Live != null ? state.value : 0f;
-            return Live != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
         public RESULT getDescription(out PARAMETER_DESCRIPTION description)
         {
             description = Live != null ? state.description : default(PARAMETER_DESCRIPTION);
@@ -223,11 +193,6 @@ namespace FMOD.Studio
 
         public bool isValid() { return model != null; }
 
-        public RESULT getPath(out string path)
-        {
-            path = model != null ? model.path : null;
-            return model != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
     }
 
     internal sealed class BusState
@@ -255,12 +220,6 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getMute(out bool mute)
-        {
-            mute = state != null && state.mute;
-            return state != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
         public RESULT setVolume(float volume)
         {
             if (state == null) return RESULT.ERR_INVALID_HANDLE;
@@ -268,10 +227,5 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getVolume(out float volume)
-        {
-            volume = state != null ? state.volume : 0f;
-            return state != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
     }
 }
