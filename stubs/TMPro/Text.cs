@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's text components: they hold their text; nothing is drawn.
+// Stand-in for TextMesh Pro's text components and input field: they hold their text; nothing is drawn.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -8,7 +8,13 @@ namespace TMPro
 {
     public class TMP_Text : MaskableGraphic
     {
-        public string text = "";
+        [SerializeField] string m_text = "";
+
+        public virtual string text
+        {
+            get { return m_text; }
+            set { value = value ?? ""; if (m_text == value) return; m_text = value; SetVerticesDirty(); }
+        }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
@@ -19,12 +25,20 @@ namespace TMPro
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
+        public TMP_Text textComponent;
         string value = "";
 
         public string text
         {
             get { return value; }
-            set { value = value ?? ""; if (this.value == value) return; this.value = value; onValueChanged.Invoke(value); }
+            set
+            {
+                value = value ?? "";
+                if (this.value == value) return;
+                this.value = value;
+                if (textComponent != null) textComponent.text = value;
+                onValueChanged.Invoke(value);
+            }
         }
     }
 }
