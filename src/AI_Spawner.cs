@@ -450,7 +450,7 @@ public class AI_Spawner : MonoBehaviour
             {
                 if (GameRoomManager.instance.playersList[j])
                 {
-                    if (point.usageType == AI_SpawnPoint.SPAWNPOINT_USAGE.chaseEnemy ||(Vector3.Distance(GameRoomManager.instance.playersList[j].transform.position, point.transform.position) > minDistanceToPlayers))
+                    if (point.usageType == AI_SpawnPoint_UseType.CanBeNearPlayer ||(Vector3.Distance(GameRoomManager.instance.playersList[j].transform.position, point.transform.position) > minDistanceToPlayers))
                     {
                         if (Vector3.Distance(GameRoomManager.instance.playersList[j].transform.position, point.transform.position) < maxDistanceToPlayers)
                         {

@@ -505,7 +505,7 @@ public class AI_StateController : MonoBehaviour
                 AI_NavigationPoint aiNavigationPoint = col.GetComponent<AI_NavigationPoint>();
                 if (aiNavigationPoint)
                 {
-                    if (aiNavigationPoint.pointType == ENavigationPointType.wayPoint)
+                    if (aiNavigationPoint.pointType == ENavigationPointType.patrol)
                     {
                         wayPointList.Add(aiNavigationPoint);
                     }
@@ -1302,7 +1302,7 @@ public class AI_StateController : MonoBehaviour
         {
 
         }
-        else if (attackState == EAI_AttackState.search)
+        else if (attackState == EAI_AttackState.none)
         {
 
         }
@@ -1320,7 +1320,7 @@ public class AI_StateController : MonoBehaviour
             animator.SetBool("TakeSitCover", true);
             ColliderSitState(true);
         }
-        else if (attackState == EAI_AttackState.search)
+        else if (attackState == EAI_AttackState.none)
         {
             animator.SetBool("TakeSitCover", true);
             ColliderSitState(true);

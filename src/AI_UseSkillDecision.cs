@@ -26,7 +26,7 @@ public class AI_UseSkillDecision : AI_Decision
 
                 if (controller.chaseTarget)
                 {
-                    if (controller.GetCurrentWeaponType() != AI_StateController.WeaponType.sword || controller.specialSkill.isSwordAllowed)
+                    if (controller.GetCurrentWeaponType() != EBaseWeaponStatsWeaponType.melee || controller.specialSkill.isSwordAllowed)
                     {
                         float distanceToChaseTarget = Vector3.Distance(controller.transform.position, controller.chaseTarget.position);
                         if (distanceToChaseTarget < controller.specialSkill.distanceMax && distanceToChaseTarget > controller.specialSkill.distanceMin)

@@ -108,9 +108,9 @@ public class CircleDamageAreaSkill : SpecialSkill
         {
             if (hit.collider.gameObject.CompareTag("Player"))
             {
-                // Only the none and all groups hurt players; other groups make this skill harmless
+                // Only the player and all groups hurt players; other groups make this skill harmless
                 // to them.
-                if (affectGroup == EEffectAffectGroup.none || affectGroup == EEffectAffectGroup.all)
+                if (affectGroup == EEffectAffectGroup.player || affectGroup == EEffectAffectGroup.all)
                 {
                     LivingForm form = hit.collider.GetComponent<LivingForm>();
                     if (form)

@@ -69,7 +69,7 @@ public class CirclePushOutSkill : SpecialSkill
         {
             if (hit.collider.gameObject.CompareTag("Player"))
             {
-                if (affectGroup == EEffectAffectGroup.none || affectGroup == EEffectAffectGroup.all)
+                if (affectGroup == EEffectAffectGroup.player || affectGroup == EEffectAffectGroup.all)
                 {
                     dalvinia.CharacterController characterController = hit.collider.GetComponent<dalvinia.CharacterController>();
                     if (characterController)

@@ -45,8 +45,8 @@ public class EffectDamageCollider : MonoBehaviour
                 || hit.collider.gameObject.CompareTag("Barrel")
                 || hit.collider.CompareTag("NonSelectable"))
             {
-                // Only none or all groups deal damage; any other group leaves hits untouched.
-                if (affectGroup == EEffectAffectGroup.none || affectGroup == EEffectAffectGroup.all)
+                // Only player or all groups deal damage; any other group leaves hits untouched.
+                if (affectGroup == EEffectAffectGroup.player || affectGroup == EEffectAffectGroup.all)
                 {
                     if (GameRoomManager.instance.levelGenerator && PhotonGameManager.instance)
                     {
@@ -119,7 +119,7 @@ public class EffectDamageCollider : MonoBehaviour
 
                         livingForm.DamageTaken(f_dmgGraphic, this.livingForm);    
                         
-                        if (statusEffect.effectType != EStatusEffect.none)
+                        if (statusEffect.effectType != StatusEffectType.none)
                         {
                             // The shared statusEffect is passed with this hit's tickDamage.
                             livingForm.StartStatusEffect(statusEffect, this.livingForm);

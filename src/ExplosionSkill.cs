@@ -131,7 +131,7 @@ public class ExplosionSkill : SpecialSkill
         // the bomber always dies from its own blast.
         livingForm.shields = 0;
         livingForm.health = 0;
-        livingForm.DamageTaken(999);
+        livingForm.DamageTaken(999, livingForm);
 
         skillCompleted = true;
         skillOnCooldown = true;

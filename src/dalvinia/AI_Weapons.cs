@@ -249,7 +249,7 @@ namespace dalvinia
         /// </summary>
         public void CurrentWeaponStartShooting()
         {
-            if (currentWeapon.weaponType != WeaponType.melee)
+            if (currentWeapon.weaponType != EBaseWeaponStatsWeaponType.melee)
             {
                 // Animator calls are skipped while its object is inactive, such as when the enemy
                 // is hidden.
@@ -301,7 +301,7 @@ namespace dalvinia
 
         public void CurrentWeaponStopShooting()
         {
-            if (currentWeapon.weaponType != WeaponType.melee)
+            if (currentWeapon.weaponType != EBaseWeaponStatsWeaponType.melee)
                 currentWeapon.StopShooting();
         }
 

@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 using UnityStandardAssets.CrossPlatformInput;
 
 namespace dalvinia {
-	public class CharacterFight : MonoBehaviour
+	public class CharacterFight : UnityEngine.MonoBehaviour
 	{
 		[Header("Ввод игрока касающийся боя.")]
 

@@ -21,7 +21,7 @@ namespace dalvinia
     {
         public static PhotonChatClient instance;
 
-        public PlayerConnectAndJoinGame photonConnector;
+        public PhotonGameManager photonConnector;
 
         public string currrentChatChannel = "channel_main";
         public string currentChatName = "main";

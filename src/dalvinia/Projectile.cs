@@ -304,7 +304,7 @@ namespace dalvinia
 				}
 				// Hit sounds play only for the player's shots, and only when the critical event
 				// exists.
-				if (weaponOwner == EWeaponOwner.player && eventHitCritical.isValid())
+				if (weaponOwner == EWeaponOwner.local && eventHitCritical.isValid())
 				{
 					wasCritical = isCritical;
 					if (isCritical)
@@ -368,7 +368,7 @@ namespace dalvinia
 						livingForm.health = 1f;
 					}
 				}
-				if (weaponOwner == EWeaponOwner.player && eventHitCritical.isValid())
+				if (weaponOwner == EWeaponOwner.local && eventHitCritical.isValid())
 				{
 					wasCritical = isCritical;
 					if (isCritical)
@@ -381,7 +381,7 @@ namespace dalvinia
 					}
 				}
 			}
-			if (weaponOwner == EWeaponOwner.player && needCameraShake && (bool)GameRoomManager.instance.cameraShakeProfile && (bool)GameRoomManager.instance.cameraShake)
+			if (weaponOwner == EWeaponOwner.local && needCameraShake && (bool)GameRoomManager.instance.cameraShakeProfile && (bool)GameRoomManager.instance.cameraShake)
 			{
 				GameRoomManager.instance.cameraShake.AddShakeEvent(GameRoomManager.instance.cameraShakeProfile, base.transform);
 			}

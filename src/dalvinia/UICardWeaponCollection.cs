@@ -137,7 +137,7 @@ namespace dalvinia
 
         /// <summary>
         /// Auto-places a card in the first free, unlocked slot for its type: Deimos tries 3, 4, 5;
-        /// Phobos tries 1, 2; Fobos only 0. Nothing happens if none is free.
+        /// Phobos tries 1, 2; Mars only 0. Nothing happens if none is free.
         /// </summary>
         public bool TryToDropCard(UIInventoryCard card)
         {
@@ -259,7 +259,7 @@ namespace dalvinia
 					buttonUIApplyObject.SetActive(true);
 				}
 			}
-			else if(card.cardData.type == ECardType.Fobos)
+			else if(card.cardData.type == ECardType.Mars)
 			{
 				if(cardsUI[0].cardData.cardID.Equals(string.Empty) && !lockedCardsUI[0].gameObject.activeInHierarchy)
 				{

@@ -55,9 +55,9 @@ namespace dalvinia
             if (levelText)
             {
                 levelText.text = data.item_level.ToString();
-                // Level is hidden for none, card and lootbox items; count is shown only for none,
-                // which is the type resources use.
-                if (data.itemType == EInventoryItemType.none || data.itemType == EInventoryItemType.card || data.itemType == EInventoryItemType.lootbox)
+                // Level is hidden for resource, card and lootbox items; count is shown only for
+                // resources.
+                if (data.itemType == EInventoryItemType.resource || data.itemType == EInventoryItemType.card || data.itemType == EInventoryItemType.lootbox)
                 {
                     levelText.gameObject.SetActive(false);
                 } else
@@ -66,7 +66,7 @@ namespace dalvinia
                 }
                 
             }
-            if(countText && data.itemType == EInventoryItemType.none)
+            if(countText && data.itemType == EInventoryItemType.resource)
             {
                 countText.gameObject.SetActive(true);
                 countText.text = "x"+data.itemCount.ToString();
@@ -77,7 +77,7 @@ namespace dalvinia
             if (qualityText)
             {
                 qualityText.text = data.item_quality.ToString();
-                if (data.itemType == EInventoryItemType.none || data.itemType == EInventoryItemType.lootbox)
+                if (data.itemType == EInventoryItemType.resource || data.itemType == EInventoryItemType.lootbox)
                 {
                     qualityText.gameObject.SetActive(false);
                 } else
