@@ -1302,7 +1302,7 @@ public class AI_StateController : MonoBehaviour
         {
 
         }
-        else if (attackState == EAI_AttackState.none)
+        else if (attackState == EAI_AttackState.search)
         {
 
         }
@@ -1320,7 +1320,7 @@ public class AI_StateController : MonoBehaviour
             animator.SetBool("TakeSitCover", true);
             ColliderSitState(true);
         }
-        else if (attackState == EAI_AttackState.none)
+        else if (attackState == EAI_AttackState.search)
         {
             animator.SetBool("TakeSitCover", true);
             ColliderSitState(true);

@@ -8,4 +8,5 @@ public enum EAI_AttackState
    none,
    attack,
    cover,
+   search,
 }

@@ -13,7 +13,7 @@ namespace Coffee.UIExtensions
         public void Capture()
         {
             captureCount++;
-            capturedTexture = new Texture2D();
+            capturedTexture = new Texture2D(1, 1);
         }
     }
 }

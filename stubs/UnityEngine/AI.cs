@@ -24,18 +24,6 @@ namespace UnityEngine.AI
         public void ClearCorners() { points = new Vector3[0]; }
     }
 
-    /// <summary>With no baked mesh, every point is on it.</summary>
-    public static class NavMesh
-    {
-        public const int AllAreas = -1;
-
-        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
-        {
-            hit = new NavMeshHit { position = sourcePosition, distance = 0f, hit = true };
-            return true;
-        }
-    }
-
     public class NavMeshAgent : Behaviour
     {
         static readonly List<NavMeshAgent> agents = new List<NavMeshAgent>();
@@ -62,7 +50,6 @@ namespace UnityEngine.AI
         /// <summary>Every enabled agent on an active object stands on the (unbounded) mesh.</summary>
         public bool isOnNavMesh { get { return Live; } }
         public bool pathPending { get { return false; } }
-        public bool hasPath { get { return hasRoute; } }
         public NavMeshPathStatus pathStatus { get { return NavMeshPathStatus.PathComplete; } }
         public Vector3 velocity { get { return Live && hasRoute && !isStopped ? currentVelocity : Vector3.zero; } }
         public Vector3 destination { get { return hasRoute ? target : transform.position; } set { SetDestination(value); } }
@@ -95,7 +82,7 @@ namespace UnityEngine.AI
             return true;
         }
 
-        public void ResetPath() { hasRoute = false; currentVelocity = Vector3.zero; }
+        void ResetPath() { hasRoute = false; currentVelocity = Vector3.zero; }
 
         public bool Warp(Vector3 newPosition)
         {

@@ -73,17 +73,6 @@ namespace UnityEngine
             return new Vector3(p.x + (nx + 1f) * 0.5f * p.width, p.y + (ny + 1f) * 0.5f * p.height, local.z);
         }
 
-        /// <summary>The point at that pixel, position.z in front of the camera.</summary>
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            Rect p = pixelRect;
-            float halfH = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-            float nx = p.width > 0f ? (position.x - p.x) / p.width * 2f - 1f : 0f;
-            float ny = p.height > 0f ? (position.y - p.y) / p.height * 2f - 1f : 0f;
-            Vector3 local = new Vector3(nx * halfH * aspect * position.z, ny * halfH * position.z, position.z);
-            return transform.position + transform.rotation * local;
-        }
-
         /// <summary>The ray from the near plane through that pixel.</summary>
         public Ray ScreenPointToRay(Vector3 position)
         {

@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics, plain: box, sphere, capsule and mesh colliders as world bounds
 // (spheres exact), ray, line, sphere casts and overlaps with layer masks, trigger messages once per
-// FixedUpdate, and Rigidbody.velocity moving its transform. No collision response, no gravity.
+// FixedUpdate (collision messages likewise for solid pairs), and Rigidbody.velocity moving its
+// transform. No collision response, no gravity.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -131,6 +132,8 @@ namespace UnityEngine
 
         public Rigidbody() { Physics.bodies.Add(this); }
 
+        public void AddTorque(Vector3 torque) { angularVelocity += torque * Time.fixedDeltaTime / Mathf.Max(mass, 1e-4f); }
+
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 
         public void AddForce(Vector3 force, ForceMode mode)
@@ -152,10 +155,18 @@ namespace UnityEngine
         public bool isKinematic;
     }
 
+    public struct ContactPoint
+    {
+        public Vector3 point { get; internal set; }
+        public Vector3 normal { get; internal set; }
+    }
+
+    /// <summary>What OnCollisionEnter/Stay/Exit get: the other collider and where the two touch.</summary>
     public class Collision
     {
         public Collider collider { get; internal set; }
         public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
+        public ContactPoint[] contacts { get; internal set; }
     }
 
     public struct RaycastHit
@@ -372,7 +383,7 @@ namespace UnityEngine
                 if (a.attachedRigidbody == null) continue;
                 foreach (Collider b in live)
                 {
-                    if (a == b || !(a.isTrigger || b.isTrigger)) continue;
+                    if (a == b) continue;
                     if (b.attachedRigidbody == a.attachedRigidbody) continue;
                     var pair = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
                     if (now.Contains(pair) || !Overlaps(a, b)) continue;
@@ -380,27 +391,35 @@ namespace UnityEngine
                 }
             }
             foreach (var pair in now)
-                SendPair(touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter", pair);
+                SendPair(touching.Contains(pair) ? "Stay" : "Enter", pair);
             foreach (var pair in touching.Where(p => !now.Contains(p)).ToArray())
-                if (pair.Item1 && pair.Item2) SendPair("OnTriggerExit", pair);
+                if (pair.Item1 && pair.Item2) SendPair("Exit", pair);
             touching.Clear();
             touching.UnionWith(now);
         }
 
-        static void SendPair(string message, (Collider, Collider) pair)
+        static void SendPair(string phase, (Collider, Collider) pair)
         {
-            Send(pair.Item1, message, pair.Item2);
-            if (pair.Item1 && pair.Item2) Send(pair.Item2, message, pair.Item1);
+            Send(pair.Item1, phase, pair.Item2);
+            if (pair.Item1 && pair.Item2) Send(pair.Item2, phase, pair.Item1);
         }
 
-        static void Send(Collider self, string message, Collider other)
+        static void Send(Collider self, string phase, Collider other)
         {
+            object argument = other;
+            string message = "OnTrigger" + phase;
+            if (!self.isTrigger && !other.isTrigger)
+            {
+                Vector3 point = other.bounds.ClosestPoint(self.WorldCenter);
+                argument = new Collision { collider = other, contacts = new[] { new ContactPoint { point = point, normal = (self.WorldCenter - point).normalized } } };
+                message = "OnCollision" + phase;
+            }
             var targets = new List<GameObject> { self.gameObject };
             Rigidbody rb = self.attachedRigidbody;
             if (rb != null && rb.gameObject != self.gameObject) targets.Add(rb.gameObject);
             foreach (GameObject go in targets)
                 foreach (Component c in go.components.ToArray())
-                    if (c is MonoBehaviour mb && !mb.destroyed && go.activeInHierarchy) Messages.Send(mb, message, other);
+                    if (c is MonoBehaviour mb && !mb.destroyed && go.activeInHierarchy) Messages.Send(mb, message, argument);
         }
     }
 }

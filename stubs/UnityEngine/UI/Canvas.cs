@@ -10,6 +10,7 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
+        public Camera worldCamera;
         public float scaleFactor = 1f;
         public float referencePixelsPerUnit = 100f;
 
