@@ -197,7 +197,7 @@ public static class PhotonNetwork
         else Callback("OnConnectedToMaster");
     }
 
-    /// <summary>Leaves the room, if any, and ends the connection; OnDisconnectedFromPhoton comes on a later frame.</summary>
+    /// <summary>Ends the connection: on a later frame the client is out of its room (no OnLeftRoom) and gets OnDisconnectedFromPhoton.</summary>
     public static void Disconnect()
     {
         if (state == ClientState.PeerCreated || state == ClientState.Disconnected) return;

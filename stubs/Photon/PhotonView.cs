@@ -2,6 +2,7 @@
 // Photon.PunBehaviour, the PunRPC attribute, PhotonTargets, PhotonMessageInfo, PhotonStream and
 // PhotonTransformView. RPCs run in this process on the view's own GameObject (see PhotonNetwork).
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Photon
@@ -45,7 +46,7 @@ public struct PhotonMessageInfo
 /// <summary>The stream of OnPhotonSerializeView; with no other peer in the process nothing drives it.</summary>
 public class PhotonStream
 {
-    readonly System.Collections.Generic.List<object> data = new System.Collections.Generic.List<object>();
+    readonly List<object> data = new List<object>();
     readonly bool writing;
     int next;
 
