@@ -21,14 +21,7 @@ namespace PlayFab.ServerModels
 
     public class ResultTableNode
     {
-        public ResultTableNodeType ResultItemType;
         public string ResultItem;
         public int Weight;
-    }
-
-    public enum ResultTableNodeType
-    {
-        ItemId,
-        TableId
     }
 }

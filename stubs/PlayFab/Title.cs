@@ -296,7 +296,7 @@ namespace PlayFab
             return new RandomResultTableListing
             {
                 Nodes = (table.Nodes ?? new List<ResultTableNode>())
-                    .Select(n => new ResultTableNode { ResultItemType = n.ResultItemType, ResultItem = n.ResultItem, Weight = n.Weight }).ToList()
+                    .Select(n => new ResultTableNode { ResultItem = n.ResultItem, Weight = n.Weight }).ToList()
             };
         }
     }
