@@ -1,15 +1,20 @@
-// The scenes of the build, in build order, as the editor's scene files would hold them.
+// The scenes of the build, in build order, and the prefabs and assets that the scripts load by name,
+// as the Unity editor's build settings and Resources folder would hold them.
 using UnityEngine;
 
 namespace GameStart
 {
     public static class Scenes
     {
-        /// <summary>Registers every scene and the prefabs and assets they use, on a fresh host.</summary>
+        /// <summary>Registers every scene, prefab and asset on a fresh host.</summary>
         public static void Register()
         {
             Host.Reset();
-            Host.RegisterScene("_FIRST_SCENE", () => { });
+            PlayerPrefabs.Register();
+            LevelPrefabs.Register();
+            Host.RegisterScene(LoginScene.Name, LoginScene.Build);
+            Host.RegisterScene(HubScene.Name, HubScene.Build);
+            Host.RegisterScene(MapScene.Name, MapScene.Build);
         }
     }
 }

@@ -1,0 +1,85 @@
+// Small helpers for the start's scene and prefab builders: the objects the editor would hold, made
+// in code. A builder runs inside Host's scene or prefab build, so Awake runs only once it is done.
+using System;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace GameStart
+{
+    public static class Build
+    {
+        public static GameObject Object(string name, Transform parent = null, bool active = true)
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            go.SetActive(active);
+            return go;
+        }
+
+        public static T Add<T>(string name, Transform parent = null, bool active = true) where T : Component
+        {
+            return Object(name, parent, active).AddComponent<T>();
+        }
+
+        /// <summary>A UI object: a RectTransform under parent.</summary>
+        public static GameObject Ui(string name, Transform parent, bool active = true)
+        {
+            GameObject go = Object(name, parent, active);
+            go.AddComponent<RectTransform>();
+            return go;
+        }
+
+        public static Text Text(string name, Transform parent, string text = "")
+        {
+            var t = Ui(name, parent).AddComponent<Text>();
+            t.text = text;
+            return t;
+        }
+
+        public static TextMeshProUGUI Tmp(string name, Transform parent, string text = "")
+        {
+            var t = Ui(name, parent).AddComponent<TextMeshProUGUI>();
+            t.text = text;
+            return t;
+        }
+
+        public static Image Image(string name, Transform parent, bool active = true)
+        {
+            return Ui(name, parent, active).AddComponent<Image>();
+        }
+
+        /// <summary>A button wired to call, as the editor's persistent listener would be.</summary>
+        public static Button Button(string name, Transform parent, UnityAction call, string label = null)
+        {
+            GameObject go = Ui(name, parent);
+            go.AddComponent<Image>();
+            var b = go.AddComponent<Button>();
+            if (call != null) b.onClick.AddListener(call);
+            Text(name + "Label", go.transform, label ?? name);
+            return b;
+        }
+
+        public static InputField Input(string name, Transform parent)
+        {
+            GameObject go = Ui(name, parent);
+            go.AddComponent<Image>();
+            var field = go.AddComponent<InputField>();
+            field.textComponent = Text(name + "Text", go.transform);
+            return field;
+        }
+
+        public static TMP_InputField TmpInput(string name, Transform parent)
+        {
+            var field = Ui(name, parent).AddComponent<TMP_InputField>();
+            return field;
+        }
+
+        public static Canvas Canvas(string name, Transform parent = null, bool active = true)
+        {
+            GameObject go = Ui(name, parent, active);
+            return go.AddComponent<Canvas>();
+        }
+    }
+}
