@@ -1,6 +1,8 @@
 // Small helpers for the start's scene and prefab builders: the objects the editor would hold, made
 // in code. A builder runs inside Host's scene or prefab build, so Awake runs only once it is done.
 using System;
+using System.Linq;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -80,6 +82,32 @@ namespace GameStart
         {
             GameObject go = Ui(name, parent, active);
             return go.AddComponent<Canvas>();
+        }
+    
+        static readonly Type[] fillable = { typeof(GameObject), typeof(Transform), typeof(RectTransform), typeof(Text), typeof(TextMeshProUGUI), typeof(Image), typeof(InputField), typeof(TMP_InputField), typeof(ScrollRect) };
+
+        /// <summary>
+        /// Gives each named field of the component (a GameObject, Transform, Text, Image, input field …)
+        /// a child object named after the field, as the scene's references would be; a name written
+        /// "!name" starts switched off.
+        /// </summary>
+        public static T Fill<T>(T c, params string[] fields) where T : Component
+        {
+            foreach (string entry in fields)
+            {
+                string name = entry.TrimStart('!');
+                FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f == null || !fillable.Contains(f.FieldType)) throw new ArgumentException(c.GetType().Name + " has no UI field " + name);
+                object value;
+                if (f.FieldType == typeof(InputField)) value = Input(name, c.transform);
+                else
+                {
+                    GameObject child = Ui(name, c.transform, !entry.StartsWith("!"));
+                    value = f.FieldType == typeof(GameObject) ? child : f.FieldType == typeof(Transform) || f.FieldType == typeof(RectTransform) ? child.transform : (object)child.AddComponent(f.FieldType);
+                }
+                f.SetValue(c, value);
+            }
+            return c;
         }
     }
 }

@@ -1,14 +1,169 @@
-// The hub, "_BASE_INTERFACES_SCENE": the managers that live across scenes and the menus.
+// The hub, "_BASE_INTERFACES_SCENE": the managers that live across scenes (PhotonGameManager with the
+// party, loading and results screens it shows in every scene; the chat with the friends list;
+// PlayerInventoryRoom with the weapon, card and translation databases) and the hub's own menus.
+using dalvinia;
+using Make = GameStart.Build;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace GameStart
 {
     public static class HubScene
     {
         public const string Name = "_BASE_INTERFACES_SCENE";
+        public const string PartyManagerPrefab = "PartyMangerDefault";
+
+        /// <summary>The prefabs that the hub's managers instantiate by name.</summary>
+        public static void Register()
+        {
+            Host.Prefab(PartyManagerPrefab, go =>
+            {
+                go.AddComponent<PhotonView>();
+                go.AddComponent<PartyManager>();
+            });
+        }
 
         public static void Build()
         {
+            Make.Add<EventSystem>("EventSystem");
+            GameObject camera = Make.Object("MainCamera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+
+            PlayerInventoryRoom room = InventoryRoom();
+            PhotonGameManager manager = Manager();
+            PhotonChatClient chat = Chat(manager);
+            manager.photonChatClient = chat;
+            manager.eventConnectedToPhotonNetworkFirst.AddListener(manager.CreatePartyRoom);
+            manager.eventConnectedToPhotonNetworkFirst.AddListener(chat.InitializeChat);
+            Menus(manager, chat, room, camera);
+        }
+
+        /// <summary>PlayerInventoryRoom, kept across scenes, with the databases the weapons and cards read in every scene.</summary>
+        static PlayerInventoryRoom InventoryRoom()
+        {
+            GameObject go = Make.Object("PlayerInventoryRoom");
+            var room = go.AddComponent<PlayerInventoryRoom>();
+            go.AddComponent<WeaponsDatabase>().translationFilePath = "params";
+            go.AddComponent<CardsDatabase>().filePath = "params";
+            var translations = go.AddComponent<TranslationsManager>();
+            translations.cards = Make.Add<TranslationsCards>("CardTranslations", go.transform);
+            translations.cards.translationFilePath = "translations/cards";
+            translations.items = Make.Add<TranslationsCards>("ItemTranslations", go.transform);
+            translations.items.translationFilePath = "translations/items";
+            return room;
+        }
+
+        /// <summary>PhotonGameManager and the screens it shows, under it so that they go with it into the map.</summary>
+        static PhotonGameManager Manager()
+        {
+            Canvas canvas = Make.Canvas("PhotonGameManager");
+            var manager = canvas.gameObject.AddComponent<PhotonGameManager>();
+            Transform ui = canvas.transform;
+
+            manager.alarmMessagesUI = Make.Fill(Make.Ui("AlarmMessages", ui).AddComponent<AlarmMessagesUI>(), "DialogueObjectHostMigration", "DialogueObjectDisconnected");
+            var connecting = Make.Ui("ConnectingScreen", ui).AddComponent<ConnectingUIManager>();
+            manager.connectingUIManager = Make.Fill(connecting, "loadingTexts");
+            manager.uiConnectingToServer = connecting.gameObject;
+
+            var party = Make.Ui("Party", ui).AddComponent<PartyInterface>();
+            party.partyMember_1 = PartyMember("PartyMember1", party.transform);
+            party.partyMember_2 = PartyMember("PartyMember2", party.transform);
+            party.partyMember_3 = PartyMember("PartyMember3", party.transform);
+            party.partyMember_4 = PartyMember("PartyMember4", party.transform);
+            Make.Fill(party, "partyMemberAddObject", "!partyContextMenuObject", "partyContextMenuRectTransform", "partyContextMenu_MHWeaponName", "partyContextMenu_OHWeaponName",
+                "partyContextMenu_MEWeaponName", "partyInviteButtonObject", "!partyCountdownButtonObject", "partyCountdownButtonText", "partyCountdownLocationNameText");
+            Make.Button("LeaveParty", party.partyContextMenuObject.transform, party.LeaveParty);
+            manager.partyInterface = party;
+
+            var loading = Make.Ui("MapLoadingScreen", ui, false).AddComponent<MapLoadingScreenUI>();
+            manager.mapLoadingScreenUI = Make.Fill(loading, "mapDescritptionText", "mapNameText", "player1NameText", "player2NameText", "player3NameText", "player1Object", "player2Object",
+                "player3Object", "player1AvatarImage", "player2AvatarImage", "player3AvatarImage", "player1CameraObject", "player2CameraObject", "player3CameraObject");
+            manager.uiLoadingMap = loading.gameObject;
+
+            Make.Fill(manager, "!deathUI", "!syncAnimationObject");
+            return manager;
+        }
+
+        static PartyMember PartyMember(string name, Transform parent)
+        {
+            var member = Make.Ui(name, parent).AddComponent<PartyMember>();
+            member.rect = (RectTransform)member.transform;
+            return Make.Fill(member, "nameText", "powerText", "playerBars", "playerAvatar", "playerIconImage", "rectHealthBarRect");
+        }
+
+        /// <summary>The chat, kept across scenes, with its tabs, the friends list and the player icons.</summary>
+        static PhotonChatClient Chat(PhotonGameManager manager)
+        {
+            Canvas canvas = Make.Canvas("PhotonChatClient");
+            var chat = canvas.gameObject.AddComponent<PhotonChatClient>();
+            chat.photonConnector = manager;
+            Transform ui = canvas.transform;
+
+            var tabs = Make.Ui("ChatTabs", ui).AddComponent<UI_TabGroup>();
+            tabs.tabsTransform = tabs.transform;
+            tabs.tabPrefab = Host.Prefab("ui/ChatTab", go =>
+            {
+                go.AddComponent<RectTransform>();
+                var tab = go.AddComponent<UI_TabButton>();
+                go.AddComponent<Image>();
+                tab.tabButton = go.AddComponent<Button>();
+                tab.nameText = Make.Tmp("TabName", go.transform);
+                tab.closeButtonObject = Make.Ui("TabClose", go.transform);
+            });
+            tabs.eventTabClicked.AddListener(chat.ChatTabClicked);
+            chat.chatTabsGroup = tabs;
+
+            var friends = Make.Ui("Friends", ui, false).AddComponent<FriendsInterface>();
+            friends.friendEntryPrefab = Host.Prefab("ui/FriendEntry", FriendEntry);
+            friends.chatClient = chat;
+            Make.Fill(friends, "friendInput", "!ui_FriendAcceptDialogue", "friendsListTransform", "pendingListTransform", "blackListTransform");
+            chat.friendsInterface = friends;
+
+            chat.iconsDatabase = Make.Ui("PlayerIcons", ui).AddComponent<PlayerIconsDatabase>();
+            chat.iconsDatabase.icons = new[] { new PlayerIconsDatabase.PlayerIcon { iconId = "0", iconSprite = Resources.Load<Sprite>("icons/0") } };
+            Make.Fill(chat, "chatUIConnectingObject", "chatUIInterfaceObject", "chatUIInterfaceMainObject", "chatFullText", "chatFullTextObject", "chatLastMessage",
+                "chatLastMessageObject", "chatInputField", "chatScrollRect", "!uiPartyInviteDialogueObject", "uiPartyInviteDialoguePlayerNameText", "!sendPrivateMessageInterface",
+                "privateMessageNameInput", "privateMessageInput");
+            Make.Button("SendChat", chat.chatInputField.transform, chat.SendChatMessage);
+            return chat;
+        }
+
+        /// <summary>A friend's line in the friends list.</summary>
+        static void FriendEntry(GameObject go)
+        {
+            go.AddComponent<RectTransform>();
+            Make.Fill(go.AddComponent<UI_Friend>(), "nameLabelText", "activityLabelText", "statusOnline", "statusOffline", "addToPartyButton", "messageButton", "removeButton", "butonsPanel");
+        }
+
+        /// <summary>The hub's own menus: the main menu's panels, the map with its locations.</summary>
+        static void Menus(PhotonGameManager manager, PhotonChatClient chat, PlayerInventoryRoom room, GameObject camera)
+        {
+            Canvas canvas = Make.Canvas("HubMenu");
+            Transform ui = canvas.transform;
+            var menu = canvas.gameObject.AddComponent<UIMenuSingleton>();
+            menu.cameraMainObject = camera;
+            menu.colorSelection = Make.Ui("ColorSelection", ui, false);
+            room.colorsPallete = menu.colorSelection.AddComponent<ColorPalletesDatabase>();
+
+            var map = Make.Ui("Map", ui, false).AddComponent<MapInterfaceUI>();
+            menu.uiMap = map.gameObject;
+            map.locations = new[] { new MapInterfaceUI.MapLocation { mapID = "location01", mapRealName = MapScene.Name, DescriptionName = "Location 01", DescriptionText = "A generated level." } };
+            map.mapSelectionUI = Make.Ui("MapSelection", map.transform, false);
+            map.buttonStartLocation1 = Make.Button("StartMap", map.mapSelectionUI.transform, map.StartMap).gameObject;
+            map.buttonStartLocation2 = Make.Button("StartMapNew", map.mapSelectionUI.transform, map.StartMapNew).gameObject;
+            Make.Button("Location01", map.transform, () => map.ShowMapDescription("location01"));
+            Make.Fill(map, "nameText", "descriptionText", "powerLevelsText", "powerText");
+            manager.mapUI = map.gameObject;
+
+            GameObject mainMenu = Make.Ui("MainMenu", ui);
+            Make.Button("ShowMap", mainMenu.transform, menu.Show_Map);
+            manager.mainMenu = mainMenu;
+            menu.uiFriends = chat.friendsInterface.gameObject;
+            Make.Fill(menu, "!uiModification", "!uiInventory", "!uiCards", "!uiSync", "!uiLevelResults", "!uiCharacterCustomisation", "!uiMenu", "uiOfflinePlayerName", "!LootBoxContents");
+            manager.playericon = Make.Image("PlayerIcon", ui);
+            manager.playerNameText = Make.Tmp("PlayerName", ui);
         }
     }
 }

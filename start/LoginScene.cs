@@ -1,5 +1,9 @@
-// The first scene: the login and registration screen with PlayFabTesting.
+// The first scene: the login and registration screen with PlayFabTesting, its fields, panels and
+// the buttons wired to Login, RegisterUser and AnonymousRegistrationLogin.
+using Make = GameStart.Build;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace GameStart
 {
@@ -9,6 +13,40 @@ namespace GameStart
 
         public static void Build()
         {
+            GameObject camera = Make.Object("LoginCamera");
+            camera.AddComponent<Camera>();
+            Make.Add<EventSystem>("EventSystem");
+
+            Canvas canvas = Make.Canvas("LoginCanvas");
+            var login = canvas.gameObject.AddComponent<PlayFabTesting>();
+            login.autentificationCanvas = canvas.gameObject;
+            login.autentificationCamera = camera;
+            Transform ui = canvas.transform;
+
+            // The first screen of a new player: the way to the registration or the login panel.
+            GameObject menu = Make.Ui("ButtonMenu", ui, false);
+            GameObject registration = Make.Ui("Registration", ui, false);
+            GameObject loginPanel = Make.Ui("LoginPanel", ui, false);
+            Make.Button("ShowRegistration", menu.transform, () => { registration.SetActive(true); menu.SetActive(false); });
+            Make.Button("ShowLogin", menu.transform, () => { loginPanel.SetActive(true); menu.SetActive(false); });
+            login.uiButtonMenu = menu;
+            login.uiRegistration = registration;
+            login.uiLogin = loginPanel;
+
+            login.nameField_Register = Make.Input("RegisterName", registration.transform);
+            login.emailField_Register = Make.Input("RegisterEmail", registration.transform);
+            login.passwordField_Register = Make.Input("RegisterPassword", registration.transform);
+            Make.Button("Register", registration.transform, login.AnonymousRegistrationLogin);
+            Make.Button("AddLogin", registration.transform, login.RegisterUser);
+
+            login.emailField_Login = Make.Input("LoginEmail", loginPanel.transform);
+            login.passwordField_Login = Make.Input("LoginPassword", loginPanel.transform);
+            Make.Button("Login", loginPanel.transform, login.Login);
+
+            login.uiError = Make.Ui("Error", ui, false);
+            login.textErrorInfo = Make.Text("ErrorInfo", login.uiError.transform);
+            login.textErrorId = Make.Text("ErrorId", login.uiError.transform);
+            Make.Fill(login, "nameText", "idText", "!uiConnectingCenter", "!uiLoadingCorner", "!uiLoadingCenter");
         }
     }
 }

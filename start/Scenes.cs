@@ -12,6 +12,7 @@ namespace GameStart
             Host.Reset();
             PlayerPrefabs.Register();
             LevelPrefabs.Register();
+            HubScene.Register();
             Host.RegisterScene(LoginScene.Name, LoginScene.Build);
             Host.RegisterScene(HubScene.Name, HubScene.Build);
             Host.RegisterScene(MapScene.Name, MapScene.Build);

@@ -131,9 +131,10 @@ namespace dalvinia
 
 
             PhotonNetwork.AuthValues = new AuthenticationValues();
-            // Photon UserId is the PlayFab player name. OnMasterClientSwitched compares UserIds to
-            // decide whether this client became master.
+            // Photon UserId and NickName are the PlayFab player name. OnMasterClientSwitched compares
+            // UserIds to decide whether this client became master; rooms and party slots use the NickName.
             PhotonNetwork.AuthValues.UserId = PlayFabTesting.instance.playerName;
+            PhotonNetwork.playerName = PlayFabTesting.instance.playerName;
 
             // The version string is Version plus the active scene build index. For example,
             // Version 1 and build index 2 give "1.2". PUN only matches clients that share this

@@ -361,6 +361,7 @@ namespace UnityEngine
         {
             SceneManager.LoadScene(0);
             EndOfFrame();
+            Frame();
             string line;
             while (!QuitRequested && (line = input.ReadLine()) != null)
             {
