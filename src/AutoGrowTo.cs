@@ -17,9 +17,7 @@ public class AutoGrowTo : MonoBehaviour
     {
         if (!transformToScale)
             transformToScale = transform;
-    }
-    void Start()
-    {
+        // Mended: read here, not in Start, which ran after the first OnEnable had set the scale to 0.
         initialScale = transformToScale.localScale.x;
     }
 

@@ -14,7 +14,8 @@ public class DotsControlScript : MonoBehaviour
     public float prepareTime = 0.5f;
     public float decreaseTo;
 
-    void Start()
+    // Mended: was Start, which runs after the first OnEnable, so that run skipped the spawn values.
+    void Awake()
     {
         if (!rend)
         {

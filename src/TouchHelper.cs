@@ -165,8 +165,9 @@ public class TouchHelper : MonoBehaviour
         for(int i = 0; i < _mostRecentTouchIDs.Count; i++)
         {
             TouchInfo touchInfo = _mostRecentTouchIDs[i];
-            // First() assumes every recorded id still has a matching entry in Input.touches this
-            // frame.
+            // Mended: First() assumed every recorded id has a touch this frame; the mouse entries
+            // (-2, -3) have none, so it threw on every right or middle click.
+            if (!Input.touches.Any( t => t.fingerId == touchInfo.touchID )) continue;
             Vector2 mostRecentPos = Input.touches.First( t => t.fingerId == touchInfo.touchID ).position;
 
             // Adds the path length in screen widths; a 540 px move on a 1080 px wide screen adds
