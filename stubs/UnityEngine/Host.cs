@@ -32,6 +32,9 @@ namespace UnityEngine
         /// <summary>Clears every object, asset, scene and clock, as a fresh start of the player.</summary>
         public static void Reset()
         {
+            // What the old player held is gone: a reference kept from before compares equal to null.
+            foreach (GameObject go in objects.Concat(assets.Values.OfType<GameObject>()).ToArray()) Forget(go);
+            foreach (Object asset in scriptables.Concat(assets.Values)) asset.destroyed = true;
             objects.Clear(); behaviours.Clear(); scriptables.Clear(); destroyQueue.Clear(); invokes.Clear();
             assets.Clear(); builtObjects.Clear(); Exceptions.Clear();
             prefabDepth = 0; buildingScene = false; QuitRequested = false;
@@ -41,6 +44,13 @@ namespace UnityEngine
             Physics.Reset();
             SceneManager.Reset();
             HostReset?.Invoke();
+        }
+
+        static void Forget(GameObject go)
+        {
+            go.destroyed = true;
+            foreach (Component c in go.components) c.destroyed = true;
+            foreach (Transform child in go.transform.children) Forget(child.gameObject);
         }
 
         /// <summary>Raised by Reset, so that the other stand-ins clear their own state.</summary>

@@ -374,7 +374,13 @@ namespace UnityEngine
             bodies.RemoveAll(b => b.destroyed);
             foreach (Rigidbody rb in bodies.ToArray())
                 if (!rb.isKinematic && rb.gameObject.activeInHierarchy && !rb.gameObject.isAsset && rb.velocity != Vector3.zero)
-                    rb.transform.position += rb.velocity * Time.fixedDeltaTime;
+                {
+                    Vector3 step = rb.velocity * Time.fixedDeltaTime;
+                    if ((rb.constraints & RigidbodyConstraints.FreezePositionX) != 0) step.x = 0f;
+                    if ((rb.constraints & RigidbodyConstraints.FreezePositionY) != 0) step.y = 0f;
+                    if ((rb.constraints & RigidbodyConstraints.FreezePositionZ) != 0) step.z = 0f;
+                    rb.transform.position += step;
+                }
 
             Collider[] live = Candidates(AllLayers).ToArray();
             var now = new HashSet<(Collider, Collider)>();

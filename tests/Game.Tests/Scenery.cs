@@ -20,7 +20,6 @@ namespace Game.Tests
         /// <summary>The room's music controller, whose fight events the lights and blinkers follow.</summary>
         public static RoomAudioEffectsController FightMusic()
         {
-            RoomAudioEffectsController.instance = null;
             var music = new GameObject("RoomAudio").AddComponent<RoomAudioEffectsController>();
             return music;
         }
