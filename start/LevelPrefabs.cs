@@ -1,13 +1,312 @@
 // The level generator's prefab, its tiles, the spawners and their enemies with their AI assets, and
 // the room rules.
+using System.Collections.Generic;
+using dalvinia;
 using UnityEngine;
+using UnityEngine.AI;
 
 namespace GameStart
 {
     public static class LevelPrefabs
     {
+        /// <summary>The generator prefab that GameRoomManager.levelGeneratorInstancePrefabName names.</summary>
+        public const string GeneratorName = "LevelGenerator";
+        /// <summary>The spawner prefab that the room tiles name (PhotonNetwork.Instantiate).</summary>
+        public const string SpawnerName = "AI_Spawner_Room";
+        /// <summary>The pop-up text that FloatingTextController.Initialize loads.</summary>
+        public const string PopupTextName = "PopupTextParent";
+        public const int TileSize = 30;
+
+        /// <summary>The generator prefab's LevelGenerator (a map location's levelGeneratorFromLocation).</summary>
+        public static LevelGenerator Generator;
+        /// <summary>The room rules prefab for GameRoomManager.roomRulesPrefab.</summary>
+        public static GameObject RoomRulesKillTask;
+        /// <summary>The states the enemies use, for the scene's AI_StatesDataBase.</summary>
+        public static AI_StatesDataBaseSO StatesDatabase;
+        /// <summary>The enemy rifle's bullet, for the scene's ProjectilesPoolManager.</summary>
+        public static Projectile EnemyProjectile;
+        public static GameObject Enemy;
+
         public static void Register()
         {
+            Host.Prefab(PopupTextName, PopupText);
+            EnemyProjectile = Host.Prefab("Level/EnemyBullet", Bullet).GetComponent<Projectile>();
+            GameObject rifle = Host.Prefab("Level/EnemyRifle", Rifle);
+            StatesDatabase = ScriptableObject.CreateInstance<AI_StatesDataBaseSO>();
+            Enemy = Host.Prefab("Level/Enemy", go => BuildEnemy(go, rifle.GetComponent<Weapon>(), States()));
+            Host.Prefab(SpawnerName, Spawner);
+            GameObject door = Host.Prefab("Level/Door", Door);
+            RoomRulesKillTask = Host.Prefab("Level/RoomRulesKillTask", go =>
+            {
+                var rules = go.AddComponent<RoomRulesKillTask>();
+                rules.waitForCompletionFromStart = true;
+                rules.completionCheckDelay = 2f;
+                rules.taskType = PartyTaskType.killall;
+                rules.additionalTileId = -1;
+            });
+
+            // Every room shape the corridor can ask for: one room per non-empty set of open sides.
+            var rooms = new List<LevelTile>();
+            for (int sides = 1; sides < 16; sides++)
+                rooms.Add(Room("Level/Room" + sides, door, (sides & 1) != 0, (sides & 2) != 0, (sides & 4) != 0, (sides & 8) != 0));
+            LevelTile start = Host.Prefab("Level/StartRoom", go =>
+            {
+                LevelTile tile = Tile(go, door, true, false, false, false);
+                tile.playerSpawnTransform = Build.Object("PlayerSpawn", go.transform).transform;
+            }).GetComponent<LevelTile>();
+            LevelTile bridge = Host.Prefab("Level/Bridge", go => Tile(go, null, false, false, false, false)).GetComponent<LevelTile>();
+            GameObject placeholder = Host.Prefab("Level/EmptyTile", go => go.AddComponent<LevelTile>().tileIndex = -1);
+
+            Generator = Host.Prefab(GeneratorName, go =>
+            {
+                go.AddComponent<PhotonView>();
+                var g = go.AddComponent<LevelGenerator>();
+                g.levelType = ELevelGeneratorType.coridor;
+                g.levelSize = 6;
+                g.levelStartFromX = 2;
+                g.levelStartFromY = 0;
+                g.tileSize = TileSize;
+                g.chunksCountMin = 3;
+                g.chunksCountMax = 5;
+                g.forwardsCountAllowed = 1;
+                g.tilePrefabEmpty = placeholder;
+                g.tilePrefabs = rooms.ToArray();
+                g.tileBridgesPrefabs = new[] { bridge };
+                g.playerStartPrefab = start;
+                g.levelPowerMin = 1;
+                g.levelPower = 1;
+                g.levelPowerMax = 10;
+            }).GetComponent<LevelGenerator>();
+        }
+
+        // ---- tiles -----------------------------------------------------------------------------
+
+        /// <summary>A tile with its open sides (both door slots of a side), the door positions on its edges.</summary>
+        static LevelTile Tile(GameObject go, GameObject door, bool top, bool bottom, bool left, bool right)
+        {
+            var tile = go.AddComponent<LevelTile>();
+            float h = TileSize / 2f;
+            tile.tileIndex = -1;
+            tile.tileSize = TileSize;
+            tile.levelDoorPrefab = door;
+            tile.isSlotEnabled_top1 = tile.isSlotEnabled_top2 = top;
+            tile.isSlotEnabled_bottom1 = tile.isSlotEnabled_bottom2 = bottom;
+            tile.isSlotEnabled_left1 = tile.isSlotEnabled_left2 = left;
+            tile.isSlotEnabled_right1 = tile.isSlotEnabled_right2 = right;
+            tile.slotPosition_top1 = new Vector3(-3f, 0f, h);
+            tile.slotPosition_top2 = new Vector3(3f, 0f, h);
+            tile.slotPosition_bottom1 = new Vector3(-3f, 0f, -h);
+            tile.slotPosition_bottom2 = new Vector3(3f, 0f, -h);
+            tile.slotPosition_left1 = new Vector3(-h, 0f, -3f);
+            tile.slotPosition_left2 = new Vector3(-h, 0f, 3f);
+            tile.slotPosition_right1 = new Vector3(h, 0f, -3f);
+            tile.slotPosition_right2 = new Vector3(h, 0f, 3f);
+            return tile;
+        }
+
+        /// <summary>A room with a spawner: spawn points, a patrol round and two covers.</summary>
+        static LevelTile Room(string path, GameObject door, bool top, bool bottom, bool left, bool right)
+        {
+            return Host.Prefab(path, go =>
+            {
+                LevelTile tile = Tile(go, door, top, bottom, left, right);
+                tile.spawnerName = SpawnerName;
+                tile.spawnerPosition = Build.Object("SpawnerPosition", go.transform).transform;
+                tile.aiSpawnPointsTransform = Build.Object("SpawnPoints", go.transform).transform;
+                foreach (float x in new[] { -8f, 8f })
+                    Build.Add<AI_SpawnPoint>("SpawnPoint", tile.aiSpawnPointsTransform).transform.localPosition = new Vector3(x, 0f, 8f);
+                tile.wayPointsTransform = Build.Object("WayPoints", go.transform).transform;
+                foreach (Vector3 p in new[] { new Vector3(-10f, 0f, 10f), new Vector3(10f, 0f, 10f), new Vector3(10f, 0f, -10f), new Vector3(-10f, 0f, -10f) })
+                    Build.Add<AI_NavigationPoint>("WayPoint", tile.wayPointsTransform).transform.localPosition = p;
+                tile.coverPointsTransform = Build.Object("CoverPoints", go.transform).transform;
+                foreach (float x in new[] { -6f, 6f })
+                {
+                    var cover = Build.Add<AI_NavigationPoint>("CoverPoint", tile.coverPointsTransform);
+                    cover.pointType = ENavigationPointType.cover;
+                    cover.transform.localPosition = new Vector3(x, 0f, 4f);
+                    cover.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
+                }
+            }).GetComponent<LevelTile>();
+        }
+
+        static void Door(GameObject go)
+        {
+            var door = go.AddComponent<LevelDoor>();
+            door.closedState = Build.Object("Closed", go.transform).transform;
+            door.openedState = Build.Object("Opened", go.transform).transform;
+        }
+
+        // ---- spawner and enemy -----------------------------------------------------------------
+
+        /// <summary>A room's spawner: one wave of two enemies, started when a player walks into the room.</summary>
+        static void Spawner(GameObject go)
+        {
+            go.AddComponent<PhotonView>();
+            var spawner = go.AddComponent<AI_Spawner>();
+            spawner.spawnerType = AI_SpawnerType.waves;
+            spawner.startSpawnOnTrigger = true;
+            spawner.respawnDelay = 0.5f;
+            spawner.spawnedNPC = new[] { new AI_SpawnerItem { description = "soldier", prefabToSpawn = Enemy, countMax = 2, countToKill = 2 } };
+            var trigger = go.AddComponent<BoxCollider>();
+            trigger.isTrigger = true;
+            trigger.center = new Vector3(0f, 2f, 0f);
+            trigger.size = new Vector3(TileSize - 4f, 4f, TileSize - 4f);
+        }
+
+        static void BuildEnemy(GameObject go, Weapon rifle, AI_State[] states)
+        {
+            go.tag = "NPC";
+            go.layer = 9;
+            GameObject model = Build.Object("Model", go.transform);
+            var animator = model.AddComponent<Animator>();
+            model.AddComponent<MeshRenderer>();
+            Transform eyes = Build.Object("Eyes", go.transform).transform;
+            eyes.localPosition = new Vector3(0f, 1.6f, 0.3f);
+            Transform hand = Build.Object("Hand", go.transform).transform;
+            hand.localPosition = new Vector3(0.3f, 1.3f, 0.4f);
+
+            go.AddComponent<NavMeshAgent>();
+            var body = go.AddComponent<CapsuleCollider>();
+            body.center = new Vector3(0f, 1.3f, 0f);
+            body.height = 2.6f;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            var livingForm = go.AddComponent<LivingForm>();
+            livingForm.structureMaterial = ELivingFormMaterial.skin;
+            livingForm.enemyGroup = 1;
+            livingForm.enemyToGroup = 0;
+            var blink = go.AddComponent<TakeDamageBlink>();
+            blink.objectToBlink = model;
+            blink.blinkTime = 0.1f;
+            var weapons = go.AddComponent<AI_Weapons>();
+            var controller = go.AddComponent<AI_StateController>();
+            weapons.livingForm = livingForm;
+            weapons.animator = animator;
+            weapons.aiStateController = controller;
+            weapons.mainHandWeaponTransform = hand;
+            weapons.mainHandWeaponPrefab = rifle;
+            controller.weapons = weapons;
+            controller.livingForm = livingForm;
+            controller.animator = animator;
+            controller.eyes = eyes;
+            controller.spawnState = states[0];
+            controller.remainState = states[states.Length - 1];
+            var stats = ScriptableObject.CreateInstance<AI_Stats>();
+            stats.name = "SoldierStats";
+            stats.health = 100f;
+            stats.shields = 50f;
+            stats.viewDistance = 30f;
+            stats.lookSphereCastRadius = 2f;
+            stats.lookRange = 30f;
+            controller.enemyStats = stats;
+            livingForm.takeDamage_Event.AddListener(controller.TakenDamage);
+        }
+
+        /// <summary>The enemy rifle; WeaponsDatabase's "enemy_rifle" (params/w_e) overrides these values when it is loaded.</summary>
+        static void Rifle(GameObject go)
+        {
+            var w = go.AddComponent<Weapon>();
+            w.weaponType = EBaseWeaponStatsWeaponType.rifle;
+            w.weaponOwner = EWeaponOwner.enemy;
+            w.weaponNameInBase = "enemy_rifle";
+            w.prefabProjectile = EnemyProjectile;
+            w.attackPrepare = 0.3f;
+            w.attackSpeed = 0.3f;
+            w.attackRange = 20f;
+            w.minrange = 3f;
+            w.maxrange = 16f;
+            w.attackSpread = 6f;
+            w.reloadTime = 2.5f;
+            w.pellets = 1;
+            w.currentAmmoMagazine = w.currentAmmoMagazineMax = 20;
+            w.currentAmmo = w.currentAmmoMax = 9999;
+            w.FMODEvent_Shoot_Enemy = "event:/weapons/enemy_rifle_shot_enemy";
+            w.shootingPoint = Build.Object("ShootingPoint", go.transform).transform;
+            w.shootingPoint.localPosition = new Vector3(0f, 0f, 0.8f);
+        }
+
+        static void Bullet(GameObject go)
+        {
+            var p = go.AddComponent<Projectile>();
+            p.speed = 40f;
+            p.destroyAfter = 1.5f;
+            p.spherecastPrecision = true;
+            go.AddComponent<SphereCollider>().isTrigger = true;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+        }
+
+        /// <summary>The pooled damage number: its animator plays a one-second clip, then the text hides itself.</summary>
+        static void PopupText(GameObject go)
+        {
+            go.AddComponent<RectTransform>();
+            go.SetActive(false);
+            var text = go.AddComponent<FloatingText>();
+            TMPro.TextMeshProUGUI label = Build.Tmp("Text", go.transform);
+            text.animator = label.gameObject.AddComponent<Animator>();
+            text.animator.SetCurrentState(0, "Popup", "", 1f);
+            text.damageText = label;
+            text.typeIcon = Build.Image("Icon", go.transform);
+            text.icons = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+            text.colorWhite = Color.white;
+            text.colorCrit = Color.yellow;
+            text.colorCryo = Color.cyan;
+            text.colorFire = Color.red;
+            text.colorToxin = Color.green;
+        }
+
+        // ---- AI states -------------------------------------------------------------------------
+
+        /// <summary>
+        /// Patrol, chase, attack, take cover and run away, then the remain state last. Each transition
+        /// goes to its state when the decision holds and stays (remain) otherwise, except that an
+        /// attack whose target left the weapon's range goes back to chasing it.
+        /// </summary>
+        static AI_State[] States()
+        {
+            AI_State patrol = State("Patrol"), chase = State("Chase"), attack = State("Attack");
+            AI_State cover = State("TakeCover"), flee = State("RunAway"), remain = State("RemainInState");
+            var look = Asset<AI_LookDecision>("Look");
+            var dead = Asset<AI_TargetIsDeadDecision>("TargetIsDead");
+            var inRange = Asset<AI_RangeAttackDecision>("RangeAttack");
+            var takeCover = Asset<AI_TakeCoverTacticDecision>("TakeCoverTactic");
+            var coverTaken = Asset<AI_CoverIsTaken>("CoverIsTaken");
+            var scared = Asset<AI_RunAwayDecision>("RunAway");
+            var brave = Asset<AI_HasBraveryDecision>("HasBravery");
+
+            patrol.actions = new AI_Action[] { Asset<AI_Action_Patrol>("Patrol") };
+            patrol.transitions = new[] { To(look, chase, remain), To(scared, flee, remain) };
+            chase.actions = new AI_Action[] { Asset<AI_Action_MoveToTarget>("MoveToTarget") };
+            chase.transitions = new[] { To(dead, patrol, remain), To(inRange, attack, remain), To(scared, flee, remain) };
+            attack.actions = new AI_Action[] { Asset<AI_Action_AttackTarget>("AttackTarget") };
+            attack.transitions = new[] { To(dead, patrol, remain), To(inRange, remain, chase), To(takeCover, cover, remain), To(scared, flee, remain) };
+            cover.actions = new AI_Action[] { Asset<AI_Action_MoveToCover>("MoveToCover") };
+            cover.transitions = new[] { To(dead, patrol, remain), To(coverTaken, attack, remain), To(scared, flee, remain) };
+            flee.actions = new AI_Action[] { Asset<AI_Action_RunAway>("RunAway") };
+            flee.transitions = new[] { To(brave, patrol, remain) };
+
+            var states = new[] { patrol, chase, attack, cover, flee, remain };
+            StatesDatabase.states = new List<AI_State>(states);
+            return states;
+        }
+
+        static AI_State State(string name)
+        {
+            AI_State s = Asset<AI_State>(name);
+            s.actions = new AI_Action[0];
+            s.transitions = new AI_Transition[0];
+            s.transitionActions = new AI_Action[0];
+            return s;
+        }
+
+        static AI_Transition To(AI_Decision decision, AI_State trueState, AI_State falseState)
+        {
+            return new AI_Transition { decision = decision, trueState = trueState, falseState = falseState, frequency = AI_DecisionFrequency.fast };
+        }
+
+        static T Asset<T>(string name) where T : ScriptableObject
+        {
+            T asset = ScriptableObject.CreateInstance<T>();
+            asset.name = name;
+            return asset;
         }
     }
 }

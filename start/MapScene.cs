@@ -1,5 +1,10 @@
 // The map scene that the hub's locations name: GameRoomManager and the managers of a level.
+using System.Collections.Generic;
+using dalvinia;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace GameStart
 {
@@ -7,8 +12,116 @@ namespace GameStart
     {
         public const string Name = "photon_scene_location01";
 
+        /// <summary>Scene view ids of the map's networked managers (owner 0, the master client's).</summary>
+        const int DestructablesViewId = 1, InteractiveObjectsViewId = 2;
+
         public static void Build()
         {
+            // GameRoomManager first: the others' Awake and OnEnable look for its instance.
+            var room = GameStart.Build.Add<GameRoomManager>("GameRoomManager");
+            room.levelGeneratorInstancePrefabName = LevelPrefabs.GeneratorName;
+            room.roomRulesPrefab = new[] { LevelPrefabs.RoomRulesKillTask };
+            room.lootManager = room.gameObject.AddComponent<LootManager>();
+            room.lootManager.dropTable = ScriptableObject.CreateInstance<LootManagerDropTable>();
+            room.lootManager.dropTable.levelCompletionDropList = new[]
+            {
+                new LootManagerItem { weightChance = 100, quality = 1, itemType = ELootDropItemType.resource, itemId = "scrap_01", Catalog = "resources", count = 5, level = 1 }
+            };
+            room.cameraShakeProfile = ScriptableObject.CreateInstance<ShakeTransformEventData>();
+
+            room.gameRoomControlsManager = Hud(room);
+
+            // The player's camera follows the player and the enemies near it.
+            GameObject cameraObject = GameStart.Build.Object("PlayerCamera");
+            cameraObject.tag = "MainCamera";
+            cameraObject.transform.position = new Vector3(0f, 20f, -12f);
+            cameraObject.transform.rotation = Quaternion.Euler(55f, 0f, 0f);
+            var camera = cameraObject.AddComponent<Camera>();
+            var follow = cameraObject.AddComponent<MultipleTargetCamera>();
+            follow.cam = camera;
+            follow.updateType = MultipleTargetCamera.e_updateType.type_late;
+            follow.offset1 = follow.offset2 = follow.offset3 = follow.offset4 = new Vector3(0f, 20f, -12f);
+            follow.speed = 5f;
+            var shake = cameraObject.AddComponent<ShakeTransform>();
+            var mapCamera = GameStart.Build.Add<Camera>("MapCamera", cameraObject.transform);
+            mapCamera.transform.localPosition = new Vector3(0f, 60f, 0f);
+            var spotter = cameraObject.AddComponent<EnemySpotterCamera>();
+            spotter.mtargetcam = follow;
+            spotter.mainCamera = camera;
+            spotter.mapNavigationCamera = mapCamera;
+            spotter.cameraShake = shake;
+            room.playerCamera = camera;
+            room.playerMapCamera = mapCamera;
+            room.cameraSpotter = spotter;
+            room.cameraShake = shake;
+
+            var listener = GameStart.Build.Add<z_CustomListnerSimple>("AudioListener");
+            listener.cameraTransform = cameraObject.transform;
+            room.customAudioListener = listener;
+
+            room.destructableObjectsManager = GameStart.Build.Add<DestructableObjectsManager>("DestructableObjectsManager");
+            room.destructableObjectsManager.gameObject.AddComponent<PhotonView>().viewID = DestructablesViewId;
+            room.interactiveObjectsManager = GameStart.Build.Add<AI_InteractiveObjectsManager>("AI_InteractiveObjectsManager");
+            room.interactiveObjectsManager.gameObject.AddComponent<PhotonView>().viewID = InteractiveObjectsViewId;
+
+            var pool = GameStart.Build.Add<ProjectilesPoolManager>("ProjectilesPoolManager");
+            var projectiles = new List<Projectile> { LevelPrefabs.EnemyProjectile };
+            // TODO: add PlayerPrefabs.Projectiles (the player's weapons' bullets) once the player prefabs land.
+            pool.projectilePrefabs = projectiles.ToArray();
+
+            var audio = GameStart.Build.Add<factoryAudio>("FactoryAudio");
+            audio.ambMusic = "event:/music/ambient";
+            audio.battleMusic = "event:/music/battle";
+            audio.bossMusic = "event:/music/boss";
+            audio.explosion = "event:/sfx/explosion";
+            audio.roomTone = "event:/sfx/room_tone";
+            audio.musicEnable = audio.sfxEnable = true;
+            audio.musicVolume = audio.sfxVolume = 1f;
+
+            GameStart.Build.Add<AI_StatesDataBase>("AI_StatesDataBase").database = LevelPrefabs.StatesDatabase;
+            GameStart.Build.Add<EventSystem>("EventSystem");
+        }
+
+        /// <summary>
+        /// The HUD canvas with GameRoomControlsManager: kills, ammo, health, the task line, the exit
+        /// marker, the touch buttons and the loading screen that hides once the player is placed.
+        /// </summary>
+        static GameRoomControlsManager Hud(GameRoomManager room)
+        {
+            Canvas canvas = GameStart.Build.Canvas("HudCanvas");
+            Transform t = canvas.transform;
+            var controls = canvas.gameObject.AddComponent<GameRoomControlsManager>();
+            controls.canvasObject = canvas.gameObject;
+            controls.kills = GameStart.Build.Tmp("Kills", t, "0");
+            controls.weaponAmmoMagazine = GameStart.Build.Tmp("AmmoMagazine", t);
+            controls.weaponAmmoMax = GameStart.Build.Tmp("AmmoMax", t);
+
+            GameObject health = GameStart.Build.Ui("PlayerHealth", t);
+            controls.player1HealthBars = health.AddComponent<AI_UI_Healthbar>();
+            controls.player1HealthBars.uiEnemyHealthBar = GameStart.Build.Image("HealthBar", health.transform).rectTransform;
+            controls.player1HealthBars.uiEnemyHealthBar.sizeDelta = new Vector2(200f, 20f);
+            controls.player1HealthBars.uiEnemyShieldsBar = GameStart.Build.Image("ShieldsBar", health.transform).rectTransform;
+            controls.player1HealthBars.uiEnemyShieldsBar.sizeDelta = new Vector2(200f, 20f);
+            controls.player1HealthBars.uiTextHealth = GameStart.Build.Text("HealthText", health.transform);
+            controls.player1HealthBars.uiTextShields = GameStart.Build.Text("ShieldsText", health.transform);
+
+            controls.levelTaskStats = GameStart.Build.Ui("TaskStats", t).AddComponent<LevelTaskStats>();
+            controls.levelTaskStats.taskText = GameStart.Build.Tmp("TaskText", controls.levelTaskStats.transform);
+
+            // The exit marker points at the door to the next room; the tiles switch it on once the level stands.
+            GameObject marker = GameStart.Build.Ui("ExitMarker", t, false);
+            controls.exitMapMarker = marker.AddComponent<MapMarker>();
+            controls.exitMapMarker.mapMarkerImage = GameStart.Build.Image("ExitMarkerImage", marker.transform);
+            controls.AttackLookMarkerTransform = GameStart.Build.Object("AttackLookMarker").transform;
+
+            controls.buttonReload = GameStart.Build.Button("Reload", t, null);
+            controls.buttonSlide = GameStart.Build.Button("Slide", t, null);
+            controls.buttonFastSword = GameStart.Build.Button("FastSword", t, null);
+            controls.buttonRevive = GameStart.Build.Button("Revive", t, null);
+
+            room.uiLoadingScreen = GameStart.Build.Ui("LoadingScreen", t);
+            GameStart.Build.Text("LoadingText", room.uiLoadingScreen.transform, "Loading...");
+            return controls;
         }
     }
 }
