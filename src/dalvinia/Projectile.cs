@@ -438,9 +438,9 @@ namespace dalvinia
 				eventBulletFlyBy.set3DAttributes(RuntimeUtils.To3DAttributes(base.gameObject));
 				eventBulletFlyBy.start();
 			}
-			// Enemy-group projectiles hit only untagged colliders outside layer 11 and always
+			// Enemy-group projectiles hit only players outside layer 11 (a sliding player) and always
 			// damage them with the player rules from ApplyDamageTo.
-			if (enemyGroup == 0 && other.gameObject.layer != 11 && collisionObjectTag == EGameObjectTags.Untagged)
+			if (enemyGroup == 0 && other.gameObject.layer != 11 && collisionObjectTag == EGameObjectTags.Player)
 			{
 				lf = other.GetComponent<LivingForm>();
 				if ((bool)lf)
