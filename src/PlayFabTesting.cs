@@ -917,6 +917,7 @@ public class PlayFabTesting : MonoBehaviour
 
 		PlayFabClientAPI.UpdateUserData(request, (result)=>{
 			if (userData != null) {
+				foreach (string key in request.Data.Keys) if (!userData.ContainsKey(key)) userData[key] = new UserDataRecord();
 				if (userData.ContainsKey ("weapon_primary")) {
 					userData ["weapon_primary"].Value = primaryWeapon;
 				}

@@ -534,7 +534,9 @@ namespace dalvinia
             PlayerInventoryRoom.instance.WeaponChanged();
 
             // A slot whose card UI has no item keeps its previous saved selection rather than
-            // being cleared.
+            // being cleared. The character panel is brought up to the selection first, so a pick
+            // made in the weapon selection is not overwritten by the panel's older one.
+            characterInterface.UpdateInterface();
             if (characterInterface.weaponPrimaryCardUI.data.itemID != null)
             {
                 savedInventory.selectedPrimaryID = characterInterface.weaponPrimaryCardUI.data.itemID;
