@@ -33,7 +33,9 @@ namespace GameStart
 
         public static readonly string[] ArmorIds = { "head_01", "body_01", "legs_01" };
 
-        public static Panels Build(Transform canvas)
+        /// <summary>Builds the screens under canvas; the result screens go under resultsCanvas when given (a
+        /// canvas kept across scenes, as PhotonGameManager shows them in the map too).</summary>
+        public static Panels Build(Transform canvas, Transform resultsCanvas = null)
         {
             var p = new Panels();
             p.cardShared = ScriptableObject.CreateInstance<InventoryCardScriptable>();
@@ -100,7 +102,6 @@ namespace GameStart
 
             GameObject choice = ws.weaponSelectionPanel = Make.Ui("WeaponChoice", selection.transform, false);
             ws.itemCollectionUI = ItemList("WeaponList", choice.transform, p.itemCollection, itemCell);
-            ws.itemCollectionUI.hideEquipped = true;
             Make.Button("ChooseWeapon", choice.transform, ws.TryToSelectItem);
             choice.transform.Find("ChooseWeapon").GetComponent<Button>().onClick.AddListener(() => choice.SetActive(false));
             Make.Button("CloseWeaponChoice", choice.transform, () => choice.SetActive(false));
@@ -217,8 +218,8 @@ namespace GameStart
             p.colorPalletes = ColorPicker(p.colorSelection);
 
             // ---- Results: the level's loot and a loot box's contents ----
-            p.levelResults = Results("LevelResults", canvas, itemCell, cardCell);
-            p.lootBoxResults = Results("LootBoxResults", canvas, itemCell, cardCell);
+            p.levelResults = Results("LevelResults", resultsCanvas ?? canvas, itemCell, cardCell);
+            p.lootBoxResults = Results("LootBoxResults", resultsCanvas ?? canvas, itemCell, cardCell);
             return p;
         }
 
