@@ -144,8 +144,20 @@ namespace GameStart
             Transform ui = canvas.transform;
             var menu = canvas.gameObject.AddComponent<UIMenuSingleton>();
             menu.cameraMainObject = camera;
-            menu.colorSelection = Make.Ui("ColorSelection", ui, false);
-            room.colorsPallete = menu.colorSelection.AddComponent<ColorPalletesDatabase>();
+            InventoryUi.Panels inventory = InventoryUi.Build(ui, manager.transform);
+            menu.colorSelection = inventory.colorSelection;
+            room.colorsPallete = inventory.colorPalletes;
+            room.playerInventory = inventory.playerInventory;
+            room.armorDatabase = inventory.armorDatabase;
+            menu.uiModification = inventory.uiModification;
+            menu.uiInventory = inventory.uiInventory;
+            menu.uiCards = inventory.uiCards;
+            menu.uiCharacterCustomisation = inventory.uiCharacterCustomisation;
+            menu.LootBoxContents = inventory.lootBoxContents;
+            menu.uiLevelResults = inventory.levelResults.gameObject;
+            manager.roomResultInterface = inventory.levelResults;
+            manager.lootboxResultInterface = inventory.lootBoxResults;
+            manager.itemCollectionUI = inventory.inventoryItems;
 
             var map = Make.Ui("Map", ui, false).AddComponent<MapInterfaceUI>();
             menu.uiMap = map.gameObject;
@@ -159,9 +171,13 @@ namespace GameStart
 
             GameObject mainMenu = Make.Ui("MainMenu", ui);
             Make.Button("ShowMap", mainMenu.transform, menu.Show_Map);
+            Make.Button("ShowInventory", mainMenu.transform, menu.Show_Inventory);
+            Make.Button("ShowModification", mainMenu.transform, menu.Show_Modification);
+            Make.Button("ShowCards", mainMenu.transform, menu.Show_Cards);
+            Make.Button("ShowCharacterCustomisation", mainMenu.transform, menu.Show_CharacterCustomisation);
             manager.mainMenu = mainMenu;
             menu.uiFriends = chat.friendsInterface.gameObject;
-            Make.Fill(menu, "!uiModification", "!uiInventory", "!uiCards", "!uiSync", "!uiLevelResults", "!uiCharacterCustomisation", "!uiMenu", "uiOfflinePlayerName", "!LootBoxContents");
+            Make.Fill(menu, "!uiSync", "!uiMenu", "uiOfflinePlayerName");
             manager.playericon = Make.Image("PlayerIcon", ui);
             manager.playerNameText = Make.Tmp("PlayerName", ui);
         }

@@ -17,8 +17,10 @@ namespace GameStart
             camera.AddComponent<Camera>();
             Make.Add<EventSystem>("EventSystem");
 
+            // PlayFabTesting lives on past the login (its inventory coroutines run in the hub), so it
+            // is not on the canvas that LoadGameScene switches off.
+            var login = Make.Add<PlayFabTesting>("PlayFab");
             Canvas canvas = Make.Canvas("LoginCanvas");
-            var login = canvas.gameObject.AddComponent<PlayFabTesting>();
             login.autentificationCanvas = canvas.gameObject;
             login.autentificationCamera = camera;
             Transform ui = canvas.transform;
