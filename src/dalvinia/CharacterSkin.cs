@@ -17,6 +17,9 @@ namespace dalvinia
         {
             spawnedSkinObject = GameObject.Instantiate(skinPrefab, transform);
             animator = spawnedSkinObject.GetComponent<Animator>();
+            // The skin's animation events reach this character's weapons through its relay, as
+            // CharacterSkinSpawner wires it for the AI.
+            spawnedSkinObject.GetComponent<AnimationMeleeWeapons>().characterWeapons = GetComponent<CharacterWeapons>();
         }
     }
 }

@@ -131,6 +131,7 @@ public class LivingForm : MonoBehaviour
             // The status effects manager needs this back-reference to apply its effects to this
             // unit.
             statusEffectsManager.livingForm = this;
+            statusEffectsManager.characterController = GetComponent<CharacterController>();
         }
 
         // Only players get a PhotonView. StartStatusEffect reads it on the player path only.
