@@ -19,6 +19,8 @@ namespace GameStart
         public static GameObject Player;
         /// <summary>PlayerInventoryRoom.weaponDatabase: weapon id to prefab.</summary>
         public static WeaponDatabase Weapons;
+        /// <summary>PlayerInventoryRoom.armorDatabase: armour id to skinned mesh; empty, as the title sells no armour.</summary>
+        public static WeaponDatabase Armors;
         public static Weapon Rifle, Pistol, Sword;
         /// <summary>For ProjectilesPoolManager.projectilePrefabs: the player's bullets, pooled by prefab name.</summary>
         public static Projectile[] Projectiles;
@@ -47,6 +49,10 @@ namespace GameStart
             Weapons.name = "WeaponDatabase";
             Weapons.weapons = new[] { Pair(RifleId, Rifle), Pair(PistolId, Pistol), Pair(SwordId, Sword) };
             Host.RegisterAsset("Weapons/WeaponDatabase", Weapons);
+            Armors = ScriptableObject.CreateInstance<WeaponDatabase>();
+            Armors.name = "ArmorDatabase";
+            Armors.weapons = new WeaponNamePair[0];
+            Host.RegisterAsset("Weapons/ArmorDatabase", Armors);
 
             AttackMarker = Host.Prefab("Player/AttackMarker", go =>
             {
