@@ -2,7 +2,6 @@
 // spawn (attack marker, status effects, stats UI, shield effect), as the editor's prefabs held them.
 using dalvinia;
 using UnityEngine;
-using UnityEngine.UI;
 using CharacterController = dalvinia.CharacterController;
 
 namespace GameStart
@@ -19,8 +18,6 @@ namespace GameStart
         public static GameObject Player;
         /// <summary>PlayerInventoryRoom.weaponDatabase: weapon id to prefab.</summary>
         public static WeaponDatabase Weapons;
-        /// <summary>PlayerInventoryRoom.armorDatabase: armour id to skinned mesh; empty, as the title sells no armour.</summary>
-        public static WeaponDatabase Armors;
         public static Weapon Rifle, Pistol, Sword;
         /// <summary>For ProjectilesPoolManager.projectilePrefabs: the player's bullets, pooled by prefab name.</summary>
         public static Projectile[] Projectiles;
@@ -49,10 +46,6 @@ namespace GameStart
             Weapons.name = "WeaponDatabase";
             Weapons.weapons = new[] { Pair(RifleId, Rifle), Pair(PistolId, Pistol), Pair(SwordId, Sword) };
             Host.RegisterAsset("Weapons/WeaponDatabase", Weapons);
-            Armors = ScriptableObject.CreateInstance<WeaponDatabase>();
-            Armors.name = "ArmorDatabase";
-            Armors.weapons = new WeaponNamePair[0];
-            Host.RegisterAsset("Weapons/ArmorDatabase", Armors);
 
             AttackMarker = Host.Prefab("Player/AttackMarker", go =>
             {
@@ -147,7 +140,15 @@ namespace GameStart
             weapons.offHandWeaponPrefab = Pistol;
             weapons.meleeWeaponPrefab = Sword;
             weapons.reloadingIndicator = ReloadBar(go);
-            go.AddComponent<CharacterColors>();
+            // The armour: CharacterColors.Start puts the room inventory's head, body and legs
+            // meshes in its three sources and combines them with their nine colours.
+            CharacterSkinnedMeshItem armour = Build.Add<CharacterSkinnedMeshItem>("Armour", go.transform);
+            armour.workOnEnable = false;
+            armour.rootBone = Build.Object("Root", armour.transform).transform;
+            // The plain suit it wears when there is no room inventory to dress it.
+            armour.meshSources = new[] { Armour("Player/Suit_Head"), Armour("Player/Suit_Body"), Armour("Player/Suit_Legs") };
+            armour.NewColors(9);
+            go.AddComponent<CharacterColors>().characterSkinnedMeshItem = armour;
             go.AddComponent<CharacterShowStats>();
 
             movement.characterAnimation = animation;
@@ -193,6 +194,21 @@ namespace GameStart
             Transform t = Build.Object(name, parent.transform).transform;
             t.localPosition = new Vector3(x, y, z);
             return t;
+        }
+
+        static SkinnedMeshRenderer Armour(string path)
+        {
+            SkinnedMeshRenderer renderer = null;
+            Host.Prefab(path, go =>
+            {
+                renderer = go.AddComponent<SkinnedMeshRenderer>();
+                var mesh = new Mesh();
+                mesh.name = go.name;
+                mesh.vertices = new[] { Vector3.zero, Vector3.up, Vector3.right };
+                mesh.triangles = new[] { 0, 1, 2 };
+                renderer.sharedMesh = mesh;
+            });
+            return renderer;
         }
 
         static ReloadingIndicator ReloadBar(GameObject player)
