@@ -45,6 +45,7 @@ namespace GameStart
         {
             GameObject go = Make.Object("PlayerInventoryRoom");
             var room = go.AddComponent<PlayerInventoryRoom>();
+            room.weaponDatabase = PlayerPrefabs.Weapons;
             go.AddComponent<WeaponsDatabase>().translationFilePath = "params";
             go.AddComponent<CardsDatabase>().filePath = "params";
             var translations = go.AddComponent<TranslationsManager>();

@@ -66,8 +66,9 @@ namespace GameStart
 
             var pool = GameStart.Build.Add<ProjectilesPoolManager>("ProjectilesPoolManager");
             var projectiles = new List<Projectile> { LevelPrefabs.EnemyProjectile };
-            // TODO: add PlayerPrefabs.Projectiles (the player's weapons' bullets) once the player prefabs land.
+            projectiles.AddRange(PlayerPrefabs.Projectiles);
             pool.projectilePrefabs = projectiles.ToArray();
+            pool.projectileBloodPrefabs = PlayerPrefabs.BloodPrefabs;
 
             var audio = GameStart.Build.Add<factoryAudio>("FactoryAudio");
             audio.ambMusic = "event:/music/ambient";

@@ -126,17 +126,14 @@ namespace UnityEngine
             else axes[name] = value;
         }
 
+        /// <summary>What was pressed last frame is released in this one; what the device pressed since is down.</summary>
         internal static void BeginFrame()
         {
             up.Clear();
-            foreach (string k in queued) down.Add(k);
-            queued.Clear();
-        }
-
-        internal static void EndFrame()
-        {
-            foreach (string k in down) up.Add(k);
+            up.UnionWith(down);
             down.Clear();
+            down.UnionWith(queued);
+            queued.Clear();
         }
 
         internal static bool IsDown(string name) { return down.Contains(name); }

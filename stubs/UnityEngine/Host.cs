@@ -174,13 +174,15 @@ namespace UnityEngine
         static void Awaken(GameObject go)
         {
             if (go.isAsset || !go.activeInHierarchy) return;
+            // Children made by these Awakes wake up as they are made.
+            Transform[] children = go.transform.children.ToArray();
             foreach (Component c in go.components.ToArray())
                 if (c is MonoBehaviour mb)
                 {
                     if (!mb.awoken) AwakenComponent(mb);
                     else if (mb.enabled && !mb.destroyed) Messages.Call(mb, "OnEnable");
                 }
-            foreach (Transform child in go.transform.children.ToArray()) Awaken(child.gameObject);
+            foreach (Transform child in children) Awaken(child.gameObject);
         }
 
         static void Deactivate(GameObject go)
@@ -342,7 +344,6 @@ namespace UnityEngine
             Call("LateUpdate");
             Coroutines.Resume(Coroutines.Phase.EndOfFrame);
             EndOfFrame();
-            Input.EndFrame();
         }
 
         /// <summary>Runs count frames.</summary>

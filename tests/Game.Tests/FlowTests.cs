@@ -1,4 +1,7 @@
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using dalvinia;
 using GameStart;
 using PlayFab;
 using PlayFab.ClientModels;
@@ -10,8 +13,10 @@ namespace Game.Tests
     /// <summary>The game's main flow, from the start's scenes, played through the console device.</summary>
     public class FlowTests
     {
+        /// <summary>Starts the program afresh: its one static flag back to a new process's value, the scenes registered, the first one shown.</summary>
         static void Start()
         {
+            typeof(PlayFabTesting).GetField("created", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
             Scenes.Register();
             Host.Run(new StringReader(""));
         }
@@ -22,6 +27,62 @@ namespace Game.Tests
         }
 
         static string Show(string name) { return ConsoleDevice.Show(name) ?? ""; }
+
+        static string ActiveScene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+
+        /// <summary>Points the pointer at a place in the world, as the player's mouse would.</summary>
+        static void Aim(Vector3 at)
+        {
+            Vector3 screen = Camera.main.WorldToScreenPoint(at);
+            Do("axis MouseX " + screen.x.ToString(CultureInfo.InvariantCulture), "axis MouseY " + screen.y.ToString(CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
+        public void APlayerRegistersPlaysAGeneratedLevelToItsEndAndComesBackToTheHub()
+        {
+            Start();
+            Do("click ShowRegistration", "type RegisterName alice", "type RegisterEmail alice@example.com", "type RegisterPassword secret123", "click Register", "wait 200");
+            Assert.Equal(HubScene.Name, ActiveScene);
+            Assert.Equal("alice", PlayFabTesting.instance.playerName);
+            Assert.StartsWith("alice", PhotonNetwork.room.Name);
+            Assert.NotNull(PhotonGameManager.instance.partyManager);
+            Assert.False(PhotonGameManager.instance.connectingUIManager.gameObject.activeSelf);
+
+            Do("click ShowMap", "click Location01", "click StartMap", "wait 600");
+            Assert.Equal(MapScene.Name, ActiveScene);
+            GameRoomManager room = GameRoomManager.instance;
+            Transform player = room.localPlayerObject.transform;
+            LevelTile start = room.levelGenerator.levelTiles.SelectMany(column => column).Single(t => t != null && t.idInArrays == 777);
+            Assert.True(Mathf.Abs(player.position.x - start.transform.position.x) < 15f && Mathf.Abs(player.position.z - start.transform.position.z) < 15f);
+            AI_Spawner[] spawners = Object.FindObjectsOfType<AI_Spawner>();
+            Assert.NotEmpty(spawners);
+            Assert.All(spawners, s => Assert.NotEmpty(s.spawnedNPC[0].poolSpawned));
+            Assert.Contains("Kill: 0/", Show("TaskStats"));
+
+            // The player walks into each room in turn and shoots what it finds there.
+            RoomResultInterface results = PhotonGameManager.instance.roomResultInterface;
+            for (int step = 0; step < 3000 && !results.gameObject.activeInHierarchy; step++)
+            {
+                AI_StateController enemy = spawners.SelectMany(s => s.spawnedNPC[0].poolSpawned)
+                    .Where(e => e.gameObject.activeInHierarchy && e.livingForm.health > 0f)
+                    .OrderBy(e => Vector3.Distance(e.transform.position, player.position)).FirstOrDefault();
+                if (enemy == null) player.position = spawners[step / 100 % spawners.Length].transform.position + Vector3.up;
+                else
+                {
+                    player.position = enemy.transform.position + (player.position - enemy.transform.position).normalized * 6f;
+                    Aim(enemy.transform.position);
+                    Do("key Fire1");
+                }
+                Do("wait 5");
+            }
+            Assert.True(results.gameObject.activeInHierarchy);
+            Assert.Equal("U WIN", results.resultHeaderText.text);
+
+            Do("wait 300");
+            Assert.Equal(HubScene.Name, ActiveScene);
+            Assert.True(PhotonNetwork.inRoom);
+            Assert.Empty(Host.Exceptions);
+        }
 
         [Fact]
         public void AWrongPasswordShowsThePlayFabErrorOnTheLoginScreen()
