@@ -57,9 +57,10 @@ namespace GameStart
                 Animator animator = go.AddComponent<Animator>();
                 go.AddComponent<AnimationMeleeWeapons>();
                 // The sword's attack clip: CharacterWeapons.CurrentWeaponStartShooting sets "Shoot"
-                // for the melee weapon and its events switch the sword's meleeProjectiles on and off.
-                animator.AddTriggerEvent("Shoot", MeleeHitStart, "AttackStarted");
-                animator.AddTriggerEvent("Shoot", MeleeHitEnd, "AttackEnded");
+                // for the melee weapon (WeaponType 2) and its events switch the sword's
+                // meleeProjectiles on and off.
+                animator.AddTriggerEvent("Shoot", MeleeHitStart, "AttackStarted", "WeaponType", 2);
+                animator.AddTriggerEvent("Shoot", MeleeHitEnd, "AttackEnded", "WeaponType", 2);
                 Build.Object("Model", go.transform);
             });
             StatusEffectsPrefab = Host.Prefab("Player/StatusEffects", BuildStatusEffects);

@@ -38,7 +38,8 @@ namespace UnityEngine
             public string trigger;
             public float delay;
             public string function;
-            public object parameter;
+            public string whenInteger;
+            public int whenValue;
         }
 
         /// <summary>The state a layer stands in, as the start set it.</summary>
@@ -76,14 +77,15 @@ namespace UnityEngine
         // ---- host-facing: what the controller asset and its clips would hold ----------------------
 
         /// <summary>
-        /// Stands for an animation event on the clip that the trigger plays: when SetTrigger(trigger)
-        /// is called on a live animator, after delay seconds of game time the host sends function
-        /// (with the parameter if given) to the animator's GameObject by SendMessage rules. Kept in
-        /// a serialized field, so clones of a prefab keep it.
+        /// Stands for an animation event on the clip that the trigger plays (while the integer
+        /// parameter whenInteger, if named, has the value whenValue): when SetTrigger(trigger) is
+        /// called on a live animator, after delay seconds of game time the host sends function to the
+        /// animator's GameObject by SendMessage rules. Kept in a serialized field, so clones of a
+        /// prefab keep it.
         /// </summary>
-        public void AddTriggerEvent(string trigger, float delay, string function, object parameter = null)
+        public void AddTriggerEvent(string trigger, float delay, string function, string whenInteger = null, int whenValue = 0)
         {
-            triggerEvents.Add(new TriggerEvent { trigger = trigger, delay = delay, function = function, parameter = parameter });
+            triggerEvents.Add(new TriggerEvent { trigger = trigger, delay = delay, function = function, whenInteger = whenInteger, whenValue = whenValue });
         }
 
         /// <summary>Sets the state that a layer reports: its tag and, if clipLength is above zero, a clip of that length named stateName.</summary>
@@ -109,7 +111,7 @@ namespace UnityEngine
             if (destroyed || gameObject == null || gameObject.isAsset || !isActiveAndEnabled) return;
             bool played = false;
             foreach (TriggerEvent e in triggerEvents)
-                if (e.trigger == name)
+                if (e.trigger == name && (e.whenInteger == null || ints.TryGetValue(e.whenInteger, out int v) && v == e.whenValue))
                 {
                     pending.Add(new Pending { animator = this, due = Time.time + e.delay, ev = e });
                     played = true;
@@ -144,7 +146,7 @@ namespace UnityEngine
                 if (a.destroyed || a.gameObject == null || !a.isActiveAndEnabled) continue;
                 bool received = false;
                 foreach (MonoBehaviour mb in a.gameObject.GetComponents<MonoBehaviour>())
-                    if (!mb.destroyed) received |= Messages.Send(mb, p.ev.function, p.ev.parameter);
+                    if (!mb.destroyed) received |= Messages.Send(mb, p.ev.function, null);
                 if (!received) Debug.LogError("'" + a.gameObject.name + "' AnimationEvent '" + p.ev.function + "' has no receiver!");
             }
         }

@@ -1,5 +1,3 @@
-using System.Globalization;
-using System.IO;
 using System.Linq;
 using dalvinia;
 using GameStart;
@@ -7,36 +5,13 @@ using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
     /// <summary>The game's main flow, from the start's scenes, played through the console device.</summary>
     public class FlowTests
     {
-        /// <summary>Starts the program afresh: its one static flag back to a new process's value, the scenes registered, the first one shown.</summary>
-        static void Start()
-        {
-            typeof(PlayFabTesting).GetField("created", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
-            Scenes.Register();
-            Host.Run(new StringReader(""));
-        }
-
-        static void Do(params string[] commands)
-        {
-            foreach (string command in commands) Host.Frames(ConsoleDevice.Execute(command));
-        }
-
-        static string Show(string name) { return ConsoleDevice.Show(name) ?? ""; }
-
-        static string ActiveScene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
-
-        /// <summary>Points the pointer at a place in the world, as the player's mouse would.</summary>
-        static void Aim(Vector3 at)
-        {
-            Vector3 screen = Camera.main.WorldToScreenPoint(at);
-            Do("axis MouseX " + screen.x.ToString(CultureInfo.InvariantCulture), "axis MouseY " + screen.y.ToString(CultureInfo.InvariantCulture));
-        }
-
         [Fact]
         public void APlayerRegistersPlaysAGeneratedLevelToItsEndAndComesBackToTheHub()
         {

@@ -1,0 +1,48 @@
+using System.Globalization;
+using System.IO;
+using GameStart;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>The program from its start, played through the console device as a player would.</summary>
+    static class Play
+    {
+        /// <summary>Starts the program afresh: its one static flag back to a new process's value, the scenes registered, the first one shown.</summary>
+        public static void Start()
+        {
+            typeof(PlayFabTesting).GetField("created", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+            Scenes.Register();
+            Host.Run(new StringReader(""));
+        }
+
+        public static void Do(params string[] commands)
+        {
+            foreach (string command in commands) Host.Frames(ConsoleDevice.Execute(command));
+        }
+
+        public static string Show(string name) { return ConsoleDevice.Show(name) ?? ""; }
+
+        public static string ActiveScene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+
+        /// <summary>From a fresh start: registers a new player and waits in the hub until the party room and the chat are up.</summary>
+        public static void ToHub(string name = "alice")
+        {
+            Start();
+            Do("click ShowRegistration", "type RegisterName " + name, "type RegisterEmail " + name + "@example.com", "type RegisterPassword secret123", "click Register", "wait 200");
+        }
+
+        /// <summary>From the hub: starts the map and waits until the level is generated and the player stands in it.</summary>
+        public static void ToMap()
+        {
+            Do("click ShowMap", "click Location01", "click StartMap", "wait 600");
+        }
+
+        /// <summary>Points the pointer at a place in the world, as the player's mouse would.</summary>
+        public static void Aim(Vector3 at)
+        {
+            Vector3 screen = Camera.main.WorldToScreenPoint(at);
+            Do("axis MouseX " + screen.x.ToString(CultureInfo.InvariantCulture), "axis MouseY " + screen.y.ToString(CultureInfo.InvariantCulture));
+        }
+    }
+}
