@@ -62,6 +62,7 @@ public class LevelGenerator : MonoBehaviour
             isOffline = true;
         }
 
+        tilePrefabsUsageCounters = new int[tilePrefabs.Length];
         if (isOffline)
         {
             LevelGeneration();
@@ -69,7 +70,6 @@ public class LevelGenerator : MonoBehaviour
         {
             StartCoroutine(InitPhoton());
 		}
-        tilePrefabsUsageCounters = new int[tilePrefabs.Length];
         if (GameRoomManager.instance)
         {
             GameRoomManager.instance.levelGenerator = this;
@@ -1562,9 +1562,7 @@ public class LevelGenerator : MonoBehaviour
 
     public void UpdateAnimationEventAndStates()
     {
-        // This walks occupied cells in the same scan order as CreateAnimationAndLevelObjects to
-        // rebuild each entry's tile ordinal.
-        short index = 0;
+        // Each entry reads its state back from the tile with the entry's tileIndex.
         foreach (LevelGeneratorAnimationEventAndState data in levelGeneratorAnimationEventsAndStates)
         {
             for (int x = 0; x < levelSize; x++)
@@ -1573,11 +1571,10 @@ public class LevelGenerator : MonoBehaviour
                 {
                     if (levelTiles[x][y])
                     {
-                        if(data.tileIndex == index)
+                        if(data.tileIndex == levelTiles[x][y].tileIndex)
                         {
                             data.state = levelTiles[x][y].LevelObjects[data.levelObjectId].activeInHierarchy;
                         }
-                        index++;
                     }
                 }
             }
@@ -1586,9 +1583,6 @@ public class LevelGenerator : MonoBehaviour
 
     public void CreateAnimationAndLevelObjects()
     {
-        // index here counts occupied cells in scan order. UpdateAnimationEventAndStates counts the
-        // same way to find an entry's tile again.
-        short index = 0;
         for (int x = 0; x < levelSize; x++)
         {
             for (int y = 0; y < levelSize; y++)
@@ -1599,19 +1593,19 @@ public class LevelGenerator : MonoBehaviour
                     // restoring lootToEnable.
                     levelTiles[x][y].SetupLootBoxes(true);
                     
+                    // Each record names its tile by the tile's tileIndex, which is what the
+                    // lookups and the RPCs compare against.
                     for (int i = 0; i < levelTiles[x][y].LevelObjects.Length; i++)
                     {
                         if (levelTiles[x][y].LevelObjects[i])
                         {
                             levelGeneratorAnimationEventsAndStates.Add(new LevelGeneratorAnimationEventAndState(
-                                index,
+                                (short)levelTiles[x][y].tileIndex,
                                 (short)i,
                                 string.Empty,
                                 levelTiles[x][y].LevelObjects[i].activeInHierarchy));
                         }
                     }
-
-                    index++;
                 }
             }
         }

@@ -16,11 +16,13 @@ namespace GameStart
         /// <summary>The pop-up text that FloatingTextController.Initialize loads.</summary>
         public const string PopupTextName = "PopupTextParent";
         public const int TileSize = 30;
+        /// <summary>The door prefab that the tiles put on their open sides.</summary>
+        public const string DoorName = "Level/Door";
 
         /// <summary>The generator prefab's LevelGenerator (a map location's levelGeneratorFromLocation).</summary>
         public static LevelGenerator Generator;
-        /// <summary>The room rules prefab for GameRoomManager.roomRulesPrefab.</summary>
-        public static GameObject RoomRulesKillTask;
+        /// <summary>The room rules prefab for GameRoomManager.roomRulesPrefab: the kill task.</summary>
+        public static GameObject RoomRules;
         /// <summary>The states the enemies use, for the scene's AI_StatesDataBase.</summary>
         public static AI_StatesDataBaseSO StatesDatabase;
         /// <summary>The enemy rifle's bullet, for the scene's ProjectilesPoolManager.</summary>
@@ -35,8 +37,9 @@ namespace GameStart
             StatesDatabase = ScriptableObject.CreateInstance<AI_StatesDataBaseSO>();
             Enemy = Host.Prefab("Level/Enemy", go => BuildEnemy(go, rifle.GetComponent<Weapon>(), States()));
             Host.Prefab(SpawnerName, Spawner);
-            GameObject door = Host.Prefab("Level/Door", Door);
-            RoomRulesKillTask = Host.Prefab("Level/RoomRulesKillTask", go =>
+            GameObject door = Host.Prefab(DoorName, Door);
+            GameObject crate = Host.Prefab("Level/LootCrate", go => go.AddComponent<MeshRenderer>());
+            RoomRules = Host.Prefab("Level/RoomRulesKillTask", go =>
             {
                 var rules = go.AddComponent<RoomRulesKillTask>();
                 rules.waitForCompletionFromStart = true;
@@ -48,7 +51,7 @@ namespace GameStart
             // Every room shape the corridor can ask for: one room per non-empty set of open sides.
             var rooms = new List<LevelTile>();
             for (int sides = 1; sides < 16; sides++)
-                rooms.Add(Room("Level/Room" + sides, door, (sides & 1) != 0, (sides & 2) != 0, (sides & 4) != 0, (sides & 8) != 0));
+                rooms.Add(Room("Level/Room" + sides, door, crate, (sides & 1) != 0, (sides & 2) != 0, (sides & 4) != 0, (sides & 8) != 0));
             LevelTile start = Host.Prefab("Level/StartRoom", go =>
             {
                 LevelTile tile = Tile(go, door, true, false, false, false);
@@ -82,7 +85,7 @@ namespace GameStart
         // ---- tiles -----------------------------------------------------------------------------
 
         /// <summary>A tile with its open sides (both door slots of a side), the door positions on its edges.</summary>
-        static LevelTile Tile(GameObject go, GameObject door, bool top, bool bottom, bool left, bool right)
+        public static LevelTile Tile(GameObject go, GameObject door, bool top, bool bottom, bool left, bool right)
         {
             var tile = go.AddComponent<LevelTile>();
             float h = TileSize / 2f;
@@ -104,8 +107,11 @@ namespace GameStart
             return tile;
         }
 
-        /// <summary>A room with a spawner: spawn points, a patrol round and two covers.</summary>
-        static LevelTile Room(string path, GameObject door, bool top, bool bottom, bool left, bool right)
+        /// <summary>
+        /// A room with a spawner: spawn points, a patrol round, two covers, two places for its loot
+        /// crate (the generator keeps one) and two furnishings, one of which the generator shows.
+        /// </summary>
+        static LevelTile Room(string path, GameObject door, GameObject crate, bool top, bool bottom, bool left, bool right)
         {
             return Host.Prefab(path, go =>
             {
@@ -126,6 +132,15 @@ namespace GameStart
                     cover.transform.localPosition = new Vector3(x, 0f, 4f);
                     cover.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
                 }
+                tile.lootOnLevel = new GameObject[2];
+                for (int i = 0; i < 2; i++)
+                {
+                    var spot = Build.Add<PrefabSpawner>("LootSpot" + i, go.transform);
+                    spot.prefab = crate;
+                    spot.transform.localPosition = new Vector3(i == 0 ? -12f : 12f, 0f, -12f);
+                    tile.lootOnLevel[i] = spot.gameObject;
+                }
+                tile.LevelVariations = new[] { Build.Object("FurnishingA", go.transform), Build.Object("FurnishingB", go.transform) };
             }).GetComponent<LevelTile>();
         }
 
@@ -159,7 +174,8 @@ namespace GameStart
             go.layer = 9;
             GameObject model = Build.Object("Model", go.transform);
             var animator = model.AddComponent<Animator>();
-            model.AddComponent<MeshRenderer>();
+            var skin = model.AddComponent<MeshRenderer>();
+            skin.sharedMaterial = new Material(Shader.Find("Standard"));
             Transform eyes = Build.Object("Eyes", go.transform).transform;
             eyes.localPosition = new Vector3(0f, 1.6f, 0.3f);
             Transform hand = Build.Object("Hand", go.transform).transform;
@@ -190,6 +206,8 @@ namespace GameStart
             controller.eyes = eyes;
             controller.spawnState = states[0];
             controller.remainState = states[states.Length - 1];
+            controller.stealthObjectRenderers = new List<Renderer> { skin };
+            controller.stealthMaterial = new Material(Shader.Find("Stealth"));
             var stats = ScriptableObject.CreateInstance<AI_Stats>();
             stats.name = "SoldierStats";
             stats.health = 100f;

@@ -20,7 +20,7 @@ namespace GameStart
             // GameRoomManager first: the others' Awake and OnEnable look for its instance.
             var room = GameStart.Build.Add<GameRoomManager>("GameRoomManager");
             room.levelGeneratorInstancePrefabName = LevelPrefabs.GeneratorName;
-            room.roomRulesPrefab = new[] { LevelPrefabs.RoomRulesKillTask };
+            room.roomRulesPrefab = new[] { LevelPrefabs.RoomRules };
             room.lootManager = room.gameObject.AddComponent<LootManager>();
             room.lootManager.dropTable = ScriptableObject.CreateInstance<LootManagerDropTable>();
             room.lootManager.dropTable.levelCompletionDropList = new[]
@@ -30,6 +30,16 @@ namespace GameStart
             room.cameraShakeProfile = ScriptableObject.CreateInstance<ShakeTransformEventData>();
 
             room.gameRoomControlsManager = Hud(room);
+
+            // The route from the player to the exit that LevelTaskStats.ShowPathToTarget draws.
+            var route = GameStart.Build.Add<MapNavigationPointRenderer>("NavigationPath");
+            route.lineRenderer = route.gameObject.AddComponent<LineRenderer>();
+            route.agent = route.gameObject.AddComponent<UnityEngine.AI.NavMeshAgent>();
+            route.marker = GameStart.Build.Object("NavigationArrow", route.transform, false).transform;
+            route.initialWidth = 0.5f;
+            route.timeBeforeFade = 2f;
+            route.delay = 0.1f;
+            room.gameRoomControlsManager.mapNavigationPointRenderer = route;
 
             // The player's camera follows the player and the enemies near it.
             GameObject cameraObject = GameStart.Build.Object("PlayerCamera");

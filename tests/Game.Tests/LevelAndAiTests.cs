@@ -1,0 +1,304 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using dalvinia;
+using GameStart;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Play;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The generated level, its map and objectives and the enemies' AI, played in the start's map
+    /// scene (its generator, rooms, spawners and pooled enemies with their real AI assets).
+    /// </summary>
+    public class LevelAndAiTests
+    {
+        // ---- the generated level -------------------------------------------------------------------
+
+        [Fact]
+        public void TheCorridorWalksOnwardFromTheStartTileAndEveryRoomIsReachedFromIt()
+        {
+            ToHub(); ToMap();
+            List<LevelTile> corridor = Corridor();
+            Assert.InRange(corridor.Count, Generator.chunksCountMin, Generator.chunksCountMax - 1);
+            Assert.Equal(Enumerable.Range(0, corridor.Count), corridor.Select(t => t.tileIndex));
+            for (int i = 1; i < corridor.Count; i++)
+            {
+                // Each step goes to a side neighbour or up the grid, never back down it, and the chain links both ways
+                // (to the places the walk made, where the rooms now stand).
+                var (dx, dy) = (Cell(corridor[i]).x - Cell(corridor[i - 1]).x, Cell(corridor[i]).y - Cell(corridor[i - 1]).y);
+                Assert.True(Math.Abs(dx) + Math.Abs(dy) == 1 && dy >= 0);
+                Assert.Equal(Cell(corridor[i - 1]), Cell(corridor[i].previousLevelTile));
+                Assert.Equal(Cell(corridor[i]), Cell(corridor[i - 1].nextLevelTile));
+            }
+            var reached = new HashSet<(int, int)>();
+            var open = new Stack<LevelTile>(new[] { corridor[0] });
+            while (open.Count > 0)
+            {
+                LevelTile t = open.Pop();
+                if (t == null || !reached.Add(Cell(t))) continue;
+                foreach (LevelTile n in new[] { t.connectedToTile_top1, t.connectedToTile_bottom1, t.connectedToTile_left1, t.connectedToTile_right1 }) open.Push(n);
+            }
+            Assert.Equal(corridor.Select(Cell).OrderBy(c => c), reached.OrderBy(c => c));
+        }
+
+        [Fact]
+        public void TheConnectionCheckFailsALayoutWithATileOffTheCorridor()
+        {
+            ToHub(); ToMap();
+            LevelGenerator g = Generator;
+            g.GenerateTilesArray();
+            Placeholder(g, 0, 0); Placeholder(g, 1, 0); Placeholder(g, 3, 0);
+            g.CorrectConnectors();
+            Assert.False(g.CheckConnections());
+
+            g.GenerateTilesArray();
+            Placeholder(g, 0, 0); Placeholder(g, 1, 0); Placeholder(g, 1, 1);
+            g.CorrectConnectors();
+            Assert.True(g.CheckConnections());
+        }
+
+        [Fact]
+        public void EveryRoomIsARealPrefabWithDoorsOnTheSidesThatMeetItsNeighbours()
+        {
+            ToHub(); ToMap();
+            foreach (LevelTile tile in Corridor())
+            {
+                bool top = InCorridor(Cell(tile).x, Cell(tile).y + 1), bottom = InCorridor(Cell(tile).x, Cell(tile).y - 1);
+                bool left = InCorridor(Cell(tile).x - 1, Cell(tile).y), right = InCorridor(Cell(tile).x + 1, Cell(tile).y);
+                Assert.Equal((top, bottom, left, right), (tile.isSlotEnabled_top1, tile.isSlotEnabled_bottom1, tile.isSlotEnabled_left1, tile.isSlotEnabled_right1));
+                LevelTile prefab = tile.tileIndex == 0 ? Generator.playerStartPrefab : Generator.tilePrefabs[tile.idInArrays];
+                Assert.StartsWith(prefab.name, tile.name);
+                Assert.Equal(2 * new[] { top, bottom, left, right }.Count(b => b), tile.GetComponentsInChildren<LevelDoor>(true).Length);
+            }
+        }
+
+        [Fact]
+        public void EveryCellOffTheCorridorHoldsABridge()
+        {
+            ToHub(); ToMap();
+            LevelGenerator g = Generator;
+            for (int x = 0; x < g.levelSize; x++)
+                for (int y = 0; y < g.levelSize; y++)
+                {
+                    if (g.levelTiles[x][y].tileIndex >= 0) continue;
+                    Assert.Equal(g.tilePrefabs.Length, g.levelTiles[x][y].idInArrays);
+                    Assert.StartsWith("Bridge", g.levelTiles[x][y].name);
+                    Assert.Equal(new Vector3(x * g.tileSize, 0f, y * g.tileSize), g.levelTiles[x][y].transform.position);
+                }
+        }
+
+        [Fact]
+        public void ThePlayerStartsOnTheSpawnOfTheCorridorsFirstTile()
+        {
+            ToHub(); ToMap();
+            LevelTile start = Corridor()[0];
+            Assert.Equal(777, start.idInArrays);
+            Assert.StartsWith(Generator.playerStartPrefab.name, start.name);
+            Assert.Equal(start.playerSpawnTransform.position, Generator.FindSpotWithAnyTile());
+            Assert.True(Vector3.Distance(start.playerSpawnTransform.position, Player.position) < 2f);
+            Assert.Null(start.spawner);
+        }
+
+        [Fact]
+        public void WithoutAStartTileTheSpotIsOnSomeTileAndWithoutAGridItIsTheOrigin()
+        {
+            ToHub(); ToMap();
+            LevelGenerator g = Generator;
+            foreach (LevelTile tile in Corridor()) tile.tileIndex += 10;
+            Vector3 spot = g.FindSpotWithAnyTile();
+            Assert.Contains(AllTiles(), t => t.GetPlayerSpawnerTransform().position == spot);
+
+            g.levelTiles = null;
+            Assert.Equal(Vector3.zero, g.FindSpotWithAnyTile());
+        }
+
+        [Fact]
+        public void EachRoomGetsASpawnerWithItsSpawnPointsAndAPoolOfSleepingEnemies()
+        {
+            ToHub(); ToMap();
+            List<LevelTile> rooms = Corridor().Skip(1).ToList();
+            Assert.Equal(rooms, Generator.spawners.Select(s => s.levelTile).OrderBy(t => t.tileIndex));
+            foreach (LevelTile room in rooms)
+            {
+                AI_Spawner spawner = room.spawner;
+                Assert.Same(room, spawner.levelTile);
+                Assert.Equal(room.transform.position, spawner.transform.position);
+                Assert.Equal(room.aiSpawnPointsTransform.GetComponentsInChildren<AI_SpawnPoint>(), spawner.aiSpawnPoints);
+                List<AI_StateController> pool = spawner.spawnedNPC[0].poolSpawned;
+                Assert.Equal(2, pool.Count);
+                Assert.All(pool, e => { Assert.False(e.gameObject.activeSelf); Assert.Same(spawner, e.m_AI_Spawner); });
+            }
+            Assert.DoesNotContain(AllTiles().Where(t => t.tileIndex < 1), t => t.spawner);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void TheEnemiesToKillAreTheSpawnersCountsAndTheWavesTheirHighestGroup()
+        {
+            ToHub(); ToMap();
+            int rooms = Corridor().Count - 1;
+            Assert.Equal(2 * rooms, Generator.GetCountOfEnemiesGonnaBeSpawned());
+            Assert.Contains("Kill: 0/" + 2 * rooms, Show("TaskStats"));
+            Assert.Equal(0, Generator.GetCountOfWaves());
+            Generator.spawners.Last().spawnedNPC[0].spawnGroup = 2;
+            Assert.Equal(2, Generator.GetCountOfWaves());
+        }
+
+        [Fact]
+        public void WalkingIntoARoomShutsItsDoorsUntilItsEnemiesAreDead()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            LevelDoor back = DoorToward(room, room.previousLevelTile), onward = DoorToward(room, room.nextLevelTile ?? room.previousLevelTile);
+            Assert.True(IsOpen(back) && IsOpen(onward));
+
+            List<AI_StateController> enemies = EnterRoom(room);
+            Assert.True(IsOpen(back));
+            if (room.nextLevelTile) Assert.False(IsOpen(onward));
+            Assert.False(Controls.exitMapMarker.gameObject.activeSelf);
+
+            foreach (AI_StateController enemy in enemies) Kill(enemy.livingForm);
+            for (int i = 0; i < 400 && !IsOpen(onward); i++) Do("wait 1");
+            Assert.True(IsOpen(back) && IsOpen(onward));
+            Assert.False(room.aiSpawnPointsTransform.gameObject.activeSelf);
+            Assert.False(room.wayPointsTransform.gameObject.activeSelf);
+            Assert.True(Controls.exitMapMarker.gameObject.activeSelf);
+            if (room.nextLevelTile) Assert.Same(onward.gameObject, Controls.exitMapMarker.mapMarkerObject);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void EachTileKeepsOneOfItsLootCratesAndShowsOneOfItsFurnishings()
+        {
+            ToHub(); ToMap();
+            foreach (LevelTile room in Corridor().Skip(1))
+            {
+                Assert.InRange(room.lootToEnable, 0, 1);
+                PrefabSpawner[] spots = room.lootOnLevel.Select(l => l.GetComponent<PrefabSpawner>()).ToArray();
+                Assert.Equal(new[] { false, true }, spots.Select(s => s.deactivated).OrderBy(d => d));
+                Assert.False(spots[room.lootToEnable].deactivated);
+                Assert.Single(room.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("LootCrate"));
+
+                Assert.InRange(room.variationSelected, 0, 1);
+                Assert.Equal(new[] { room.LevelVariations[room.variationSelected] }, room.LevelVariations.Where(v => v.activeSelf));
+            }
+        }
+
+        [Fact]
+        public void AGeneratorWithoutANetworkViewBuildsItsLevelAtOnce()
+        {
+            ToHub(); ToMap();
+            LevelGenerator online = Generator;
+            var go = new GameObject("OfflineLevel");
+            go.SetActive(false);
+            var g = go.AddComponent<LevelGenerator>();
+            foreach (var f in typeof(LevelGenerator).GetFields().Where(f => f.Name.StartsWith("tile") || f.Name.StartsWith("level") && f.FieldType == typeof(int) || f.Name.StartsWith("chunks") || f.Name == "playerStartPrefab" || f.Name == "levelType" || f.Name == "forwardsCountAllowed"))
+                f.SetValue(g, f.GetValue(online));
+            go.SetActive(true);
+            Assert.True(g.isOffline && g.readyForPlacement);
+            Assert.Same(g, Room.levelGenerator);
+            Assert.Equal(777, AllTiles().Single(t => t.tileIndex == 0).idInArrays);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void TheStartTilesLevelObjectsTakeTheStatesAndTriggersTheRulesSet()
+        {
+            ToHub();
+            StartRoomWith("Gate", "Terminal");
+            ToMap();
+            GameObject gate = Corridor()[0].LevelObjects[0], terminal = Corridor()[0].LevelObjects[1];
+            Generator.SetAnimationEventAndState(1, 0, "Open", true);
+            Generator.SetAnimationEventAndState(0, 0, string.Empty, false);
+            Generator.SyncAllAnimationEvents();
+            Assert.True(terminal.activeSelf && terminal.GetComponent<Animator>().GetBool("Open"));
+            Assert.False(gate.activeSelf);
+
+            Generator.SetStateForEverything(0, false);
+            Assert.False(gate.activeSelf || terminal.activeSelf);
+            Assert.All(Corridor().Skip(1), room => Assert.True(room.LevelVariations[room.variationSelected].activeSelf));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        // ---- helpers -------------------------------------------------------------------------------
+
+        /// <summary>
+        /// Gives the generator a start room whose LevelObjects are the named objects (each with an
+        /// animator), as a map whose rules switch things in the start room would have; call it
+        /// between ToHub and ToMap.
+        /// </summary>
+        static LevelTile StartRoomWith(params string[] levelObjects)
+        {
+            GameObject door = Resources.Load<GameObject>(LevelPrefabs.DoorName);
+            LevelTile tile = Host.Prefab("Test/StartRoom", go =>
+            {
+                LevelTile t = LevelPrefabs.Tile(go, door, true, false, false, false);
+                t.playerSpawnTransform = GameStart.Build.Object("PlayerSpawn", go.transform).transform;
+                t.LevelObjects = levelObjects.Select(name => GameStart.Build.Add<Animator>(name, go.transform).gameObject).ToArray();
+            }).GetComponent<LevelTile>();
+            LevelPrefabs.Generator.playerStartPrefab = tile;
+            return tile;
+        }
+
+        static GameRoomManager Room { get { return GameRoomManager.instance; } }
+        static LevelGenerator Generator { get { return GameRoomManager.instance.levelGenerator; } }
+        static GameRoomControlsManager Controls { get { return GameRoomManager.instance.gameRoomControlsManager; } }
+        static Transform Player { get { return GameRoomManager.instance.localPlayerObject.transform; } }
+        static LivingForm PlayerForm { get { return GameRoomManager.instance.localPlayerLivingForm; } }
+
+        static void Seconds(float seconds) { Do("wait " + Mathf.CeilToInt(seconds / Time.Step)); }
+
+        static IEnumerable<LevelTile> AllTiles() { return Generator.levelTiles.SelectMany(column => column).Where(t => t != null); }
+
+        /// <summary>The corridor's tiles in walking order: the start tile, then the rooms.</summary>
+        static List<LevelTile> Corridor() { return AllTiles().Where(t => t.tileIndex >= 0).OrderBy(t => t.tileIndex).ToList(); }
+
+        static (int x, int y) Cell(LevelTile t)
+        {
+            return (Mathf.RoundToInt(t.transform.position.x / Generator.tileSize), Mathf.RoundToInt(t.transform.position.z / Generator.tileSize));
+        }
+
+        static bool InCorridor(int x, int y)
+        {
+            LevelGenerator g = Generator;
+            return x >= 0 && y >= 0 && x < g.levelSize && y < g.levelSize && g.levelTiles[x][y] && g.levelTiles[x][y].tileIndex >= 0;
+        }
+
+        /// <summary>An empty corridor place of the generator's own, as its walk makes it.</summary>
+        static void Placeholder(LevelGenerator g, int x, int y)
+        {
+            g.levelTiles[x][y] = Object.Instantiate(g.tilePrefabEmpty, g.transform).GetComponent<LevelTile>();
+            g.levelTiles[x][y].transform.position = new Vector3(x * g.tileSize, 0f, y * g.tileSize);
+        }
+
+        /// <summary>The first door of the tile's side that faces the neighbour.</summary>
+        static LevelDoor DoorToward(LevelTile tile, LevelTile neighbour)
+        {
+            Vector3 side = (neighbour.transform.position - tile.transform.position).normalized * (Generator.tileSize / 2f);
+            return tile.GetComponentsInChildren<LevelDoor>(true).OrderBy(d => Vector3.Distance(d.transform.position, tile.transform.position + side)).First();
+        }
+
+        static bool IsOpen(LevelDoor door) { return door.openedState.gameObject.activeSelf && !door.closedState.gameObject.activeSelf; }
+
+        /// <summary>The player walks into the room and waits until its spawner has woken its enemies.</summary>
+        static List<AI_StateController> EnterRoom(LevelTile room, int count = 2)
+        {
+            Player.position = room.transform.position + Vector3.up;
+            for (int i = 0; i < 300 && Awake(room.spawner).Count < count; i++) Do("wait 1");
+            Assert.Equal(count, Awake(room.spawner).Count);
+            return Awake(room.spawner);
+        }
+
+        static List<AI_StateController> Awake(AI_Spawner spawner)
+        {
+            return spawner.spawnedNPC.SelectMany(i => i.poolSpawned).Where(e => e.gameObject.activeInHierarchy).ToList();
+        }
+
+        /// <summary>A hit that empties shields and health, as a player's shot does.</summary>
+        static void Kill(LivingForm form) { form.TakeDamage(form.health + form.shields + 1f, PlayerForm); }
+    }
+}
