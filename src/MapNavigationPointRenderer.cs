@@ -84,6 +84,7 @@ public class MapNavigationPointRenderer : MonoBehaviour
         lineRenderer.SetPositions(positions);
         lineRenderer.widthMultiplier = initialWidth;
 
+        wait = new WaitForSeconds(delay);
         StartCoroutine(UpdateLines());
     }
 
@@ -94,7 +95,7 @@ public class MapNavigationPointRenderer : MonoBehaviour
         yield return new WaitForSeconds(timeBeforeFade);
         while (lineRenderer.widthMultiplier > 0.01f)
         {
-            // wait is never assigned here, so each step of the loop waits a single frame.
+            // Each step waits delay seconds.
             yield return wait;
             lineRenderer.widthMultiplier = Mathf.Lerp(lineRenderer.widthMultiplier, 0, 0.1f);
         }

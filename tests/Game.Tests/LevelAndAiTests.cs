@@ -224,6 +224,150 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
+        // ---- the map --------------------------------------------------------------------------------
+
+        [Fact]
+        public void TheMinimapDrawsACellPerPlaceOfTheGridWithItsTilesSpriteOrGrayWhenEmpty()
+        {
+            Host.Reset();
+            var sprite = new Sprite();
+            var level = new GameObject("Level");
+            level.SetActive(false);
+            LevelGenerator g = level.AddComponent<LevelGenerator>();
+            LevelTile tile = level.AddComponent<LevelTile>();
+            tile.miniMapSprite = sprite;
+            g.levelSize = 2;
+            g.levelTiles = new[] { new[] { tile, null }, new LevelTile[] { null, tile } };
+            GameObject cell = Host.Prefab("ui/MapCell", go => go.AddComponent<RectTransform>().gameObject.AddComponent<UnityEngine.UI.Image>());
+            var map = GameStart.Build.Add<MapInterface>("Map");
+            map.content = GameStart.Build.Ui("Content", map.transform).transform;
+            map.defaultCell = cell;
+            map.levelGenerator = g;
+
+            map.CreateCells();
+            map.CreateCells();
+            Host.Frame();
+            Assert.Equal(new Vector2(200f, 200f), ((RectTransform)map.content).offsetMax);
+            UnityEngine.UI.Image[] cells = map.content.GetComponentsInChildren<UnityEngine.UI.Image>();
+            Assert.Equal(4, cells.Length);
+            Assert.Equal(new[] { Color.white, Color.gray, Color.gray, Color.white }, cells.Select(c => c.color));
+            Assert.Same(sprite, map.levelImages[1][1].sprite);
+            Assert.Null(map.levelImages[0][1].sprite);
+        }
+
+        [Fact]
+        public void TheExitMarkerSitsOverTheNextDoorNearbyAndOnTheScreenEdgeFromAfar()
+        {
+            ToHub(); ToMap();
+            MapMarker marker = Controls.exitMapMarker;
+            Transform door = marker.mapMarkerObject.transform;
+            Assert.NotNull(door.GetComponent<LevelDoor>());
+
+            // Standing in the doorway, between the rooms' triggers: the marker is over the door on the screen.
+            Player.position = door.position + Vector3.up;
+            Seconds(3f);
+            Assert.True(marker.gameObject.activeInHierarchy);
+            Vector3 onScreen = Camera.main.WorldToScreenPoint(door.position);
+            Assert.True(Vector3.Distance(onScreen, marker.mapMarkerImage.rectTransform.localPosition) < 5f);
+
+            // Far off, on a bridge: the marker stays on the screen, toward the door.
+            LevelTile far = AllTiles().Where(t => t.tileIndex < 0).OrderByDescending(t => Vector3.Distance(t.transform.position, door.position)).First();
+            Player.position = far.transform.position + Vector3.up;
+            Seconds(3f);
+            Vector3 edge = marker.mapMarkerImage.rectTransform.localPosition;
+            Assert.InRange(edge.x, 0f, Screen.width);
+            Assert.InRange(edge.y, 0f, Screen.height);
+            Assert.True(Vector3.Distance(Camera.main.WorldToScreenPoint(door.position), edge) > 50f);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AnExitPointsTheMarkerAtItselfAndDrawsTheRouteThereWhichThenFades()
+        {
+            ToHub(); ToMap();
+            Vector3 at = Corridor().Last().transform.position;
+            var exit = GameStart.Build.Add<MapMarkerObject>("Exit");
+            exit.transform.position = at;
+            Seconds(3.1f);
+            Assert.Same(exit.gameObject, Controls.exitMapMarker.mapMarkerObject);
+
+            Seconds(3f);
+            MapNavigationPointRenderer route = Controls.mapNavigationPointRenderer;
+            Assert.Equal(2, route.lineRenderer.positionCount);
+            Assert.Equal(route.initialWidth, route.lineRenderer.widthMultiplier);
+            Vector3 from = Player.position + Vector3.up * route.height;
+            Assert.True(route.marker.gameObject.activeSelf);
+            Assert.True(Vector3.Distance(from + (at - Player.position).normalized * 2f, route.marker.position) < 0.5f);
+
+            // Full width for timeBeforeFade, then a tenth less each delay.
+            Seconds(route.timeBeforeFade + 0.5f);
+            Assert.InRange(route.lineRenderer.widthMultiplier, route.initialWidth * 0.5f, route.initialWidth * 0.7f);
+            Seconds(6f);
+            Assert.Equal(0f, route.lineRenderer.widthMultiplier);
+            Assert.False(route.marker.gameObject.activeSelf);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ClickingTheMinimapCyclesItsSizeAndTheMapCamerasView()
+        {
+            Host.Reset();
+            var go = new GameObject("Minimap");
+            go.SetActive(false);
+            var resize = go.AddComponent<MapClickResize>();
+            resize.mapRect = go.AddComponent<RectTransform>();
+            resize.mapCamera = go.AddComponent<Camera>();
+            (resize.sizeSmall, resize.sizeNormal, resize.sizeBig) = (new Vector2(100, 100), new Vector2(200, 200), new Vector2(400, 400));
+            (resize.fovSmall, resize.fovNormal, resize.fovBig) = (30f, 45f, 60f);
+            go.SetActive(true);
+            Assert.Equal(new Vector2(100, 100), resize.mapRect.sizeDelta);
+
+            var seen = new List<(Vector2, float)>();
+            for (int i = 0; i < 3; i++)
+            {
+                resize.ResizeMap();
+                seen.Add((resize.mapRect.sizeDelta, resize.mapCamera.fieldOfView));
+            }
+            Assert.Equal(new[] { (new Vector2(200, 200), 45f), (new Vector2(400, 400), 60f), (new Vector2(100, 100), 30f) }, seen);
+        }
+
+        [Fact]
+        public void TheMenusMapButtonOpensTheMapOnlyWhereTheMenuIs()
+        {
+            ToHub();
+            var opener = GameStart.Build.Add<OpenMapFromMenu>("OpenMap");
+            opener.OpenMap();
+            Assert.True(PhotonGameManager.instance.mapUI.activeSelf);
+
+            Do("click Location01", "click StartMap", "wait 600");
+            Assert.Equal(MapScene.Name, ActiveScene);
+            PhotonGameManager.instance.mapUI.SetActive(false);
+            GameStart.Build.Add<OpenMapFromMenu>("OpenMap").OpenMap();
+            Assert.False(PhotonGameManager.instance.mapUI.activeSelf);
+        }
+
+        [Fact]
+        public void ALocationsPowerIsColouredAgainstThePlayersAndOneFarAboveCannotBeStarted()
+        {
+            ToHub();
+            Do("click ShowMap");
+            PlayerInventoryRoom.instance.powerLevel = 5;
+            MapInterfaceUI map = PhotonGameManager.instance.mapUI.GetComponent<MapInterfaceUI>();
+            map.locations[0].levelGeneratorFromLocation = LevelPrefabs.Generator;
+            int power = PlayerInventoryRoom.instance.powerLevel, gap = PhotonGameManager.instance.parameters.powerLevelMaxGap;
+            LevelGenerator g = LevelPrefabs.Generator;
+            var seen = new List<(Color, bool)>();
+            foreach (var (min, max) in new[] { (power + 2 * gap, power + 3 * gap), (power + gap, power + 3 * gap), (power, power + 1), (power - 1, power), (power - 2, power - 1) })
+            {
+                (g.levelPowerMin, g.levelPower, g.levelPowerMax) = (min, min, max);
+                Do("click Location01");
+                seen.Add((map.powerLevelsText.color, map.buttonStartLocation1.activeSelf && map.buttonStartLocation2.activeSelf));
+            }
+            Assert.Equal(new[] { (Color.red, false), (new Color(1, 0.2f, 0), true), (new Color(1, 0.55f, 0.15f), true), (Color.green, true), (Color.white, true) }, seen);
+            Assert.Equal((power - 2) + " (max:" + (power - 1) + ")", map.powerLevelsText.text);
+            Assert.Equal("Location 01", map.nameText.text);
+        }
+
         // ---- helpers -------------------------------------------------------------------------------
 
         /// <summary>
@@ -275,11 +419,12 @@ namespace Game.Tests
             g.levelTiles[x][y].transform.position = new Vector3(x * g.tileSize, 0f, y * g.tileSize);
         }
 
-        /// <summary>The first door of the tile's side that faces the neighbour.</summary>
+        /// <summary>The door in the first slot of the tile's side that faces the neighbour.</summary>
         static LevelDoor DoorToward(LevelTile tile, LevelTile neighbour)
         {
-            Vector3 side = (neighbour.transform.position - tile.transform.position).normalized * (Generator.tileSize / 2f);
-            return tile.GetComponentsInChildren<LevelDoor>(true).OrderBy(d => Vector3.Distance(d.transform.position, tile.transform.position + side)).First();
+            Vector3 d = neighbour.transform.position - tile.transform.position;
+            Vector3 slot = d.z > 0 ? tile.slotPosition_top1 : d.z < 0 ? tile.slotPosition_bottom1 : d.x < 0 ? tile.slotPosition_left1 : tile.slotPosition_right1;
+            return tile.GetComponentsInChildren<LevelDoor>(true).Single(door => Vector3.Distance(door.transform.position, tile.transform.position + slot) < 0.01f);
         }
 
         static bool IsOpen(LevelDoor door) { return door.openedState.gameObject.activeSelf && !door.closedState.gameObject.activeSelf; }
