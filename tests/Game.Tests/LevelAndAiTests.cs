@@ -368,7 +368,266 @@ namespace Game.Tests
             Assert.Equal("Location 01", map.nameText.text);
         }
 
+        // ---- objectives -----------------------------------------------------------------------------
+
+        [Fact]
+        public void StandingOnADataPointCollectsItsDataLeavingPausesAndFinishingUnlocksWhatItGuards()
+        {
+            ToHub(); ToMap();
+            DataCollectionPoint point = DataPoint(null, Corridor()[0].transform.position + new Vector3(8f, 0f, 8f), 4f);
+            GameObject unlocked = point.activateAfter[0];
+
+            Player.position = point.transform.position + Vector3.up;
+            Seconds(1.1f);
+            Assert.True(Room.levelGenerator.spawners[0].isFightStarted);
+            Assert.Equal(3f, point.dataNeeded);
+            Assert.True(point.objectWhileStealing.activeSelf && !point.objectWhileNotStealing.activeSelf);
+            Assert.Equal(25f, PhotonGameManager.instance.partyManager.currentTaskState.progress);
+
+            Player.position = Corridor()[0].transform.position + Vector3.up;
+            Seconds(2f);
+            Assert.Equal(3f, point.dataNeeded);
+            Assert.True(point.objectWhileNotStealing.activeSelf);
+
+            Player.position = point.transform.position + Vector3.up;
+            Seconds(3.1f);
+            Assert.False(point.gameObject.activeSelf);
+            Assert.True(unlocked.activeSelf);
+            Assert.Equal(100f, PhotonGameManager.instance.partyManager.currentTaskState.progress);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void TheDataStealRoomIsWonOnceItsDataPointsAreCollected()
+        {
+            ToHub();
+            LevelTile start = StartRoomWith(go => DataPoint(go.transform, new Vector3(8f, 0f, 8f), 2f).gameObject.SetActive(false));
+            Rules<RoomRulesDataStealTask>(r =>
+            {
+                r.dataPointsNeeded = 1;
+                r.phases = new[] { new RoomRulesPhasesTaskPhase { objectsToActivateCPY = new[] { new RoomRulesPhasesTaskPhaseObjects { objectId = 0 } }, objectsToDeActivateCPY = new RoomRulesPhasesTaskPhaseObjects[0] } };
+            });
+            ToMap();
+            Seconds(1f);
+            GameObject point = Corridor()[0].LevelObjects[0];
+            Assert.True(point.activeSelf);
+            Assert.Contains("Data points left: 1", Show("TaskStats"));
+
+            Player.position = point.transform.position + Vector3.up;
+            Seconds(2.5f);
+            Assert.False(point.activeSelf);
+            Assert.Null(Result());
+            Assert.Equal("U WIN", AwaitResult(6f));
+        }
+
+        [Fact]
+        public void TheSurviveRoomIsWonWhenTheTimeRunsOutWithItsKillsDone()
+        {
+            ToHub();
+            Rules<RoomRulesSurviveTask>(r => { r.killCounter = 1; r.surviveTimer = 60f; r.taskType = PartyTaskType.survive; });
+            ToMap();
+            ((RoomRulesSurviveTask)Room.roomRules).surviveTimer = 8f;
+            Assert.Contains("Kill: 0/1", Show("TaskStats"));
+            Kill(EnterRoom(Corridor()[1])[0].livingForm);
+            Seconds(1f);
+            Assert.Null(Result());
+            Assert.Equal("U WIN", AwaitResult(8f));
+        }
+
+        [Fact]
+        public void TheSurviveRoomIsLostWhenTheTimeRunsOutWithKillsOwed()
+        {
+            ToHub();
+            Rules<RoomRulesSurviveTask>(r => { r.killCounter = 1; r.surviveTimer = 60f; r.taskType = PartyTaskType.survive; });
+            ToMap();
+            ((RoomRulesSurviveTask)Room.roomRules).surviveTimer = 2f;
+            Seconds(1f);
+            Assert.Null(Result());
+            Assert.Equal("U LOST", AwaitResult(3f));
+        }
+
+        [Fact]
+        public void TheTargetRoomAddedAtTheCorridorsEndIsWonWhenItsTargetDies()
+        {
+            ToHub();
+            RoomWaves();
+            GameObject door = Resources.Load<GameObject>(LevelPrefabs.DoorName);
+            LevelPrefabs.Generator.manualPlacementForRealChunks = true;
+            LevelPrefabs.Generator.tileSpecialPrefabs = new[] { Host.Prefab("Test/BossRoom", go =>
+            {
+                LevelTile t = LevelPrefabs.Tile(go, door, false, true, false, false);
+                t.LevelObjects = new[] { Target(go.transform, "Boss") };
+            }).GetComponent<LevelTile>() };
+            Rules<RoomRulesKillTargetTask>(r => { r.additionalTileId = 0; r.targetsIds = new[] { 0 }; r.killOnlySpecialTargets = true; r.taskType = PartyTaskType.killall; });
+            ToMap();
+            List<LevelTile> corridor = Corridor();
+            LevelTile boss = corridor.Last();
+            Assert.StartsWith("BossRoom", boss.name);
+            Assert.Equal((Cell(corridor[corridor.Count - 2]).x, Cell(corridor[corridor.Count - 2]).y + 1), Cell(boss));
+            Seconds(2f);
+            Assert.Null(Result());
+
+            Kill(boss.LevelObjects[0].GetComponent<LivingForm>());
+            Assert.Equal("U WIN", AwaitResult(4f));
+        }
+
+        [Fact]
+        public void TheTargetsRoomIsWonWhenTheTargetsInTheStartRoomAreDead()
+        {
+            ToHub();
+            StartRoomWith(go => Target(go.transform, "CoreA"), go => Target(go.transform, "CoreB"));
+            Rules<RoomRulesKillTargetsTask>(r => r.targetsIDs = new[] { 0, 1 });
+            ToMap();
+            Seconds(1.5f);
+            Assert.Contains("Targets: 0/2", Show("TaskStats"));
+            Kill(Corridor()[0].LevelObjects[0].GetComponent<LivingForm>());
+            Seconds(1f);
+            Assert.Contains("Targets: 1/2", Show("TaskStats"));
+            Kill(Corridor()[0].LevelObjects[1].GetComponent<LivingForm>());
+            Assert.Equal("U WIN", AwaitResult(2f));
+        }
+
+        [Fact]
+        public void TheWavesRoomIsWonWhenItsWavesHaveEnded()
+        {
+            ToHub();
+            RoomWaves(0, 1);
+            Rules<RoomRulesTaskSurviveWaves>(r => r.taskType = PartyTaskType.waves);
+            ToMap();
+            Assert.Contains("Waves left: 1", Show("TaskStats"));
+            Kill(EnterRoom(Corridor()[1], 1)[0].livingForm);
+            Assert.Equal("U WIN", AwaitResult(6f));
+        }
+
+        [Fact]
+        public void TheWavesRoomIsLostWhenTheDefendedObjectDies()
+        {
+            ToHub();
+            RoomWaves(0, 1);
+            Rules<RoomRulesTaskSurviveWaves>(r => r.taskType = PartyTaskType.waves);
+            ToMap();
+            LivingForm core = Target(null, "DefendedCore").GetComponent<LivingForm>();
+            var defence = core.gameObject.AddComponent<DefenceTargetDeath>();
+            defence.livingForm = core;
+            core.healthIsZero.AddListener(defence.TookDamage);
+            Kill(core);
+            Assert.Equal("U LOST", AwaitResult(2f));
+        }
+
+        [Fact]
+        public void ThePhasesRoomSwitchesItsFirstPhaseOnAndIsWonOnceThePhasesHaveRunOut()
+        {
+            ToHub();
+            StartRoomWith(go => GameStart.Build.Object("Barrier", go.transform, false));
+            RoomWaves(0, 1, 2);
+            Rules<RoomRulesPhasesTask>(r => r.phases = new[] { new RoomRulesPhasesTaskPhase { wavesCount = 1, objectsToActivateCPY = new[] { new RoomRulesPhasesTaskPhaseObjects { objectId = 0 } } } });
+            ToMap();
+            Seconds(2f);
+            Assert.True(Corridor()[0].LevelObjects[0].activeSelf);
+
+            LevelTile room = Corridor()[1];
+            Kill(EnterRoom(room, 1)[0].livingForm);
+            for (int i = 0; i < 600 && Awake(room.spawner).Count == 0; i++) Do("wait 1");
+            Assert.Null(Result());
+            Kill(Awake(room.spawner)[0].livingForm);
+            Assert.Equal("U WIN", AwaitResult(6f));
+        }
+
+        [Fact]
+        public void AGlitchedHiderFadesItsObjectOutWhileAPlayerIsInsideAndBackWhenTheyLeave()
+        {
+            ToHub(); ToMap();
+            var go = new GameObject("Roof");
+            go.SetActive(false);
+            go.transform.position = AllTiles().First(t => t.tileIndex < 0).transform.position;
+            var hider = go.AddComponent<TriggerObjectHiderGlitched>();
+            var volume = go.AddComponent<BoxCollider>();
+            volume.isTrigger = true;
+            volume.size = new Vector3(10f, 6f, 10f);
+            hider.objectToHide = GameStart.Build.Object("RoofModel", go.transform);
+            hider.graphicObjectsTransform = hider.objectToHide.transform;
+            MeshRenderer tiles = GameStart.Build.Add<MeshRenderer>("RoofTiles", hider.objectToHide.transform);
+            tiles.sharedMaterial = new Material(Shader.Find("Standard"));
+            hider.glitchEffectMaterial = new Material(Shader.Find("Glitch"));
+            hider.glitchTime = 1f;
+            go.SetActive(true);
+
+            Player.position = go.transform.position + Vector3.up;
+            Seconds(0.5f);
+            Assert.Equal("Glitch", tiles.sharedMaterial.shader.name);
+            Assert.InRange(hider.glitchEffectMaterial.GetFloat("_CutOffValue"), 0.3f, 0.7f);
+            Seconds(1f);
+            Assert.False(hider.objectToHide.activeSelf);
+
+            Player.position = Corridor()[0].transform.position + Vector3.up;
+            Seconds(1f);
+            Assert.True(hider.objectToHide.activeSelf);
+            Assert.Equal("Standard", tiles.sharedMaterial.shader.name);
+            Assert.Empty(Host.Exceptions);
+        }
+
         // ---- helpers -------------------------------------------------------------------------------
+
+        /// <summary>The map's room rules: a prefab of the given task, checked every half second; call it between ToHub and ToMap.</summary>
+        static void Rules<T>(Action<T> setup) where T : RoomRules
+        {
+            LevelPrefabs.RoomRules = Host.Prefab("Test/RoomRules", go =>
+            {
+                T rules = go.AddComponent<T>();
+                rules.waitForCompletionFromStart = true;
+                rules.completionCheckDelay = 0.5f;
+                setup(rules);
+            });
+        }
+
+        /// <summary>The rooms' spawners wake one enemy for each group given, the groups in turn; none makes rooms with no fight.</summary>
+        static void RoomWaves(params int[] groups)
+        {
+            AI_Spawner spawner = Resources.Load<GameObject>(LevelPrefabs.SpawnerName).GetComponent<AI_Spawner>();
+            spawner.spawnedNPC = groups.Select(g => new AI_SpawnerItem { description = "wave" + g, spawnGroup = g, prefabToSpawn = LevelPrefabs.Enemy, countMax = 1, countToKill = 1 }).ToArray();
+        }
+
+        /// <summary>The header of the level's results once they show, else null.</summary>
+        static string Result()
+        {
+            RoomResultInterface results = PhotonGameManager.instance.roomResultInterface;
+            return results.gameObject.activeInHierarchy ? results.resultHeaderText.text : null;
+        }
+
+        static string AwaitResult(float seconds)
+        {
+            for (int i = 0; i < seconds / Time.Step && Result() == null; i++) Do("wait 1");
+            return Result();
+        }
+
+        /// <summary>A living thing to destroy or defend, with 100 health.</summary>
+        static GameObject Target(Transform parent, string name)
+        {
+            GameObject go = GameStart.Build.Object(name, parent, false);
+            go.AddComponent<BoxCollider>();
+            LivingForm form = go.AddComponent<LivingForm>();
+            form.health = form.healthMax = 100f;
+            go.SetActive(true);
+            return go;
+        }
+
+        /// <summary>A capture point with its trigger, what it shows while stolen from or not, and a gate it opens when done.</summary>
+        static DataCollectionPoint DataPoint(Transform parent, Vector3 position, float data)
+        {
+            GameObject go = GameStart.Build.Object("DataPoint", parent, false);
+            go.transform.localPosition = position;
+            var trigger = go.AddComponent<BoxCollider>();
+            trigger.isTrigger = true;
+            trigger.size = new Vector3(3f, 3f, 3f);
+            var point = go.AddComponent<DataCollectionPoint>();
+            point.dataNeeded = data;
+            point.dataCollectionTimer = 1f;
+            point.objectWhileStealing = GameStart.Build.Object("Stealing", go.transform, false);
+            point.objectWhileNotStealing = GameStart.Build.Object("Idle", go.transform);
+            point.activateAfter = new[] { GameStart.Build.Object("Gate", parent, false) };
+            go.SetActive(true);
+            return point;
+        }
 
         /// <summary>
         /// Gives the generator a start room whose LevelObjects are the named objects (each with an
@@ -377,12 +636,18 @@ namespace Game.Tests
         /// </summary>
         static LevelTile StartRoomWith(params string[] levelObjects)
         {
+            return StartRoomWith(levelObjects.Select(name => (Action<GameObject>)(go => GameStart.Build.Add<Animator>(name, go.transform))).ToArray());
+        }
+
+        /// <summary>A start room whose LevelObjects are what each builder makes under it, in order.</summary>
+        static LevelTile StartRoomWith(params Action<GameObject>[] levelObjects)
+        {
             GameObject door = Resources.Load<GameObject>(LevelPrefabs.DoorName);
             LevelTile tile = Host.Prefab("Test/StartRoom", go =>
             {
                 LevelTile t = LevelPrefabs.Tile(go, door, true, false, false, false);
                 t.playerSpawnTransform = GameStart.Build.Object("PlayerSpawn", go.transform).transform;
-                t.LevelObjects = levelObjects.Select(name => GameStart.Build.Add<Animator>(name, go.transform).gameObject).ToArray();
+                t.LevelObjects = levelObjects.Select(make => { int before = go.transform.childCount; make(go); return go.transform.GetChild(before).gameObject; }).ToArray();
             }).GetComponent<LevelTile>();
             LevelPrefabs.Generator.playerStartPrefab = tile;
             return tile;
