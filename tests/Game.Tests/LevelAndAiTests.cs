@@ -566,7 +566,263 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
+        // ---- enemies: spawners ----------------------------------------------------------------------
+
+        [Fact]
+        public void ARoomsEnemiesWakeAtItsSpawnPointsOnlyOnceAPlayerWalksIn()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            Seconds(3f);
+            Assert.Empty(Awake(room.spawner));
+
+            Player.position = room.transform.position + Vector3.up;
+            var woken = new Dictionary<AI_StateController, Vector3>();
+            for (int i = 0; i < 400 && woken.Count < 2; i++)
+            {
+                Do("wait 1");
+                foreach (AI_StateController e in Awake(room.spawner).Where(e => !woken.ContainsKey(e))) woken[e] = e.transform.position;
+            }
+            Assert.Equal(2, woken.Count);
+            Assert.All(woken, e =>
+            {
+                Assert.Contains(room.spawner.aiSpawnPoints, p => Vector3.Distance(p.transform.position, e.Value) < 1.5f);
+                Assert.Equal(room.wayPointsTransform.GetComponentsInChildren<AI_NavigationPoint>(), e.Key.wayPointList);
+            });
+            Assert.Equal(2, room.spawner.spawnedNPC[0].count);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void APrewarmZoneBeforeTheRoomWakesItsEnemies()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            var zone = GameStart.Build.Add<BoxCollider>("Prewarm", room.spawner.transform, false);
+            zone.isTrigger = true;
+            zone.size = new Vector3(4f, 4f, 4f);
+            zone.transform.position = room.transform.position + (Corridor()[0].transform.position - room.transform.position) * 0.7f;
+            zone.gameObject.AddComponent<Ai_Spawner_PrewarmTrigger>();
+            zone.gameObject.SetActive(true);
+            Seconds(0.1f);
+
+            Player.position = zone.transform.position + Vector3.up;
+            Seconds(1f);
+            Assert.NotEmpty(Awake(room.spawner));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ALockedSpawnerIgnoresAPlayerWalkingInUntilItIsUnlocked()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            room.spawner.LockSpawn();
+            Player.position = room.transform.position + Vector3.up;
+            Seconds(3f);
+            Assert.Empty(Awake(room.spawner));
+
+            room.spawner.UnlockSpawn(false, true, Player);
+            Seconds(1f);
+            Assert.NotEmpty(Awake(room.spawner));
+        }
+
+        [Fact]
+        public void NextWaveEndsTheFightAndWakesTheNextGroup()
+        {
+            ToHub();
+            RoomWaves(0, 1);
+            ToMap();
+            int wavesEnded = 0, fightsEnded = 0;
+            Room.delegateWaveEnded += () => wavesEnded++;
+            Room.delegateFightEnded += () => fightsEnded++;
+            LevelTile room = Corridor()[1];
+            AI_StateController first = EnterRoom(room, 1)[0];
+            Assert.Equal(0, room.spawner.spawnedNPC.Single(i => i.poolSpawned.Contains(first)).spawnGroup);
+
+            room.spawner.NextWave();
+            for (int i = 0; i < 400 && Awake(room.spawner).Count < 2; i++) Do("wait 1");
+            Assert.Equal(new[] { 0, 1 }, Awake(room.spawner).Select(e => room.spawner.spawnedNPC.Single(i => i.poolSpawned.Contains(e)).spawnGroup).OrderBy(g => g));
+            Assert.Equal(1, wavesEnded);
+            Assert.True(fightsEnded >= 1);
+        }
+
+        [Fact]
+        public void AMassDeathKillsEveryAwakeEnemyAndCountsTheKills()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            EnterRoom(room);
+            room.spawner.MassDeath();
+            Assert.Empty(Awake(room.spawner));
+            Assert.True(room.spawner.spawnLocked);
+            Assert.Equal("2", Controls.kills.text);
+            Seconds(2.5f);
+            Assert.Contains("Kill: 2/", Show("TaskStats"));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        // ---- enemies: behaviour ---------------------------------------------------------------------
+
+        [Fact]
+        public void AnEnemyWithNobodyInSightPatrolsItsRoomsWaypointsInTurn()
+        {
+            ToHub(); ToMap();
+            AI_StateController enemy = WakeRoom(Corridor()[1])[0];
+            var visited = new HashSet<int>();
+            for (int i = 0; i < 600; i++)
+            {
+                Do("wait 1");
+                Assert.Equal("Patrol", enemy.currentState.name);
+                if (Vector3.Distance(enemy.transform.position, enemy.wayPointList[enemy.nextWayPoint == 0 ? 3 : enemy.nextWayPoint - 1].transform.position) < 2f)
+                    visited.Add(enemy.nextWayPoint);
+            }
+            Assert.True(visited.Count >= 2);
+            Assert.Equal(enemy.wayPointList[enemy.nextWayPoint].transform.position, enemy.movePoint);
+        }
+
+        [Fact]
+        public void AnEnemySeesAPlayerInFrontOfItButNotThroughAWall()
+        {
+            ToHub(); ToMap();
+            AI_StateController enemy = WakeRoom(Corridor()[1])[0];
+            Seconds(1f);
+            var wall = GameStart.Build.Add<BoxCollider>("Wall", null, false);
+            wall.gameObject.layer = LayerMask.NameToLayer("Navigation");
+            wall.size = new Vector3(8f, 6f, 0.5f);
+            wall.gameObject.SetActive(true);
+            for (int i = 0; i < 50; i++)
+            {
+                InFrontOf(enemy, 12f);
+                wall.transform.position = enemy.transform.position + enemy.transform.forward * 6f;
+                wall.transform.rotation = enemy.transform.rotation;
+                Do("wait 1");
+            }
+            Assert.Null(enemy.chaseTarget);
+            Assert.Equal("Patrol", enemy.currentState.name);
+
+            Object.Destroy(wall.gameObject);
+            InFrontOf(enemy, 12f);
+            Do("wait 2");
+            Assert.Same(Player, enemy.chaseTarget);
+            Assert.NotEqual("Patrol", enemy.currentState.name);
+        }
+
+        [Fact]
+        public void AnEnemyChasesASeenPlayerUntilItsRifleReachesThem()
+        {
+            ToHub(); ToMap();
+            AI_StateController enemy = WakeRoom(Corridor()[1])[0];
+            Seconds(1f);
+            InFrontOf(enemy, 35f);
+            Do("wait 2");
+            Assert.Equal("Chase", enemy.currentState.name);
+            for (int i = 0; i < 300 && enemy.currentState.name == "Chase"; i++) Do("wait 1");
+            Assert.Equal("Attack", enemy.currentState.name);
+            Assert.InRange(Vector3.Distance(enemy.transform.position, Player.position), 10f, 21f);
+        }
+
+        [Fact]
+        public void AnEnemyInRangeShootsThePlayer()
+        {
+            ToHub(); ToMap();
+            AI_StateController enemy = WakeRoom(Corridor()[1])[0];
+            Seconds(1f);
+            float before = PlayerForm.health + PlayerForm.shields;
+            InFrontOf(enemy, 10f);
+            for (int i = 0; i < 150; i++) { Do("wait 1"); if (i < 5) InFrontOf(enemy, 10f); }
+            Assert.Equal("Attack", enemy.currentState.name);
+            Assert.True(PlayerForm.health + PlayerForm.shields < before);
+            Assert.True(enemy.weapons.GetCurrentWeapon().currentAmmoMagazine < enemy.weapons.GetCurrentWeapon().currentAmmoMagazineMax);
+        }
+
+        [Fact]
+        public void AHitTakesShieldsThenHealthAndAKillPutsTheEnemyAwayCountedByItsSpawner()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            AI_StateController enemy = WakeRoom(room)[0];
+            AI_SpawnerItem item = room.spawner.spawnedNPC[0];
+            enemy.livingForm.TakeDamage(enemy.livingForm.shields + 10f, PlayerForm);
+            Assert.Equal((0f, enemy.livingForm.healthMax - 10f), (enemy.livingForm.shields, enemy.livingForm.health));
+            Assert.True(enemy.alarmed);
+            Assert.Same(Player, enemy.chaseTarget);
+
+            Kill(enemy.livingForm);
+            Assert.False(enemy.gameObject.activeSelf);
+            Assert.Equal(-100f, enemy.transform.position.y);
+            Assert.Equal((1, 1), (item.count, item.countToKill));
+            Assert.Equal(2 * (Corridor().Count - 1) - 1, Generator.GetCountOfEnemiesGonnaBeSpawned());
+            Assert.Equal("1", Controls.kills.text);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ThePlayersHealthBarShowsWhatIsLeftAndDeadAtNone()
+        {
+            ToHub(); ToMap();
+            AI_UI_Healthbar bars = Controls.player1HealthBars;
+            PlayerForm.TakeDamage(PlayerForm.shields + PlayerForm.healthMax / 4f, null);
+            Assert.Equal(150f, bars.uiEnemyHealthBar.sizeDelta.x, 3);
+            Assert.Equal(0f, bars.uiEnemyShieldsBar.sizeDelta.x, 3);
+            Assert.Equal((PlayerForm.healthMax * 0.75f).ToString("F0"), bars.uiTextHealth.text);
+            Assert.Equal("0", bars.uiTextShields.text);
+
+            PlayerForm.TakeDamage(PlayerForm.healthMax, null);
+            Assert.Equal("DEAD", bars.uiTextHealth.text);
+        }
+
+        [Fact]
+        public void TheCameraFollowsThePlayerAndTheEnemiesCloseToThem()
+        {
+            ToHub(); ToMap();
+            EnemySpotterCamera spotter = Room.cameraSpotter;
+            AI_StateController enemy = WakeRoom(Corridor()[1])[0];
+            Player.position = enemy.transform.position - enemy.transform.forward * 3f;
+            Seconds(2.1f);
+            Assert.Same(spotter.mainTarget, spotter.mtargetcam.targets[0]);
+            Assert.Contains(enemy.transform, spotter.mtargetcam.targets);
+
+            Player.position = Corridor()[0].transform.position + Vector3.up;
+            Seconds(2.1f);
+            Assert.Equal(new[] { spotter.mainTarget }, spotter.mtargetcam.targets);
+        }
+
+        [Fact]
+        public void EveryEnemyStateHasANumberInTheStatesDatabaseAndBack()
+        {
+            ToHub(); ToMap();
+            AI_StatesDataBase db = AI_StatesDataBase.instance;
+            foreach (AI_StateController enemy in WakeRoom(Corridor()[1]))
+            {
+                int id = db.GetState(enemy.currentState);
+                Assert.Equal(LevelPrefabs.StatesDatabase.states.IndexOf(enemy.currentState), id);
+                Assert.Same(enemy.currentState, db.GetState(id));
+            }
+            Assert.Equal(-1, db.GetState(ScriptableObject.CreateInstance<AI_State>()));
+            Assert.Null(db.GetState(-1));
+            Assert.Null(db.GetState(LevelPrefabs.StatesDatabase.states.Count));
+        }
+
         // ---- helpers -------------------------------------------------------------------------------
+
+        /// <summary>Unlocks the room's spawner while the player stands far off, out of the enemies' sight, and waits until they are up.</summary>
+        static List<AI_StateController> WakeRoom(LevelTile room, int count = 2)
+        {
+            LevelTile far = AllTiles().OrderByDescending(t => Vector3.Distance(t.transform.position, room.transform.position)).First();
+            Player.position = far.transform.position + Vector3.up;
+            room.spawner.UnlockSpawn();
+            for (int i = 0; i < 300 && Awake(room.spawner).Count < count; i++) Do("wait 1");
+            Assert.Equal(count, Awake(room.spawner).Count);
+            return Awake(room.spawner);
+        }
+
+        /// <summary>Puts the player the given distance ahead of the enemy's eyes, on the ground.</summary>
+        static void InFrontOf(AI_StateController enemy, float distance)
+        {
+            Vector3 ahead = enemy.transform.position + enemy.transform.forward * distance;
+            Player.position = new Vector3(ahead.x, Player.position.y, ahead.z);
+        }
 
         /// <summary>The map's room rules: a prefab of the given task, checked every half second; call it between ToHub and ToMap.</summary>
         static void Rules<T>(Action<T> setup) where T : RoomRules
