@@ -49,10 +49,10 @@ public class AI_Action_RunAway : AI_Action
 				controller.bravery++;
 				// Adds 5 per tick, capped at regenerateHealthMax, e.g. 97 becomes 100, not 102.
 				// The regenerateHealth flag is not checked here.
-				controller.enemyStats.health += 5;
-				if(controller.enemyStats.health > regenerateHealthMax)
+				controller.livingForm.health += 5;
+				if(controller.livingForm.health > regenerateHealthMax)
 				{
-					controller.enemyStats.health = regenerateHealthMax;
+					controller.livingForm.health = regenerateHealthMax;
 				}
 				if(controller.bravery > controller.enemyStats.bravery)
 				{

@@ -190,6 +190,10 @@ namespace GameStart
             livingForm.structureMaterial = ELivingFormMaterial.skin;
             livingForm.enemyGroup = 1;
             livingForm.enemyToGroup = 0;
+            var colors = go.AddComponent<AI_Colors>();
+            colors.rend = new List<Renderer> { skin };
+            colors.color1 = new Color(0.55f, 0.1f, 0.1f);
+            colors.outlineWidth = 0.1f;
             var blink = go.AddComponent<TakeDamageBlink>();
             blink.objectToBlink = model;
             blink.blinkTime = 0.1f;

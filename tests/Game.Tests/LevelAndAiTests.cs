@@ -804,7 +804,361 @@ namespace Game.Tests
             Assert.Null(db.GetState(LevelPrefabs.StatesDatabase.states.Count));
         }
 
+        [Fact]
+        public void AnEnemyReloadingInAFightTakesTheNearestCoverAndFightsOnFromIt()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            List<AI_StateController> enemies = WakeRoom(room);
+            Kill(enemies[1].livingForm);
+            AI_StateController enemy = enemies[0];
+            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            Assert.Equal("Attack", enemy.currentState.name);
+
+            enemy.weapons.GetCurrentWeapon().currentAmmoMagazine = 1;
+            for (int i = 0; i < 200 && !enemy.coverTarget; i++) Do("wait 1");
+            AI_NavigationPoint cover = enemy.coverTarget;
+            Assert.Contains(cover, room.coverPointsTransform.GetComponentsInChildren<AI_NavigationPoint>());
+            Assert.Same(enemy.gameObject, cover.capturedBy);
+            Assert.Equal("TakeCover", enemy.currentState.name);
+
+            for (int i = 0; i < 300 && enemy.currentState.name != "Attack"; i++) Do("wait 1");
+            Assert.Equal("Attack", enemy.currentState.name);
+            Assert.True(Vector3.Distance(cover.transform.position, enemy.transform.position) < 1f);
+            Assert.Same(cover, enemy.coverTarget);
+        }
+
+        [Fact]
+        public void AnEnemyReloadingTakesAHideoutThatShieldsItFromThePlayer()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            List<AI_StateController> enemies = WakeRoom(room);
+            Kill(enemies[1].livingForm);
+            AI_StateController enemy = enemies[0];
+            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            Vector3 toPlayer = Flat(Player.position - enemy.transform.position).normalized;
+            AI_NavigationPoint hideout = NavPoint(ENavigationPointType.hideout, enemy.transform.position + toPlayer * 3f, Quaternion.LookRotation(toPlayer));
+            enemy.coverPointList.Add(hideout);
+            AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() }), hide = State("Hide", new AI_Action[] { Asset<AI_Action_MoveToCover>() });
+            fight.transitions = new[] { When(Asset<AI_TakeProtectiveCover>(), hide) };
+            hide.transitions = new[] { When(Asset<AI_CoverIsTaken>(), fight) };
+            enemy.currentState = fight;
+
+            enemy.weapons.GetCurrentWeapon().currentAmmoMagazine = 1;
+            for (int i = 0; i < 200 && !enemy.coverTarget; i++) Do("wait 1");
+            Assert.Same(hideout, enemy.coverTarget);
+            for (int i = 0; i < 200 && enemy.currentState != fight; i++) Do("wait 1");
+            Assert.True(Vector3.Distance(hideout.transform.position, enemy.transform.position) < 1f);
+        }
+
+        [Fact]
+        public void AnEnemyWhoseBraveryFallsTakesACoverToShootFrom()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            List<AI_StateController> enemies = WakeRoom(room);
+            Kill(enemies[1].livingForm);
+            AI_StateController enemy = enemies[0];
+            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() }), hide = State("Hide", new AI_Action[] { Asset<AI_Action_MoveToCover>() });
+            fight.transitions = new[] { When(Asset<AI_TakeShootCoverDecision>(), hide) };
+            hide.transitions = new[] { When(Asset<AI_CoverIsTaken>(), fight) };
+            enemy.currentState = fight;
+            Seconds(1f);
+            Assert.Null(enemy.coverTarget);
+
+            enemy.livingForm.TakeDamage(enemy.livingForm.shields + 90f, PlayerForm);
+            Assert.True(enemy.bravery <= enemy.enemyStats.bravery * 2f / 3f);
+            Do("wait 2");
+            Assert.Contains(enemy.coverTarget, room.coverPointsTransform.GetComponentsInChildren<AI_NavigationPoint>());
+            for (int i = 0; i < 200 && enemy.currentState != fight; i++) Do("wait 1");
+            Assert.True(Vector3.Distance(enemy.coverTarget.transform.position, enemy.transform.position) < 1f);
+        }
+
+        [Fact]
+        public void ABadlyHurtEnemyRunsFromThePlayerAndComesBackOnceHealed()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            List<AI_StateController> enemies = WakeRoom(room);
+            Kill(enemies[1].livingForm);
+            AI_StateController enemy = enemies[0];
+            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            float stats = enemy.enemyStats.health;
+
+            enemy.livingForm.TakeDamage(enemy.livingForm.shields + enemy.livingForm.health - 10f, PlayerForm);
+            Do("wait 2");
+            Assert.Equal("RunAway", enemy.currentState.name);
+            float from = Vector3.Distance(enemy.transform.position, Player.position);
+            Seconds(2f);
+            Assert.True(Vector3.Distance(enemy.transform.position, Player.position) > from + 10f);
+
+            for (int i = 0; i < 1500 && enemy.currentState.name == "RunAway"; i++) Do("wait 1");
+            Seconds(1f);
+            Assert.NotEqual("RunAway", enemy.currentState.name);
+            Assert.True(enemy.livingForm.health > 15f);
+            Assert.Equal(stats, enemy.enemyStats.health);
+        }
+
+        [Fact]
+        public void AnEnemyRelocatesToAPointFromWhichItStillSeesItsTarget()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            List<AI_StateController> enemies = WakeRoom(room);
+            Kill(enemies[1].livingForm);
+            AI_StateController enemy = enemies[0];
+            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() }), move = State("Move", new AI_Action[] { Asset<AI_Action_MoveToPoint>() });
+            fight.transitions = new[] { When(Asset<AI_RedislocateDecision>(d => { d.redislocateOn_Random = true; d.randomRange_Random = 1; d.allowRedislocateMultiple = false; }), move) };
+            move.transitions = new[] { When(Asset<AI_ArrivedOnPoint>(), fight) };
+            Vector3 stood = enemy.transform.position;
+            enemy.currentState = fight;
+
+            Do("wait 2");
+            Assert.Same(move, enemy.currentState);
+            Assert.True(enemy.redislocateDone);
+            Vector3 point = enemy.movePoint;
+            Assert.True(Mathf.Abs(point.x - stood.x) <= 15f && Mathf.Abs(point.z - stood.z) <= 15f && point != stood);
+            for (int i = 0; i < 300 && enemy.currentState != fight; i++) Do("wait 1");
+            Assert.True(Vector3.Distance(Flat(point), Flat(enemy.transform.position)) <= enemy.navMeshAgent.stoppingDistance + 0.1f);
+        }
+
+        [Fact]
+        public void AnEnemyNearAnAlarmConsoleRunsToItAndItsAlarmRousesTheRoom()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            List<AI_StateController> enemies = WakeRoom(room);
+            AI_StateController enemy = enemies[0];
+            var console = GameStart.Build.Add<AI_AlertConsole>("AlarmConsole", null, false);
+            console.transform.position = enemy.transform.position + enemy.transform.forward * 3f;
+            console.transformToShowInActiveState = GameStart.Build.Object("Siren", console.transform).transform;
+            console.gameObject.SetActive(true);
+            AI_NavigationPoint point = NavPoint(ENavigationPointType.alert, console.transform.position, Quaternion.identity);
+            point.alertConsole = console;
+            point.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+            Do("wait 1");
+            // AI_NavigationPoint.Start puts the point on layer 21, which the stand-in's layer table
+            // names "Navigation"; the decision looks for points on "ScriptEvents" (reported).
+            point.gameObject.layer = LayerMask.NameToLayer("ScriptEvents");
+
+            AI_State guard = State("Guard", new AI_Action[] { Asset<AI_Action_Patrol>() }), run = State("RunToConsole", new AI_Action[] { Asset<AI_Action_MoveToTarget>() }), use = State("UseConsole", new AI_Action[] { Asset<AI_Action_UseAlert>() });
+            guard.transitions = new[] { When(Asset<AI_RunToAlertDecision>(), run) };
+            run.transitions = new[] { When(Asset<AI_AlertIsTakenDecision>(), use) };
+            use.transitions = new[] { When(Asset<AI_AlertIsStarted>(), guard) };
+            enemy.currentState = guard;
+            Do("wait 2");
+            Assert.Same(point.transform, enemy.chaseTarget);
+            for (int i = 0; i < 200 && !console.isAlerted; i++) Do("wait 1");
+            Assert.True(console.isAlerted && console.transformToShowInActiveState.gameObject.activeSelf);
+            Assert.Null(point.capturedBy);
+            Assert.False(enemies[1].alarmed);
+            Seconds(2.1f);
+            Assert.All(enemies, e => Assert.True(e.alarmed));
+            Assert.Same(guard, enemy.currentState);
+        }
+
+        [Fact]
+        public void AnEnemyTurnsStealthyAndShowsItselfAgainWhenItAttacks()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            AI_StateController enemy = WakeRoom(room)[0];
+            Renderer skin = enemy.stealthObjectRenderers[0];
+            AI_State sneak = State("Sneak", new AI_Action[] { Asset<AI_Action_Patrol>() });
+            sneak.transitions = new[] { When(Asset<AI_ChangeStealthModeDecision>(d => d.activateStealth = true), Remain), When(Asset<AI_RangeAttackDecision>(), StartState("Attack")) };
+            enemy.currentState = sneak;
+            Do("wait 2");
+            Assert.True(enemy.stealthIsActive);
+            Assert.Same(enemy.stealthMaterial, skin.sharedMaterial);
+            Assert.Equal(11, enemy.gameObject.layer);
+
+            InFrontOf(enemy, 10f);
+            Do("wait 2");
+            Assert.False(enemy.stealthIsActive);
+            Assert.NotSame(enemy.stealthMaterial, skin.sharedMaterial);
+            Assert.Equal(9, enemy.gameObject.layer);
+            Assert.Equal("Attack", enemy.currentState.name);
+        }
+
+        [Fact]
+        public void AnEnemyWithASkillUsesItOnATargetInItsReach()
+        {
+            ToHub();
+            GameObject skill = Host.Prefab("Test/Skill", go => { var k = go.AddComponent<SpecialSkill>(); k.distanceMin = 2f; k.distanceMax = 25f; });
+            LevelPrefabs.Enemy.GetComponent<AI_StateController>().specialSkill1Prefab = skill;
+            ToMap();
+            LevelTile room = Corridor()[1];
+            List<AI_StateController> enemies = WakeRoom(room);
+            Kill(enemies[1].livingForm);
+            AI_StateController enemy = enemies[0];
+            Assert.Same(enemy, enemy.specialSkill.statesController);
+            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() }), use = State("UseSkill", new AI_Action[] { Asset<AI_Action_UseSpecialSkill>() });
+            fight.transitions = new[] { When(Asset<AI_UseSkillDecision>(), use) };
+            use.transitions = new[] { When(Asset<AI_SpecialSkillUsedDecision>(), fight) };
+            Assert.False(enemy.specialSkill.skillStarted);
+            enemy.currentState = fight;
+
+            Do("wait 3");
+            Assert.True(enemy.specialSkill.skillStarted && enemy.specialSkill.skillCompleted);
+            Assert.Same(Player, enemy.specialSkill.tagetTransform);
+            Assert.Same(fight, enemy.currentState);
+        }
+
+        [Fact]
+        public void AnEnemyFromAJumpPointDropsInThenLandsAndGoesOnPatrol()
+        {
+            ToHub();
+            AI_State jump = State("JumpIn", new AI_Action[] { Asset<AI_Action_JumpInAnimated>() });
+            jump.transitions = new[] { When(Asset<AI_JumpInAnimatedEndedDecision>(), StartState("Patrol")) };
+            LevelPrefabs.Enemy.GetComponent<AI_StateController>().jumpInState = jump;
+            ToMap();
+            LevelTile room = Corridor()[1];
+            foreach (AI_SpawnPoint point in room.spawner.aiSpawnPoints) point.spawnInJumpState = true;
+            AI_StateController enemy = WakeRoom(room, 1)[0];
+            Do("wait 2");
+            Assert.Same(jump, enemy.currentState);
+            Assert.True(enemy.animator.GetBool("FreeFly"));
+            Assert.Equal(0, enemy.gameObject.layer);
+            Assert.InRange(enemy.animator.transform.localPosition.y, 5f, 15f);
+
+            Seconds(1.2f);
+            Assert.False(enemy.animator.GetBool("FreeFly"));
+            Assert.Equal(Vector3.zero, enemy.animator.transform.localPosition);
+            Assert.Equal(9, enemy.gameObject.layer);
+            Seconds(1.2f);
+            Assert.Equal("Patrol", enemy.currentState.name);
+        }
+
+        [Fact]
+        public void AnEnemyTakesItsBladeForAClosePlayerAndItsRifleForAFarOne()
+        {
+            ToHub();
+            Weapon blade = Host.Prefab("Test/EnemyBlade", go =>
+            {
+                var w = go.AddComponent<Weapon>();
+                w.weaponType = EBaseWeaponStatsWeaponType.melee;
+                w.weaponOwner = EWeaponOwner.enemy;
+                w.weaponNameInBase = "enemy_sword";
+                w.attackRange = 2f;
+            }).GetComponent<Weapon>();
+            AI_Weapons arms = LevelPrefabs.Enemy.GetComponent<AI_Weapons>();
+            arms.meleeWeaponPrefab = blade;
+            arms.meleeWeaponTransform = arms.mainHandWeaponTransform;
+            ToMap();
+            LevelTile room = Corridor()[1];
+            List<AI_StateController> enemies = WakeRoom(room);
+            Kill(enemies[1].livingForm);
+            AI_StateController enemy = enemies[0];
+            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() }), close = State("Close", new AI_Action[] { Asset<AI_Action_MoveToTarget>() });
+            fight.transitions = new[] { When(Asset<AI_SwitchToWeaponDecision>(d => { d.typeToSwitch = EBaseWeaponStatsWeaponType.melee; d.distanceMin = 0f; d.distanceMax = 6f; }), close) };
+            close.transitions = new[] { When(Asset<AI_SwitchToWeaponDecision>(d => { d.typeToSwitch = EBaseWeaponStatsWeaponType.rifle; d.distanceMin = 8f; d.distanceMax = 60f; }), fight) };
+            enemy.currentState = fight;
+
+            InFrontOf(enemy, 4f);
+            Do("wait 2");
+            Assert.Equal(EBaseWeaponStatsWeaponType.melee, enemy.GetCurrentWeaponType());
+            Assert.Same(close, enemy.currentState);
+            InFrontOf(enemy, -15f);
+            Do("wait 2");
+            Assert.Equal(EBaseWeaponStatsWeaponType.rifle, enemy.GetCurrentWeaponType());
+            Assert.Same(fight, enemy.currentState);
+        }
+
+        [Fact]
+        public void AnEnemyShootsAnExplosiveBarrelNextToItsTarget()
+        {
+            ToHub(); ToMap();
+            LevelTile room = Corridor()[1];
+            List<AI_StateController> enemies = WakeRoom(room);
+            Kill(enemies[1].livingForm);
+            AI_StateController enemy = enemies[0];
+            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() });
+            fight.transitions = new[] { When(Asset<AI_TryToAttackDestructable>(d => d.destructablesMask = LayerMask.GetMask("Attackable")), Remain) };
+            enemy.currentState = fight;
+            Do("wait 2");
+            Assert.Same(Player, enemy.chaseTarget);
+
+            GameObject barrel = Target(null, "Barrel");
+            barrel.tag = "Barrel";
+            barrel.layer = LayerMask.NameToLayer("Attackable");
+            barrel.AddComponent<DestructableObject>().isExplosion = true;
+            barrel.transform.position = Player.position + Vector3.right;
+            Do("wait 2");
+            Assert.Same(barrel.transform, enemy.chaseTarget);
+            Assert.Same(barrel.GetComponent<LivingForm>(), enemy.chaseTargetLivingForm);
+        }
+
+        [Fact]
+        public void AnEnemyWearsItsColoursAndIsOutlinedWhileMarked()
+        {
+            ToHub(); ToMap();
+            AI_StateController enemy = WakeRoom(Corridor()[1])[0];
+            AI_Colors colors = enemy.GetComponent<AI_Colors>();
+            Material skin = colors.rend[0].sharedMaterial;
+            Assert.Equal(colors.color1, skin.GetColor("_Color"));
+            enemy.ShowOutline(true);
+            Assert.Equal(colors.outlineWidth, skin.GetFloat("_Outline"));
+            enemy.ShowOutline(false);
+            Assert.Equal(0f, skin.GetFloat("_Outline"));
+        }
+
         // ---- helpers -------------------------------------------------------------------------------
+
+        static AI_State Remain { get { return LevelPrefabs.Enemy.GetComponent<AI_StateController>().remainState; } }
+
+        /// <summary>One of the start's enemy states, by name.</summary>
+        static AI_State StartState(string name) { return LevelPrefabs.StatesDatabase.states.Single(s => s.name == name); }
+
+        /// <summary>An AI asset of the game's own class, as the editor's asset would hold it.</summary>
+        static T Asset<T>(Action<T> setup = null) where T : ScriptableObject
+        {
+            T asset = ScriptableObject.CreateInstance<T>();
+            asset.name = typeof(T).Name;
+            setup?.Invoke(asset);
+            return asset;
+        }
+
+        static AI_State State(string name, AI_Action[] actions)
+        {
+            AI_State state = Asset<AI_State>();
+            state.name = name;
+            state.actions = actions;
+            state.transitions = new AI_Transition[0];
+            state.transitionActions = new AI_Action[0];
+            return state;
+        }
+
+        /// <summary>A transition checked at every tick: to then when the decision holds, else stay.</summary>
+        static AI_Transition When(AI_Decision decision, AI_State then)
+        {
+            return new AI_Transition { decision = decision, trueState = then, falseState = Remain, frequency = AI_DecisionFrequency.fast };
+        }
+
+        static AI_NavigationPoint NavPoint(ENavigationPointType type, Vector3 position, Quaternion rotation)
+        {
+            var point = GameStart.Build.Add<AI_NavigationPoint>(type + "Point", null, false);
+            point.pointType = type;
+            point.transform.position = position;
+            point.transform.rotation = rotation;
+            point.gameObject.SetActive(true);
+            return point;
+        }
+
+        static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0f, v.z); }
+
+        /// <summary>The player stands at the place and grazes the enemy with a shot, which turns it on them; then waits until it attacks.</summary>
+        static void Engage(AI_StateController enemy, Vector3 at)
+        {
+            Player.position = at;
+            enemy.livingForm.TakeDamage(1f, PlayerForm);
+            for (int i = 0; i < 200 && enemy.currentState.name != "Attack"; i++) Do("wait 1");
+        }
 
         /// <summary>Unlocks the room's spawner while the player stands far off, out of the enemies' sight, and waits until they are up.</summary>
         static List<AI_StateController> WakeRoom(LevelTile room, int count = 2)
