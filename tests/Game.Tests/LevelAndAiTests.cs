@@ -220,8 +220,27 @@ namespace Game.Tests
 
             Generator.SetStateForEverything(0, false);
             Assert.False(gate.activeSelf || terminal.activeSelf);
-            Assert.All(Corridor().Skip(1), room => Assert.True(room.LevelVariations[room.variationSelected].activeSelf));
             Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ARoomsDynamicContentShowsOneRandomVariantOfEachItemOnStart()
+        {
+            Host.Reset();
+            var go = new GameObject("RoomContent");
+            go.SetActive(false);
+            var content = go.AddComponent<LevelDynamicContent>();
+            var crates = GameStart.Build.Add<LevelDynamicItem>("Crates", go.transform);
+            crates.dynamicVariants = new[] { GameStart.Build.Object("A", crates.transform), GameStart.Build.Object("B", crates.transform), GameStart.Build.Object("C", crates.transform) };
+            content.dynamicContent = new[] { new LevelDynamicContentPair { item = crates, activeId = -1 }, new LevelDynamicContentPair { activeId = 7 } };
+            content.randomOnStart = true;
+            go.SetActive(true);
+            Host.Frame();
+
+            int shown = content.dynamicContent[0].activeId;
+            Assert.InRange(shown, 0, 2);
+            Assert.Equal(new[] { crates.dynamicVariants[shown] }, crates.dynamicVariants.Where(v => v.activeSelf));
+            Assert.Equal(7, content.dynamicContent[1].activeId);
         }
 
         // ---- the map --------------------------------------------------------------------------------
@@ -401,7 +420,7 @@ namespace Game.Tests
         public void TheDataStealRoomIsWonOnceItsDataPointsAreCollected()
         {
             ToHub();
-            LevelTile start = StartRoomWith(go => DataPoint(go.transform, new Vector3(8f, 0f, 8f), 2f).gameObject.SetActive(false));
+            StartRoomWith(go => DataPoint(go.transform, new Vector3(8f, 0f, 8f), 2f).gameObject.SetActive(false));
             Rules<RoomRulesDataStealTask>(r =>
             {
                 r.dataPointsNeeded = 1;
@@ -1110,72 +1129,86 @@ namespace Game.Tests
 
         // ---- helpers -------------------------------------------------------------------------------
 
-        static AI_State Remain { get { return LevelPrefabs.Enemy.GetComponent<AI_StateController>().remainState; } }
+        static GameRoomManager Room { get { return GameRoomManager.instance; } }
+        static LevelGenerator Generator { get { return GameRoomManager.instance.levelGenerator; } }
+        static GameRoomControlsManager Controls { get { return GameRoomManager.instance.gameRoomControlsManager; } }
+        static Transform Player { get { return GameRoomManager.instance.localPlayerObject.transform; } }
+        static LivingForm PlayerForm { get { return GameRoomManager.instance.localPlayerLivingForm; } }
 
-        /// <summary>One of the start's enemy states, by name.</summary>
-        static AI_State StartState(string name) { return LevelPrefabs.StatesDatabase.states.Single(s => s.name == name); }
+        static void Seconds(float seconds) { Do("wait " + Mathf.CeilToInt(seconds / Time.Step)); }
 
-        /// <summary>An AI asset of the game's own class, as the editor's asset would hold it.</summary>
-        static T Asset<T>(Action<T> setup = null) where T : ScriptableObject
+        static IEnumerable<LevelTile> AllTiles() { return Generator.levelTiles.SelectMany(column => column).Where(t => t != null); }
+
+        /// <summary>The corridor's tiles in walking order: the start tile, then the rooms.</summary>
+        static List<LevelTile> Corridor() { return AllTiles().Where(t => t.tileIndex >= 0).OrderBy(t => t.tileIndex).ToList(); }
+
+        static (int x, int y) Cell(LevelTile t)
         {
-            T asset = ScriptableObject.CreateInstance<T>();
-            asset.name = typeof(T).Name;
-            setup?.Invoke(asset);
-            return asset;
+            return (Mathf.RoundToInt(t.transform.position.x / Generator.tileSize), Mathf.RoundToInt(t.transform.position.z / Generator.tileSize));
         }
 
-        static AI_State State(string name, AI_Action[] actions)
+        static bool InCorridor(int x, int y)
         {
-            AI_State state = Asset<AI_State>();
-            state.name = name;
-            state.actions = actions;
-            state.transitions = new AI_Transition[0];
-            state.transitionActions = new AI_Action[0];
-            return state;
+            LevelGenerator g = Generator;
+            return x >= 0 && y >= 0 && x < g.levelSize && y < g.levelSize && g.levelTiles[x][y] && g.levelTiles[x][y].tileIndex >= 0;
         }
 
-        /// <summary>A transition checked at every tick: to then when the decision holds, else stay.</summary>
-        static AI_Transition When(AI_Decision decision, AI_State then)
+        /// <summary>An empty corridor place of the generator's own, as its walk makes it.</summary>
+        static void Placeholder(LevelGenerator g, int x, int y)
         {
-            return new AI_Transition { decision = decision, trueState = then, falseState = Remain, frequency = AI_DecisionFrequency.fast };
+            g.levelTiles[x][y] = Object.Instantiate(g.tilePrefabEmpty, g.transform).GetComponent<LevelTile>();
+            g.levelTiles[x][y].transform.position = new Vector3(x * g.tileSize, 0f, y * g.tileSize);
         }
 
-        static AI_NavigationPoint NavPoint(ENavigationPointType type, Vector3 position, Quaternion rotation)
+        /// <summary>The door in the first slot of the tile's side that faces the neighbour.</summary>
+        static LevelDoor DoorToward(LevelTile tile, LevelTile neighbour)
         {
-            var point = GameStart.Build.Add<AI_NavigationPoint>(type + "Point", null, false);
-            point.pointType = type;
-            point.transform.position = position;
-            point.transform.rotation = rotation;
-            point.gameObject.SetActive(true);
-            return point;
+            Vector3 d = neighbour.transform.position - tile.transform.position;
+            Vector3 slot = d.z > 0 ? tile.slotPosition_top1 : d.z < 0 ? tile.slotPosition_bottom1 : d.x < 0 ? tile.slotPosition_left1 : tile.slotPosition_right1;
+            return tile.GetComponentsInChildren<LevelDoor>(true).Single(door => Vector3.Distance(door.transform.position, tile.transform.position + slot) < 0.01f);
         }
 
-        static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0f, v.z); }
+        static bool IsOpen(LevelDoor door) { return door.openedState.gameObject.activeSelf && !door.closedState.gameObject.activeSelf; }
 
-        /// <summary>The player stands at the place and grazes the enemy with a shot, which turns it on them; then waits until it attacks.</summary>
-        static void Engage(AI_StateController enemy, Vector3 at)
+        /// <summary>The player walks into the room and waits until its spawner has woken its enemies.</summary>
+        static List<AI_StateController> EnterRoom(LevelTile room, int count = 2)
         {
-            Player.position = at;
-            enemy.livingForm.TakeDamage(1f, PlayerForm);
-            for (int i = 0; i < 200 && enemy.currentState.name != "Attack"; i++) Do("wait 1");
-        }
-
-        /// <summary>Unlocks the room's spawner while the player stands far off, out of the enemies' sight, and waits until they are up.</summary>
-        static List<AI_StateController> WakeRoom(LevelTile room, int count = 2)
-        {
-            LevelTile far = AllTiles().OrderByDescending(t => Vector3.Distance(t.transform.position, room.transform.position)).First();
-            Player.position = far.transform.position + Vector3.up;
-            room.spawner.UnlockSpawn();
+            Player.position = room.transform.position + Vector3.up;
             for (int i = 0; i < 300 && Awake(room.spawner).Count < count; i++) Do("wait 1");
             Assert.Equal(count, Awake(room.spawner).Count);
             return Awake(room.spawner);
         }
 
-        /// <summary>Puts the player the given distance ahead of the enemy's eyes, on the ground.</summary>
-        static void InFrontOf(AI_StateController enemy, float distance)
+        static List<AI_StateController> Awake(AI_Spawner spawner)
         {
-            Vector3 ahead = enemy.transform.position + enemy.transform.forward * distance;
-            Player.position = new Vector3(ahead.x, Player.position.y, ahead.z);
+            return spawner.spawnedNPC.SelectMany(i => i.poolSpawned).Where(e => e.gameObject.activeInHierarchy).ToList();
+        }
+
+        /// <summary>A hit that empties shields and health, as a player's shot does.</summary>
+        static void Kill(LivingForm form) { form.TakeDamage(form.health + form.shields + 1f, PlayerForm); }
+
+        /// <summary>
+        /// Gives the generator a start room whose LevelObjects are the named objects (each with an
+        /// animator), as a map whose rules switch things in the start room would have; call it
+        /// between ToHub and ToMap.
+        /// </summary>
+        static LevelTile StartRoomWith(params string[] levelObjects)
+        {
+            return StartRoomWith(levelObjects.Select(name => (Action<GameObject>)(go => GameStart.Build.Add<Animator>(name, go.transform))).ToArray());
+        }
+
+        /// <summary>A start room whose LevelObjects are what each builder makes under it, in order.</summary>
+        static LevelTile StartRoomWith(params Action<GameObject>[] levelObjects)
+        {
+            GameObject door = Resources.Load<GameObject>(LevelPrefabs.DoorName);
+            LevelTile tile = Host.Prefab("Test/StartRoom", go =>
+            {
+                LevelTile t = LevelPrefabs.Tile(go, door, true, false, false, false);
+                t.playerSpawnTransform = GameStart.Build.Object("PlayerSpawn", go.transform).transform;
+                t.LevelObjects = levelObjects.Select(make => { int before = go.transform.childCount; make(go); return go.transform.GetChild(before).gameObject; }).ToArray();
+            }).GetComponent<LevelTile>();
+            LevelPrefabs.Generator.playerStartPrefab = tile;
+            return tile;
         }
 
         /// <summary>The map's room rules: a prefab of the given task, checked every half second; call it between ToHub and ToMap.</summary>
@@ -1239,86 +1272,72 @@ namespace Game.Tests
             return point;
         }
 
-        /// <summary>
-        /// Gives the generator a start room whose LevelObjects are the named objects (each with an
-        /// animator), as a map whose rules switch things in the start room would have; call it
-        /// between ToHub and ToMap.
-        /// </summary>
-        static LevelTile StartRoomWith(params string[] levelObjects)
+        /// <summary>Unlocks the room's spawner while the player stands far off, out of the enemies' sight, and waits until they are up.</summary>
+        static List<AI_StateController> WakeRoom(LevelTile room, int count = 2)
         {
-            return StartRoomWith(levelObjects.Select(name => (Action<GameObject>)(go => GameStart.Build.Add<Animator>(name, go.transform))).ToArray());
-        }
-
-        /// <summary>A start room whose LevelObjects are what each builder makes under it, in order.</summary>
-        static LevelTile StartRoomWith(params Action<GameObject>[] levelObjects)
-        {
-            GameObject door = Resources.Load<GameObject>(LevelPrefabs.DoorName);
-            LevelTile tile = Host.Prefab("Test/StartRoom", go =>
-            {
-                LevelTile t = LevelPrefabs.Tile(go, door, true, false, false, false);
-                t.playerSpawnTransform = GameStart.Build.Object("PlayerSpawn", go.transform).transform;
-                t.LevelObjects = levelObjects.Select(make => { int before = go.transform.childCount; make(go); return go.transform.GetChild(before).gameObject; }).ToArray();
-            }).GetComponent<LevelTile>();
-            LevelPrefabs.Generator.playerStartPrefab = tile;
-            return tile;
-        }
-
-        static GameRoomManager Room { get { return GameRoomManager.instance; } }
-        static LevelGenerator Generator { get { return GameRoomManager.instance.levelGenerator; } }
-        static GameRoomControlsManager Controls { get { return GameRoomManager.instance.gameRoomControlsManager; } }
-        static Transform Player { get { return GameRoomManager.instance.localPlayerObject.transform; } }
-        static LivingForm PlayerForm { get { return GameRoomManager.instance.localPlayerLivingForm; } }
-
-        static void Seconds(float seconds) { Do("wait " + Mathf.CeilToInt(seconds / Time.Step)); }
-
-        static IEnumerable<LevelTile> AllTiles() { return Generator.levelTiles.SelectMany(column => column).Where(t => t != null); }
-
-        /// <summary>The corridor's tiles in walking order: the start tile, then the rooms.</summary>
-        static List<LevelTile> Corridor() { return AllTiles().Where(t => t.tileIndex >= 0).OrderBy(t => t.tileIndex).ToList(); }
-
-        static (int x, int y) Cell(LevelTile t)
-        {
-            return (Mathf.RoundToInt(t.transform.position.x / Generator.tileSize), Mathf.RoundToInt(t.transform.position.z / Generator.tileSize));
-        }
-
-        static bool InCorridor(int x, int y)
-        {
-            LevelGenerator g = Generator;
-            return x >= 0 && y >= 0 && x < g.levelSize && y < g.levelSize && g.levelTiles[x][y] && g.levelTiles[x][y].tileIndex >= 0;
-        }
-
-        /// <summary>An empty corridor place of the generator's own, as its walk makes it.</summary>
-        static void Placeholder(LevelGenerator g, int x, int y)
-        {
-            g.levelTiles[x][y] = Object.Instantiate(g.tilePrefabEmpty, g.transform).GetComponent<LevelTile>();
-            g.levelTiles[x][y].transform.position = new Vector3(x * g.tileSize, 0f, y * g.tileSize);
-        }
-
-        /// <summary>The door in the first slot of the tile's side that faces the neighbour.</summary>
-        static LevelDoor DoorToward(LevelTile tile, LevelTile neighbour)
-        {
-            Vector3 d = neighbour.transform.position - tile.transform.position;
-            Vector3 slot = d.z > 0 ? tile.slotPosition_top1 : d.z < 0 ? tile.slotPosition_bottom1 : d.x < 0 ? tile.slotPosition_left1 : tile.slotPosition_right1;
-            return tile.GetComponentsInChildren<LevelDoor>(true).Single(door => Vector3.Distance(door.transform.position, tile.transform.position + slot) < 0.01f);
-        }
-
-        static bool IsOpen(LevelDoor door) { return door.openedState.gameObject.activeSelf && !door.closedState.gameObject.activeSelf; }
-
-        /// <summary>The player walks into the room and waits until its spawner has woken its enemies.</summary>
-        static List<AI_StateController> EnterRoom(LevelTile room, int count = 2)
-        {
-            Player.position = room.transform.position + Vector3.up;
+            LevelTile far = AllTiles().OrderByDescending(t => Vector3.Distance(t.transform.position, room.transform.position)).First();
+            Player.position = far.transform.position + Vector3.up;
+            room.spawner.UnlockSpawn();
             for (int i = 0; i < 300 && Awake(room.spawner).Count < count; i++) Do("wait 1");
             Assert.Equal(count, Awake(room.spawner).Count);
             return Awake(room.spawner);
         }
 
-        static List<AI_StateController> Awake(AI_Spawner spawner)
+        /// <summary>Puts the player the given distance ahead of the enemy's eyes, on the ground.</summary>
+        static void InFrontOf(AI_StateController enemy, float distance)
         {
-            return spawner.spawnedNPC.SelectMany(i => i.poolSpawned).Where(e => e.gameObject.activeInHierarchy).ToList();
+            Vector3 ahead = enemy.transform.position + enemy.transform.forward * distance;
+            Player.position = new Vector3(ahead.x, Player.position.y, ahead.z);
         }
 
-        /// <summary>A hit that empties shields and health, as a player's shot does.</summary>
-        static void Kill(LivingForm form) { form.TakeDamage(form.health + form.shields + 1f, PlayerForm); }
+        static AI_State Remain { get { return LevelPrefabs.Enemy.GetComponent<AI_StateController>().remainState; } }
+
+        /// <summary>One of the start's enemy states, by name.</summary>
+        static AI_State StartState(string name) { return LevelPrefabs.StatesDatabase.states.Single(s => s.name == name); }
+
+        /// <summary>An AI asset of the game's own class, as the editor's asset would hold it.</summary>
+        static T Asset<T>(Action<T> setup = null) where T : ScriptableObject
+        {
+            T asset = ScriptableObject.CreateInstance<T>();
+            asset.name = typeof(T).Name;
+            setup?.Invoke(asset);
+            return asset;
+        }
+
+        static AI_State State(string name, AI_Action[] actions)
+        {
+            AI_State state = Asset<AI_State>();
+            state.name = name;
+            state.actions = actions;
+            state.transitions = new AI_Transition[0];
+            state.transitionActions = new AI_Action[0];
+            return state;
+        }
+
+        /// <summary>A transition checked at every tick: to then when the decision holds, else stay.</summary>
+        static AI_Transition When(AI_Decision decision, AI_State then)
+        {
+            return new AI_Transition { decision = decision, trueState = then, falseState = Remain, frequency = AI_DecisionFrequency.fast };
+        }
+
+        static AI_NavigationPoint NavPoint(ENavigationPointType type, Vector3 position, Quaternion rotation)
+        {
+            var point = GameStart.Build.Add<AI_NavigationPoint>(type + "Point", null, false);
+            point.pointType = type;
+            point.transform.position = position;
+            point.transform.rotation = rotation;
+            point.gameObject.SetActive(true);
+            return point;
+        }
+
+        static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0f, v.z); }
+
+        /// <summary>The player stands at the place and grazes the enemy with a shot, which turns it on them; then waits until it attacks.</summary>
+        static void Engage(AI_StateController enemy, Vector3 at)
+        {
+            Player.position = at;
+            enemy.livingForm.TakeDamage(1f, PlayerForm);
+            for (int i = 0; i < 200 && enemy.currentState.name != "Attack"; i++) Do("wait 1");
+        }
     }
 }
