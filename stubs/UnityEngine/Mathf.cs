@@ -68,7 +68,6 @@ namespace UnityEngine
         // Unity rounds half to even, as Math.Round does by default.
         public static float Round(float f) => (float)Math.Round(f);
         public static float Floor(float f) => (float)Math.Floor(f);
-        public static float Ceil(float f) => (float)Math.Ceiling(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
@@ -99,31 +98,10 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
 
-        public static float LerpAngle(float a, float b, float t)
-        {
-            float delta = Repeat(b - a, 360f);
-            if (delta > 180f) delta -= 360f;
-            return a + delta * Clamp01(t);
-        }
-
-        public static float InverseLerp(float a, float b, float value)
-        {
-            if (a != b) return Clamp01((value - a) / (b - a));
-            return 0f;
-        }
-
         public static float MoveTowards(float current, float target, float maxDelta)
         {
             if (Math.Abs(target - current) <= maxDelta) return target;
             return current + Sign(target - current) * maxDelta;
-        }
-
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            float deltaAngle = DeltaAngle(current, target);
-            if (-maxDelta < deltaAngle && deltaAngle < maxDelta) return target;
-            target = current + deltaAngle;
-            return MoveTowards(current, target, maxDelta);
         }
 
         public static float SmoothStep(float from, float to, float t)
@@ -156,24 +134,12 @@ namespace UnityEngine
             return output;
         }
 
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            target = current + DeltaAngle(current, target);
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
-        }
-
         public static bool Approximately(float a, float b)
         {
             return Math.Abs(b - a) < Math.Max(0.000001f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
         }
 
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Math.Abs(t - length);
-        }
 
         public static float DeltaAngle(float current, float target)
         {
@@ -182,36 +148,12 @@ namespace UnityEngine
             return delta;
         }
 
-        public static bool IsPowerOfTwo(int value) => value > 0 && (value & (value - 1)) == 0;
-
         public static int NextPowerOfTwo(int value)
         {
             if (value <= 1) return 1;
             value--;
             value |= value >> 1; value |= value >> 2; value |= value >> 4; value |= value >> 8; value |= value >> 16;
             return value + 1;
-        }
-
-        public static int ClosestPowerOfTwo(int value)
-        {
-            int next = NextPowerOfTwo(value);
-            int prev = next >> 1;
-            return next - value <= value - prev ? next : prev;
-        }
-
-        public static float GammaToLinearSpace(float value)
-        {
-            if (value <= 0.04045f) return value / 12.92f;
-            if (value < 1f) return Pow((value + 0.055f) / 1.055f, 2.4f);
-            return Pow(value, 2.2f);
-        }
-
-        public static float LinearToGammaSpace(float value)
-        {
-            if (value <= 0f) return 0f;
-            if (value <= 0.0031308f) return 12.92f * value;
-            if (value < 1f) return 1.055f * Pow(value, 0.4166667f) - 0.055f;
-            return Pow(value, 0.45454545f);
         }
 
         // Classic 2D gradient noise on a fixed permutation: smooth, deterministic, mapped into 0..1.
@@ -249,22 +191,6 @@ namespace UnityEngine
                 default: return -y;
             }
         }
-
-        public static float PerlinNoise(float x, float y)
-        {
-            double fx = Math.Floor(x), fy = Math.Floor(y);
-            int xi = (int)((long)fx & 255), yi = (int)((long)fy & 255);
-            double xf = x - fx, yf = y - fy;
-            double u = Fade(xf), v = Fade(yf);
-            int aa = perm[perm[xi] + yi], ab = perm[perm[xi] + yi + 1];
-            int ba = perm[perm[xi + 1] + yi], bb = perm[perm[xi + 1] + yi + 1];
-            double x1 = Lerp(Grad(aa, xf, yf), Grad(ba, xf - 1, yf), u);
-            double x2 = Lerp(Grad(ab, xf, yf - 1), Grad(bb, xf - 1, yf - 1), u);
-            double n = Lerp(x1, x2, v);
-            return Clamp01((float)(0.5 + 0.5 * n));
-        }
-
-        public static float PerlinNoise1D(float x) => PerlinNoise(x, 0f);
 
         private static double Lerp(double a, double b, double t) => a + (b - a) * t;
     }

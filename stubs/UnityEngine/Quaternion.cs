@@ -230,8 +230,6 @@ namespace UnityEngine
             return Normalize(new Quaternion(c.x / s, c.y / s, c.z / s, s * 0.5f));
         }
 
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection) { this = FromToRotation(fromDirection, toDirection); }
-
         public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             float sign = Dot(a, b) < 0f ? -1f : 1f;
