@@ -55,7 +55,6 @@ namespace UnityStandardAssets.CrossPlatformInput
             if (name != null) axes.Remove(name);
         }
 
-        public static bool AxisExists(string name) { return name != null && axes.ContainsKey(name); }
 
         public static float GetAxis(string name) { return Axis(name, Input.GetAxis(name)); }
 

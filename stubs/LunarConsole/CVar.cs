@@ -23,6 +23,5 @@ namespace LunarConsolePlugin
             Value = defaultValue;
         }
 
-        public bool IsDefault { get { return Value == DefaultValue; } }
     }
 }

@@ -61,7 +61,6 @@ namespace UnityEngine
         internal bool finished;
         public bool isDone { get { return finished; } }
         public float progress { get { return finished ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     internal static class Coroutines

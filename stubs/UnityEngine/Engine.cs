@@ -34,7 +34,6 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
     {

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Events: UnityEvent and UnityAction. Listeners added while the start builds a
 // scene or prefab are the persistent ones that the editor would hold: Instantiate copies them and points
-// them at the clone; RemoveAllListeners, as in Unity, leaves them.
+// them at the clone.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,8 +19,6 @@ namespace UnityEngine.Events
 
         protected void Add(Delegate d) { (Host.BuildingAssets ? persistent : runtime).Add(d); }
         protected void Remove(Delegate d) { if (!runtime.Remove(d)) persistent.Remove(d); }
-        public void RemoveAllListeners() { runtime.Clear(); }
-        public int GetPersistentEventCount() { return persistent.Count; }
 
         protected void Raise(params object[] args)
         {

@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
     public class Object
     {
@@ -16,7 +15,6 @@ namespace UnityEngine
         internal bool destroyed;
         internal bool destroyQueued;
 
-        public HideFlags hideFlags { get; set; }
 
         public virtual string name
         {
@@ -49,14 +47,6 @@ namespace UnityEngine
         {
             if (IsNull(obj)) return;
             Host.QueueDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            if (IsNull(obj)) return;
-            Host.DestroyNow(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)

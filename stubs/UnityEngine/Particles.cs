@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         bool playing;
 
-        public bool isPlaying { get { return playing; } }
 
         /// <summary>Plays this system and the systems under it, as Unity's Play() does.</summary>
         public void Play()

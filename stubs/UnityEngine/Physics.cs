@@ -32,7 +32,6 @@ namespace UnityEngine
         }
     }
 
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
     public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }
 
     [Flags]

@@ -15,7 +15,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(int id) { this.id = id; }
         public string name { get { return SceneManager.NameOf(id); } }
         public int buildIndex { get { return id; } }
-        public bool IsValid() { return id >= 0; }
     }
 
     public static class SceneManager
