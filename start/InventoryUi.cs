@@ -398,7 +398,8 @@ namespace GameStart
             return cell;
         }
 
-        /// <summary>The armour pieces that the title's accounts own, each a blank skinned mesh.</summary>
+        /// <summary>The armour pieces that the title's accounts own, each a blank skinned mesh of three parts
+        /// (a triangle each), one per colour that the piece takes (CharacterSkinnedMeshItem.Colorize).</summary>
         static WeaponDatabase ArmorDatabase()
         {
             var db = ScriptableObject.CreateInstance<WeaponDatabase>();
@@ -412,8 +413,8 @@ namespace GameStart
                     var smr = root.AddComponent<SkinnedMeshRenderer>();
                     var m = new Mesh();
                     m.name = id;
-                    m.vertices = new[] { Vector3.zero, Vector3.up, Vector3.right };
-                    m.triangles = new[] { 0, 1, 2 };
+                    m.vertices = new[] { Vector3.zero, Vector3.up, Vector3.right, Vector3.zero, Vector3.right, Vector3.down, Vector3.zero, Vector3.down, Vector3.left };
+                    for (int part = 0; part < 3; part++) m.SetTriangles(new[] { 3 * part, 3 * part + 1, 3 * part + 2 }, part);
                     smr.sharedMesh = m;
                 });
                 db.weapons[i] = new WeaponNamePair { weaponID = id, skinnedMeshRenderer = mesh.GetComponent<SkinnedMeshRenderer>() };

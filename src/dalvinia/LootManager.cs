@@ -61,9 +61,9 @@ public class LootManager : MonoBehaviour
         foreach (LootManagerItem item in lootFromSimpleContainers)
         {
             checkNumber += item.weightChance;
-            // The comparison is >= against the running sum, so when the roll is 0 the first item
-            // wins even if its weight is 0.
-            if (checkNumber >= randomNumber)
+            // The roll falls in this item's share when it is below the running sum, so an item of
+            // weight 0 is never picked.
+            if (checkNumber > randomNumber)
             {
                 if (item.prefab)
                 {
@@ -108,7 +108,7 @@ public class LootManager : MonoBehaviour
         foreach (LootManagerItem item in dropTable.levelCompletionDropList)
         {
             checkNumber += item.weightChance;
-            if (checkNumber >= randomNumber)
+            if (checkNumber > randomNumber)
             {
 
                 if (item.itemType == ELootDropItemType.resource)

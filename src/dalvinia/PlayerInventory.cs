@@ -291,10 +291,10 @@ namespace dalvinia
                             //already in list, changing just the info
                             newWeapParLocal.CustomData = newWeapPar.CustomData;
                             newWeapParLocal.LoadCards(null, cardSharedScriptable);
+                            newWeapPar = newWeapParLocal;
                         }
 
-                        // Note that the room receives newWeapPar, the freshly built object, even
-                        // when an existing local entry was updated instead; the else-if chain
+                        // The room receives the object kept in the list; the else-if chain
                         // means one instance fills at most one slot, checked in primary-to-legs
                         // order.
                         if (newWeapPar.ItemInstanceId == savedInventory.selectedPrimaryInstanceID)

@@ -168,7 +168,7 @@ namespace dalvinia
                             descriptionText.text += "quality: " + itemCollectionUI.selectedItems[0].data.item_quality + "\n";
                             descriptionText.text += itemCollectionUI.selectedItems[0].data.itemDescription + "\n";
                         }
-                        else if (myItem.CatalogVersion.Equals("resource"))
+                        else if (myItem.CatalogVersion.Equals("resources"))
                         {
                             descriptionText.text += "type: resource \n";
                             descriptionText.text += "name: " + itemCollectionUI.selectedItems[0].data.itemName + "\n";

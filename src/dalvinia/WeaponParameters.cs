@@ -53,8 +53,13 @@ namespace dalvinia
 		/// </summary>
 		public void LoadCards(JSON_Saved_Weapon jsonCards, InventoryCardScriptable cardSharedScriptable)
 		{
+			// No saved cards means six empty slots, so a placement that was never saved goes too.
 			if (CustomData == null || CustomData.ContainsKey("Cards") == false)
+			{
+				foreach (InventoryCard card in weaponCards)
+					card.Clear();
 				return;
+			}
 
 			// The "Cards" value holds one catalog item ID per slot, separated by commas. Any count
 			// other than six leaves every slot untouched.
