@@ -470,7 +470,6 @@ namespace Game.Tests
                 new LootManagerItem { prefab = Host.Prefab("Test/Rare", go => { }), weightChance = 1 },
                 new LootManagerItem { prefab = Host.Prefab("Test/Common", go => { }), weightChance = 3 }
             };
-            UnityEngine.Random.InitState(7);
 
             // DestructableObject.TakenDamage asks the room for loot where the object broke.
             for (int i = 0; i < 400; i++) room.LootSpawn(new Vector3(1f, 0f, 2f), 1);
