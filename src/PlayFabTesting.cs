@@ -208,7 +208,6 @@ public class PlayFabTesting : MonoBehaviour
 		SavedPlayFabId = result.PlayFabId;
 		PlayFabClientAPI.GetPlayerProfile(request, OnLoadProfileSuccess, OnLoginFailure);
 
-		PlayerPrefs.SetString ("PlayerName", playerName);
 		PlayerPrefs.SetString ("PlayerEmail", cachedEmail);
 		idText.text = result.PlayFabId;
 
@@ -226,6 +225,7 @@ public class PlayFabTesting : MonoBehaviour
 		nameText.text = result.PlayerProfile.DisplayName;
 
 		playerName = result.PlayerProfile.DisplayName;
+		PlayerPrefs.SetString ("PlayerName", playerName);
 
 		Debug.Log("[PlayFab] OnLoadProfileSuccess for:" + result.PlayerProfile.DisplayName);
 

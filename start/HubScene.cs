@@ -116,18 +116,31 @@ namespace GameStart
             tabs.eventTabClicked.AddListener(chat.ChatTabClicked);
             chat.chatTabsGroup = tabs;
 
+            // The friends list: a name typed and sent as a request; a request received waits in its dialogue.
             var friends = Make.Ui("Friends", ui, false).AddComponent<FriendsInterface>();
             friends.friendEntryPrefab = Host.Prefab("ui/FriendEntry", FriendEntry);
             friends.chatClient = chat;
             Make.Fill(friends, "friendInput", "!ui_FriendAcceptDialogue", "friendsListTransform", "pendingListTransform", "blackListTransform");
+            Make.Button("AddFriend", friends.transform, friends.AddFriend);
+            GameObject acceptFriend = friends.ui_FriendAcceptDialogue;
+            Make.Button("AcceptFriend", acceptFriend.transform, () => { friends.AcceptFriend(); acceptFriend.SetActive(false); });
             chat.friendsInterface = friends;
 
             chat.iconsDatabase = Make.Ui("PlayerIcons", ui).AddComponent<PlayerIconsDatabase>();
-            chat.iconsDatabase.icons = new[] { new PlayerIconsDatabase.PlayerIcon { iconId = "0", iconSprite = Resources.Load<Sprite>("icons/0") } };
+            chat.iconsDatabase.icons = new[]
+            {
+                new PlayerIconsDatabase.PlayerIcon { iconId = "0", iconSprite = Resources.Load<Sprite>("icons/0") },
+                new PlayerIconsDatabase.PlayerIcon { iconId = "1", iconSprite = Resources.Load<Sprite>("icons/1") }
+            };
             Make.Fill(chat, "chatUIConnectingObject", "chatUIInterfaceObject", "chatUIInterfaceMainObject", "chatFullText", "chatFullTextObject", "chatLastMessage",
-                "chatLastMessageObject", "chatInputField", "chatScrollRect", "!uiPartyInviteDialogueObject", "uiPartyInviteDialoguePlayerNameText", "!sendPrivateMessageInterface",
+                "chatLastMessageObject", "chatInputField", "chatScrollRect", "!uiPartyInviteDialogueObject", "!sendPrivateMessageInterface",
                 "privateMessageNameInput", "privateMessageInput");
             Make.Button("SendChat", chat.chatInputField.transform, chat.SendChatMessage);
+
+            // A party invite names who sent it; accepting leaves this party for theirs.
+            GameObject invite = chat.uiPartyInviteDialogueObject;
+            chat.uiPartyInviteDialoguePlayerNameText = Make.Tmp("InvitingPlayerName", invite.transform);
+            Make.Button("AcceptInvite", invite.transform, () => { chat.PartyInviteAccepted(); invite.SetActive(false); });
             return chat;
         }
 
@@ -135,7 +148,8 @@ namespace GameStart
         static void FriendEntry(GameObject go)
         {
             go.AddComponent<RectTransform>();
-            Make.Fill(go.AddComponent<UI_Friend>(), "nameLabelText", "activityLabelText", "statusOnline", "statusOffline", "addToPartyButton", "messageButton", "removeButton", "butonsPanel");
+            var friend = Make.Fill(go.AddComponent<UI_Friend>(), "nameLabelText", "activityLabelText", "statusOnline", "statusOffline", "messageButton", "removeButton", "butonsPanel");
+            friend.addToPartyButton = Make.Button("InviteToParty", go.transform, friend.AddToParty).gameObject;
         }
 
         /// <summary>The hub's own menus: the main menu's panels, the map with its locations.</summary>
@@ -176,6 +190,8 @@ namespace GameStart
             Make.Button("ShowModification", mainMenu.transform, menu.Show_Modification);
             Make.Button("ShowCards", mainMenu.transform, menu.Show_Cards);
             Make.Button("ShowCharacterCustomisation", mainMenu.transform, menu.Show_CharacterCustomisation);
+            Make.Button("ShowFriends", mainMenu.transform, menu.Show_Friends);
+            chat.uiMainMenu = mainMenu.AddComponent<UIMenuItem>();
             manager.mainMenu = mainMenu;
             menu.uiFriends = chat.friendsInterface.gameObject;
             Make.Fill(menu, "!uiSync", "!uiMenu", "uiOfflinePlayerName");

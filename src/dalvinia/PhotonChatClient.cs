@@ -347,7 +347,7 @@ namespace dalvinia
                     friendsInterface.ShowAcceptFriendDialogue(sender);
                     LogMessage("main", "<color=\"yellow\">Friend request from : " + EscapeRichText(sender) + "</color> ");
                 }
-                else if (tmessage.Equals("$f_acpt"))
+                else if (tmessage.Equals("$f_acpt") && !sender.Equals(PlayFabTesting.instance.playerName))
                 {
                     friendsInterface.FriendAccept(sender);
                     friendsInterface.ChangeFriendStatus(sender, ChatUserStatus.Online);
