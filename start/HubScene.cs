@@ -84,6 +84,7 @@ namespace GameStart
             manager.uiLoadingMap = loading.gameObject;
 
             Make.Fill(manager, "!deathUI", "!syncAnimationObject");
+            manager.deathUI.AddComponent<UIDeathScreen>();
             return manager;
         }
 
@@ -111,7 +112,7 @@ namespace GameStart
                 go.AddComponent<Image>();
                 tab.tabButton = go.AddComponent<Button>();
                 tab.nameText = Make.Tmp("TabName", go.transform);
-                tab.closeButtonObject = Make.Ui("TabClose", go.transform);
+                tab.closeButtonObject = Make.Button("TabClose", go.transform, tab.CloseTab).gameObject;
             });
             tabs.eventTabClicked.AddListener(chat.ChatTabClicked);
             chat.chatTabsGroup = tabs;
