@@ -430,6 +430,10 @@ namespace dalvinia
 			{
 				collisionObjectTag = EGameObjectTags.FlyBySoundTrigger;
 			}
+			else
+			{
+				collisionObjectTag = EGameObjectTags.Untagged;
+			}
 			lf = null;
 			// Fly-by sounds play only for enemy shots that pass the trigger farther than
 			// minimalFlyByDistance from its centre.
