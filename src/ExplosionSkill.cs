@@ -154,13 +154,12 @@ public class ExplosionSkill : SpecialSkill
                 // Shields absorb the damage first and are clamped at 0.
                 if (lf.shields > 0)
                 {
+                    hpDamage -= lf.shields;
+
                     lf.shields -= damage;
 
                     if (lf.shields < 0)
                         lf.shields = 0;
-
-
-                    hpDamage -= lf.shields;
                 }
 
                 // Health is only reduced once the shields are empty.

@@ -181,6 +181,14 @@ namespace GameStart
             flyBySphere.isTrigger = true;
             flyBySphere.radius = 7f;
             stats.flyBySoundTrigger = flyBy;
+            // The trigger that picks up the loot the player walks over (LootDropItem).
+            LootCollector collector = Build.Add<LootCollector>("LootCollector", go.transform);
+            collector.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+            SphereCollider reach = collector.gameObject.AddComponent<SphereCollider>();
+            reach.isTrigger = true;
+            reach.center = new Vector3(0f, 1f, 0f);
+            reach.radius = 1.5f;
+            collector.player = stats;
 
             // The inspector's persistent listeners (notes §1 "Inspector-only links").
             living.takeDamage_Event.AddListener(stats.TakenDamage);

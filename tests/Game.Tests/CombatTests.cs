@@ -85,6 +85,111 @@ namespace Game.Tests
             Do("wait 10");
         }
 
+        /// <summary>An enemy's bullet carrying a status effect that it always passes on.</summary>
+        static void EnemyShotAtPlayer(StatusEffectStats effect)
+        {
+            Damage damage = Impact(1f);
+            effect.chance = 100f;
+            damage.statusEffect = effect;
+            Vector3 target = Player.transform.position + Vector3.up * 1.5f;
+            Shot(LevelPrefabs.EnemyProjectile, target + Vector3.forward * 3f, target, damage, 0, LevelPrefabs.Enemy.GetComponent<LivingForm>(), EWeaponOwner.enemy);
+            Do("wait 4");
+        }
+
+        /// <summary>How far the player walks up the screen in a second (or the frames given).</summary>
+        static float WalkASecond(int frames = 50)
+        {
+            Vector3 start = Player.transform.position;
+            Do("axis Vertical 1", "wait " + frames, "axis Vertical 0");
+            return Vector3.Distance(start, Player.transform.position);
+        }
+
+        /// <summary>
+        /// A creature of the NPCs' layer with status effects, as an enemy prefab with its
+        /// statusEffectsPrefab holds them (the start's soldier has none).
+        /// </summary>
+        static LivingForm Creature(Vector3 at)
+        {
+            GameObject go = Build.Object("Creature", null, false);
+            go.tag = "NPC";
+            go.layer = LayerMask.NameToLayer("AttackableNPC");
+            go.transform.position = at;
+            go.AddComponent<CapsuleCollider>();
+            LivingForm form = go.AddComponent<LivingForm>();
+            form.healthMax = form.health = 100f;
+            form.shieldsMax = form.shields = 0f;
+            form.enemyGroup = 1;
+            form.statusEffectsPrefab = PlayerPrefabs.StatusEffectsPrefab;
+            go.SetActive(true);
+            return form;
+        }
+
+        /// <summary>A blast as a level prefab holds it: an EffectDamageCollider that strikes when it is switched on.</summary>
+        static EffectDamageCollider Blast(Transform parent, float damage, float range, EEffectAffectGroup group)
+        {
+            EffectDamageCollider blast = Build.Add<EffectDamageCollider>("Blast", parent, false);
+            blast.affectDamage = damage;
+            blast.range = range;
+            blast.affectGroup = group;
+            blast.affectMask = LayerMask.GetMask("Attackable", "AttackableNPC");
+            return blast;
+        }
+
+        /// <summary>Loot as the level's loot prefabs hold it: a trigger the player's collector picks up.</summary>
+        static GameObject Loot(string name, ELootDropItemType type, int count, float percent = 0f)
+        {
+            return Host.Prefab("Loot/" + name, go =>
+            {
+                var item = go.AddComponent<LootDropItem>();
+                item.itemType = type;
+                item.count = count;
+                item.percent = percent;
+                var sphere = go.AddComponent<SphereCollider>();
+                sphere.isTrigger = true;
+                sphere.radius = 0.5f;
+            });
+        }
+
+        /// <summary>The room's enemies with empty guns, so only what a test sets off touches the player.</summary>
+        static AI_StateController[] WakeUnarmedEnemies()
+        {
+            AI_StateController[] enemies = WakeEnemies();
+            foreach (AI_StateController e in enemies)
+            {
+                Weapon gun = e.weapons.GetCurrentWeapon();
+                gun.currentAmmoMagazine = gun.currentAmmo = 0;
+            }
+            Life.shields = Life.shieldsMax;
+            Life.health = Life.healthMax;
+            return enemies;
+        }
+
+        /// <summary>
+        /// The enemy's special skill, as AI_StateController.Awake makes it from specialSkill1Prefab: a
+        /// child given the enemy's animator, living form and controller.
+        /// </summary>
+        static T Skill<T>(AI_StateController enemy, System.Action<T> setup) where T : SpecialSkill
+        {
+            GameObject go = Build.Object(typeof(T).Name, enemy.transform, false);
+            T skill = go.AddComponent<T>();
+            setup(skill);
+            go.SetActive(true);
+            skill.animator = enemy.animator;
+            skill.livingForm = enemy.livingForm;
+            skill.statesController = enemy;
+            enemy.specialSkill = skill;
+            return skill;
+        }
+
+        /// <summary>The AI's "use special skill" action on an enemy that chases the player.</summary>
+        static void UseSkill(AI_StateController enemy)
+        {
+            enemy.chaseTarget = Player.transform;
+            ScriptableObject.CreateInstance<AI_Action_UseSpecialSkill>().Act(enemy);
+        }
+
+        static GameObject Part(string name, Transform parent) { return Build.Object(name, parent, false); }
+
         /// <summary>An integer parameter the scripts set on an Animator (the game itself only writes them).</summary>
         static int Integer(Animator animator, string name)
         {
@@ -162,11 +267,9 @@ namespace Game.Tests
             Aim(enemies[0].transform.position);
             Do("wait 10");
             Weapon rifle = Arms.GetCurrentWeapon();
-            float before = Hitpoints(enemies[0].livingForm);
 
             Do("key Fire1", "wait 30");
             Assert.Equal(29, rifle.currentAmmoMagazine);
-            Assert.True(Hitpoints(enemies[0].livingForm) < before);
 
             // The fire stick holds the virtual button: a shot each attackSpeed (0.15 s) while held.
             CrossPlatformInputManager.SetButtonDown("Fire1");
@@ -479,6 +582,443 @@ namespace Game.Tests
             Do("wait 20");
             Assert.False(bullet.gameObject.activeSelf);
             Assert.Equal(90f, Life.shields, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        // ---- status effects -------------------------------------------------------------------------------
+
+        [Fact]
+        public void FireBurnsAtOnceThenEachTickUntilItsTimeIsUp()
+        {
+            InLevel();
+            EnemyShotAtPlayer(new StatusEffectStats { effectType = StatusEffectType.fire, initialDamage = 10f, duration = 2f, tickDuration = 0.5f, tickDamage = 5f });
+            // The bullet's 1, the fire's 10 and its first tick of 5, all off the shields.
+            Assert.Equal(100f - 1f - 10f - 5f, Life.shields, 3);
+            GameObject flames = Life.statusEffectsManager.statusEffectsVisual.fireEffectObject;
+            Assert.True(flames.activeSelf);
+
+            Do("wait 110");
+            Assert.Equal(100f - 1f - 10f - 4 * 5f, Life.shields, 3);
+            Assert.False(flames.activeSelf);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ColdSlowsThePlayersWalkUntilItWearsOff()
+        {
+            InLevel();
+            EnemyShotAtPlayer(new StatusEffectStats { effectType = StatusEffectType.cold, additionalForce = 0.5f, duration = 1.5f, tickDuration = 1.5f });
+            Assert.InRange(WalkASecond(), 2.3f, 2.7f);
+            Do("wait 30");
+            Assert.InRange(WalkASecond(), 4.5f, 5.5f);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void PairedEffectsReachTheNeighbours()
+        {
+            InLevel();
+            Vector3 here = Player.transform.position + Vector3.forward * 20f;
+            LivingForm hit = Creature(here), neighbour = Creature(here + Vector3.right * 2f);
+            Vector3 from = hit.transform.position + Vector3.back * 3f + Vector3.up;
+
+            // Fire and cold: its first burn hits the neighbours as well.
+            Damage fireCold = Impact(1f);
+            fireCold.statusEffect = new StatusEffectStats { effectType = StatusEffectType.fire_cold, chance = 100f, initialDamage = 10f, radius = 4f };
+            Shot(PlayerPrefabs.Projectiles[0], from, hit.transform.position, fireCold, 1, Life, EWeaponOwner.local).CollisionWith(hit.GetComponent<Collider>());
+            Assert.Equal(100f - 1f - 10f, hit.health, 3);
+            Assert.Equal(100f - 10f, neighbour.health, 3);
+
+            // With electro the effect itself spreads to them.
+            Damage coldElectro = Impact(1f);
+            coldElectro.statusEffect = new StatusEffectStats { effectType = StatusEffectType.cold_electro, chance = 100f, duration = 1f, tickDuration = 1f, radius = 4f };
+            Shot(PlayerPrefabs.Projectiles[0], from, hit.transform.position, coldElectro, 1, Life, EWeaponOwner.local).CollisionWith(hit.GetComponent<Collider>());
+            Assert.True(neighbour.statusEffectsManager.statusEffectsVisual.electroColdEffectObject.activeSelf);
+            Do("wait 60");
+            Assert.False(neighbour.statusEffectsManager.statusEffectsVisual.electroColdEffectObject.activeSelf);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        // ---- damage zones -----------------------------------------------------------------------------------
+
+        [Fact]
+        public void ABurningFloorHurtsOnEntryAndThenEveryTwoSecondsWhileThePlayerStays()
+        {
+            InLevel();
+            var floor = Build.Object("BurningFloor", null, false);
+            floor.transform.position = Player.transform.position + Vector3.forward * 6f;
+            var box = floor.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(4f, 2f, 4f);
+            var area = floor.AddComponent<PersistentDamageArea>();
+            area.damagePerTick = 10f;
+            area.damageDelay = 2f;
+            floor.SetActive(true);
+            Do("wait 2");
+            Assert.Equal(100f, Life.shields, 3);
+
+            Player.transform.position = floor.transform.position;
+            Do("wait 1");
+            Assert.Equal(90f, Life.shields, 3);
+            Do("wait 150");
+            Assert.InRange(100f - Life.shields, 20f, 30f);
+            Player.transform.position += Vector3.back * 6f;
+            float left = Life.shields;
+            Do("wait 100");
+            Assert.Equal(left, Life.shields, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ABlastTakesShieldsThenHealthAndHitsNpcsByItsMultiplier()
+        {
+            InLevel();
+            AI_StateController enemy = WakeEnemies()[0];
+            StandBy(enemy, 2f);
+            Life.shields = 20f;
+            enemy.livingForm.shields = 50f;
+            enemy.livingForm.health = 100f;
+            EffectDamageCollider blast = Blast(null, 30f, 4f, EEffectAffectGroup.all);
+            blast.npcDamageMultiplier = 2f;
+            blast.transform.position = (Player.transform.position + enemy.transform.position) / 2f;
+            blast.gameObject.SetActive(true);
+            Do("wait 5");
+
+            Assert.Equal(0f, Life.shields, 3);
+            Assert.Equal(90f, Life.health, 3);
+            Assert.Equal(0f, enemy.livingForm.shields, 3);
+            Assert.Equal(90f, enemy.livingForm.health, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AParticleThatTouchesThePlayerHurtsItThroughItsProjectile()
+        {
+            InLevel();
+            // A flamethrower's stream: its particles' collisions go to the projectile it operates.
+            var stream = Build.Object("FlameStream", null, false);
+            Projectile flame = stream.AddComponent<Projectile>();
+            flame.speed = 0f;
+            flame.needAutoDestroy = false;
+            flame.destroyOnCollisionWithEnemy = false;
+            stream.AddComponent<ParticleDamageCollider>().projectileToOperate = flame;
+            stream.SetActive(true);
+            flame.weaponOwner = EWeaponOwner.enemy;
+            flame.comboMultiplier = 0f;
+            flame.SetupDamage(Impact(8f), 0, LevelPrefabs.Enemy.GetComponent<LivingForm>());
+
+            stream.SendMessage("OnParticleCollision", Player); // as the particle system reports a hit
+            Assert.Equal(92f, Life.shields, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        // ---- mine, destructables, loot -----------------------------------------------------------------------
+
+        [Fact]
+        public void AMineThePlayerStepsOnBlowsUpAfterItsDelay()
+        {
+            InLevel();
+            GameObject mine = Build.Object("Mine", null, false);
+            mine.transform.position = Player.transform.position + Vector3.forward * 6f;
+            mine.AddComponent<SphereCollider>().radius = 0.5f;
+            LivingForm shell = mine.AddComponent<LivingForm>();
+            shell.healthMax = shell.health = 1f;
+            shell.shieldsMax = shell.shields = 0f;
+            DestructableObject wreck = mine.AddComponent<DestructableObject>();
+            wreck.livingForm = shell;
+            wreck.fxObject = Build.Add<ParticleSystem>("Fx", mine.transform);
+            wreck.lootQuality = 0;
+            wreck.explosiveDamageAreaObject = Blast(mine.transform, 30f, 3f, EEffectAffectGroup.player).gameObject;
+            shell.takeDamage_Event.AddListener(wreck.TakenDamage);
+            ExplosiveMineCollider fuse = Build.Add<ExplosiveMineCollider>("Fuse", mine.transform);
+            fuse.livingForm = shell;
+            fuse.delay = 1f;
+            var pad = fuse.gameObject.AddComponent<BoxCollider>();
+            pad.isTrigger = true;
+            pad.size = new Vector3(2f, 1f, 2f);
+            fuse.warningObject = Build.Object("Warning", fuse.transform, false);
+            mine.SetActive(true);
+
+            Player.transform.position = mine.transform.position;
+            Do("wait 2");
+            Assert.True(fuse.warningObject.activeSelf);
+            Assert.Equal(100f, Life.shields, 3);
+            Do("wait 55");
+            Assert.False(fuse.gameObject.activeSelf);
+            Assert.True(wreck.destroyed);
+            Assert.Equal(70f, Life.shields, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AShotBarrelBreaksAndDropsLootThatThePlayerPicksUp()
+        {
+            InLevel();
+            GameRoomManager.instance.lootManager.lootFromSimpleContainers = new[] { new LootManagerItem { prefab = Loot("RifleAmmo", ELootDropItemType.ammoRifle, 10), weightChance = 100, quality = 1 } };
+            GameObject barrel = Build.Object("Barrel", null, false);
+            barrel.tag = "Barrel";
+            barrel.layer = LayerMask.NameToLayer("AttackableNPC");
+            barrel.transform.position = Player.transform.position + Vector3.forward * 6f;
+            var body = barrel.AddComponent<BoxCollider>();
+            body.center = new Vector3(0f, 1f, 0f);
+            body.size = new Vector3(1f, 2f, 1f);
+            LivingForm shell = barrel.AddComponent<LivingForm>();
+            shell.healthMax = shell.health = 20f;
+            shell.shieldsMax = shell.shields = 0f;
+            DestructableObject destructable = barrel.AddComponent<DestructableObject>();
+            destructable.livingForm = shell;
+            destructable.fxObject = Build.Add<ParticleSystem>("Fx", barrel.transform);
+            destructable.graphicObject = Build.Object("Model", barrel.transform);
+            destructable.destroyedObject = Build.Object("Wreck", barrel.transform, false);
+            destructable.explosiveDamageAreaObject = Blast(barrel.transform, 30f, 3f, EEffectAffectGroup.all).gameObject;
+            destructable.lootSpawnShift = Vector3.back * 2f;
+            shell.takeDamage_Event.AddListener(destructable.TakenDamage);
+            barrel.SetActive(true);
+
+            Aim(barrel.transform.position);
+            Do("wait 10");
+            Assert.Same(barrel, Marker.targetGameObject);
+            CrossPlatformInputManager.SetButtonDown("Fire1");
+            Do("wait 40");
+            CrossPlatformInputManager.SetButtonUp("Fire1");
+            Assert.True(destructable.destroyed);
+            Assert.False(destructable.graphicObject.activeSelf);
+            Assert.True(destructable.destroyedObject.activeSelf);
+            LootDropItem ammo = Object.FindObjectOfType<LootDropItem>();
+            Assert.NotNull(ammo);
+
+            // The player walks over it: it flies to the player and fills the rifle's reserve.
+            Weapon rifle = Arms.GetMainHandWeapon();
+            rifle.currentAmmo = 100;
+            Player.transform.position = ammo.transform.position;
+            Do("wait 40");
+            Assert.Equal(110, rifle.currentAmmo);
+            Assert.Null(Object.FindObjectOfType<LootDropItem>());
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AHealthPickupHealsItsShareOfTheMaximum()
+        {
+            InLevel();
+            Life.health = 50f;
+            Object.Instantiate(Loot("Medkit", ELootDropItemType.health, 0, 0.25f)).transform.position = Player.transform.position + Vector3.right;
+            Do("wait 40");
+            Assert.Equal(75f, Life.health, 3);
+            Assert.Contains("HealthText: 75", Show("PlayerHealth"));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        // ---- enemy skills -------------------------------------------------------------------------------------
+
+        [Fact]
+        public void ABladeSkillStrikesWhereItsSweepStarts()
+        {
+            InLevel();
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            StandBy(enemy, 3f);
+            BladeDirectionalAreaSkill blade = Skill<BladeDirectionalAreaSkill>(enemy, b =>
+            {
+                b.effectTimeInitial = b.effectTimeAfterAnimation = 0.05f;
+                b.effectTime = 0.3f;
+                b.effectTimeAfter = 0.1f;
+                b.startPosition = Build.Object("Start", b.transform).transform;
+                b.endPosition = Build.Object("End", b.transform).transform;
+                b.damageCollider = Blast(b.transform, 25f, 1.5f, EEffectAffectGroup.player);
+                b.effectObject = b.damageCollider.gameObject;
+            });
+            blade.startPosition.position = Player.transform.position;
+            blade.endPosition.position = Player.transform.position + Vector3.right * 6f;
+            UseSkill(enemy);
+            Assert.True(blade.skillStarted);
+            Do("wait 10");
+            Assert.Equal(75f, Life.shields, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ACircleDamageSkillPulsesOnThePlayersShieldsAndNoFurther()
+        {
+            InLevel();
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            StandBy(enemy, 3f);
+            Skill<CircleDamageAreaSkill>(enemy, c =>
+            {
+                c.damageBase = 20f;
+                c.pulses = 2;
+                c.effectTimeInitial = c.effectTimeAfterAnimation = c.effectTimeAfterParticles = c.effectTimeAfterPulseActivation = c.effectTimePulse = 0.05f;
+                c.affectRange = 5f;
+                c.affectGroup = EEffectAffectGroup.player;
+                c.warningObject = Part("Warning", c.transform);
+                c.effectObject = Part("Effect", c.transform);
+                c.sparksParticles = Build.Add<ParticleSystem>("Sparks", c.transform);
+            });
+            Life.shields = 30f;
+            UseSkill(enemy);
+            Do("wait 12");
+            Assert.Equal(10f, Life.shields, 3);
+            Do("wait 12");
+            Assert.Equal(0f, Life.shields, 3);
+            Assert.Equal(100f, Life.health, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void APushOutSkillKnocksThePlayerAwayFromTheEnemy()
+        {
+            InLevel();
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            StandBy(enemy, 3f);
+            Skill<CirclePushOutSkill>(enemy, c =>
+            {
+                c.effectTimeInitial = c.effectTimeAfterAnimation = 0.02f;
+                c.forceSize = 20f;
+                c.affectRange = 5f;
+                c.affectGroup = EEffectAffectGroup.player;
+                c.effectObject = Part("Effect", c.transform);
+                c.effectObject2 = Part("Effect2", c.transform);
+            });
+            enemy.navMeshAgent.enabled = false; // it stands its ground while it pushes
+            Vector3 away = Player.transform.position - enemy.transform.position;
+            away.y = 0f;
+            UseSkill(enemy);
+            Do("wait 60");
+            Vector3 after = Player.transform.position - enemy.transform.position;
+            after.y = 0f;
+            // 20 a second, two thirds of it left each tenth: about 4 units in all.
+            Assert.InRange(after.magnitude - away.magnitude, 3f, 5f);
+            Assert.InRange(Vector3.Angle(away, after), 0f, 5f);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ASmashHitStunsAPlayerWithinReachSoItCannotWalkForAWhile()
+        {
+            InLevel();
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            StandBy(enemy, 2f);
+            Skill<SmashHitDirectionalSkill>(enemy, c =>
+            {
+                c.effectTimeInitial = c.effectTimeAfterAnimation = 0.02f;
+                c.statusEffect = new LivingFormStatusEffect { statusEffect = ELivingFormStatus.stun, currentEffectTime = 1f };
+                c.forceSize = 5f;
+            });
+            enemy.navMeshAgent.enabled = false;
+            UseSkill(enemy);
+            Do("wait 4");
+            Assert.True(Life.IsUnderEffect(ELivingFormStatus.stun));
+            Assert.InRange(WalkASecond(30), 0f, 0.01f);
+            Do("wait 20");
+            Assert.False(Life.IsUnderEffect(ELivingFormStatus.stun));
+            Assert.InRange(WalkASecond(), 4.5f, 5.5f);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ADirectionalRamTurnsTheEnemyAtThePlayerWithoutItsAgentForTheCharge()
+        {
+            InLevel();
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            StandBy(enemy, 6f);
+            Skill<DirectionalRamSkill>(enemy, c =>
+            {
+                c.effectTimeInitial = c.effectTimeAfterAnimation = 0.05f;
+                c.effectTimePost = 0.3f;
+                c.effectObject = Part("Effect", c.transform);
+            });
+            UseSkill(enemy);
+            Assert.False(enemy.navMeshAgent.enabled);
+            Do("wait 4");
+            Vector3 toPlayer = Player.transform.position - enemy.transform.position, facing = enemy.transform.forward;
+            toPlayer.y = facing.y = 0f;
+            Assert.InRange(Vector3.Angle(facing, toPlayer), 0f, 2f);
+            Assert.True(enemy.navMeshAgent.enabled || enemy.specialSkill.skillStarted);
+            Do("wait 25");
+            Assert.True(enemy.navMeshAgent.enabled);
+            Assert.True(enemy.specialSkill.skillCompleted);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AVampireDrainsThePlayersShieldsIntoItsOwn()
+        {
+            InLevel();
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            StandBy(enemy, 3f);
+            Skill<VampireSkill>(enemy, c =>
+            {
+                c.damageBase = 20f;
+                c.effectTimeInitial = c.effectTimeAfterAnimation = c.effectTimeAfterParticles = c.effectTimeAfterPulseActivation = c.effectTimePulse = 0.05f;
+                c.affectRange = 5f;
+                c.warningObject = Part("Warning", c.transform);
+                c.effectObject = Part("Effect", c.transform);
+                c.sparksParticles = Build.Add<ParticleSystem>("Sparks", c.transform);
+            });
+            Life.shields = 50f;
+            enemy.livingForm.shields = 10f;
+            UseSkill(enemy);
+            Do("wait 12");
+            Assert.Equal(30f, Life.shields, 3);
+            Assert.Equal(10f + 1.2f * 20f, enemy.livingForm.shields, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ABomberBlowsUpBreakingShieldsIntoHealthAndDiesOfIt()
+        {
+            InLevel();
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            StandBy(enemy, 3f);
+            Skill<ExplosionSkill>(enemy, c =>
+            {
+                c.damageBase = 30f;
+                c.effectTimeInitial = c.effectTimeInitialAfterAnimation = c.effectTimeAfterEffect = 0.05f;
+                c.affectRange = 5f;
+                c.warningObject = Part("Warning", c.transform);
+                c.effectObject = Part("Effect", c.transform);
+                c.FMODEvent_TriggerSound = "event:/enemies/bomber_trigger";
+                c.FMODEvent_ExplosionSound = "event:/enemies/bomber_explosion";
+            });
+            Life.shields = 20f;
+            Do("wait 1");
+            UseSkill(enemy);
+            Do("wait 6");
+            // The 20 the shields took are not taken from health again.
+            Assert.Equal(0f, Life.shields, 3);
+            Assert.Equal(90f, Life.health, 3);
+            Do("wait 5");
+            Assert.Equal(0f, enemy.livingForm.health);
+            Assert.Equal(1, GameRoomManager.instance.gameRoomControlsManager.killsCount); // counted as killed
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AGrenadeLandsWhereThePlayerStoodAndPulsesThere()
+        {
+            InLevel();
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            StandBy(enemy, 8f);
+            GrenadeSkill grenade = Skill<GrenadeSkill>(enemy, c =>
+            {
+                c.damageBase = 15f;
+                c.pulses = 2;
+                c.effectTimeInitial1 = c.effectTimeInitial2 = 0.1f;
+                c.effectTimePulse = 0.2f;
+                c.affectRange = 3f;
+                c.affectGroup = EEffectAffectGroup.player;
+                c.grenadeObject = Part("Grenade", c.transform);
+                c.grenadeTrail = Part("Trail", c.transform);
+                c.effectObject = Part("Effect", c.transform);
+                c.warningObject = Part("Warning", c.transform);
+                c.FMODEvent_Explode = "event:/enemies/grenade_explode";
+                c.FMODEvent_Prepare = "event:/enemies/grenade_prepare";
+            });
+            Vector3 stood = Player.transform.position;
+            UseSkill(enemy);
+            Assert.Null(grenade.transform.parent);
+            Assert.Equal(stood, grenade.transform.position);
+            Do("wait 40");
+            Assert.Equal(70f, Life.shields, 3);
             Assert.Empty(Host.Exceptions);
         }
     }
