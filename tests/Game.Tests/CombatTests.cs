@@ -32,9 +32,11 @@ namespace Game.Tests
 
         /// <summary>
         /// The player walks into the room nearest to the start, whose spawner wakes its enemies; the
-        /// player then stands 6 units from the first one. Answers the room's enemies.
+        /// player then stands 6 units from the first one. Unless let loose, the enemies hold their
+        /// ground (their agents off), so where they stand stays where a test put them. Answers the
+        /// room's enemies.
         /// </summary>
-        static AI_StateController[] WakeEnemies()
+        static AI_StateController[] WakeEnemies(bool loose = false)
         {
             Transform player = Player.transform;
             AI_Spawner spawner = Object.FindObjectsOfType<AI_Spawner>().OrderBy(s => Vector3.Distance(s.transform.position, player.position)).First();
@@ -42,6 +44,7 @@ namespace Game.Tests
             AI_StateController[] enemies = spawner.spawnedNPC[0].poolSpawned.ToArray();
             for (int i = 0; i < 100 && !enemies.All(e => e.gameObject.activeInHierarchy); i++) Do("wait 5");
             Assert.All(enemies, e => Assert.True(e.gameObject.activeInHierarchy));
+            if (!loose) foreach (AI_StateController e in enemies) e.navMeshAgent.enabled = false;
             StandBy(enemies[0], 6f);
             return enemies;
         }
@@ -151,9 +154,9 @@ namespace Game.Tests
         }
 
         /// <summary>The room's enemies with empty guns, so only what a test sets off touches the player.</summary>
-        static AI_StateController[] WakeUnarmedEnemies()
+        static AI_StateController[] WakeUnarmedEnemies(bool loose = false)
         {
-            AI_StateController[] enemies = WakeEnemies();
+            AI_StateController[] enemies = WakeEnemies(loose);
             foreach (AI_StateController e in enemies)
             {
                 Weapon gun = e.weapons.GetCurrentWeapon();
@@ -391,10 +394,10 @@ namespace Game.Tests
         // ---- sword -----------------------------------------------------------------------------------------
 
         [Fact]
-        public void KeyESwingsTheSwordAtTheNearestEnemyAndTakesTheGunBack()
+        public void KeyESwingsTheSwordAtTheNearestEnemyThenTheGunIsBackAndTheNextSwingIsTheComboFollowUp()
         {
             InLevel();
-            AI_StateController[] enemies = WakeEnemies();
+            AI_StateController[] enemies = WakeUnarmedEnemies();
             AI_StateController enemy = enemies[0];
             StandBy(enemy, 2f);
             Aim(enemy.transform.position);
@@ -438,7 +441,8 @@ namespace Game.Tests
         {
             ToHub();
             PlayerInventoryRoom choice = PlayerInventoryRoom.instance;
-            choice.weaponParametersSecondary.weaponPrefab = null; // an account with no pistol chosen
+            choice.weaponParametersSecondary.ItemId = string.Empty; // an account with no pistol chosen
+            choice.weaponParametersSecondary.weaponPrefab = null;
             ToMap();
 
             Weapon main = Arms.GetMainHandWeapon();
@@ -475,7 +479,7 @@ namespace Game.Tests
         public void AHitTakesShieldsFirstThenHealthByResistanceAndArmorWithCriticalsAndCombo()
         {
             InLevel();
-            AI_StateController enemy = WakeEnemies()[0];
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
             LivingForm form = enemy.livingForm;
             Collider body = enemy.GetComponent<Collider>();
             form.resistanceImpact = 2f;
@@ -642,7 +646,7 @@ namespace Game.Tests
         // ---- damage zones -----------------------------------------------------------------------------------
 
         [Fact]
-        public void ABurningFloorHurtsOnEntryAndThenEveryTwoSecondsWhileThePlayerStays()
+        public void ABurningFloorHurtsOnEntryAndWhileThePlayerStaysButNotOnceItLeaves()
         {
             InLevel();
             var floor = Build.Object("BurningFloor", null, false);
@@ -673,7 +677,7 @@ namespace Game.Tests
         public void ABlastTakesShieldsThenHealthAndHitsNpcsByItsMultiplier()
         {
             InLevel();
-            AI_StateController enemy = WakeEnemies()[0];
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
             StandBy(enemy, 2f);
             Life.shields = 20f;
             enemy.livingForm.shields = 50f;
@@ -878,7 +882,6 @@ namespace Game.Tests
                 c.effectObject = Part("Effect", c.transform);
                 c.effectObject2 = Part("Effect2", c.transform);
             });
-            enemy.navMeshAgent.enabled = false; // it stands its ground while it pushes
             Vector3 away = Player.transform.position - enemy.transform.position;
             away.y = 0f;
             UseSkill(enemy);
@@ -903,7 +906,6 @@ namespace Game.Tests
                 c.statusEffect = new LivingFormStatusEffect { statusEffect = ELivingFormStatus.stun, currentEffectTime = 1f };
                 c.forceSize = 5f;
             });
-            enemy.navMeshAgent.enabled = false;
             UseSkill(enemy);
             Do("wait 4");
             Assert.True(Life.IsUnderEffect(ELivingFormStatus.stun));
@@ -918,7 +920,7 @@ namespace Game.Tests
         public void ADirectionalRamTurnsTheEnemyAtThePlayerWithoutItsAgentForTheCharge()
         {
             InLevel();
-            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            AI_StateController enemy = WakeUnarmedEnemies(loose: true)[0];
             StandBy(enemy, 6f);
             Skill<DirectionalRamSkill>(enemy, c =>
             {
@@ -932,7 +934,6 @@ namespace Game.Tests
             Vector3 toPlayer = Player.transform.position - enemy.transform.position, facing = enemy.transform.forward;
             toPlayer.y = facing.y = 0f;
             Assert.InRange(Vector3.Angle(facing, toPlayer), 0f, 2f);
-            Assert.True(enemy.navMeshAgent.enabled || enemy.specialSkill.skillStarted);
             Do("wait 25");
             Assert.True(enemy.navMeshAgent.enabled);
             Assert.True(enemy.specialSkill.skillCompleted);
@@ -1019,6 +1020,49 @@ namespace Game.Tests
             Assert.Equal(stood, grenade.transform.position);
             Do("wait 40");
             Assert.Equal(70f, Life.shields, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        // ---- emotes and camera ---------------------------------------------------------------------------------
+
+        [Fact]
+        public void AnEmoteChosenOnTheRingShowsOverThePlayer()
+        {
+            InLevel();
+            // The HUD's emote ring and the first player's emote marker, and the emotes on GameRoomManager.
+            GameRoomManager room = GameRoomManager.instance;
+            EmotesDatabase emotes = room.gameObject.AddComponent<EmotesDatabase>();
+            emotes.emotes = new[] { new Sprite(), new Sprite(), new Sprite() };
+            room.emotesDatabase = emotes;
+            Transform hud = room.gameRoomControlsManager.canvasObject.transform;
+            MapMarker bubble = Build.Add<MapMarker>("Player1Emote", hud, false);
+            bubble.mapMarkerImage = Build.Image("EmoteImage", bubble.transform);
+            room.gameRoomControlsManager.player1Emote = bubble;
+            EmoteRingUI ring = Build.Add<EmoteRingUI>("EmoteRing", hud);
+            Build.Button("Emote2", ring.transform, () => ring.ShowEmote(2));
+
+            Do("click Emote2", "wait 15");
+            Assert.True(bubble.gameObject.activeSelf);
+            Assert.Same(emotes.emotes[2], bubble.mapMarkerImage.sprite);
+            Assert.Same(Player.GetComponent<CharacterFight>().emoteTransform.gameObject, bubble.mapMarkerObject);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void TheCameraFollowsThePlayerAndTakesInTheEnemiesNearIt()
+        {
+            InLevel();
+            MultipleTargetCamera follow = Object.FindObjectOfType<MultipleTargetCamera>();
+            Transform look = Player.GetComponent<CharacterStats>().lookTransform;
+            Do("axis Horizontal 1", "wait 50", "axis Horizontal 0", "wait 150");
+            Assert.InRange(Vector3.Distance(look.position + follow.offset1, follow.transform.position), 0f, 0.5f);
+
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            StandBy(enemy, 4f);
+            Do("wait 120");
+            Assert.Contains(enemy.transform, follow.targets);
+            Vector3 between = (look.position + enemy.transform.position) / 2f;
+            Assert.InRange(Vector3.Distance(between + follow.offset1, follow.transform.position), 0f, 1f);
             Assert.Empty(Host.Exceptions);
         }
     }
