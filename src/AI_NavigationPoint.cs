@@ -13,8 +13,8 @@ public class AI_NavigationPoint : MonoBehaviour
 
     private void Start()
     {
-        // Layer 21 must be the "Navigation" layer, because the linecasts below mask on that name.
-        gameObject.layer = 21;// "Navigation";
+        // Layer 21 is the "ScriptEvents" layer, where the characters and alerts look for the points.
+        gameObject.layer = 21;// "ScriptEvents";
         if (needGlobalRegistration)
         {
             if (GameRoomManager.instance && pointType == ENavigationPointType.cover)

@@ -252,6 +252,9 @@ namespace GameStart
             p.speed = 40f;
             p.destroyAfter = 1.5f;
             p.spherecastPrecision = true;
+            p.projectileSplatter_Human = PlayerPrefabs.BloodPrefabs[0];
+            p.projectileSplatter_Alien = PlayerPrefabs.BloodPrefabs[1];
+            p.projectileSplatter_Metal = PlayerPrefabs.BloodPrefabs[2];
             go.AddComponent<SphereCollider>().isTrigger = true;
             go.AddComponent<Rigidbody>().isKinematic = true;
         }

@@ -1,6 +1,6 @@
-// Stand-in for Unity's navigation (UnityEngine.AI), plain: there is no baked mesh, every path is the
-// straight line to the target, and an agent with a destination moves straight at its speed each
-// frame while it is enabled, active and not stopped.
+// Stand-in for Unity's navigation (UnityEngine.AI), plain: there is no baked mesh, the mesh is the flat
+// plane an agent stands on, every path is the straight line to the target on that plane, and an agent
+// with a destination moves straight at its speed each frame while it is enabled, active and not stopped.
 using System;
 using System.Collections.Generic;
 
@@ -77,7 +77,7 @@ namespace UnityEngine.AI
                 Debug.LogError("\"SetDestination\" can only be called on an active agent that has been placed on a NavMesh.");
                 return false;
             }
-            this.target = target;
+            this.target = new Vector3(target.x, transform.position.y, target.z);
             hasRoute = true;
             return true;
         }
@@ -100,7 +100,7 @@ namespace UnityEngine.AI
                 path.status = NavMeshPathStatus.PathInvalid;
                 return false;
             }
-            path.points = new[] { transform.position, targetPosition };
+            path.points = new[] { transform.position, new Vector3(targetPosition.x, transform.position.y, targetPosition.z) };
             path.status = NavMeshPathStatus.PathComplete;
             return true;
         }

@@ -16,7 +16,7 @@ namespace UnityEngine
         static LayerMask()
         {
             names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI";
-            names[8] = "Attackable"; names[9] = "AttackableNPC"; names[12] = "ImmortalShields"; names[20] = "ScriptEvents"; names[21] = "Navigation";
+            names[8] = "Attackable"; names[9] = "AttackableNPC"; names[12] = "ImmortalShields"; names[20] = "Navigation"; names[21] = "ScriptEvents";
         }
 
         public int value { get { return mask; } set { mask = value; } }

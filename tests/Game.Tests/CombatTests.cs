@@ -1057,7 +1057,9 @@ namespace Game.Tests
             Do("axis Horizontal 1", "wait 50", "axis Horizontal 0", "wait 150");
             Assert.InRange(Vector3.Distance(look.position + follow.offset1, follow.transform.position), 0f, 0.5f);
 
-            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            AI_StateController[] enemies = WakeUnarmedEnemies();
+            AI_StateController enemy = enemies[0];
+            foreach (AI_StateController other in enemies.Skip(1)) other.transform.position += Vector3.forward * 200f;
             StandBy(enemy, 4f);
             Do("wait 120");
             Assert.Contains(enemy.transform, follow.targets);

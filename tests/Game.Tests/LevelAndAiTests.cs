@@ -959,9 +959,6 @@ namespace Game.Tests
             point.alertConsole = console;
             point.gameObject.AddComponent<SphereCollider>().isTrigger = true;
             Do("wait 1");
-            // AI_NavigationPoint.Start puts the point on layer 21, which the stand-in's layer table
-            // names "Navigation"; the decision looks for points on "ScriptEvents" (reported).
-            point.gameObject.layer = LayerMask.NameToLayer("ScriptEvents");
 
             AI_State guard = State("Guard", new AI_Action[] { Asset<AI_Action_Patrol>() }), run = State("RunToConsole", new AI_Action[] { Asset<AI_Action_MoveToTarget>() }), use = State("UseConsole", new AI_Action[] { Asset<AI_Action_UseAlert>() });
             guard.transitions = new[] { When(Asset<AI_RunToAlertDecision>(), run) };
