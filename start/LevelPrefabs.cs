@@ -35,7 +35,14 @@ namespace GameStart
             EnemyProjectile = Host.Prefab("Level/EnemyBullet", Bullet).GetComponent<Projectile>();
             GameObject rifle = Host.Prefab("Level/EnemyRifle", Rifle);
             StatesDatabase = ScriptableObject.CreateInstance<AI_StatesDataBaseSO>();
-            Enemy = Host.Prefab("Level/Enemy", go => BuildEnemy(go, rifle.GetComponent<Weapon>(), States()));
+            var loot = new EnemyLoot
+            {
+                health = Loot("Level/Loot/Health", ELootDropItemType.health, 0, 25f),
+                rifleAmmo = Loot("Level/Loot/RifleAmmo", ELootDropItemType.ammoRifle, 30, 0f),
+                pistolAmmo = Loot("Level/Loot/PistolAmmo", ELootDropItemType.ammoPistol, 12, 0f),
+                scrap = Loot("Level/Loot/Scrap", ELootDropItemType.resource, 1, 0f, "scrap_01"),
+            };
+            Enemy = Host.Prefab("Level/Enemy", go => BuildEnemy(go, rifle.GetComponent<Weapon>(), States(), loot));
             Host.Prefab(SpawnerName, Spawner);
             GameObject door = Host.Prefab(DoorName, Door);
             GameObject crate = Host.Prefab("Level/LootCrate", go => go.AddComponent<MeshRenderer>());
@@ -168,7 +175,26 @@ namespace GameStart
             trigger.size = new Vector3(TileSize - 4f, 4f, TileSize - 4f);
         }
 
-        static void BuildEnemy(GameObject go, Weapon rifle, AI_State[] states)
+        /// <summary>The pick-ups an enemy may leave behind.</summary>
+        class EnemyLoot { public GameObject health, rifleAmmo, pistolAmmo, scrap; }
+
+        /// <summary>A pick-up that the player's loot collector takes when it walks over it.</summary>
+        static GameObject Loot(string path, ELootDropItemType type, int count, float percent, string itemId = "")
+        {
+            return Host.Prefab(path, go =>
+            {
+                var item = go.AddComponent<LootDropItem>();
+                item.itemType = type;
+                item.itemId = itemId;
+                item.count = count;
+                item.percent = percent;
+                var sphere = go.AddComponent<SphereCollider>();
+                sphere.isTrigger = true;
+                sphere.radius = 0.5f;
+            });
+        }
+
+        static void BuildEnemy(GameObject go, Weapon rifle, AI_State[] states, EnemyLoot loot)
         {
             go.tag = "NPC";
             go.layer = 9;
@@ -221,6 +247,13 @@ namespace GameStart
             stats.lookRange = 30f;
             controller.enemyStats = stats;
             livingForm.takeDamage_Event.AddListener(controller.TakenDamage);
+            livingForm.statusEffectsPrefab = PlayerPrefabs.StatusEffectsPrefab;
+
+            var drop = go.AddComponent<EnemyLootDrop>();
+            drop.dropTable = new[] { new EnemyLootDropItem { prefab = loot.scrap, chance = 30f } };
+            drop.healthDrop = new EnemyLootDropItem { prefab = loot.health, chance = 30f };
+            drop.ammoMainHandDrop = new EnemyLootDropItem { prefab = loot.rifleAmmo, chance = 30f, count = 30 };
+            drop.ammoOffHandDrop = new EnemyLootDropItem { prefab = loot.pistolAmmo, chance = 30f, count = 12 };
         }
 
         /// <summary>The enemy rifle; WeaponsDatabase's "enemy_rifle" (params/w_e) overrides these values when it is loaded.</summary>

@@ -28,6 +28,8 @@ namespace GameStart
                 new LootManagerItem { weightChance = 100, quality = 1, itemType = ELootDropItemType.resource, itemId = "scrap_01", Catalog = "resources", count = 5, level = 1 }
             };
             room.cameraShakeProfile = ScriptableObject.CreateInstance<ShakeTransformEventData>();
+            room.emotesDatabase = room.gameObject.AddComponent<EmotesDatabase>();
+            room.emotesDatabase.emotes = new[] { Resources.Load<Sprite>("emotes/0"), Resources.Load<Sprite>("emotes/1"), Resources.Load<Sprite>("emotes/2") };
 
             room.gameRoomControlsManager = Hud(room);
 
@@ -53,6 +55,8 @@ namespace GameStart
             follow.offset1 = follow.offset2 = follow.offset3 = follow.offset4 = new Vector3(0f, 20f, -12f);
             follow.speed = 5f;
             var shake = cameraObject.AddComponent<ShakeTransform>();
+            var glitch = cameraObject.AddComponent<UI_CamGlitch>();
+            glitch.animator = cameraObject.AddComponent<Animator>();
             var mapCamera = GameStart.Build.Add<Camera>("MapCamera", cameraObject.transform);
             mapCamera.transform.localPosition = new Vector3(0f, 60f, 0f);
             var spotter = cameraObject.AddComponent<EnemySpotterCamera>();
@@ -88,6 +92,10 @@ namespace GameStart
             audio.roomTone = "event:/sfx/room_tone";
             audio.musicEnable = audio.sfxEnable = true;
             audio.musicVolume = audio.sfxVolume = 1f;
+            // The room's lights and blinkers follow the fight music.
+            var roomAudio = GameStart.Build.Add<RoomAudioEffectsController>("RoomAudioEffects");
+            audio.fightMusicStartedEvent.AddListener(roomAudio.FightStarted);
+            audio.fightMusicEndedEvent.AddListener(roomAudio.FightEnded);
 
             GameStart.Build.Add<AI_StatesDataBase>("AI_StatesDataBase").database = LevelPrefabs.StatesDatabase;
             GameStart.Build.Add<EventSystem>("EventSystem");
@@ -130,9 +138,35 @@ namespace GameStart
             controls.buttonFastSword = GameStart.Build.Button("FastSword", t, null);
             controls.buttonRevive = GameStart.Build.Button("Revive", t, null);
 
+            // The weapon panel: its button swaps the gun, its animator shows the weapon's kind.
+            var weapons = GameStart.Build.Ui("WeaponPanel", t).AddComponent<PlayerWeaponStats>();
+            weapons.interfaceAnimator = weapons.gameObject.AddComponent<Animator>();
+            weapons.imageMainHand = GameStart.Build.Image("MainHand", weapons.transform);
+            weapons.imageOffHand = GameStart.Build.Image("OffHand", weapons.transform);
+            weapons.imageMeleeHand = GameStart.Build.Image("MeleeHand", weapons.transform);
+            GameStart.Build.Button("SwitchWeapon", weapons.transform, weapons.SwitchWeapon);
+
+            // The emote ring and the bubbles over the party's players.
+            var ring = GameStart.Build.Ui("EmoteRing", t).AddComponent<EmoteRingUI>();
+            for (int i = 0; i < 3; i++)
+            {
+                int emote = i;
+                GameStart.Build.Button("Emote" + i, ring.transform, () => ring.ShowEmote(emote));
+            }
+            controls.player1Emote = EmoteBubble("Player1Emote", t);
+            controls.player2Emote = EmoteBubble("Player2Emote", t);
+            controls.player3Emote = EmoteBubble("Player3Emote", t);
+
             room.uiLoadingScreen = GameStart.Build.Ui("LoadingScreen", t);
             GameStart.Build.Text("LoadingText", room.uiLoadingScreen.transform, "Loading...");
             return controls;
+        }
+
+        static MapMarker EmoteBubble(string name, Transform hud)
+        {
+            var bubble = GameStart.Build.Ui(name, hud, false).AddComponent<MapMarker>();
+            bubble.mapMarkerImage = GameStart.Build.Image(name + "Image", bubble.transform);
+            return bubble;
         }
     }
 }

@@ -935,7 +935,8 @@ namespace Game.Tests
             Vector3 stood = enemy.transform.position;
             enemy.currentState = fight;
 
-            Do("wait 2");
+            // Each decision rolls a point; one from which a wall hides the target is not taken.
+            for (int i = 0; i < 100 && enemy.currentState != move; i++) Do("wait 1");
             Assert.Same(move, enemy.currentState);
             Assert.True(enemy.redislocateDone);
             Vector3 point = enemy.movePoint;
