@@ -376,15 +376,8 @@ namespace Game.Tests
         public void TheHudsWeaponPanelSwapsTheGunAndShowsItsKind()
         {
             InLevel();
-            // The HUD's weapon panel, as the map's canvas holds it.
-            var panel = Build.Object("WeaponPanel", GameRoomManager.instance.gameRoomControlsManager.canvasObject.transform, false).AddComponent<PlayerWeaponStats>();
-            panel.interfaceAnimator = panel.gameObject.AddComponent<Animator>();
-            panel.imageMainHand = Build.Image("MainHand", panel.transform);
-            panel.gameObject.SetActive(true);
-            Do("wait 2");
-
-            panel.SwitchWeapon();
-            Do("wait 2");
+            PlayerWeaponStats panel = Object.FindObjectOfType<PlayerWeaponStats>();
+            Do("click SwitchWeapon", "wait 2");
             Assert.Same(Arms.GetOffHandWeapon(), Arms.GetCurrentWeapon());
             Assert.Equal(1, Integer(panel.interfaceAnimator, "WeaponType"));
             Assert.Same(PlayerInventoryRoom.instance.weaponParametersPrimary.weaponSprite, panel.imageMainHand.sprite);
@@ -1029,18 +1022,9 @@ namespace Game.Tests
         public void AnEmoteChosenOnTheRingShowsOverThePlayer()
         {
             InLevel();
-            // The HUD's emote ring and the first player's emote marker, and the emotes on GameRoomManager.
             GameRoomManager room = GameRoomManager.instance;
-            EmotesDatabase emotes = room.gameObject.AddComponent<EmotesDatabase>();
-            emotes.emotes = new[] { new Sprite(), new Sprite(), new Sprite() };
-            room.emotesDatabase = emotes;
-            Transform hud = room.gameRoomControlsManager.canvasObject.transform;
-            MapMarker bubble = Build.Add<MapMarker>("Player1Emote", hud, false);
-            bubble.mapMarkerImage = Build.Image("EmoteImage", bubble.transform);
-            room.gameRoomControlsManager.player1Emote = bubble;
-            EmoteRingUI ring = Build.Add<EmoteRingUI>("EmoteRing", hud);
-            Build.Button("Emote2", ring.transform, () => ring.ShowEmote(2));
-
+            MapMarker bubble = room.gameRoomControlsManager.player1Emote;
+            EmotesDatabase emotes = room.emotesDatabase;
             Do("click Emote2", "wait 15");
             Assert.True(bubble.gameObject.activeSelf);
             Assert.Same(emotes.emotes[2], bubble.mapMarkerImage.sprite);
