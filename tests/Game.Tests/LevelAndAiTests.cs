@@ -826,12 +826,7 @@ namespace Game.Tests
         [Fact]
         public void AnEnemyReloadingInAFightTakesTheNearestCoverAndFightsOnFromIt()
         {
-            ToHub(); ToMap();
-            LevelTile room = Corridor()[1];
-            List<AI_StateController> enemies = WakeRoom(room);
-            Kill(enemies[1].livingForm);
-            AI_StateController enemy = enemies[0];
-            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
             Assert.Equal("Attack", enemy.currentState.name);
 
             enemy.weapons.GetCurrentWeapon().currentAmmoMagazine = 1;
@@ -850,12 +845,7 @@ namespace Game.Tests
         [Fact]
         public void AnEnemyReloadingTakesAHideoutThatShieldsItFromThePlayer()
         {
-            ToHub(); ToMap();
-            LevelTile room = Corridor()[1];
-            List<AI_StateController> enemies = WakeRoom(room);
-            Kill(enemies[1].livingForm);
-            AI_StateController enemy = enemies[0];
-            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
             Vector3 toPlayer = Flat(Player.position - enemy.transform.position).normalized;
             AI_NavigationPoint hideout = NavPoint(ENavigationPointType.hideout, enemy.transform.position + toPlayer * 3f, Quaternion.LookRotation(toPlayer));
             enemy.coverPointList.Add(hideout);
@@ -874,12 +864,7 @@ namespace Game.Tests
         [Fact]
         public void AnEnemyWhoseBraveryFallsTakesACoverToShootFrom()
         {
-            ToHub(); ToMap();
-            LevelTile room = Corridor()[1];
-            List<AI_StateController> enemies = WakeRoom(room);
-            Kill(enemies[1].livingForm);
-            AI_StateController enemy = enemies[0];
-            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
             AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() }), hide = State("Hide", new AI_Action[] { Asset<AI_Action_MoveToCover>() });
             fight.transitions = new[] { When(Asset<AI_TakeShootCoverDecision>(), hide) };
             hide.transitions = new[] { When(Asset<AI_CoverIsTaken>(), fight) };
@@ -898,12 +883,7 @@ namespace Game.Tests
         [Fact]
         public void ABadlyHurtEnemyRunsFromThePlayerAndComesBackOnceHealed()
         {
-            ToHub(); ToMap();
-            LevelTile room = Corridor()[1];
-            List<AI_StateController> enemies = WakeRoom(room);
-            Kill(enemies[1].livingForm);
-            AI_StateController enemy = enemies[0];
-            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
             float stats = enemy.enemyStats.health;
 
             enemy.livingForm.TakeDamage(enemy.livingForm.shields + enemy.livingForm.health - 10f, PlayerForm);
@@ -923,12 +903,7 @@ namespace Game.Tests
         [Fact]
         public void AnEnemyRelocatesToAPointFromWhichItStillSeesItsTarget()
         {
-            ToHub(); ToMap();
-            LevelTile room = Corridor()[1];
-            List<AI_StateController> enemies = WakeRoom(room);
-            Kill(enemies[1].livingForm);
-            AI_StateController enemy = enemies[0];
-            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
             AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() }), move = State("Move", new AI_Action[] { Asset<AI_Action_MoveToPoint>() });
             fight.transitions = new[] { When(Asset<AI_RedislocateDecision>(d => { d.redislocateOn_Random = true; d.randomRange_Random = 1; d.allowRedislocateMultiple = false; }), move) };
             move.transitions = new[] { When(Asset<AI_ArrivedOnPoint>(), fight) };
@@ -1089,12 +1064,7 @@ namespace Game.Tests
         [Fact]
         public void AnEnemyShootsAnExplosiveBarrelNextToItsTarget()
         {
-            ToHub(); ToMap();
-            LevelTile room = Corridor()[1];
-            List<AI_StateController> enemies = WakeRoom(room);
-            Kill(enemies[1].livingForm);
-            AI_StateController enemy = enemies[0];
-            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
+            AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
             AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() });
             fight.transitions = new[] { When(Asset<AI_TryToAttackDestructable>(d => d.destructablesMask = LayerMask.GetMask("Attackable")), Remain) };
             enemy.currentState = fight;
@@ -1331,6 +1301,17 @@ namespace Game.Tests
         static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0f, v.z); }
 
         /// <summary>The player stands at the place and grazes the enemy with a shot, which turns it on them; then waits until it attacks.</summary>
+        /// <summary>From a fresh start: the corridor's first room woken with one of its two enemies left, engaging the player 10 units south of the room's middle.</summary>
+        static AI_StateController LoneEnemyEngaged(out LevelTile room)
+        {
+            ToHub(); ToMap();
+            room = Corridor()[1];
+            List<AI_StateController> enemies = WakeRoom(room);
+            Kill(enemies[1].livingForm);
+            Engage(enemies[0], room.transform.position + new Vector3(0f, 1f, -10f));
+            return enemies[0];
+        }
+
         static void Engage(AI_StateController enemy, Vector3 at)
         {
             Player.position = at;
