@@ -17,7 +17,7 @@ public class AutoGrowTo : MonoBehaviour
     {
         if (!transformToScale)
             transformToScale = transform;
-        // Mended: read here, not in Start, which ran after the first OnEnable had set the scale to 0.
+        // Read before the first OnEnable, which sets the scale from it.
         initialScale = transformToScale.localScale.x;
     }
 

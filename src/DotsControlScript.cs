@@ -14,7 +14,7 @@ public class DotsControlScript : MonoBehaviour
     public float prepareTime = 0.5f;
     public float decreaseTo;
 
-    // Mended: was Start, which runs after the first OnEnable, so that run skipped the spawn values.
+    // Awake, so that the renderer is found before the first OnEnable starts the animation.
     void Awake()
     {
         if (!rend)

@@ -165,8 +165,7 @@ public class TouchHelper : MonoBehaviour
         for(int i = 0; i < _mostRecentTouchIDs.Count; i++)
         {
             TouchInfo touchInfo = _mostRecentTouchIDs[i];
-            // Mended: First() assumed every recorded id has a touch this frame; the mouse entries
-            // (-2, -3) have none, so it threw on every right or middle click.
+            // The mouse entries (-2, -3) have no touch, so only ids with a touch this frame move.
             if (!Input.touches.Any( t => t.fingerId == touchInfo.touchID )) continue;
             Vector2 mostRecentPos = Input.touches.First( t => t.fingerId == touchInfo.touchID ).position;
 
