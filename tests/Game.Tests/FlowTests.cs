@@ -67,7 +67,7 @@ namespace Game.Tests
                 PlayFabClientAPI.AddUsernamePassword(new AddUsernamePasswordRequest { Email = "bob@example.com", Username = "bob", Password = "secret123" }, null, null), null);
             Do("wait 5", "click ShowLogin", "type LoginEmail bob@example.com", "type LoginPassword wrong123", "click Login", "wait 5");
             Assert.Contains("invalid email or password", Show("Error"));
-            Assert.Equal(LoginScene.Name, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(LoginScene.Name, ActiveScene);
         }
     }
 }
