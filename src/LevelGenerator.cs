@@ -289,8 +289,9 @@ public class LevelGenerator : MonoBehaviour
 
     /// <summary>
     /// This appends a special prefab directly above the highest-indexed corridor tile and opens
-    /// that tile's top slots. It needs the prefab to have a bottom slot and the last tile to have
-    /// no top slot yet. It returns null otherwise, including for an id outside tileSpecialPrefabs.
+    /// that tile's top slots, linking the two. It needs the prefab to have a bottom slot and the
+    /// last tile to have no top slot yet and a row of the grid above it. It returns null
+    /// otherwise, including for an id outside tileSpecialPrefabs.
     /// </summary>
     public LevelTile AddThisTileToTheEnd(int id)
     {
@@ -330,7 +331,7 @@ public class LevelGenerator : MonoBehaviour
             {
                 connectionPlace.isSlotEnabled_top1 = true;
                 connectionPlace.isSlotEnabled_top2 = true;
-                if(yPos > 0)
+                if(yPos + 1 < levelSize)
                 {
                     GameObject obj = GameObject.Instantiate(tileToConvert.gameObject, this.transform);
                     obj.transform.position = new Vector3(xPos * tileSize, 0, (yPos + 1) * tileSize);
@@ -340,6 +341,8 @@ public class LevelGenerator : MonoBehaviour
                     levelTiles[xPos][yPos + 1].previousLevelTile = connectionPlace;
                     levelTiles[xPos][yPos + 1].isSlotEnabled_bottom1 = true;
                     levelTiles[xPos][yPos + 1].isSlotEnabled_bottom2 = true;
+                    levelTiles[xPos][yPos + 1].connectedToTile_bottom1 = levelTiles[xPos][yPos + 1].connectedToTile_bottom2 = connectionPlace;
+                    connectionPlace.connectedToTile_top1 = connectionPlace.connectedToTile_top2 = levelTiles[xPos][yPos + 1];
                     connectionPlace.nextLevelTile = levelTiles[xPos][yPos + 1];
                     // Special tiles are already the final prefab, so PlaceRealPrefabs and
                     // CheckRealTiles skip them.
@@ -368,6 +371,17 @@ public class LevelGenerator : MonoBehaviour
                 {
                     levelTiles[x][y].CloseDoors(-1);
                     levelTiles[x][y].OpenDoors(); //because level is generated! Not when doors are closed
+                }
+            }
+        }
+        // The start tile opens again last, so the exit marker points at its way out.
+        for (int x = 0; x < levelSize; x++)
+        {
+            for (int y = 0; y < levelSize; y++)
+            {
+                if (levelTiles[x][y] != null && levelTiles[x][y].tileIndex == 0)
+                {
+                    levelTiles[x][y].OpenDoors();
                 }
             }
         }

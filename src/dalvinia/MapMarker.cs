@@ -57,16 +57,17 @@ namespace dalvinia
             // The first wait gives GameRoomManager time to fill in players and the local player
             // before positions are read.
             yield return shortWait;
-            Vector3 mapMarkerObjectTransformPosition = mapMarkerObject.transform.position;
+            Vector3 mapMarkerObjectTransformPosition = Vector3.zero;
             Vector3 localPlayerObjectTransformPosition = Vector3.zero;
             Camera mainCamera = Camera.main;
             while (true)
             {
                 yield return shortWait;
 
-                // This line reads mapMarkerObject before the null check below, so a destroyed
-                // target throws here.
-                mapMarkerObjectTransformPosition = mapMarkerObject.transform.position;
+                if (mapMarkerObject)
+                {
+                    mapMarkerObjectTransformPosition = mapMarkerObject.transform.position;
+                }
                 if (GameRoomManager.instance.localPlayerObject)
                 {
                     localPlayerObjectTransformPosition = GameRoomManager.instance.localPlayerObject.transform.position;

@@ -126,8 +126,12 @@ namespace dalvinia
 
         public void SomeoneKilled()
         {
-            // Every reported kill counts, including non-targets.
-            killsNeeded--;
+            // Every reported kill counts, including non-targets, unless only the special targets
+            // are to be killed.
+            if (!killOnlySpecialTargets)
+            {
+                killsNeeded--;
+            }
         }
 
         public override bool CheckForLevelCompletion()
@@ -143,7 +147,7 @@ namespace dalvinia
 
         public override void UpdateTaskStates()
         {
-            if (levelGenerator)
+            if (levelGenerator && !killOnlySpecialTargets)
             {
                 // Each update replaces killsNeeded with the generator's count, overriding the
                 // decrements from SomeoneKilled.

@@ -1,5 +1,6 @@
-// Stand-in for Unity's serializer: the defaults that a scene gives a script's serialized fields, and
-// the field copy that Instantiate makes, with references into the cloned hierarchy pointed at the clone.
+// Stand-in for Unity's serializer: the defaults that a scene gives a script's serialized fields (also
+// those of the elements of arrays and lists), and the field copy that Instantiate makes, with
+// references into the cloned hierarchy pointed at the clone.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -64,7 +65,14 @@ namespace UnityEngine
                     if (value == null) continue;
                     f.SetValue(target, value);
                 }
-                if (!(value is Object) && !(value is string) && !(value is IEnumerable) && !(value is UnityEventBase) && !IsEngineType(value.GetType()))
+                if (value is IList elements)
+                {
+                    // The elements of an array or list of serializable classes get their defaults too.
+                    foreach (object element in elements)
+                        if (element != null && !(element is Object) && !(element is string) && !element.GetType().IsValueType && !IsEngineType(element.GetType()))
+                            ApplyDefaults(element, depth + 1);
+                }
+                else if (!(value is Object) && !(value is string) && !(value is IEnumerable) && !(value is UnityEventBase) && !IsEngineType(value.GetType()))
                     ApplyDefaults(value, depth + 1);
             }
         }
