@@ -177,11 +177,12 @@ namespace GameStart
 
             var map = Make.Ui("Map", ui, false).AddComponent<MapInterfaceUI>();
             menu.uiMap = map.gameObject;
-            map.locations = new[] { new MapInterfaceUI.MapLocation { mapID = "location01", mapRealName = MapScene.Name, DescriptionName = "Location 01", DescriptionText = "A generated level.", levelGeneratorFromLocation = LevelPrefabs.Generator } };
+            map.locations = Locations.MapLocations();
             map.mapSelectionUI = Make.Ui("MapSelection", map.transform, false);
             map.buttonStartLocation1 = Make.Button("StartMap", map.mapSelectionUI.transform, map.StartMap).gameObject;
             map.buttonStartLocation2 = Make.Button("StartMapNew", map.mapSelectionUI.transform, map.StartMapNew).gameObject;
-            Make.Button("Location01", map.transform, () => map.ShowMapDescription("location01"));
+            foreach (Locations.Location location in Locations.All)
+                Make.Button(location.Button, map.transform, () => map.ShowMapDescription(location.Id));
             Make.Fill(map, "nameText", "descriptionText", "powerLevelsText", "powerText");
             manager.mapUI = map.gameObject;
 

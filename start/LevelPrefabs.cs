@@ -19,10 +19,16 @@ namespace GameStart
         /// <summary>The door prefab that the tiles put on their open sides.</summary>
         public const string DoorName = "Level/Door";
 
-        /// <summary>The generator prefab's LevelGenerator (a map location's levelGeneratorFromLocation).</summary>
+        /// <summary>The spawner whose enemies come one at a time in two waves.</summary>
+        public const string WavesSpawnerName = "AI_Spawner_Waves";
+
+        /// <summary>The generator prefab's LevelGenerator (the first map location's levelGeneratorFromLocation).</summary>
         public static LevelGenerator Generator;
-        /// <summary>The room rules prefab for GameRoomManager.roomRulesPrefab: the kill task.</summary>
-        public static GameObject RoomRules;
+        /// <summary>The rooms of every shape with the soldiers' spawner, and the start room with nothing in it.</summary>
+        public static LevelTile[] Rooms;
+        public static LevelTile StartRoom;
+        static GameObject door, crate, placeholder;
+        static LevelTile bridge;
         /// <summary>The states the enemies use, for the scene's AI_StatesDataBase.</summary>
         public static AI_StatesDataBaseSO StatesDatabase;
         /// <summary>The enemy rifle's bullet, for the scene's ProjectilesPoolManager.</summary>
@@ -43,31 +49,27 @@ namespace GameStart
                 scrap = Loot("Level/Loot/Scrap", ELootDropItemType.resource, 1, 0f, "scrap_01"),
             };
             Enemy = Host.Prefab("Level/Enemy", go => BuildEnemy(go, rifle.GetComponent<Weapon>(), States(), loot));
-            Host.Prefab(SpawnerName, Spawner);
-            GameObject door = Host.Prefab(DoorName, Door);
-            GameObject crate = Host.Prefab("Level/LootCrate", go => go.AddComponent<MeshRenderer>());
-            RoomRules = Host.Prefab("Level/RoomRulesKillTask", go =>
-            {
-                var rules = go.AddComponent<RoomRulesKillTask>();
-                rules.waitForCompletionFromStart = true;
-                rules.completionCheckDelay = 2f;
-                rules.taskType = PartyTaskType.killall;
-                rules.additionalTileId = -1;
-            });
+            Host.Prefab(SpawnerName, go => Spawner(go, new AI_SpawnerItem { description = "soldier", prefabToSpawn = Enemy, countMax = 2, countToKill = 2 }));
+            Host.Prefab(WavesSpawnerName, go => Spawner(go, Wave(0), Wave(1)));
+            door = Host.Prefab(DoorName, Door);
+            crate = Host.Prefab("Level/LootCrate", go => go.AddComponent<MeshRenderer>());
 
             // Every room shape the corridor can ask for: one room per non-empty set of open sides.
-            var rooms = new List<LevelTile>();
-            for (int sides = 1; sides < 16; sides++)
-                rooms.Add(Room("Level/Room" + sides, door, crate, (sides & 1) != 0, (sides & 2) != 0, (sides & 4) != 0, (sides & 8) != 0));
-            LevelTile start = Host.Prefab("Level/StartRoom", go =>
-            {
-                LevelTile tile = Tile(go, door, true, false, false, false);
-                tile.playerSpawnTransform = Build.Object("PlayerSpawn", go.transform).transform;
-            }).GetComponent<LevelTile>();
-            LevelTile bridge = Host.Prefab("Level/Bridge", go => Tile(go, null, false, false, false, false)).GetComponent<LevelTile>();
-            GameObject placeholder = Host.Prefab("Level/EmptyTile", go => go.AddComponent<LevelTile>().tileIndex = -1);
+            Rooms = RoomSet("Level/Room", SpawnerName, true);
+            StartRoom = StartTile("Level/StartRoom");
+            bridge = Host.Prefab("Level/Bridge", go => Tile(go, null, false, false, false, false)).GetComponent<LevelTile>();
+            placeholder = Host.Prefab("Level/EmptyTile", go => go.AddComponent<LevelTile>().tileIndex = -1);
+            Generator = GeneratorPrefab(GeneratorName, Rooms, StartRoom, null);
+        }
 
-            Generator = Host.Prefab(GeneratorName, go =>
+        /// <summary>
+        /// A generator prefab: a corridor of 2 to 3 rooms after the start room on a 6 by 6 grid,
+        /// bridges in the cells left empty, the level's power 1 (up to 10); setup changes what a
+        /// location's generator does otherwise.
+        /// </summary>
+        public static LevelGenerator GeneratorPrefab(string name, LevelTile[] rooms, LevelTile start, System.Action<LevelGenerator> setup)
+        {
+            return Host.Prefab(name, go =>
             {
                 go.AddComponent<PhotonView>();
                 var g = go.AddComponent<LevelGenerator>();
@@ -80,13 +82,44 @@ namespace GameStart
                 g.chunksCountMax = 5;
                 g.forwardsCountAllowed = 1;
                 g.tilePrefabEmpty = placeholder;
-                g.tilePrefabs = rooms.ToArray();
+                g.tilePrefabs = rooms;
                 g.tileBridgesPrefabs = new[] { bridge };
                 g.playerStartPrefab = start;
                 g.levelPowerMin = 1;
                 g.levelPower = 1;
                 g.levelPowerMax = 10;
+                setup?.Invoke(g);
             }).GetComponent<LevelGenerator>();
+        }
+
+        /// <summary>The rooms of every shape, each with the named spawner.</summary>
+        public static LevelTile[] RoomSet(string path, string spawnerName, bool openDoorForOnlyConnectedTile)
+        {
+            var rooms = new List<LevelTile>();
+            for (int sides = 1; sides < 16; sides++)
+                rooms.Add(Host.Prefab(path + sides, go =>
+                {
+                    LevelTile tile = Room(go, spawnerName, (sides & 1) != 0, (sides & 2) != 0, (sides & 4) != 0, (sides & 8) != 0);
+                    tile.openDoorForOnlyConnectedTile = openDoorForOnlyConnectedTile;
+                }).GetComponent<LevelTile>());
+            return rooms.ToArray();
+        }
+
+        /// <summary>The start room: the players' spawn and a door on its top side; its LevelObjects are what each builder makes under it, in order.</summary>
+        public static LevelTile StartTile(string path, params System.Action<GameObject>[] levelObjects)
+        {
+            return Host.Prefab(path, go =>
+            {
+                LevelTile tile = Tile(go, door, true, false, false, false);
+                tile.playerSpawnTransform = Build.Object("PlayerSpawn", go.transform).transform;
+                tile.LevelObjects = new GameObject[levelObjects.Length];
+                for (int i = 0; i < levelObjects.Length; i++)
+                {
+                    int before = go.transform.childCount;
+                    levelObjects[i](go);
+                    tile.LevelObjects[i] = go.transform.GetChild(before).gameObject;
+                }
+            }).GetComponent<LevelTile>();
         }
 
         // ---- tiles -----------------------------------------------------------------------------
@@ -118,37 +151,35 @@ namespace GameStart
         /// A room with a spawner: spawn points, a patrol round, two covers, two places for its loot
         /// crate (the generator keeps one) and two furnishings, one of which the generator shows.
         /// </summary>
-        static LevelTile Room(string path, GameObject door, GameObject crate, bool top, bool bottom, bool left, bool right)
+        public static LevelTile Room(GameObject go, string spawnerName, bool top, bool bottom, bool left, bool right)
         {
-            return Host.Prefab(path, go =>
+            LevelTile tile = Tile(go, door, top, bottom, left, right);
+            tile.spawnerName = spawnerName;
+            tile.spawnerPosition = Build.Object("SpawnerPosition", go.transform).transform;
+            tile.aiSpawnPointsTransform = Build.Object("SpawnPoints", go.transform).transform;
+            foreach (float x in new[] { -8f, 8f })
+                Build.Add<AI_SpawnPoint>("SpawnPoint", tile.aiSpawnPointsTransform).transform.localPosition = new Vector3(x, 0f, 8f);
+            tile.wayPointsTransform = Build.Object("WayPoints", go.transform).transform;
+            foreach (Vector3 p in new[] { new Vector3(-10f, 0f, 10f), new Vector3(10f, 0f, 10f), new Vector3(10f, 0f, -10f), new Vector3(-10f, 0f, -10f) })
+                Build.Add<AI_NavigationPoint>("WayPoint", tile.wayPointsTransform).transform.localPosition = p;
+            tile.coverPointsTransform = Build.Object("CoverPoints", go.transform).transform;
+            foreach (float x in new[] { -6f, 6f })
             {
-                LevelTile tile = Tile(go, door, top, bottom, left, right);
-                tile.spawnerName = SpawnerName;
-                tile.spawnerPosition = Build.Object("SpawnerPosition", go.transform).transform;
-                tile.aiSpawnPointsTransform = Build.Object("SpawnPoints", go.transform).transform;
-                foreach (float x in new[] { -8f, 8f })
-                    Build.Add<AI_SpawnPoint>("SpawnPoint", tile.aiSpawnPointsTransform).transform.localPosition = new Vector3(x, 0f, 8f);
-                tile.wayPointsTransform = Build.Object("WayPoints", go.transform).transform;
-                foreach (Vector3 p in new[] { new Vector3(-10f, 0f, 10f), new Vector3(10f, 0f, 10f), new Vector3(10f, 0f, -10f), new Vector3(-10f, 0f, -10f) })
-                    Build.Add<AI_NavigationPoint>("WayPoint", tile.wayPointsTransform).transform.localPosition = p;
-                tile.coverPointsTransform = Build.Object("CoverPoints", go.transform).transform;
-                foreach (float x in new[] { -6f, 6f })
-                {
-                    var cover = Build.Add<AI_NavigationPoint>("CoverPoint", tile.coverPointsTransform);
-                    cover.pointType = ENavigationPointType.cover;
-                    cover.transform.localPosition = new Vector3(x, 0f, 4f);
-                    cover.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
-                }
-                tile.lootOnLevel = new GameObject[2];
-                for (int i = 0; i < 2; i++)
-                {
-                    var spot = Build.Add<PrefabSpawner>("LootSpot" + i, go.transform);
-                    spot.prefab = crate;
-                    spot.transform.localPosition = new Vector3(i == 0 ? -12f : 12f, 0f, -12f);
-                    tile.lootOnLevel[i] = spot.gameObject;
-                }
-                tile.LevelVariations = new[] { Build.Object("FurnishingA", go.transform), Build.Object("FurnishingB", go.transform) };
-            }).GetComponent<LevelTile>();
+                var cover = Build.Add<AI_NavigationPoint>("CoverPoint", tile.coverPointsTransform);
+                cover.pointType = ENavigationPointType.cover;
+                cover.transform.localPosition = new Vector3(x, 0f, 4f);
+                cover.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
+            }
+            tile.lootOnLevel = new GameObject[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var spot = Build.Add<PrefabSpawner>("LootSpot" + i, go.transform);
+                spot.prefab = crate;
+                spot.transform.localPosition = new Vector3(i == 0 ? -12f : 12f, 0f, -12f);
+                tile.lootOnLevel[i] = spot.gameObject;
+            }
+            tile.LevelVariations = new[] { Build.Object("FurnishingA", go.transform), Build.Object("FurnishingB", go.transform) };
+            return tile;
         }
 
         static void Door(GameObject go)
@@ -160,19 +191,25 @@ namespace GameStart
 
         // ---- spawner and enemy -----------------------------------------------------------------
 
-        /// <summary>A room's spawner: one wave of two enemies, started when a player walks into the room.</summary>
-        static void Spawner(GameObject go)
+        /// <summary>A room's spawner of the waves type: its enemies in their groups, started when a player walks into the room.</summary>
+        static void Spawner(GameObject go, params AI_SpawnerItem[] enemies)
         {
             go.AddComponent<PhotonView>();
             var spawner = go.AddComponent<AI_Spawner>();
             spawner.spawnerType = AI_SpawnerType.waves;
             spawner.startSpawnOnTrigger = true;
             spawner.respawnDelay = 0.5f;
-            spawner.spawnedNPC = new[] { new AI_SpawnerItem { description = "soldier", prefabToSpawn = Enemy, countMax = 2, countToKill = 2 } };
+            spawner.spawnedNPC = enemies;
             var trigger = go.AddComponent<BoxCollider>();
             trigger.isTrigger = true;
             trigger.center = new Vector3(0f, 2f, 0f);
             trigger.size = new Vector3(TileSize - 4f, 4f, TileSize - 4f);
+        }
+
+        /// <summary>One enemy as a wave of its own, the group after group's.</summary>
+        static AI_SpawnerItem Wave(int group)
+        {
+            return new AI_SpawnerItem { description = "wave" + group, spawnGroup = group, prefabToSpawn = Enemy, countMax = 1, countToKill = 1 };
         }
 
         /// <summary>The pick-ups an enemy may leave behind.</summary>

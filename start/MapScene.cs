@@ -1,4 +1,5 @@
-// The map scene that the hub's locations name: GameRoomManager and the managers of a level.
+// The map scenes that the hub's locations name: GameRoomManager with the location's rules and
+// generator, and the managers of a level.
 using System.Collections.Generic;
 using dalvinia;
 using TMPro;
@@ -10,17 +11,18 @@ namespace GameStart
 {
     public static class MapScene
     {
+        /// <summary>The first location's scene.</summary>
         public const string Name = "photon_scene_location01";
 
         /// <summary>Scene view ids of the map's networked managers (owner 0, the master client's).</summary>
         const int DestructablesViewId = 1, InteractiveObjectsViewId = 2;
 
-        public static void Build()
+        public static void Build(Locations.Location location)
         {
             // GameRoomManager first: the others' Awake and OnEnable look for its instance.
             var room = GameStart.Build.Add<GameRoomManager>("GameRoomManager");
-            room.levelGeneratorInstancePrefabName = LevelPrefabs.GeneratorName;
-            room.roomRulesPrefab = new[] { LevelPrefabs.RoomRules };
+            room.levelGeneratorInstancePrefabName = location.GeneratorName;
+            room.roomRulesPrefab = new[] { location.Rules };
             room.lootManager = room.gameObject.AddComponent<LootManager>();
             room.lootManager.dropTable = ScriptableObject.CreateInstance<LootManagerDropTable>();
             room.lootManager.dropTable.levelCompletionDropList = new[]

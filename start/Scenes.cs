@@ -12,10 +12,12 @@ namespace GameStart
             Host.Reset();
             PlayerPrefabs.Register();
             LevelPrefabs.Register();
+            Locations.Register();
             HubScene.Register();
             Host.RegisterScene(LoginScene.Name, LoginScene.Build);
             Host.RegisterScene(HubScene.Name, HubScene.Build);
-            Host.RegisterScene(MapScene.Name, MapScene.Build);
+            foreach (Locations.Location location in Locations.All)
+                Host.RegisterScene(location.Scene, () => MapScene.Build(location));
         }
     }
 }

@@ -101,6 +101,7 @@ namespace Game.Tests
             Assert.Equal(start.playerSpawnTransform.position, Generator.FindSpotWithAnyTile());
             Assert.True(Vector3.Distance(start.playerSpawnTransform.position, Player.position) < 2f);
             Assert.Null(start.spawner);
+            Assert.Same(DoorToward(start, start.nextLevelTile).gameObject, Controls.exitMapMarker.mapMarkerObject);
         }
 
         [Fact]
@@ -189,6 +190,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRandomLayoutScattersRoomsWithoutAStartTileAndAClearedRoomOpensAllItsDoors()
+        {
+            ToHub(); ToMap("LocationRandom");
+            Assert.DoesNotContain(AllTiles(), t => t.tileIndex >= 0);
+            LevelTile room = AllTiles().Where(t => t.spawner).OrderBy(t => Vector3.Distance(t.transform.position, Player.position)).First();
+            LevelDoor[] doors = room.GetComponentsInChildren<LevelDoor>();
+            Assert.NotEmpty(doors);
+            foreach (AI_StateController enemy in EnterRoom(room)) Kill(enemy.livingForm);
+            for (int i = 0; i < 400 && !doors.All(IsOpen); i++) Do("wait 1");
+            Assert.All(doors, d => Assert.True(IsOpen(d)));
+            Seconds(1f);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void AGeneratorWithoutANetworkViewBuildsItsLevelAtOnce()
         {
             ToHub(); ToMap();
@@ -208,9 +224,7 @@ namespace Game.Tests
         [Fact]
         public void TheStartTilesLevelObjectsTakeTheStatesAndTriggersTheRulesSet()
         {
-            ToHub();
-            StartRoomWith("Gate", "Terminal");
-            ToMap();
+            ToHub(); ToMap("LocationTargets");
             GameObject gate = Corridor()[0].LevelObjects[0], terminal = Corridor()[0].LevelObjects[1];
             Generator.SetAnimationEventAndState(1, 0, "Open", true);
             Generator.SetAnimationEventAndState(0, 0, string.Empty, false);
@@ -369,134 +383,124 @@ namespace Game.Tests
         public void ALocationsPowerIsColouredAgainstThePlayersAndOneFarAboveCannotBeStarted()
         {
             ToHub();
-            Do("click ShowMap");
-            PlayerInventoryRoom.instance.powerLevel = 5;
+            Do("click ShowMap", "click LocationElite");
             MapInterfaceUI map = PhotonGameManager.instance.mapUI.GetComponent<MapInterfaceUI>();
-            map.locations[0].levelGeneratorFromLocation = LevelPrefabs.Generator;
+            Assert.Contains("powerLevelsText: 50 (max:60)", Show("Map"));
+            Assert.Equal(Color.red, map.powerLevelsText.color);
+            Assert.False(map.buttonStartLocation1.activeSelf || map.buttonStartLocation2.activeSelf);
+
+            PlayerInventoryRoom.instance.powerLevel = 5;
             int power = PlayerInventoryRoom.instance.powerLevel, gap = PhotonGameManager.instance.parameters.powerLevelMaxGap;
             LevelGenerator g = LevelPrefabs.Generator;
             var seen = new List<(Color, bool)>();
-            foreach (var (min, max) in new[] { (power + 2 * gap, power + 3 * gap), (power + gap, power + 3 * gap), (power, power + 1), (power - 1, power), (power - 2, power - 1) })
+            foreach (var (min, max) in new[] { (power + gap, power + 3 * gap), (power, power + 1), (power - 1, power), (power - 2, power - 1) })
             {
                 (g.levelPowerMin, g.levelPower, g.levelPowerMax) = (min, min, max);
                 Do("click Location01");
                 seen.Add((map.powerLevelsText.color, map.buttonStartLocation1.activeSelf && map.buttonStartLocation2.activeSelf));
             }
-            Assert.Equal(new[] { (Color.red, false), (new Color(1, 0.2f, 0), true), (new Color(1, 0.55f, 0.15f), true), (Color.green, true), (Color.white, true) }, seen);
+            Assert.Equal(new[] { (new Color(1, 0.2f, 0), true), (new Color(1, 0.55f, 0.15f), true), (Color.green, true), (Color.white, true) }, seen);
             Assert.Equal((power - 2) + " (max:" + (power - 1) + ")", map.powerLevelsText.text);
             Assert.Equal("Location 01", map.nameText.text);
         }
 
-        // ---- objectives -----------------------------------------------------------------------------
+        // ---- objectives: a location for each room rule ------------------------------------------------
 
         [Fact]
-        public void StandingOnADataPointCollectsItsDataLeavingPausesAndFinishingUnlocksWhatItGuards()
+        public void TheDataStealLocationsPointsGiveTheirDataToAPlayerStandingOnThemInTurnAndTheLastWins()
         {
-            ToHub(); ToMap();
-            DataCollectionPoint point = DataPoint(null, Corridor()[0].transform.position + new Vector3(8f, 0f, 8f), 4f);
-            GameObject unlocked = point.activateAfter[0];
+            ToHub(); ToMap("LocationDataSteal");
+            Seconds(1f);
+            GameObject[] points = Corridor()[0].LevelObjects;
+            DataCollectionPoint first = points[0].GetComponent<DataCollectionPoint>();
+            Assert.True(points[0].activeSelf);
+            Assert.False(points[1].activeSelf);
+            Assert.Contains("Data points left: 2", Show("TaskStats"));
 
-            Player.position = point.transform.position + Vector3.up;
+            // Standing on it takes a unit a second and starts the fight; leaving pauses it.
+            Player.position = points[0].transform.position + Vector3.up;
             Seconds(1.1f);
-            Assert.True(Room.levelGenerator.spawners[0].isFightStarted);
-            Assert.Equal(3f, point.dataNeeded);
-            Assert.True(point.objectWhileStealing.activeSelf && !point.objectWhileNotStealing.activeSelf);
-            Assert.Equal(25f, PhotonGameManager.instance.partyManager.currentTaskState.progress);
-
+            Assert.True(Generator.spawners[0].isFightStarted);
+            Assert.Equal(2f, first.dataNeeded);
+            Assert.True(first.objectWhileStealing.activeSelf && !first.objectWhileNotStealing.activeSelf);
             Player.position = Corridor()[0].transform.position + Vector3.up;
             Seconds(2f);
-            Assert.Equal(3f, point.dataNeeded);
-            Assert.True(point.objectWhileNotStealing.activeSelf);
+            Assert.Equal(2f, first.dataNeeded);
+            Assert.True(first.objectWhileNotStealing.activeSelf);
 
-            Player.position = point.transform.position + Vector3.up;
+            // The first point's data taken, the rules' next phase shows the second point.
+            Player.position = points[0].transform.position + Vector3.up;
+            Seconds(2.1f);
+            Assert.False(points[0].activeSelf);
+            Assert.True(points[1].activeSelf);
+            Seconds(1f);
+            Assert.Contains("Data points left: 1", Show("TaskStats"));
+
+            Player.position = points[1].transform.position + Vector3.up;
             Seconds(3.1f);
-            Assert.False(point.gameObject.activeSelf);
-            Assert.True(unlocked.activeSelf);
-            Assert.Equal(100f, PhotonGameManager.instance.partyManager.currentTaskState.progress);
+            Assert.False(points[1].activeSelf);
+            Assert.Null(Result());
+            Assert.Equal("U WIN", AwaitResult(6f));
             Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void TheDataStealRoomIsWonOnceItsDataPointsAreCollected()
+        public void TheSurviveLocationIsWonWhenTheTimeRunsOutWithItsKillsDone()
         {
-            ToHub();
-            StartRoomWith(go => DataPoint(go.transform, new Vector3(8f, 0f, 8f), 2f).gameObject.SetActive(false));
-            Rules<RoomRulesDataStealTask>(r =>
-            {
-                r.dataPointsNeeded = 1;
-                r.phases = new[] { new RoomRulesPhasesTaskPhase { objectsToActivateCPY = new[] { new RoomRulesPhasesTaskPhaseObjects { objectId = 0 } }, objectsToDeActivateCPY = new RoomRulesPhasesTaskPhaseObjects[0] } };
-            });
-            ToMap();
-            Seconds(1f);
-            GameObject point = Corridor()[0].LevelObjects[0];
-            Assert.True(point.activeSelf);
-            Assert.Contains("Data points left: 1", Show("TaskStats"));
-
-            Player.position = point.transform.position + Vector3.up;
-            Seconds(2.5f);
-            Assert.False(point.activeSelf);
-            Assert.Null(Result());
-            Assert.Equal("U WIN", AwaitResult(6f));
-        }
-
-        [Fact]
-        public void TheSurviveRoomIsWonWhenTheTimeRunsOutWithItsKillsDone()
-        {
-            ToHub();
-            Rules<RoomRulesSurviveTask>(r => { r.killCounter = 1; r.surviveTimer = 60f; r.taskType = PartyTaskType.survive; });
-            ToMap();
+            ToHub(); ToMap("LocationSurvive");
             ((RoomRulesSurviveTask)Room.roomRules).surviveTimer = 8f;
-            Assert.Contains("Kill: 0/1", Show("TaskStats"));
-            Kill(EnterRoom(Corridor()[1])[0].livingForm);
+            Seconds(1f);
+            Assert.Contains("Kill: 0/2", Show("TaskStats"));
+            foreach (AI_StateController enemy in EnterRoom(Corridor()[1])) Kill(enemy.livingForm);
             Seconds(1f);
             Assert.Null(Result());
             Assert.Equal("U WIN", AwaitResult(8f));
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void TheSurviveRoomIsLostWhenTheTimeRunsOutWithKillsOwed()
+        public void TheSurviveLocationIsLostWhenTheTimeRunsOutWithKillsOwedAndThePartyGoesBackToTheHub()
         {
-            ToHub();
-            Rules<RoomRulesSurviveTask>(r => { r.killCounter = 1; r.surviveTimer = 60f; r.taskType = PartyTaskType.survive; });
-            ToMap();
+            ToHub(); ToMap("LocationSurvive");
             ((RoomRulesSurviveTask)Room.roomRules).surviveTimer = 2f;
             Seconds(1f);
             Assert.Null(Result());
             Assert.Equal("U LOST", AwaitResult(3f));
+            Seconds(3f);
+            Assert.Equal(HubScene.Name, ActiveScene);
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void TheTargetRoomAddedAtTheCorridorsEndIsWonWhenItsTargetDies()
+        public void TheBossLocationsRoomPastTheLastOneOpensOnceThatRoomIsClearedAndTheBossesDeathWins()
         {
-            ToHub();
-            RoomWaves();
-            GameObject door = Resources.Load<GameObject>(LevelPrefabs.DoorName);
-            LevelPrefabs.Generator.manualPlacementForRealChunks = true;
-            LevelPrefabs.Generator.tileSpecialPrefabs = new[] { Host.Prefab("Test/BossRoom", go =>
-            {
-                LevelTile t = LevelPrefabs.Tile(go, door, false, true, false, false);
-                t.LevelObjects = new[] { Target(go.transform, "Boss") };
-            }).GetComponent<LevelTile>() };
-            Rules<RoomRulesKillTargetTask>(r => { r.additionalTileId = 0; r.targetsIds = new[] { 0 }; r.killOnlySpecialTargets = true; r.taskType = PartyTaskType.killall; });
-            ToMap();
+            ToHub(); ToMap("LocationBoss");
             List<LevelTile> corridor = Corridor();
-            LevelTile boss = corridor.Last();
+            LevelTile boss = corridor.Last(), last = corridor[corridor.Count - 2];
             Assert.StartsWith("BossRoom", boss.name);
-            Assert.Equal((Cell(corridor[corridor.Count - 2]).x, Cell(corridor[corridor.Count - 2]).y + 1), Cell(boss));
+            Assert.Equal((Cell(last).x, Cell(last).y + 1), Cell(boss));
             Seconds(2f);
+            Assert.Contains("Kill: 0/1", Show("TaskStats"));
+
+            // Clearing the last room opens its door to the boss room, where the exit marker points.
+            LevelDoor toBoss = DoorToward(last, boss);
+            foreach (AI_StateController enemy in EnterRoom(last)) Kill(enemy.livingForm);
+            for (int i = 0; i < 400 && !IsOpen(toBoss); i++) Do("wait 1");
+            Assert.True(IsOpen(toBoss) && IsOpen(DoorToward(boss, last)));
+            Assert.Same(toBoss.gameObject, Controls.exitMapMarker.mapMarkerObject);
+            Seconds(1f);
+            Assert.Contains("Kill: 0/1", Show("TaskStats"));
             Assert.Null(Result());
 
             Kill(boss.LevelObjects[0].GetComponent<LivingForm>());
             Assert.Equal("U WIN", AwaitResult(4f));
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void TheTargetsRoomIsWonWhenTheTargetsInTheStartRoomAreDead()
+        public void TheTargetsLocationIsWonWhenTheTargetsInTheStartRoomAreDead()
         {
-            ToHub();
-            StartRoomWith(go => Target(go.transform, "CoreA"), go => Target(go.transform, "CoreB"));
-            Rules<RoomRulesKillTargetsTask>(r => r.targetsIDs = new[] { 0, 1 });
-            ToMap();
+            ToHub(); ToMap("LocationTargets");
             Seconds(1.5f);
             Assert.Contains("Targets: 0/2", Show("TaskStats"));
             Kill(Corridor()[0].LevelObjects[0].GetComponent<LivingForm>());
@@ -504,52 +508,45 @@ namespace Game.Tests
             Assert.Contains("Targets: 1/2", Show("TaskStats"));
             Kill(Corridor()[0].LevelObjects[1].GetComponent<LivingForm>());
             Assert.Equal("U WIN", AwaitResult(2f));
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void TheWavesRoomIsWonWhenItsWavesHaveEnded()
+        public void TheWavesLocationIsWonWhenAWaveHasEnded()
         {
-            ToHub();
-            RoomWaves(0, 1);
-            Rules<RoomRulesTaskSurviveWaves>(r => r.taskType = PartyTaskType.waves);
-            ToMap();
+            ToHub(); ToMap("LocationWaves");
             Assert.Contains("Waves left: 1", Show("TaskStats"));
             Kill(EnterRoom(Corridor()[1], 1)[0].livingForm);
             Assert.Equal("U WIN", AwaitResult(6f));
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void TheWavesRoomIsLostWhenTheDefendedObjectDies()
+        public void TheWavesLocationIsLostWhenTheDefendedCoreDies()
         {
-            ToHub();
-            RoomWaves(0, 1);
-            Rules<RoomRulesTaskSurviveWaves>(r => r.taskType = PartyTaskType.waves);
-            ToMap();
-            LivingForm core = Target(null, "DefendedCore").GetComponent<LivingForm>();
-            var defence = core.gameObject.AddComponent<DefenceTargetDeath>();
-            defence.livingForm = core;
-            core.healthIsZero.AddListener(defence.TookDamage);
-            Kill(core);
+            ToHub(); ToMap("LocationWaves");
+            Kill(Corridor()[0].LevelObjects[0].GetComponent<LivingForm>());
             Assert.Equal("U LOST", AwaitResult(2f));
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void ThePhasesRoomSwitchesItsFirstPhaseOnAndIsWonOnceThePhasesHaveRunOut()
+        public void ThePhasesLocationSwitchesItsFirstPhaseOnAndIsWonOnceThePhasesHaveRunOut()
         {
-            ToHub();
-            StartRoomWith(go => GameStart.Build.Object("Barrier", go.transform, false));
-            RoomWaves(0, 1, 2);
-            Rules<RoomRulesPhasesTask>(r => r.phases = new[] { new RoomRulesPhasesTaskPhase { wavesCount = 1, objectsToActivateCPY = new[] { new RoomRulesPhasesTaskPhaseObjects { objectId = 0 } } } });
-            ToMap();
+            ToHub(); ToMap("LocationPhases");
             Seconds(2f);
             Assert.True(Corridor()[0].LevelObjects[0].activeSelf);
 
+            // A wave room's first wave moves it to the next phase, which is the last; the next wave ends the phases.
             LevelTile room = Corridor()[1];
             Kill(EnterRoom(room, 1)[0].livingForm);
             for (int i = 0; i < 600 && Awake(room.spawner).Count == 0; i++) Do("wait 1");
-            Assert.Null(Result());
             Kill(Awake(room.spawner)[0].livingForm);
+            Seconds(2f);
+            Assert.Null(Result());
+            Kill(EnterRoom(Corridor()[2], 1)[0].livingForm);
             Assert.Equal("U WIN", AwaitResult(6f));
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
@@ -649,9 +646,7 @@ namespace Game.Tests
         [Fact]
         public void NextWaveEndsTheFightAndWakesTheNextGroup()
         {
-            ToHub();
-            RoomWaves(0, 1);
-            ToMap();
+            ToHub(); ToMap("LocationPhases");
             int wavesEnded = 0, fightsEnded = 0;
             Room.delegateWaveEnded += () => wavesEnded++;
             Room.delegateFightEnded += () => fightsEnded++;
@@ -1155,49 +1150,6 @@ namespace Game.Tests
         /// <summary>A hit that empties shields and health, as a player's shot does.</summary>
         static void Kill(LivingForm form) { form.TakeDamage(form.health + form.shields + 1f, PlayerForm); }
 
-        /// <summary>
-        /// Gives the generator a start room whose LevelObjects are the named objects (each with an
-        /// animator), as a map whose rules switch things in the start room would have; call it
-        /// between ToHub and ToMap.
-        /// </summary>
-        static LevelTile StartRoomWith(params string[] levelObjects)
-        {
-            return StartRoomWith(levelObjects.Select(name => (Action<GameObject>)(go => GameStart.Build.Add<Animator>(name, go.transform))).ToArray());
-        }
-
-        /// <summary>A start room whose LevelObjects are what each builder makes under it, in order.</summary>
-        static LevelTile StartRoomWith(params Action<GameObject>[] levelObjects)
-        {
-            GameObject door = Resources.Load<GameObject>(LevelPrefabs.DoorName);
-            LevelTile tile = Host.Prefab("Test/StartRoom", go =>
-            {
-                LevelTile t = LevelPrefabs.Tile(go, door, true, false, false, false);
-                t.playerSpawnTransform = GameStart.Build.Object("PlayerSpawn", go.transform).transform;
-                t.LevelObjects = levelObjects.Select(make => { int before = go.transform.childCount; make(go); return go.transform.GetChild(before).gameObject; }).ToArray();
-            }).GetComponent<LevelTile>();
-            LevelPrefabs.Generator.playerStartPrefab = tile;
-            return tile;
-        }
-
-        /// <summary>The map's room rules: a prefab of the given task, checked every half second; call it between ToHub and ToMap.</summary>
-        static void Rules<T>(Action<T> setup) where T : RoomRules
-        {
-            LevelPrefabs.RoomRules = Host.Prefab("Test/RoomRules", go =>
-            {
-                T rules = go.AddComponent<T>();
-                rules.waitForCompletionFromStart = true;
-                rules.completionCheckDelay = 0.5f;
-                setup(rules);
-            });
-        }
-
-        /// <summary>The rooms' spawners wake one enemy for each group given, the groups in turn; none makes rooms with no fight.</summary>
-        static void RoomWaves(params int[] groups)
-        {
-            AI_Spawner spawner = Resources.Load<GameObject>(LevelPrefabs.SpawnerName).GetComponent<AI_Spawner>();
-            spawner.spawnedNPC = groups.Select(g => new AI_SpawnerItem { description = "wave" + g, spawnGroup = g, prefabToSpawn = LevelPrefabs.Enemy, countMax = 1, countToKill = 1 }).ToArray();
-        }
-
         /// <summary>The header of the level's results once they show, else null.</summary>
         static string Result()
         {
@@ -1220,24 +1172,6 @@ namespace Game.Tests
             form.health = form.healthMax = 100f;
             go.SetActive(true);
             return go;
-        }
-
-        /// <summary>A capture point with its trigger, what it shows while stolen from or not, and a gate it opens when done.</summary>
-        static DataCollectionPoint DataPoint(Transform parent, Vector3 position, float data)
-        {
-            GameObject go = GameStart.Build.Object("DataPoint", parent, false);
-            go.transform.localPosition = position;
-            var trigger = go.AddComponent<BoxCollider>();
-            trigger.isTrigger = true;
-            trigger.size = new Vector3(3f, 3f, 3f);
-            var point = go.AddComponent<DataCollectionPoint>();
-            point.dataNeeded = data;
-            point.dataCollectionTimer = 1f;
-            point.objectWhileStealing = GameStart.Build.Object("Stealing", go.transform, false);
-            point.objectWhileNotStealing = GameStart.Build.Object("Idle", go.transform);
-            point.activateAfter = new[] { GameStart.Build.Object("Gate", parent, false) };
-            go.SetActive(true);
-            return point;
         }
 
         /// <summary>Unlocks the room's spawner while the player stands far off, out of the enemies' sight, and waits until they are up.</summary>

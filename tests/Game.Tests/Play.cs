@@ -32,10 +32,10 @@ namespace Game.Tests
             Do("click ShowRegistration", "type RegisterName " + name, "type RegisterEmail " + name + "@example.com", "type RegisterPassword secret123", "click Register", "wait 200");
         }
 
-        /// <summary>From the hub: starts the map and waits until the level is generated and the player stands in it.</summary>
-        public static void ToMap()
+        /// <summary>From the hub: starts the location behind that button and waits until the level is generated and the player stands in it.</summary>
+        public static void ToMap(string location = "Location01")
         {
-            Do("click ShowMap", "click Location01", "click StartMap", "wait 600");
+            Do("click ShowMap", "click " + location, "click StartMap", "wait 600");
         }
 
         /// <summary>Points the pointer at a place in the world, as the player's mouse would.</summary>
