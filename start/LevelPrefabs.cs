@@ -124,7 +124,7 @@ namespace GameStart
 
         // ---- tiles -----------------------------------------------------------------------------
 
-        /// <summary>A tile with its open sides (both door slots of a side), the door positions on its edges.</summary>
+        /// <summary>A tile with its open sides (both door slots of a side), the door positions on its edges and its minimap picture.</summary>
         public static LevelTile Tile(GameObject go, GameObject door, bool top, bool bottom, bool left, bool right)
         {
             var tile = go.AddComponent<LevelTile>();
@@ -132,6 +132,7 @@ namespace GameStart
             tile.tileIndex = -1;
             tile.tileSize = TileSize;
             tile.levelDoorPrefab = door;
+            tile.miniMapSprite = Resources.Load<Sprite>("minimap/" + go.name);
             tile.isSlotEnabled_top1 = tile.isSlotEnabled_top2 = top;
             tile.isSlotEnabled_bottom1 = tile.isSlotEnabled_bottom2 = bottom;
             tile.isSlotEnabled_left1 = tile.isSlotEnabled_left2 = left;

@@ -101,6 +101,63 @@ namespace GameStart
 
             GameStart.Build.Add<AI_StatesDataBase>("AI_StatesDataBase").database = LevelPrefabs.StatesDatabase;
             GameStart.Build.Add<EventSystem>("EventSystem");
+            MapHud(room);
+        }
+
+        /// <summary>The map scenes' own prefabs: the minimap's cell.</summary>
+        public static void Register()
+        {
+            Host.Prefab(MinimapCellName, go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<Image>();
+            });
+        }
+
+        const string MinimapCellName = "ui/MinimapCell";
+
+        /// <summary>
+        /// The HUD's map and messages: the minimap, whose cells MapInterface draws for the generated
+        /// level once the local player stands in it and whose click cycles its size and the map
+        /// camera's view (MapClickResize); the button that draws the route to the exit marker's
+        /// object; the message panels the spawners show, each hiding itself after two seconds.
+        /// </summary>
+        static void MapHud(GameRoomManager room)
+        {
+            GameRoomControlsManager controls = room.gameRoomControlsManager;
+            Transform hud = controls.canvasObject.transform;
+
+            Button minimap = GameStart.Build.Button("Minimap", hud, null);
+            var resize = minimap.gameObject.AddComponent<MapClickResize>();
+            resize.mapRect = (RectTransform)minimap.transform;
+            resize.mapCamera = room.playerMapCamera;
+            (resize.sizeSmall, resize.sizeNormal, resize.sizeBig) = (new Vector2(150f, 150f), new Vector2(300f, 300f), new Vector2(600f, 600f));
+            (resize.fovSmall, resize.fovNormal, resize.fovBig) = (40f, 60f, 80f);
+            minimap.onClick.AddListener(resize.ResizeMap);
+            var cells = minimap.gameObject.AddComponent<MapInterface>();
+            cells.content = GameStart.Build.Ui("MinimapCells", minimap.transform).transform;
+            cells.defaultCell = Resources.Load<GameObject>(MinimapCellName);
+            room.delegateLocalPlayerChanged += () =>
+            {
+                cells.levelGenerator = room.levelGenerator;
+                cells.CreateCells();
+            };
+
+            GameStart.Build.Button("ShowPath", hud, controls.levelTaskStats.ShowPathToTarget);
+
+            controls.uiMessageKillAll = Message("MessageKillAll", hud, "Kill them all!");
+            controls.uiMessageNextLevel = Message("MessageNextLevel", hud, "Next wave");
+            controls.uiMessageWaveClear = Message("MessageWaveClear", hud, "Wave clear");
+            controls.uiMessageGetToNextPoint = Message("MessageGetToNextPoint", hud, "Get to the next point");
+            controls.uiMessageDataCollected = Message("MessageDataCollected", hud, "Data collected");
+        }
+
+        static GameObject Message(string name, Transform hud, string text)
+        {
+            GameObject panel = GameStart.Build.Ui(name, hud, false);
+            GameStart.Build.Text(name + "Text", panel.transform, text);
+            panel.AddComponent<AutoHide>().timer = 2f;
+            return panel;
         }
 
         /// <summary>

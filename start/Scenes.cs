@@ -13,6 +13,7 @@ namespace GameStart
             PlayerPrefabs.Register();
             LevelPrefabs.Register();
             Locations.Register();
+            MapScene.Register();
             HubScene.Register();
             Host.RegisterScene(LoginScene.Name, LoginScene.Build);
             Host.RegisterScene(HubScene.Name, HubScene.Build);

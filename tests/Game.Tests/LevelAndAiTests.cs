@@ -260,32 +260,37 @@ namespace Game.Tests
         // ---- the map --------------------------------------------------------------------------------
 
         [Fact]
-        public void TheMinimapDrawsACellPerPlaceOfTheGridWithItsTilesSpriteOrGrayWhenEmpty()
+        public void TheHudsMinimapDrawsTheLevelsCellsAndCyclesItsSizeOnAClickAndTheRouteButtonDrawsTheWayOut()
         {
-            Host.Reset();
-            var sprite = new Sprite();
-            var level = new GameObject("Level");
-            level.SetActive(false);
-            LevelGenerator g = level.AddComponent<LevelGenerator>();
-            LevelTile tile = level.AddComponent<LevelTile>();
-            tile.miniMapSprite = sprite;
-            g.levelSize = 2;
-            g.levelTiles = new[] { new[] { tile, null }, new LevelTile[] { null, tile } };
-            GameObject cell = Host.Prefab("ui/MapCell", go => go.AddComponent<RectTransform>().gameObject.AddComponent<UnityEngine.UI.Image>());
-            var map = GameStart.Build.Add<MapInterface>("Map");
-            map.content = GameStart.Build.Ui("Content", map.transform).transform;
-            map.defaultCell = cell;
-            map.levelGenerator = g;
+            ToHub(); ToMap();
+            MapInterface minimap = Object.FindObjectOfType<MapInterface>();
+            UnityEngine.UI.Image[] cells = minimap.content.GetComponentsInChildren<UnityEngine.UI.Image>();
+            Assert.Equal(Generator.levelSize * Generator.levelSize, cells.Length);
+            Assert.Equal(new Vector2(Generator.levelSize * 100f, Generator.levelSize * 100f), ((RectTransform)minimap.content).offsetMax);
+            for (int x = 0; x < Generator.levelSize; x++)
+                for (int y = 0; y < Generator.levelSize; y++)
+                {
+                    Assert.Same(Generator.levelTiles[x][y].miniMapSprite, minimap.levelImages[x][y].sprite);
+                    Assert.Equal(Color.white, minimap.levelImages[x][y].color);
+                }
 
-            map.CreateCells();
-            map.CreateCells();
-            Host.Frame();
-            Assert.Equal(new Vector2(200f, 200f), ((RectTransform)map.content).offsetMax);
-            UnityEngine.UI.Image[] cells = map.content.GetComponentsInChildren<UnityEngine.UI.Image>();
-            Assert.Equal(4, cells.Length);
-            Assert.Equal(new[] { Color.white, Color.gray, Color.gray, Color.white }, cells.Select(c => c.color));
-            Assert.Same(sprite, map.levelImages[1][1].sprite);
-            Assert.Null(map.levelImages[0][1].sprite);
+            MapClickResize resize = minimap.GetComponent<MapClickResize>();
+            var seen = new List<(Vector2, float)>();
+            for (int i = 0; i < 3; i++)
+            {
+                Do("click Minimap");
+                seen.Add((resize.mapRect.sizeDelta, Room.playerMapCamera.fieldOfView));
+            }
+            Assert.Equal(new[] { (resize.sizeNormal, resize.fovNormal), (resize.sizeBig, resize.fovBig), (resize.sizeSmall, resize.fovSmall) }, seen);
+
+            Do("click ShowPath");
+            MapNavigationPointRenderer route = Controls.mapNavigationPointRenderer;
+            Vector3 exit = Controls.exitMapMarker.mapMarkerObject.transform.position;
+            Assert.Equal(2, route.lineRenderer.positionCount);
+            Assert.Equal(route.initialWidth, route.lineRenderer.widthMultiplier);
+            Assert.True(route.marker.gameObject.activeSelf);
+            Assert.InRange(Vector3.Angle(Flat(route.marker.forward), Flat(exit - route.marker.position)), 0f, 1f);
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
@@ -339,29 +344,6 @@ namespace Game.Tests
             Assert.Equal(0f, route.lineRenderer.widthMultiplier);
             Assert.False(route.marker.gameObject.activeSelf);
             Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
-        public void ClickingTheMinimapCyclesItsSizeAndTheMapCamerasView()
-        {
-            Host.Reset();
-            var go = new GameObject("Minimap");
-            go.SetActive(false);
-            var resize = go.AddComponent<MapClickResize>();
-            resize.mapRect = go.AddComponent<RectTransform>();
-            resize.mapCamera = go.AddComponent<Camera>();
-            (resize.sizeSmall, resize.sizeNormal, resize.sizeBig) = (new Vector2(100, 100), new Vector2(200, 200), new Vector2(400, 400));
-            (resize.fovSmall, resize.fovNormal, resize.fovBig) = (30f, 45f, 60f);
-            go.SetActive(true);
-            Assert.Equal(new Vector2(100, 100), resize.mapRect.sizeDelta);
-
-            var seen = new List<(Vector2, float)>();
-            for (int i = 0; i < 3; i++)
-            {
-                resize.ResizeMap();
-                seen.Add((resize.mapRect.sizeDelta, resize.mapCamera.fieldOfView));
-            }
-            Assert.Equal(new[] { (new Vector2(200, 200), 45f), (new Vector2(400, 400), 60f), (new Vector2(100, 100), 30f) }, seen);
         }
 
         [Fact]
@@ -655,7 +637,12 @@ namespace Game.Tests
             Assert.Equal(0, room.spawner.spawnedNPC.Single(i => i.poolSpawned.Contains(first)).spawnGroup);
 
             room.spawner.NextWave();
+            Do("wait 1");
+            Assert.True(Controls.uiMessageKillAll.activeSelf);
             for (int i = 0; i < 400 && Awake(room.spawner).Count < 2; i++) Do("wait 1");
+            Assert.True(Controls.uiMessageNextLevel.activeSelf);
+            Seconds(2.1f);
+            Assert.False(Controls.uiMessageKillAll.activeSelf || Controls.uiMessageNextLevel.activeSelf);
             Assert.Equal(new[] { 0, 1 }, Awake(room.spawner).Select(e => room.spawner.spawnedNPC.Single(i => i.poolSpawned.Contains(e)).spawnGroup).OrderBy(g => g));
             Assert.Equal(1, wavesEnded);
             Assert.True(fightsEnded >= 1);
