@@ -27,7 +27,9 @@ namespace GameStart
         /// <summary>The rooms of every shape with the soldiers' spawner, and the start room with nothing in it.</summary>
         public static LevelTile[] Rooms;
         public static LevelTile StartRoom;
-        static GameObject door, crate, placeholder;
+        /// <summary>The pick-ups that LootManager.lootFromSimpleContainers leaves where a barrel broke.</summary>
+        public static LootManagerItem[] ContainerLoot;
+        static GameObject door, crate, placeholder, lootBoxDrop;
         static LevelTile bridge;
         /// <summary>The states the enemies use, for the scene's AI_StatesDataBase.</summary>
         public static AI_StatesDataBaseSO StatesDatabase;
@@ -41,13 +43,25 @@ namespace GameStart
             EnemyProjectile = Host.Prefab("Level/EnemyBullet", Bullet).GetComponent<Projectile>();
             GameObject rifle = Host.Prefab("Level/EnemyRifle", Rifle);
             StatesDatabase = ScriptableObject.CreateInstance<AI_StatesDataBaseSO>();
+            // A health pick-up heals a quarter of the maximum (LivingForm.AddHealthPercentFloat takes a fraction).
             var loot = new EnemyLoot
             {
-                health = Loot("Level/Loot/Health", ELootDropItemType.health, 0, 25f),
+                health = Loot("Level/Loot/Health", ELootDropItemType.health, 0, 0.25f),
                 rifleAmmo = Loot("Level/Loot/RifleAmmo", ELootDropItemType.ammoRifle, 30, 0f),
                 pistolAmmo = Loot("Level/Loot/PistolAmmo", ELootDropItemType.ammoPistol, 12, 0f),
                 scrap = Loot("Level/Loot/Scrap", ELootDropItemType.resource, 1, 0f, "scrap_01"),
+                card = Loot("Level/Loot/Card", ELootDropItemType.card, 1, 0f, "card_damage_01"),
+                weaponBox = Loot("Level/Loot/WeaponBox", ELootDropItemType.box, 1, 0f, "weapon_box_01"),
             };
+            // What a broken barrel leaves (LootManager.lootFromSimpleContainers): mostly ammo.
+            ContainerLoot = new[]
+            {
+                new LootManagerItem { prefab = loot.rifleAmmo, weightChance = 50, quality = 1 },
+                new LootManagerItem { prefab = loot.health, weightChance = 30, quality = 1 },
+                new LootManagerItem { prefab = loot.scrap, weightChance = 20, quality = 1 },
+            };
+            RoomProps.Register();
+            lootBoxDrop = loot.card;
             Enemy = Host.Prefab("Level/Enemy", go => BuildEnemy(go, rifle.GetComponent<Weapon>(), States(), loot));
             Host.Prefab(SpawnerName, go => Spawner(go, new AI_SpawnerItem { description = "soldier", prefabToSpawn = Enemy, countMax = 2, countToKill = 2 }));
             Host.Prefab(WavesSpawnerName, go => Spawner(go, Wave(0), Wave(1)));
@@ -64,8 +78,8 @@ namespace GameStart
 
         /// <summary>
         /// A generator prefab: a corridor of 2 to 3 rooms after the start room on a 6 by 6 grid,
-        /// bridges in the cells left empty, the level's power 1 (up to 10); setup changes what a
-        /// location's generator does otherwise.
+        /// bridges in the cells left empty, the level's power 1 (up to 10), the floor under the
+        /// grid; setup changes what a location's generator does otherwise.
         /// </summary>
         public static LevelGenerator GeneratorPrefab(string name, LevelTile[] rooms, LevelTile start, System.Action<LevelGenerator> setup)
         {
@@ -89,6 +103,11 @@ namespace GameStart
                 g.levelPower = 1;
                 g.levelPowerMax = 10;
                 setup?.Invoke(g);
+                // The level's floor under the whole grid, its top just below the ground (the tiles stand at x and z multiples of TileSize).
+                var floor = Build.Add<BoxCollider>("Floor", go.transform);
+                float side = g.levelSize * TileSize;
+                floor.center = new Vector3((side - TileSize) / 2f, -0.55f, (side - TileSize) / 2f);
+                floor.size = new Vector3(side, 1f, side);
             }).GetComponent<LevelGenerator>();
         }
 
@@ -149,8 +168,8 @@ namespace GameStart
         }
 
         /// <summary>
-        /// A room with a spawner: spawn points, a patrol round, two covers, two places for its loot
-        /// crate (the generator keeps one) and two furnishings, one of which the generator shows.
+        /// A room with a spawner: spawn points, a patrol round, two places for its loot crate (the
+        /// generator keeps one), two furnishings, one of which the generator shows, and its props.
         /// </summary>
         public static LevelTile Room(GameObject go, string spawnerName, bool top, bool bottom, bool left, bool right)
         {
@@ -163,14 +182,8 @@ namespace GameStart
             tile.wayPointsTransform = Build.Object("WayPoints", go.transform).transform;
             foreach (Vector3 p in new[] { new Vector3(-10f, 0f, 10f), new Vector3(10f, 0f, 10f), new Vector3(10f, 0f, -10f), new Vector3(-10f, 0f, -10f) })
                 Build.Add<AI_NavigationPoint>("WayPoint", tile.wayPointsTransform).transform.localPosition = p;
+            // The room's cover points stand behind its crates (RoomProps), where the spawner looks for them.
             tile.coverPointsTransform = Build.Object("CoverPoints", go.transform).transform;
-            foreach (float x in new[] { -6f, 6f })
-            {
-                var cover = Build.Add<AI_NavigationPoint>("CoverPoint", tile.coverPointsTransform);
-                cover.pointType = ENavigationPointType.cover;
-                cover.transform.localPosition = new Vector3(x, 0f, 4f);
-                cover.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
-            }
             tile.lootOnLevel = new GameObject[2];
             for (int i = 0; i < 2; i++)
             {
@@ -180,6 +193,7 @@ namespace GameStart
                 tile.lootOnLevel[i] = spot.gameObject;
             }
             tile.LevelVariations = new[] { Build.Object("FurnishingA", go.transform), Build.Object("FurnishingB", go.transform) };
+            RoomProps.Place(go, tile, lootBoxDrop);
             return tile;
         }
 
@@ -192,10 +206,11 @@ namespace GameStart
 
         // ---- spawner and enemy -----------------------------------------------------------------
 
-        /// <summary>A room's spawner of the waves type: its enemies in their groups, started when a player walks into the room.</summary>
+        /// <summary>A room's spawner of the waves type: its enemies in their groups, started when a player walks into the room or near it; its trigger volumes are not in the way of rays.</summary>
         static void Spawner(GameObject go, params AI_SpawnerItem[] enemies)
         {
             go.AddComponent<PhotonView>();
+            go.layer = LayerMask.NameToLayer("Ignore Raycast");
             var spawner = go.AddComponent<AI_Spawner>();
             spawner.spawnerType = AI_SpawnerType.waves;
             spawner.startSpawnOnTrigger = true;
@@ -205,6 +220,13 @@ namespace GameStart
             trigger.isTrigger = true;
             trigger.center = new Vector3(0f, 2f, 0f);
             trigger.size = new Vector3(TileSize - 4f, 4f, TileSize - 4f);
+            // The prewarm zone reaches five units past the room's sides: a player coming near wakes the room.
+            var prewarm = Build.Add<BoxCollider>("PrewarmZone", go.transform);
+            prewarm.isTrigger = true;
+            prewarm.center = new Vector3(0f, 2f, 0f);
+            prewarm.size = new Vector3(TileSize + 10f, 4f, TileSize + 10f);
+            prewarm.gameObject.AddComponent<Ai_Spawner_PrewarmTrigger>();
+            prewarm.gameObject.layer = go.layer;
         }
 
         /// <summary>One enemy as a wave of its own, the group after group's.</summary>
@@ -214,7 +236,7 @@ namespace GameStart
         }
 
         /// <summary>The pick-ups an enemy may leave behind.</summary>
-        class EnemyLoot { public GameObject health, rifleAmmo, pistolAmmo, scrap; }
+        class EnemyLoot { public GameObject health, rifleAmmo, pistolAmmo, scrap, card, weaponBox; }
 
         /// <summary>A pick-up that the player's loot collector takes when it walks over it.</summary>
         static GameObject Loot(string path, ELootDropItemType type, int count, float percent, string itemId = "")
@@ -288,7 +310,12 @@ namespace GameStart
             livingForm.statusEffectsPrefab = PlayerPrefabs.StatusEffectsPrefab;
 
             var drop = go.AddComponent<EnemyLootDrop>();
-            drop.dropTable = new[] { new EnemyLootDropItem { prefab = loot.scrap, chance = 30f } };
+            drop.dropTable = new[]
+            {
+                new EnemyLootDropItem { prefab = loot.scrap, chance = 30f, count = 1 },
+                new EnemyLootDropItem { prefab = loot.card, chance = 5f, count = 1 },
+                new EnemyLootDropItem { prefab = loot.weaponBox, chance = 3f, count = 1 },
+            };
             drop.healthDrop = new EnemyLootDropItem { prefab = loot.health, chance = 30f };
             drop.ammoMainHandDrop = new EnemyLootDropItem { prefab = loot.rifleAmmo, chance = 30f, count = 30 };
             drop.ammoOffHandDrop = new EnemyLootDropItem { prefab = loot.pistolAmmo, chance = 30f, count = 12 };

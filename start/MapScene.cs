@@ -27,8 +27,11 @@ namespace GameStart
             room.lootManager.dropTable = ScriptableObject.CreateInstance<LootManagerDropTable>();
             room.lootManager.dropTable.levelCompletionDropList = new[]
             {
-                new LootManagerItem { weightChance = 100, quality = 1, itemType = ELootDropItemType.resource, itemId = "scrap_01", Catalog = "resources", count = 5, level = 1 }
+                new LootManagerItem { weightChance = 60, quality = 1, itemType = ELootDropItemType.resource, itemId = "scrap_01", Catalog = "resources", count = 5, level = 1 },
+                new LootManagerItem { weightChance = 25, quality = 1, itemType = ELootDropItemType.card, itemId = "card_damage_01", Catalog = "cards", count = 1, level = 1 },
+                new LootManagerItem { weightChance = 15, quality = 1, itemType = ELootDropItemType.box, itemId = "weapon_box_01", Catalog = "weapons", count = 1, level = 1 }
             };
+            room.lootManager.lootFromSimpleContainers = LevelPrefabs.ContainerLoot;
             room.cameraShakeProfile = ScriptableObject.CreateInstance<ShakeTransformEventData>();
             room.emotesDatabase = room.gameObject.AddComponent<EmotesDatabase>();
             room.emotesDatabase.emotes = new[] { Resources.Load<Sprite>("emotes/0"), Resources.Load<Sprite>("emotes/1"), Resources.Load<Sprite>("emotes/2") };
@@ -85,6 +88,8 @@ namespace GameStart
             projectiles.AddRange(PlayerPrefabs.Projectiles);
             pool.projectilePrefabs = projectiles.ToArray();
             pool.projectileBloodPrefabs = PlayerPrefabs.BloodPrefabs;
+            pool.projectileBloodSplatterPrefabs = RoomProps.Decals;
+            pool.bloodDecalSpawner = RoomProps.DecalSpawner(pool.transform);
 
             var audio = GameStart.Build.Add<factoryAudio>("FactoryAudio");
             audio.ambMusic = "event:/music/ambient";
@@ -139,6 +144,7 @@ namespace GameStart
             cells.defaultCell = Resources.Load<GameObject>(MinimapCellName);
             room.delegateLocalPlayerChanged += () =>
             {
+                if (!room.levelGenerator || room.levelGenerator.levelTiles == null) return; // a joining player's map comes later
                 cells.levelGenerator = room.levelGenerator;
                 cells.CreateCells();
             };

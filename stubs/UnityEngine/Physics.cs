@@ -196,7 +196,7 @@ namespace UnityEngine
 
         static IEnumerable<Collider> Candidates(int mask)
         {
-            colliders.RemoveAll(c => c.destroyed);
+            colliders.RemoveAll(c => c.destroyed || c.owner != null && c.owner.isAsset); // a prefab's colliders never take part
             return colliders.Where(c => c.Live && (mask & (1 << c.gameObject.layer)) != 0).ToArray();
         }
 
@@ -358,11 +358,13 @@ namespace UnityEngine
             return Fill(OverlapSphere(position, radius, layerMask), results);
         }
 
-        static bool Overlaps(Collider a, Collider b)
+        /// <summary>Whether two colliders overlap, given their bounds (a sphere's bounds hold its centre and radius).</summary>
+        static bool Overlaps(Collider a, Bounds boxA, Collider b, Bounds boxB)
         {
-            if (a.IsSphere) return Overlaps(b, a.WorldCenter, a.WorldRadius);
-            if (b.IsSphere) return Overlaps(a, b.WorldCenter, b.WorldRadius);
-            return a.bounds.Intersects(b.bounds);
+            if (a.IsSphere && b.IsSphere) return (boxA.center - boxB.center).sqrMagnitude <= Sq(boxA.extents.x + boxB.extents.x);
+            if (a.IsSphere) return (boxB.ClosestPoint(boxA.center) - boxA.center).sqrMagnitude <= Sq(boxA.extents.x);
+            if (b.IsSphere) return (boxA.ClosestPoint(boxB.center) - boxB.center).sqrMagnitude <= Sq(boxB.extents.x);
+            return boxA.Intersects(boxB);
         }
 
         // ---- the step ----------------------------------------------------------------------------
@@ -381,17 +383,21 @@ namespace UnityEngine
                     rb.transform.position += step;
                 }
 
+            // Each collider's body and bounds are taken once a step, before the pairs are tried.
             Collider[] live = Candidates(AllLayers).ToArray();
+            var body = new Rigidbody[live.Length];
+            var box = new Bounds[live.Length];
+            for (int i = 0; i < live.Length; i++) { body[i] = live[i].attachedRigidbody; box[i] = live[i].bounds; }
             var now = new HashSet<(Collider, Collider)>();
-            foreach (Collider a in live)
+            for (int i = 0; i < live.Length; i++)
             {
-                if (a.attachedRigidbody == null) continue;
-                foreach (Collider b in live)
+                if (body[i] == null) continue;
+                for (int j = 0; j < live.Length; j++)
                 {
-                    if (a == b) continue;
-                    if (b.attachedRigidbody == a.attachedRigidbody) continue;
+                    if (i == j || body[j] == body[i]) continue;
+                    Collider a = live[i], b = live[j];
                     var pair = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
-                    if (now.Contains(pair) || !Overlaps(a, b)) continue;
+                    if (now.Contains(pair) || !Overlaps(a, box[i], b, box[j])) continue;
                     now.Add(pair);
                 }
             }

@@ -138,21 +138,6 @@ namespace Game.Tests
             return blast;
         }
 
-        /// <summary>Loot as the level's loot prefabs hold it: a trigger the player's collector picks up.</summary>
-        static GameObject Loot(string name, ELootDropItemType type, int count, float percent = 0f)
-        {
-            return Host.Prefab("Loot/" + name, go =>
-            {
-                var item = go.AddComponent<LootDropItem>();
-                item.itemType = type;
-                item.count = count;
-                item.percent = percent;
-                var sphere = go.AddComponent<SphereCollider>();
-                sphere.isTrigger = true;
-                sphere.radius = 0.5f;
-            });
-        }
-
         /// <summary>The room's enemies with empty guns, so only what a test sets off touches the player.</summary>
         static AI_StateController[] WakeUnarmedEnemies(bool loose = false)
         {
@@ -392,6 +377,7 @@ namespace Game.Tests
             InLevel();
             AI_StateController[] enemies = WakeUnarmedEnemies();
             AI_StateController enemy = enemies[0];
+            foreach (AI_StateController other in enemies.Skip(1)) other.transform.position += Vector3.forward * 200f;
             StandBy(enemy, 2f);
             Aim(enemy.transform.position);
             float before = Hitpoints(enemy.livingForm);
@@ -639,56 +625,6 @@ namespace Game.Tests
         // ---- damage zones -----------------------------------------------------------------------------------
 
         [Fact]
-        public void ABurningFloorHurtsOnEntryAndWhileThePlayerStaysButNotOnceItLeaves()
-        {
-            InLevel();
-            var floor = Build.Object("BurningFloor", null, false);
-            floor.transform.position = Player.transform.position + Vector3.forward * 6f;
-            var box = floor.AddComponent<BoxCollider>();
-            box.isTrigger = true;
-            box.size = new Vector3(4f, 2f, 4f);
-            var area = floor.AddComponent<PersistentDamageArea>();
-            area.damagePerTick = 10f;
-            area.damageDelay = 2f;
-            floor.SetActive(true);
-            Do("wait 2");
-            Assert.Equal(100f, Life.shields, 3);
-
-            Player.transform.position = floor.transform.position;
-            Do("wait 1");
-            Assert.Equal(90f, Life.shields, 3);
-            Do("wait 150");
-            Assert.InRange(100f - Life.shields, 20f, 30f);
-            Player.transform.position += Vector3.back * 6f;
-            float left = Life.shields;
-            Do("wait 100");
-            Assert.Equal(left, Life.shields, 3);
-            Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
-        public void ABlastTakesShieldsThenHealthAndHitsNpcsByItsMultiplier()
-        {
-            InLevel();
-            AI_StateController enemy = WakeUnarmedEnemies()[0];
-            StandBy(enemy, 2f);
-            Life.shields = 20f;
-            enemy.livingForm.shields = 50f;
-            enemy.livingForm.health = 100f;
-            EffectDamageCollider blast = Blast(null, 30f, 4f, EEffectAffectGroup.all);
-            blast.npcDamageMultiplier = 2f;
-            blast.transform.position = (Player.transform.position + enemy.transform.position) / 2f;
-            blast.gameObject.SetActive(true);
-            Do("wait 5");
-
-            Assert.Equal(0f, Life.shields, 3);
-            Assert.Equal(90f, Life.health, 3);
-            Assert.Equal(0f, enemy.livingForm.shields, 3);
-            Assert.Equal(90f, enemy.livingForm.health, 3);
-            Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
         public void AParticleThatTouchesThePlayerHurtsItThroughItsProjectile()
         {
             InLevel();
@@ -709,97 +645,135 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
-        // ---- mine, destructables, loot -----------------------------------------------------------------------
+        // ---- the rooms' props: burning floor, barrels, mine, loot -----------------------------------------------
+
+        /// <summary>The corridor's first room, every spawner held back, so only what a test sets off touches the player.</summary>
+        static LevelTile QuietRoom()
+        {
+            foreach (AI_Spawner spawner in GameRoomManager.instance.levelGenerator.spawners) spawner.LockSpawn();
+            return GameRoomManager.instance.levelGenerator.levelTiles.SelectMany(column => column).Single(t => t != null && t.tileIndex == 1);
+        }
 
         [Fact]
-        public void AMineThePlayerStepsOnBlowsUpAfterItsDelay()
+        public void ARoomsBurningFloorHurtsOnEntryAndWhileThePlayerStaysButNotOnceItLeaves()
         {
             InLevel();
-            GameObject mine = Build.Object("Mine", null, false);
-            mine.transform.position = Player.transform.position + Vector3.forward * 6f;
-            mine.AddComponent<SphereCollider>().radius = 0.5f;
-            LivingForm shell = mine.AddComponent<LivingForm>();
-            shell.healthMax = shell.health = 1f;
-            shell.shieldsMax = shell.shields = 0f;
-            DestructableObject wreck = mine.AddComponent<DestructableObject>();
-            wreck.livingForm = shell;
-            wreck.fxObject = Build.Add<ParticleSystem>("Fx", mine.transform);
-            wreck.lootQuality = 0;
-            wreck.explosiveDamageAreaObject = Blast(mine.transform, 30f, 3f, EEffectAffectGroup.player).gameObject;
-            shell.takeDamage_Event.AddListener(wreck.TakenDamage);
-            ExplosiveMineCollider fuse = Build.Add<ExplosiveMineCollider>("Fuse", mine.transform);
-            fuse.livingForm = shell;
-            fuse.delay = 1f;
-            var pad = fuse.gameObject.AddComponent<BoxCollider>();
-            pad.isTrigger = true;
-            pad.size = new Vector3(2f, 1f, 2f);
-            fuse.warningObject = Build.Object("Warning", fuse.transform, false);
-            mine.SetActive(true);
+            Transform floor = QuietRoom().transform.Find("BurningFloor");
+            Player.transform.position = floor.position + Vector3.back * 4f;
+            Do("wait 2");
+            Assert.Equal(100f, Life.shields, 3);
 
-            Player.transform.position = mine.transform.position;
+            Player.transform.position = floor.position;
+            Do("wait 1");
+            Assert.Equal(90f, Life.shields, 3);
+            Do("wait 150");
+            Assert.InRange(100f - Life.shields, 20f, 30f);
+            Player.transform.position += Vector3.back * 4f;
+            float left = Life.shields;
+            Do("wait 100");
+            Assert.Equal(left, Life.shields, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ARoomsBarrelBlowsUpTakingShieldsThenHealthAndHittingNpcsDouble()
+        {
+            InLevel();
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            LevelTile room = Object.FindObjectsOfType<AI_Spawner>().Single(s => s.spawnedNPC[0].poolSpawned.Contains(enemy)).levelTile;
+            DestructableObject barrel = room.destructableObjectsTransform.GetComponentsInChildren<DestructableObject>().First(d => d.isExplosion);
+            Player.transform.position = barrel.transform.position + Vector3.back * 2f + Vector3.up;
+            enemy.transform.position = barrel.transform.position + Vector3.left * 2f;
+            Life.shields = 20f;
+            enemy.livingForm.shields = 50f;
+            enemy.livingForm.health = 100f;
+            barrel.livingForm.TakeDamage(barrel.livingForm.health + 1f, Life);
+            Do("wait 5");
+
+            Assert.True(barrel.destroyed && barrel.explosiveDamageAreaObject.activeSelf);
+            Assert.Equal(0f, Life.shields, 3);
+            Assert.Equal(90f, Life.health, 3);
+            Assert.Equal(0f, enemy.livingForm.shields, 3);
+            Assert.Equal(90f, enemy.livingForm.health, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ARoomsMineThePlayerStepsOnBlowsUpAfterItsDelay()
+        {
+            InLevel();
+            Transform mine = QuietRoom().transform.Find("Mine");
+            ExplosiveMineCollider fuse = mine.GetComponentInChildren<ExplosiveMineCollider>();
+            Player.transform.position = mine.position;
             Do("wait 2");
             Assert.True(fuse.warningObject.activeSelf);
             Assert.Equal(100f, Life.shields, 3);
             Do("wait 55");
             Assert.False(fuse.gameObject.activeSelf);
-            Assert.True(wreck.destroyed);
+            Assert.True(mine.GetComponent<DestructableObject>().destroyed);
             Assert.Equal(70f, Life.shields, 3);
             Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void AShotBarrelBreaksAndDropsLootThatThePlayerPicksUp()
+        public void AShotBarrelBreaksAndLeavesTheContainersLootThatThePlayerPicksUp()
         {
             InLevel();
-            GameRoomManager.instance.lootManager.lootFromSimpleContainers = new[] { new LootManagerItem { prefab = Loot("RifleAmmo", ELootDropItemType.ammoRifle, 10), weightChance = 100, quality = 1 } };
-            GameObject barrel = Build.Object("Barrel", null, false);
-            barrel.tag = "Barrel";
-            barrel.layer = LayerMask.NameToLayer("AttackableNPC");
-            barrel.transform.position = Player.transform.position + Vector3.forward * 6f;
-            var body = barrel.AddComponent<BoxCollider>();
-            body.center = new Vector3(0f, 1f, 0f);
-            body.size = new Vector3(1f, 2f, 1f);
-            LivingForm shell = barrel.AddComponent<LivingForm>();
-            shell.healthMax = shell.health = 20f;
-            shell.shieldsMax = shell.shields = 0f;
-            DestructableObject destructable = barrel.AddComponent<DestructableObject>();
-            destructable.livingForm = shell;
-            destructable.fxObject = Build.Add<ParticleSystem>("Fx", barrel.transform);
-            destructable.graphicObject = Build.Object("Model", barrel.transform);
-            destructable.destroyedObject = Build.Object("Wreck", barrel.transform, false);
-            destructable.explosiveDamageAreaObject = Blast(barrel.transform, 30f, 3f, EEffectAffectGroup.all).gameObject;
-            destructable.lootSpawnShift = Vector3.back * 2f;
-            shell.takeDamage_Event.AddListener(destructable.TakenDamage);
-            barrel.SetActive(true);
-
+            DestructableObject barrel = QuietRoom().destructableObjectsTransform.GetComponentsInChildren<DestructableObject>().Last(d => d.isExplosion);
+            Player.transform.position = barrel.transform.position + Vector3.back * 8f + Vector3.up;
             Aim(barrel.transform.position);
             Do("wait 10");
-            Assert.Same(barrel, Marker.targetGameObject);
+            Assert.Same(barrel.gameObject, Marker.targetGameObject);
             CrossPlatformInputManager.SetButtonDown("Fire1");
             Do("wait 40");
             CrossPlatformInputManager.SetButtonUp("Fire1");
-            Assert.True(destructable.destroyed);
-            Assert.False(destructable.graphicObject.activeSelf);
-            Assert.True(destructable.destroyedObject.activeSelf);
-            LootDropItem ammo = Object.FindObjectOfType<LootDropItem>();
-            Assert.NotNull(ammo);
+            Assert.True(barrel.destroyed);
+            Assert.False(barrel.graphicObject.activeSelf);
+            Assert.True(barrel.destroyedObject.activeSelf);
+            LootDropItem loot = Object.FindObjectOfType<LootDropItem>();
+            Assert.Contains(GameRoomManager.instance.lootManager.lootFromSimpleContainers, i => loot.name.StartsWith(i.prefab.name));
 
-            // The player walks over it: it flies to the player and fills the rifle's reserve.
-            Weapon rifle = Arms.GetMainHandWeapon();
-            rifle.currentAmmo = 100;
-            Player.transform.position = ammo.transform.position;
+            // The player walks over it and it flies to the player.
+            Player.transform.position = loot.transform.position;
             Do("wait 40");
-            Assert.Equal(110, rifle.currentAmmo);
             Assert.Null(Object.FindObjectOfType<LootDropItem>());
             Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void AHealthPickupHealsItsShareOfTheMaximum()
+        public void ARoomsLootBoxOpensOnceFromItsUseButtonAndLeavesACardThePlayerPicksUp()
+        {
+            InLevel();
+            LootBoxObject box = QuietRoom().destructableObjectsTransform.GetComponentInChildren<LootBoxObject>();
+            Player.transform.position = box.transform.position + Vector3.back * 6f;
+            Do("wait 2");
+            Assert.Equal("", Show("UseLootBox"));
+
+            Player.transform.position = box.transform.position + Vector3.left * 1.8f;
+            Do("wait 2", "click UseLootBox");
+            Assert.True(box.ObjectToEnable.activeSelf && !box.ObjectToDisable.activeSelf);
+            Do("wait 55");
+            Assert.True(box.ObjectToDisable.activeSelf && !box.ObjectToEnable.activeSelf);
+            LootDropItem card = box.GetComponentInChildren<LootDropItem>();
+            Assert.Equal(ELootDropItemType.card, card.itemType);
+            Do("click UseLootBox", "wait 5");
+            Assert.False(box.ObjectToEnable.activeSelf);
+
+            Player.transform.position = card.transform.position;
+            Do("wait 40");
+            Assert.Null(box.GetComponentInChildren<LootDropItem>());
+            Player.transform.position = box.transform.position + Vector3.back * 6f;
+            Do("wait 2");
+            Assert.Equal("", Show("UseLootBox"));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void TheHealthPickupHealsAQuarterOfTheMaximum()
         {
             InLevel();
             Life.health = 50f;
-            Object.Instantiate(Loot("Medkit", ELootDropItemType.health, 0, 0.25f)).transform.position = Player.transform.position + Vector3.right;
+            Object.Instantiate(Resources.Load<GameObject>("Level/Loot/Health")).transform.position = Player.transform.position + Vector3.right;
             Do("wait 40");
             Assert.Equal(75f, Life.health, 3);
             Assert.Contains("HealthText: 75", Show("PlayerHealth"));
@@ -1045,7 +1019,7 @@ namespace Game.Tests
             AI_StateController enemy = enemies[0];
             foreach (AI_StateController other in enemies.Skip(1)) other.transform.position += Vector3.forward * 200f;
             StandBy(enemy, 4f);
-            Do("wait 120");
+            Do("wait 220"); // the spotter looks every two seconds, then the camera moves over
             Assert.Contains(enemy.transform, follow.targets);
             Vector3 between = (look.position + enemy.transform.position) / 2f;
             Assert.InRange(Vector3.Distance(between + follow.offset1, follow.transform.position), 0f, 1f);

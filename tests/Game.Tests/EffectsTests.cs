@@ -162,44 +162,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BlinkerCyclesItsColoursDuringTheFightMusicAndReturnsToDefaultAfter()
-        {
-            var music = Scenery.FightMusic();
-            var blinker = Spawn<Blinker>(b =>
-            {
-                b.gameObject.AddComponent<MeshRenderer>();
-                b.colors = new[] { Color.red, Color.green }; b.defaultColor = Color.black; b.timer = 0.1f; b.timerRandom = 0f;
-            });
-            Material material = blinker.GetComponent<Renderer>().material;
-            music.FightStarted();
-            Assert.Equal(Color.red, material.GetColor("_EmissionColor"));
-            Seconds(0.1f);
-            Assert.Equal(Color.green, material.GetColor("_EmissionColor"));
-            music.FightEnded();
-            Assert.Equal(Color.black, material.GetColor("_EmissionColor"));
-        }
-
-        [Fact]
-        public void LightFightColorSwitcherFadesToTheFightColourAndBack()
-        {
-            var music = Scenery.FightMusic();
-            var switcher = Spawn<LightFightColorSwitcher>(s =>
-            {
-                s.gameObject.AddComponent<Light>();
-                s.defaultColor = Color.blue; s.fightColor = Color.red; s.defaultIntensity = 1f; s.fightIntensity = 3f; s.colorChangeSpeed = 0.2f;
-            });
-            Light light = switcher.GetComponent<Light>();
-            Host.Frame();
-            music.FightStarted();
-            Seconds(0.1f);
-            Assert.InRange(light.color.r, 0.3f, 0.8f); // halfway from blue to red
-            Assert.Equal(3f, light.intensity);
-            music.FightEnded();
-            Seconds(0.3f);
-            Assert.Equal(Color.blue, light.color);
-        }
-
-        [Fact]
         public void MovingRainTrailsTheLocalPlayerAtItsShiftAndCarriesTheRain()
         {
             var player = new GameObject("player").transform;

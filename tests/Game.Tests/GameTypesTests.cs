@@ -111,33 +111,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SpawnPointEffectGrowsFromNothingToFullOverItsLength()
-        {
-            GameObject effect = Host.Prefab("SpawnEffect", go =>
-            {
-                go.transform.localScale = Vector3.one * 2f;
-                go.AddComponent<SpawnAnimation>().length = 1f;
-            });
-            AI_SpawnPoint point = Spawn<AI_SpawnPoint>(p =>
-            {
-                p.spawnAnimatorObjectPrefab = effect;
-                p.hideAnimatorObjectAfter = 5f;
-                p.randomDistanceRange = 0f;
-            }, "spawnPoint");
-            Host.Frame(); // Start makes the effect and keeps it hidden
-
-            point.SpawnAnimation();
-            Transform shown = point.spawnAnimatorObject.transform;
-            Assert.Equal(0f, shown.localScale.x, 4);
-            Seconds(0.5f);
-            Assert.InRange(shown.localScale.x, 0.9f, 1.1f);
-            Seconds(0.6f);
-            Assert.Equal(2f, shown.localScale.x, 4);
-            Assert.Equal(2f, shown.localScale.y, 4);
-            Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
         public void RagdollTakesTheDyingBodysPoseIsPushedWhereHitAndIsStoppedForItsNextUse()
         {
             GameObject ragdollPrefab = Host.Prefab("Ragdoll", go =>

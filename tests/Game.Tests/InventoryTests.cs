@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using dalvinia;
@@ -356,10 +357,17 @@ namespace Game.Tests
             ToMap();
 
             // The room rules report the task done (PartyManager.RoomComplete).
+            // The level's drop list holds scrap, a card and a weapon box; one of them is drawn.
             string printed = Printed(() => { PhotonGameManager.instance.partyManager.RoomComplete(); Do("wait 2"); });
-            Assert.Contains("[PlayFab] CloudScript AddResource {\"resourceId\":\"scrap_01\",\"count\":5}", printed);
             Assert.Equal("LevelResultsHeader: U WIN", Show("LevelResultsHeader"));
-            Assert.Equal(new[] { "scrap_01" }, ItemNames("LevelResultsItems"));
+            string drawn = Assert.Single(ItemNames("LevelResultsItems"));
+            var grants = new Dictionary<string, string>
+            {
+                ["scrap_01"] = "AddResource {\"resourceId\":\"scrap_01\",\"count\":5}",
+                ["card_damage_01"] = "AddCard {\"cardId\":\"card_damage_01\"}",
+                ["weapon_box_01"] = "AddWeaponBox {\"weaponId\":\"weapon_box_01\",\"count\":1,\"levelMax\":10,\"catalog\":\"weapons\"}"
+            };
+            Assert.Contains("[PlayFab] CloudScript " + grants[drawn], printed);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -479,66 +487,6 @@ namespace Game.Tests
             Assert.InRange(Count("Rare"), 60, 140);
             Assert.Equal(400, Count("Rare") + Count("Common"));
             Assert.All(spawned.Where(t => t.name.StartsWith("Common")), t => Assert.Equal(new Vector3(1f, 0f, 2f), t.position));
-        }
-
-        [Fact]
-        public void ALootBoxOpensOnceShowingItsOpenStateUntilItIsSpent()
-        {
-            int opened = 0, reported = 0;
-            LootBoxObject box = Spawn<LootBoxObject>(b =>
-            {
-                b.ObjectToEnable = new GameObject("Open");
-                b.ObjectToEnable.SetActive(false);
-                b.ObjectToDisable = new GameObject("Closed");
-                b.activeStateTime = 1f;
-                b.eventOnOpened.AddListener(() => opened++);
-                b.usageDelegate += _ => reported++;
-            }, "LootBox");
-
-            box.OpenBox();
-            Assert.True(box.ObjectToEnable.activeSelf);
-            Assert.False(box.ObjectToDisable.activeSelf);
-            Assert.Equal(1, reported);
-            Seconds(1.1f);
-            Assert.Equal(1, opened);
-            Assert.False(box.ObjectToEnable.activeSelf);
-            Assert.True(box.ObjectToDisable.activeSelf);
-
-            box.OpenBox();
-            Seconds(1.1f);
-            Assert.Equal(1, opened);
-            Assert.Equal(1, reported);
-        }
-
-        [Fact]
-        public void AnInteractiveZoneShowsItsIconWhileThePlayerIsInsideAndOpensItsPanelOnUse()
-        {
-            int used = 0;
-            UIInteractiveZone zone = Spawn<UIInteractiveZone>(z =>
-            {
-                z.iconObject = new GameObject("Icon");
-                z.uiObject = new GameObject("Panel");
-                z.uiObject.SetActive(false);
-                z.gameObject.AddComponent<SphereCollider>().isTrigger = true;
-                z.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-                z.onClickEvent.AddListener(() => used++);
-            }, "Terminal");
-            var player = new GameObject("Player") { tag = "Player" };
-            player.AddComponent<SphereCollider>();
-            player.transform.position = new Vector3(10f, 0f, 0f);
-            Host.Frame();
-            Assert.False(zone.iconObject.activeSelf);
-
-            player.transform.position = new Vector3(0.5f, 0f, 0f);
-            Host.Frame();
-            Assert.True(zone.iconObject.activeSelf);
-            player.transform.position = new Vector3(10f, 0f, 0f);
-            Host.Frame();
-            Assert.False(zone.iconObject.activeSelf);
-
-            zone.Use();
-            Assert.Equal(1, used);
-            Assert.True(zone.uiObject.activeSelf);
         }
 
         [Fact]

@@ -156,15 +156,26 @@ namespace Game.Tests
             LevelTile room = Corridor()[1];
             LevelDoor back = DoorToward(room, room.previousLevelTile), onward = DoorToward(room, room.nextLevelTile ?? room.previousLevelTile);
             Assert.True(IsOpen(back) && IsOpen(onward));
+            Light light = room.transform.Find("RoomLight").GetComponent<Light>();
+            Material strip = room.transform.Find("LightStrip").GetComponent<Renderer>().material;
 
+            // The fight's music turns the room's light to its fight colour and sets its strip blinking.
             List<AI_StateController> enemies = EnterRoom(room);
             Assert.True(IsOpen(back));
             if (room.nextLevelTile) Assert.False(IsOpen(onward));
             Assert.False(Controls.exitMapMarker.gameObject.activeSelf);
+            Seconds(1f);
+            Assert.Equal((Color.red, 2f), (light.color, light.intensity));
+            var blinks = new HashSet<Color>();
+            for (int i = 0; i < 60; i++) { Do("wait 1"); blinks.Add(strip.GetColor("_EmissionColor")); }
+            Assert.Equal(new[] { Color.black, Color.red }, blinks.OrderBy(c => c.r));
 
             foreach (AI_StateController enemy in enemies) Kill(enemy.livingForm);
             for (int i = 0; i < 400 && !IsOpen(onward); i++) Do("wait 1");
             Assert.True(IsOpen(back) && IsOpen(onward));
+            Seconds(1.1f);
+            Assert.Equal((Color.white, 1f), (light.color, light.intensity));
+            Assert.Equal(Color.black, strip.GetColor("_EmissionColor"));
             Assert.False(room.aiSpawnPointsTransform.gameObject.activeSelf);
             Assert.False(room.wayPointsTransform.gameObject.activeSelf);
             Assert.True(Controls.exitMapMarker.gameObject.activeSelf);
@@ -301,8 +312,8 @@ namespace Game.Tests
             Transform door = marker.mapMarkerObject.transform;
             Assert.NotNull(door.GetComponent<LevelDoor>());
 
-            // Standing in the doorway, between the rooms' triggers: the marker is over the door on the screen.
-            Player.position = door.position + Vector3.up;
+            // Standing seven units short of the door, before the next room's prewarm zone: the marker is over the door on the screen.
+            Player.position = door.position + Flat(Corridor()[0].transform.position - door.position).normalized * 7f + Vector3.up;
             Seconds(3f);
             Assert.True(marker.gameObject.activeInHierarchy);
             Vector3 onScreen = Camera.main.WorldToScreenPoint(door.position);
@@ -574,14 +585,19 @@ namespace Game.Tests
             Seconds(3f);
             Assert.Empty(Awake(room.spawner));
 
+            // Each comes out of its spawn point's effect, which grows to its full size meanwhile.
             Player.position = room.transform.position + Vector3.up;
             var woken = new Dictionary<AI_StateController, Vector3>();
+            var grown = new List<float>();
             for (int i = 0; i < 400 && woken.Count < 2; i++)
             {
                 Do("wait 1");
+                GameObject effect = room.spawner.aiSpawnPoints.Select(p => p.spawnAnimatorObject).FirstOrDefault(o => o.activeSelf);
+                if (effect && grown.Count < 25) grown.Add(effect.transform.localScale.x);
                 foreach (AI_StateController e in Awake(room.spawner).Where(e => !woken.ContainsKey(e))) woken[e] = e.transform.position;
             }
             Assert.Equal(2, woken.Count);
+            Assert.True(grown.First() < 0.1f && grown.Last() > 0.9f && grown.SequenceEqual(grown.OrderBy(g => g)));
             Assert.All(woken, e =>
             {
                 Assert.Contains(room.spawner.aiSpawnPoints, p => Vector3.Distance(p.transform.position, e.Value) < 1.5f);
@@ -595,17 +611,10 @@ namespace Game.Tests
         public void APrewarmZoneBeforeTheRoomWakesItsEnemies()
         {
             ToHub(); ToMap();
+            // Three units short of the room, in the previous tile: inside the spawner's prewarm zone, outside its room.
             LevelTile room = Corridor()[1];
-            var zone = GameStart.Build.Add<BoxCollider>("Prewarm", room.spawner.transform, false);
-            zone.isTrigger = true;
-            zone.size = new Vector3(4f, 4f, 4f);
-            zone.transform.position = room.transform.position + (Corridor()[0].transform.position - room.transform.position) * 0.7f;
-            zone.gameObject.AddComponent<Ai_Spawner_PrewarmTrigger>();
-            zone.gameObject.SetActive(true);
-            Seconds(0.1f);
-
-            Player.position = zone.transform.position + Vector3.up;
-            Seconds(1f);
+            Player.position = room.transform.position + (Corridor()[0].transform.position - room.transform.position).normalized * (LevelPrefabs.TileSize / 2f + 3f) + Vector3.up;
+            Seconds(1.5f);
             Assert.NotEmpty(Awake(room.spawner));
             Assert.Empty(Host.Exceptions);
         }
@@ -637,12 +646,11 @@ namespace Game.Tests
             Assert.Equal(0, room.spawner.spawnedNPC.Single(i => i.poolSpawned.Contains(first)).spawnGroup);
 
             room.spawner.NextWave();
-            Do("wait 1");
-            Assert.True(Controls.uiMessageKillAll.activeSelf);
-            for (int i = 0; i < 400 && Awake(room.spawner).Count < 2; i++) Do("wait 1");
-            Assert.True(Controls.uiMessageNextLevel.activeSelf);
+            Do("wait 2");
+            Assert.True(Controls.uiMessageKillAll.activeSelf && Controls.uiMessageNextLevel.activeSelf);
             Seconds(2.1f);
             Assert.False(Controls.uiMessageKillAll.activeSelf || Controls.uiMessageNextLevel.activeSelf);
+            for (int i = 0; i < 400 && Awake(room.spawner).Count < 2; i++) Do("wait 1");
             Assert.Equal(new[] { 0, 1 }, Awake(room.spawner).Select(e => room.spawner.spawnedNPC.Single(i => i.poolSpawned.Contains(e)).spawnGroup).OrderBy(g => g));
             Assert.Equal(1, wavesEnded);
             Assert.True(fightsEnded >= 1);
@@ -779,6 +787,7 @@ namespace Game.Tests
             ToHub(); ToMap();
             EnemySpotterCamera spotter = Room.cameraSpotter;
             AI_StateController enemy = WakeRoom(Corridor()[1])[0];
+            enemy.navMeshAgent.enabled = false;
             Player.position = enemy.transform.position - enemy.transform.forward * 3f;
             Seconds(2.1f);
             Assert.Same(spotter.mainTarget, spotter.mtargetcam.targets[0]);
@@ -814,7 +823,7 @@ namespace Game.Tests
             enemy.weapons.GetCurrentWeapon().currentAmmoMagazine = 1;
             for (int i = 0; i < 200 && !enemy.coverTarget; i++) Do("wait 1");
             AI_NavigationPoint cover = enemy.coverTarget;
-            Assert.Contains(cover, room.coverPointsTransform.GetComponentsInChildren<AI_NavigationPoint>());
+            Assert.Contains(cover, room.destructableObjectsTransform.GetComponentsInChildren<AI_NavigationPoint>());
             Assert.Same(enemy.gameObject, cover.capturedBy);
             Assert.Equal("TakeCover", enemy.currentState.name);
 
@@ -857,7 +866,7 @@ namespace Game.Tests
             enemy.livingForm.TakeDamage(enemy.livingForm.shields + 90f, PlayerForm);
             Assert.True(enemy.bravery <= enemy.enemyStats.bravery * 2f / 3f);
             Do("wait 2");
-            Assert.Contains(enemy.coverTarget, room.coverPointsTransform.GetComponentsInChildren<AI_NavigationPoint>());
+            Assert.Contains(enemy.coverTarget, room.destructableObjectsTransform.GetComponentsInChildren<AI_NavigationPoint>());
             for (int i = 0; i < 200 && enemy.currentState != fight; i++) Do("wait 1");
             Assert.True(Vector3.Distance(enemy.coverTarget.transform.position, enemy.transform.position) < 1f);
         }

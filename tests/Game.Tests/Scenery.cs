@@ -17,13 +17,6 @@ namespace Game.Tests
             return room;
         }
 
-        /// <summary>The room's music controller, whose fight events the lights and blinkers follow.</summary>
-        public static RoomAudioEffectsController FightMusic()
-        {
-            var music = new GameObject("RoomAudio").AddComponent<RoomAudioEffectsController>();
-            return music;
-        }
-
         /// <summary>A triangle with UVs and the given number of vertices (the extra ones unused).</summary>
         public static Mesh Triangle(int vertexCount = 3)
         {
