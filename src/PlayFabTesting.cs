@@ -67,7 +67,8 @@ public class PlayFabTesting : MonoBehaviour
 
 	private void Awake()
 	{
-		if (!created)
+		// A login screen loaded again after the demo level takes over from the one the demo destroyed.
+		if (!created || !instance)
 		{
 			instance = this;
 			DontDestroyOnLoad(gameObject);

@@ -86,29 +86,35 @@ namespace GameStart
             return Host.Prefab(name, go =>
             {
                 go.AddComponent<PhotonView>();
-                var g = go.AddComponent<LevelGenerator>();
-                g.levelType = ELevelGeneratorType.coridor;
-                g.levelSize = 6;
-                g.levelStartFromX = 2;
-                g.levelStartFromY = 0;
-                g.tileSize = TileSize;
-                g.chunksCountMin = 3;
-                g.chunksCountMax = 5;
-                g.forwardsCountAllowed = 1;
-                g.tilePrefabEmpty = placeholder;
-                g.tilePrefabs = rooms;
-                g.tileBridgesPrefabs = new[] { bridge };
-                g.playerStartPrefab = start;
-                g.levelPowerMin = 1;
-                g.levelPower = 1;
-                g.levelPowerMax = 10;
-                setup?.Invoke(g);
-                // The level's floor under the whole grid, its top just below the ground (the tiles stand at x and z multiples of TileSize).
-                var floor = Build.Add<BoxCollider>("Floor", go.transform);
-                float side = g.levelSize * TileSize;
-                floor.center = new Vector3((side - TileSize) / 2f, -0.55f, (side - TileSize) / 2f);
-                floor.size = new Vector3(side, 1f, side);
+                GeneratorOn(go, rooms, start, setup);
             }).GetComponent<LevelGenerator>();
+        }
+
+        /// <summary>The generator itself; without a PhotonView on its object it builds its level offline, at once.</summary>
+        public static void GeneratorOn(GameObject go, LevelTile[] rooms, LevelTile start, System.Action<LevelGenerator> setup)
+        {
+            var g = go.AddComponent<LevelGenerator>();
+            g.levelType = ELevelGeneratorType.coridor;
+            g.levelSize = 6;
+            g.levelStartFromX = 2;
+            g.levelStartFromY = 0;
+            g.tileSize = TileSize;
+            g.chunksCountMin = 3;
+            g.chunksCountMax = 5;
+            g.forwardsCountAllowed = 1;
+            g.tilePrefabEmpty = placeholder;
+            g.tilePrefabs = rooms;
+            g.tileBridgesPrefabs = new[] { bridge };
+            g.playerStartPrefab = start;
+            g.levelPowerMin = 1;
+            g.levelPower = 1;
+            g.levelPowerMax = 10;
+            setup?.Invoke(g);
+            // The level's floor under the whole grid, its top just below the ground (the tiles stand at x and z multiples of TileSize).
+            var floor = Build.Add<BoxCollider>("Floor", go.transform);
+            float side = g.levelSize * TileSize;
+            floor.center = new Vector3((side - TileSize) / 2f, -0.55f, (side - TileSize) / 2f);
+            floor.size = new Vector3(side, 1f, side);
         }
 
         /// <summary>The rooms of every shape, each with the named spawner.</summary>

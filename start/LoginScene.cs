@@ -1,5 +1,5 @@
 // The first scene: the login and registration screen with PlayFabTesting, its fields, panels and
-// the buttons wired to Login, RegisterUser and AnonymousRegistrationLogin.
+// the buttons wired to Login, RegisterUser and AnonymousRegistrationLogin, and the demo level's loader.
 using Make = GameStart.Build;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -49,6 +49,14 @@ namespace GameStart
             login.textErrorInfo = Make.Text("ErrorInfo", login.uiError.transform);
             login.textErrorId = Make.Text("ErrorId", login.uiError.transform);
             Make.Fill(login, "nameText", "idText", "!uiConnectingCenter", "!uiLoadingCorner", "!uiLoadingCenter");
+
+            // The demo level without an account: its loader and loading screen live on over the load.
+            var demo = Make.Add<LoadDemoLevel>("DemoLoader");
+            demo.levelName = DemoScene.Name;
+            demo.mainScreen = canvas.gameObject;
+            demo.loadingScreen = Make.Canvas("DemoLoadingScreen", demo.transform, false).gameObject;
+            Make.Text("DemoLoadingText", demo.loadingScreen.transform, "Loading the demo...");
+            Make.Button("PlayDemo", ui, demo.LoadLevel);
         }
     }
 }

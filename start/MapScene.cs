@@ -19,10 +19,16 @@ namespace GameStart
 
         public static void Build(Locations.Location location)
         {
-            // GameRoomManager first: the others' Awake and OnEnable look for its instance.
-            var room = GameStart.Build.Add<GameRoomManager>("GameRoomManager");
+            GameRoomManager room = Level();
             room.levelGeneratorInstancePrefabName = location.GeneratorName;
             room.roomRulesPrefab = new[] { location.Rules };
+        }
+
+        /// <summary>A level's managers, camera and HUD, as every map scene (and the demo level) holds them.</summary>
+        public static GameRoomManager Level()
+        {
+            // GameRoomManager first: the others' Awake and OnEnable look for its instance.
+            var room = GameStart.Build.Add<GameRoomManager>("GameRoomManager");
             room.lootManager = room.gameObject.AddComponent<LootManager>();
             room.lootManager.dropTable = ScriptableObject.CreateInstance<LootManagerDropTable>();
             room.lootManager.dropTable.levelCompletionDropList = new[]
@@ -107,6 +113,7 @@ namespace GameStart
             GameStart.Build.Add<AI_StatesDataBase>("AI_StatesDataBase").database = LevelPrefabs.StatesDatabase;
             GameStart.Build.Add<EventSystem>("EventSystem");
             MapHud(room);
+            return room;
         }
 
         /// <summary>The map scenes' own prefabs: the minimap's cell.</summary>

@@ -14,11 +14,13 @@ namespace GameStart
             LevelPrefabs.Register();
             Locations.Register();
             MapScene.Register();
+            DemoScene.Register();
             HubScene.Register();
             Host.RegisterScene(LoginScene.Name, LoginScene.Build);
             Host.RegisterScene(HubScene.Name, HubScene.Build);
             foreach (Locations.Location location in Locations.All)
                 Host.RegisterScene(location.Scene, () => MapScene.Build(location));
+            Host.RegisterScene(DemoScene.Name, DemoScene.Build);
         }
     }
 }

@@ -34,10 +34,12 @@ namespace Game.Tests
             Assert.All(spawners, s => Assert.NotEmpty(s.spawnedNPC[0].poolSpawned));
             Assert.Contains("Kill: 0/", Show("TaskStats"));
 
-            // The player walks into each room in turn and shoots what it finds there.
+            // The player walks into each room in turn and shoots what it finds there, its health
+            // kept up (as the level's pick-ups would) so that the walk lasts to the level's end.
             RoomResultInterface results = PhotonGameManager.instance.roomResultInterface;
             for (int step = 0; step < 3000 && !results.gameObject.activeInHierarchy; step++)
             {
+                room.localPlayerLivingForm.health = room.localPlayerLivingForm.healthMax;
                 AI_StateController enemy = spawners.SelectMany(s => s.spawnedNPC[0].poolSpawned)
                     .Where(e => e.gameObject.activeInHierarchy && e.livingForm.health > 0f)
                     .OrderBy(e => Vector3.Distance(e.transform.position, player.position)).FirstOrDefault();
@@ -56,6 +58,34 @@ namespace Game.Tests
             Do("wait 300");
             Assert.Equal(HubScene.Name, ActiveScene);
             Assert.True(PhotonNetwork.inRoom);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void TheDemoLevelIsPlayedOfflineWithoutAnAccountAndWhenWonGoesBackToTheLoginScreenWhereAPlayerCanRegister()
+        {
+            Start();
+            Do("click PlayDemo", "wait 200");
+            Assert.Equal(DemoScene.Name, ActiveScene);
+            Assert.False(PhotonNetwork.connected);
+            LevelGenerator level = GameRoomManager.instance.levelGenerator;
+            Assert.True(level.isOffline && level.readyForPlacement);
+            LevelTile start = level.levelTiles.SelectMany(column => column).Single(t => t != null && t.tileIndex == 0);
+            Transform player = GameRoomManager.instance.localPlayerObject.transform;
+            Assert.True(Vector3.Distance(start.playerSpawnTransform.position, player.position) < 2f);
+            Assert.Equal("", Show("DemoLoader"));
+            Assert.Contains("TaskText: Survive: 2", Show("TaskStats"));
+            Do("axis Vertical 1", "wait 50", "axis Vertical 0");
+            Assert.True(player.position.z - start.transform.position.z > 3f);
+
+            // Its rules hold out for their time, then DemoLevelSet's win takes the player back to the menu.
+            Object.FindObjectOfType<RoomRulesSurviveTask>().surviveTimer = 1f;
+            Do("wait 150");
+            Assert.Equal(LoginScene.Name, ActiveScene);
+            Assert.False(PhotonGameManager.instance);
+            Do("click ShowRegistration", "type RegisterName alice", "type RegisterEmail alice@example.com", "type RegisterPassword secret123", "click Register", "wait 200");
+            Assert.Equal(HubScene.Name, ActiveScene);
+            Assert.StartsWith("alice", PhotonNetwork.room.Name);
             Assert.Empty(Host.Exceptions);
         }
 
