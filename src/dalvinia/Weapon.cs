@@ -1088,9 +1088,28 @@ namespace dalvinia
 			}
 		}
 
+		/// <summary>
+		/// Takes the stats that the room inventory's cards gave the weapon (the ones Awake loads
+		/// from the weapons database, with the damage's buffs and status effect), before
+		/// ModifyWeaponStats scales them; like that scaling it runs once per instance.
+		/// </summary>
 		public void LoadStatsFromStats(WeaponStats in_weaponStats)
 		{
-
+			if( statsAlreadyModified ){
+				return;
+			}
+			damage.CopyFrom(in_weaponStats.damage);
+			attackSpeed = in_weaponStats.attackSpeed;
+			attackRange = in_weaponStats.attackRange;
+			minrange = in_weaponStats.minrange;
+			maxrange = in_weaponStats.maxrange;
+			attackSpread = in_weaponStats.attackSpread;
+			reloadTime = in_weaponStats.reloadTime;
+			currentAmmoMagazine = in_weaponStats.currentAmmoMagazine;
+			currentAmmoMagazineMax = in_weaponStats.currentAmmoMagazineMax;
+			currentAmmo = in_weaponStats.currentAmmo;
+			currentAmmoMax = in_weaponStats.currentAmmoMax;
+			pellets = in_weaponStats.pellets;
 		}
 
 		/// <summary>

@@ -466,6 +466,17 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
+        [Fact]
+        public void ACardInsertedInTheHubChangesTheWeaponInTheLevel()
+        {
+            ToHub();
+            Do("click ShowModification", "click ModifyPrimaryWeapon", "click InsertCard", "wait 2"); // Sharp rounds: +10% damage
+            ToMap();
+            Assert.Equal(12f * 1.1f, Arms.GetMainHandWeapon().damage.damageImpact, 3);
+            Assert.Equal(15f * 1.05f, Arms.GetMeleeWeapon().damage.critChance, 3); // the sword's own Weak spot
+            Assert.Empty(Host.Exceptions);
+        }
+
         // ---- hits ---------------------------------------------------------------------------------------
 
         [Fact]
