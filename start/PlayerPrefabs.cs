@@ -169,6 +169,9 @@ namespace GameStart
             stats.characterMovement = movement;
             stats.characterFight = fight;
             stats.lookTransform = Point("Look", go, 0f, 2f, 0f);
+            // The point the camera follows: the movement keeps it ahead of the player, along the run
+            // that the slide then pushes on.
+            movement.watchObjectTransform = stats.lookTransform;
             Canvas canvas = Build.Canvas("PlayerCanvas", go.transform);
             canvas.transform.localPosition = new Vector3(0f, 3.5f, 0f);
             stats.nameUIText = Build.Text("PlayerName", canvas.transform);

@@ -414,13 +414,19 @@ namespace Game.Tests
         // ---- slide ------------------------------------------------------------------------------------------
 
         [Fact]
-        public void Fire2SlidesOutOfTheAttackableLayerForAMomentAndTheSlideButtonToo()
+        public void Fire2SlidesOnAlongTheRunOutOfTheAttackableLayerForAMomentAndTheSlideButtonToo()
         {
             InLevel();
+            Do("axis Horizontal 1", "wait 10", "axis Horizontal 0");
+            Vector3 start = Player.transform.position;
             Do("key Fire2", "wait 2");
             Assert.Equal(11, Player.layer);
             Do("wait 60");
             Assert.Equal(LayerMask.NameToLayer("Attackable"), Player.layer);
+            // Pushed on at 9 a second for about 1.15 s, the way the player last ran.
+            Vector3 slid = Player.transform.position - start;
+            Assert.InRange(slid.magnitude, 9f, 11f);
+            Assert.InRange(Vector3.Angle(slid, Quaternion.Euler(0f, 45f, 0f) * Vector3.right), 0f, 1f);
 
             Do("click Slide", "wait 2");
             Assert.Equal(11, Player.layer);
