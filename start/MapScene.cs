@@ -43,16 +43,18 @@ namespace GameStart
             route.delay = 0.1f;
             room.gameRoomControlsManager.mapNavigationPointRenderer = route;
 
-            // The player's camera follows the player and the enemies near it.
+            // The player's camera follows the player and the enemies near it, turned 45 degrees as
+            // the player's controller turns the stick, so up on the stick is up the screen.
             GameObject cameraObject = GameStart.Build.Object("PlayerCamera");
             cameraObject.tag = "MainCamera";
-            cameraObject.transform.position = new Vector3(0f, 20f, -12f);
-            cameraObject.transform.rotation = Quaternion.Euler(55f, 0f, 0f);
+            Vector3 offset = Quaternion.Euler(0f, 45f, 0f) * new Vector3(0f, 20f, -12f);
+            cameraObject.transform.position = offset;
+            cameraObject.transform.rotation = Quaternion.Euler(55f, 45f, 0f);
             var camera = cameraObject.AddComponent<Camera>();
             var follow = cameraObject.AddComponent<MultipleTargetCamera>();
             follow.cam = camera;
             follow.updateType = MultipleTargetCamera.e_updateType.type_late;
-            follow.offset1 = follow.offset2 = follow.offset3 = follow.offset4 = new Vector3(0f, 20f, -12f);
+            follow.offset1 = follow.offset2 = follow.offset3 = follow.offset4 = offset;
             follow.speed = 5f;
             var shake = cameraObject.AddComponent<ShakeTransform>();
             var glitch = cameraObject.AddComponent<UI_CamGlitch>();

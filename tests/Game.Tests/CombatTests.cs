@@ -211,10 +211,11 @@ namespace Game.Tests
             Vector3 start = player.position;
 
             Do("axis Vertical 1", "wait 50", "axis Vertical 0");
-            // Up on the stick is up the screen: the camera looks along +z turned 45 degrees; 5 units a second.
-            Vector3 walked = player.position - start;
+            // Up on the stick is up the screen (the camera's look on the ground); 5 units a second.
+            Vector3 walked = player.position - start, up = Camera.main.transform.forward;
+            up.y = 0f;
             Assert.InRange(walked.magnitude, 4.5f, 5.5f);
-            Assert.InRange(Vector3.Angle(walked, Quaternion.Euler(0f, 45f, 0f) * Vector3.forward), 0f, 1f);
+            Assert.InRange(Vector3.Angle(walked, up), 0f, 1f);
 
             Do("wait 100");
             Aim(player.position + Vector3.right * 8f);
@@ -1061,7 +1062,7 @@ namespace Game.Tests
             AI_StateController[] enemies = WakeUnarmedEnemies();
             AI_StateController enemy = enemies[0];
             foreach (AI_StateController other in enemies.Skip(1)) other.transform.position += Vector3.forward * 200f;
-            StandBy(enemy, 4f);
+            StandBy(enemy, 2.5f); // the camera looks 2 ahead of the player, and takes in what is within 5 of that
             Do("wait 120");
             Assert.Contains(enemy.transform, follow.targets);
             Vector3 between = (look.position + enemy.transform.position) / 2f;

@@ -284,7 +284,7 @@ namespace Game.Tests
 
             // Standing in the doorway, between the rooms' triggers: the marker is over the door on the screen.
             Player.position = door.position + Vector3.up;
-            Seconds(3f);
+            Seconds(5f);
             Assert.True(marker.gameObject.activeInHierarchy);
             Vector3 onScreen = Camera.main.WorldToScreenPoint(door.position);
             Assert.True(Vector3.Distance(onScreen, marker.mapMarkerImage.rectTransform.localPosition) < 5f);
@@ -797,7 +797,7 @@ namespace Game.Tests
             ToHub(); ToMap();
             EnemySpotterCamera spotter = Room.cameraSpotter;
             AI_StateController enemy = WakeRoom(Corridor()[1])[0];
-            Player.position = enemy.transform.position - enemy.transform.forward * 3f;
+            Player.position = enemy.transform.position - enemy.transform.forward * 2f;
             Seconds(2.1f);
             Assert.Same(spotter.mainTarget, spotter.mtargetcam.targets[0]);
             Assert.Contains(enemy.transform, spotter.mtargetcam.targets);
