@@ -139,6 +139,10 @@ namespace GameStart
             controls.buttonSlide = GameStart.Build.Button("Slide", t, null);
             controls.buttonFastSword = GameStart.Build.Button("FastSword", t, null);
             controls.buttonRevive = GameStart.Build.Button("Revive", t, null);
+            // The camera's distance: each tap takes the next preset, the first being the camera's own.
+            var distances = GameStart.Build.Ui("CameraDistances", t).AddComponent<PlayerCameraDistancesSwitcher>();
+            distances.variants = new[] { CameraPreset(20f, 12f, 2f, 4f), CameraPreset(26f, 16f, 3f, 6f), CameraPreset(15f, 9f, 1.5f, 3f) };
+            GameStart.Build.Button("CameraDistance", distances.transform, distances.ApplyNectVariant);
 
             // The weapon panel: its button swaps the gun, its animator shows the weapon's kind.
             var weapons = GameStart.Build.Ui("WeaponPanel", t).AddComponent<PlayerWeaponStats>();
@@ -162,6 +166,13 @@ namespace GameStart
             room.uiLoadingScreen = GameStart.Build.Ui("LoadingScreen", t);
             GameStart.Build.Text("LoadingText", room.uiLoadingScreen.transform, "Loading...");
             return controls;
+        }
+
+        /// <summary>A camera preset: that high and that far behind the point it follows, turned as the camera is; how far ahead of the player that point goes.</summary>
+        static SPlayerCameraDistancesSwitcherVariant CameraPreset(float height, float back, float idle, float run)
+        {
+            Vector3 offset = Quaternion.Euler(0f, 45f, 0f) * new Vector3(0f, height, -back);
+            return new SPlayerCameraDistancesSwitcherVariant { offset1 = offset, offset2 = offset, offset3 = offset, speed = 5f, watchIdleDistance = idle, watchRunDistance = run };
         }
 
         static MapMarker EmoteBubble(string name, Transform hud)

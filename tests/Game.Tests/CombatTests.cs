@@ -1051,7 +1051,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheCameraFollowsThePlayerAndTakesInTheEnemiesNearIt()
+        public void TheCameraFollowsThePlayerAndTakesInTheEnemiesNearItAtTheDistanceTheHudSwitches()
         {
             InLevel();
             MultipleTargetCamera follow = Object.FindObjectOfType<MultipleTargetCamera>();
@@ -1067,6 +1067,12 @@ namespace Game.Tests
             Assert.Contains(enemy.transform, follow.targets);
             Vector3 between = (look.position + enemy.transform.position) / 2f;
             Assert.InRange(Vector3.Distance(between + follow.offset1, follow.transform.position), 0f, 1f);
+
+            // The HUD's next preset: the camera higher and farther back, the look point farther ahead on a run.
+            Do("click CameraDistance", "wait 120");
+            between = (look.position + enemy.transform.position) / 2f;
+            Assert.InRange(Vector3.Distance(between + Quaternion.Euler(0f, 45f, 0f) * new Vector3(0f, 26f, -16f), follow.transform.position), 0f, 1f);
+            Assert.Equal(6f, Player.GetComponent<CharacterMovement>().watchRunDistance);
             Assert.Empty(Host.Exceptions);
         }
     }
