@@ -13,12 +13,12 @@ namespace GameStart
         /// <summary>WeaponsDatabase.translationFilePath: the folder of w.json and w_e.json under src/Resources.</summary>
         public const string WeaponsDataPath = "params";
         /// <summary>The ids of stubs/PlayFab/title.json and of w.json.</summary>
-        public const string RifleId = "rifle_01", PistolId = "pistol_01", SwordId = "sword_01";
+        public const string RifleId = "rifle_01", PistolId = "pistol_01", SwordId = "sword_01", LaserId = "laser_01";
 
         public static GameObject Player;
         /// <summary>PlayerInventoryRoom.weaponDatabase: weapon id to prefab.</summary>
         public static WeaponDatabase Weapons;
-        public static Weapon Rifle, Pistol, Sword;
+        public static Weapon Rifle, Pistol, Sword, Laser;
         /// <summary>For ProjectilesPoolManager.projectilePrefabs: the player's bullets, pooled by prefab name.</summary>
         public static Projectile[] Projectiles;
         /// <summary>For ProjectilesPoolManager.projectileBloodPrefabs: the splatters the player's projectiles ask the pool for.</summary>
@@ -41,10 +41,11 @@ namespace GameStart
             Rifle = Gun(RifleId, EBaseWeaponStatsWeaponType.rifle, 0, ECardWeaponType.primary, bullet);
             Pistol = Gun(PistolId, EBaseWeaponStatsWeaponType.pistol, 1, ECardWeaponType.secondary, bullet);
             Sword = Blade(SwordId);
+            Laser = Beam(LaserId, bullet);
 
             Weapons = ScriptableObject.CreateInstance<WeaponDatabase>();
             Weapons.name = "WeaponDatabase";
-            Weapons.weapons = new[] { Pair(RifleId, Rifle), Pair(PistolId, Pistol), Pair(SwordId, Sword) };
+            Weapons.weapons = new[] { Pair(RifleId, Rifle), Pair(PistolId, Pistol), Pair(SwordId, Sword), Pair(LaserId, Laser) };
             Host.RegisterAsset("Weapons/WeaponDatabase", Weapons);
 
             AttackMarker = Host.Prefab("Player/AttackMarker", go =>
@@ -308,6 +309,40 @@ namespace GameStart
                 SetHitEffects(hit, "sword");
                 weapon.meleeProjectiles = new[] { hit };
                 weapon.shootingPoint = go.transform;
+            });
+            return weapon;
+        }
+
+        /// <summary>
+        /// A laser: while it holds a target, its beam (stretched from the shooting point to the target)
+        /// burns what it touches every damageDelay; its shots only spend the charge.
+        /// </summary>
+        static Weapon Beam(string id, Projectile bullet)
+        {
+            GameObject holster = Holster(id);
+            Weapon weapon = null;
+            Host.Prefab("Weapons/" + id, go =>
+            {
+                weapon = NewWeapon(go, id, EBaseWeaponStatsWeaponType.rifle, 0, ECardWeaponType.primary, holster);
+                // Weapon.Shooting shoots only with a projectile to pool, though the beam takes its place.
+                weapon.prefabProjectile = bullet;
+                // The beam leaves the barrel at the height of an enemy's chest.
+                weapon.shootingPoint = Point("ShootingPoint", go, 0f, -0.3f, 0.6f);
+                weapon.useAsLaserWeapon = true;
+                weapon.laserWeaponPoint = weapon.shootingPoint;
+                GameObject beam = Build.Object("Beam", go.transform, false);
+                beam.layer = LayerMask.NameToLayer("Ignore Raycast");
+                // Weapon.Strech scales the beam's x by the distance over 1.311277, its y and z to laserScale.
+                weapon.laserScale = 0.5f;
+                BoxCollider box = beam.AddComponent<BoxCollider>();
+                box.isTrigger = true;
+                box.size = new Vector3(1.311277f, 1f, 1f);
+                PersistentDamageArea burn = beam.AddComponent<PersistentDamageArea>();
+                burn.damagePerTick = 5f;
+                burn.damageDelay = 0.2f;
+                burn.showDamageNumbers = true;
+                weapon.laserWeaponDamageCollider = beam;
+                weapon.laserWeaponCollisionEffect = Build.Object("BeamHit", go.transform, false);
             });
             return weapon;
         }

@@ -201,6 +201,16 @@ namespace Game.Tests
             return ints.TryGetValue(name, out value) ? value : 0;
         }
 
+        /// <summary>Taps a button of the active hub list cell showing that name (the cells' buttons share their names).</summary>
+        static void TapCell(string name, string button)
+        {
+            Component cell = Object.FindObjectsOfType<UIInventoryItem>().Where(c => c.nameText.text == name).Cast<Component>()
+                .Concat(Object.FindObjectsOfType<UIInventoryCard>().Where(c => c.nameText.text == name))
+                .First(c => c.gameObject.activeInHierarchy && c.transform.Find(button));
+            cell.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Do("wait 1");
+        }
+
         // ---- move and aim ---------------------------------------------------------------------------
 
         [Fact]
@@ -481,6 +491,47 @@ namespace Game.Tests
             ToMap();
             Assert.Equal(12f * 1.1f, Arms.GetMainHandWeapon().damage.damageImpact, 3);
             Assert.Equal(15f * 1.05f, Arms.GetMeleeWeapon().damage.critChance, 3); // the sword's own Weak spot
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void TheLaserChosenInTheHubBurnsWhatItsBeamTouchesWhileFire1IsHeld()
+        {
+            ToHub();
+            Do("click ShowModification", "click SelectPrimaryWeapon");
+            TapCell("Laser", "PickItem");
+            Do("click ChooseWeapon", "wait 5");
+            ToMap();
+            Weapon laser = Arms.GetMainHandWeapon();
+            Assert.Equal(PlayerPrefabs.LaserId, laser.weaponNameInBase);
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            Aim(enemy.transform.position);
+            Do("wait 10");
+            float before = Hitpoints(enemy.livingForm);
+
+            CrossPlatformInputManager.SetButtonDown("Fire1");
+            Do("wait 50");
+            Assert.True(laser.laserWeaponDamageCollider.activeSelf);
+            // 5 as the beam touches, then 5 each 0.2 s; each 0.1 s spends a charge.
+            Assert.InRange(before - Hitpoints(enemy.livingForm), 25f, 35f);
+            Assert.InRange(laser.currentAmmoMagazine, 50 - 11, 50 - 9);
+            CrossPlatformInputManager.SetButtonUp("Fire1");
+            Do("wait 10");
+            Assert.False(laser.laserWeaponDamageCollider.activeSelf);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ACardsFireSetsAlightWhatThePlayersBulletsHit()
+        {
+            ToHub();
+            Do("click ShowModification", "click ModifyPrimaryWeapon");
+            TapCell("Hot rounds", "InsertCard");
+            ToMap();
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            Aim(enemy.transform.position);
+            Do("wait 10", "key Fire1", "wait 10");
+            Assert.True(enemy.livingForm.statusEffectsManager.statusEffectsVisual.fireEffectObject.activeSelf);
             Assert.Empty(Host.Exceptions);
         }
 

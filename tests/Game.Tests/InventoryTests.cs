@@ -86,7 +86,7 @@ namespace Game.Tests
 
             Assert.Equal("1000", Show("Credits").Split(": ")[1]);
             Assert.Equal("50", Show("Cyberium").Split(": ")[1]);
-            Assert.Equal(new[] { "Rifle", "Rifle", "Pistol", "Sword", "Weapon box", "Helmet", "Vest", "Greaves", "Sharp rounds", "Quick hands", "Scrap", "Boggler" }, ItemNames("InventoryItems"));
+            Assert.Equal(new[] { "Rifle", "Rifle", "Pistol", "Sword", "Laser", "Weapon box", "Helmet", "Vest", "Greaves", "Sharp rounds", "Quick hands", "Hot rounds", "Scrap", "Boggler" }, ItemNames("InventoryItems"));
             Assert.Equal("x10", Item("InventoryItems", "Scrap").countText.text);
             Assert.Empty(Host.Exceptions);
         }
@@ -116,7 +116,7 @@ namespace Game.Tests
             ToHub();
             string second = Owned("rifle_01", 1).ItemInstanceId;
             Do("click ShowModification", "click SelectPrimaryWeapon");
-            Assert.Equal(new[] { "Rifle", "Rifle" }, ItemNames("WeaponList"));
+            Assert.Equal(new[] { "Rifle", "Rifle", "Laser" }, ItemNames("WeaponList"));
 
             Tap(Item("WeaponList", "Rifle", 1), "PickItem");
             Do("click ChooseWeapon", "wait 5");
@@ -139,7 +139,7 @@ namespace Game.Tests
             Do("click ShowInventory");
 
             Do("click ShowWeapons");
-            Assert.Equal(new[] { "Rifle", "Rifle", "Pistol", "Sword" }, ItemNames("InventoryItems"));
+            Assert.Equal(new[] { "Rifle", "Rifle", "Pistol", "Sword", "Laser" }, ItemNames("InventoryItems"));
             Do("click ShowResources");
             Assert.Equal(new[] { "Scrap", "Boggler" }, ItemNames("InventoryItems"));
             Do("click ShowLootBoxes");
@@ -227,10 +227,10 @@ namespace Game.Tests
             ToHub();
             Do("click ShowCards");
 
-            Assert.Equal(new[] { "Sharp rounds", "Quick hands" }, CardNames("CardList"));
+            Assert.Equal(new[] { "Sharp rounds", "Quick hands", "Hot rounds" }, CardNames("CardList"));
             Assert.Equal(" + 0.10 damage\n", Card("CardList", "Sharp rounds").descriptionText.text);
             Do("click ShowDeimosCards");
-            Assert.Equal(new[] { "Sharp rounds" }, CardNames("CardList"));
+            Assert.Equal(new[] { "Sharp rounds", "Hot rounds" }, CardNames("CardList"));
             Do("click ShowPhobosCards");
             Assert.Equal(new[] { "Quick hands" }, CardNames("CardList"));
             Do("click ShowMarsCards");
@@ -260,7 +260,7 @@ namespace Game.Tests
             Tap(Card("CardLibrary", "Sharp rounds"), "InsertCard");
             Assert.Equal("card_damage_01", rifle.weaponCards[5].cardID);
             Assert.Contains("SlotCard5Name: Sharp rounds", Show("WeaponCards"));
-            Assert.Equal(new[] { "Quick hands" }, CardNames("CardLibrary"));
+            Assert.Equal(new[] { "Quick hands", "Hot rounds" }, CardNames("CardLibrary"));
             Assert.Empty(Host.Exceptions);
         }
 
@@ -284,7 +284,7 @@ namespace Game.Tests
             Do("click CancelCards", "click ModifyPrimaryWeapon");
             Assert.Equal("", PlayerInventoryRoom.instance.weaponParametersPrimary.weaponCards[5].cardID);
             Assert.DoesNotContain("SlotCard5Name", Show("WeaponCards"));
-            Assert.Equal(new[] { "Sharp rounds", "Quick hands" }, CardNames("CardLibrary"));
+            Assert.Equal(new[] { "Sharp rounds", "Quick hands", "Hot rounds" }, CardNames("CardLibrary"));
             Assert.Empty(Host.Exceptions);
         }
 
