@@ -200,6 +200,9 @@ namespace GameStart
             go.layer = 9;
             GameObject model = Build.Object("Model", go.transform);
             var animator = model.AddComponent<Animator>();
+            // The walk clip's steps, while the enemy moves.
+            animator.AddRepeatingEvent("MoveSpeed", 0.1f, 0.4f, "StepSound", 0);
+            model.AddComponent<EnemyStepSound>().FMODEvent_StepSound = "event:/sfx/footstep_enemy";
             var skin = model.AddComponent<MeshRenderer>();
             skin.sharedMaterial = new Material(Shader.Find("Standard"));
             Transform eyes = Build.Object("Eyes", go.transform).transform;

@@ -64,6 +64,10 @@ namespace GameStart
             spotter.mainCamera = camera;
             spotter.mapNavigationCamera = mapCamera;
             spotter.cameraShake = shake;
+            // The player's camera renders through the scaled target that the room's spikes lower; the map's camera sees without fog.
+            spotter.cameraTextureGrabber = cameraObject.AddComponent<SimpleTextureGrabber>();
+            mapCamera.gameObject.AddComponent<NoFog>();
+            RenderSettings.fog = true;
             room.playerCamera = camera;
             room.playerMapCamera = mapCamera;
             room.cameraSpotter = spotter;

@@ -61,6 +61,9 @@ namespace GameStart
                 // meleeProjectiles on and off.
                 animator.AddTriggerEvent("Shoot", MeleeHitStart, "AttackStarted", "WeaponType", 2);
                 animator.AddTriggerEvent("Shoot", MeleeHitEnd, "AttackEnded", "WeaponType", 2);
+                // The run clip's footsteps, two a loop while the player moves.
+                animator.AddRepeatingEvent("MoveSpeed", 0.1f, 0.35f, "FootStep", 0);
+                go.AddComponent<FootStepSoundController>().FMODEvent_FootStep = "event:/sfx/footstep_player";
                 Build.Object("Model", go.transform);
             });
             StatusEffectsPrefab = Host.Prefab("Player/StatusEffects", BuildStatusEffects);

@@ -120,6 +120,12 @@ namespace ExitGames.Client.Photon.Chat
             });
         }
 
+        /// <summary>The network drops: every connected client is disconnected, as a timeout would end it.</summary>
+        internal static void Drop()
+        {
+            foreach (ChatClient client in online.ToArray()) client.Disconnect();
+        }
+
         /// <summary>Hands the answers waiting since the last call to the listener.</summary>
         public void Service()
         {

@@ -212,6 +212,18 @@ public static class PhotonNetwork
         });
     }
 
+    /// <summary>
+    /// The network drops (the console device's `disconnect`): PUN reports the client's timeout while it
+    /// is still where it was, then the connection ends as Disconnect ends it; the chat's connections drop too.
+    /// </summary>
+    internal static void Drop()
+    {
+        ExitGames.Client.Photon.Chat.ChatClient.Drop();
+        if (state == ClientState.PeerCreated || state == ClientState.Disconnected) return;
+        Callback("OnConnectionFail", DisconnectCause.DisconnectByClientTimeout);
+        Disconnect();
+    }
+
     /// <summary>After a disconnect from a room: connects again and joins that room, if it still exists (a room ends with its last player).</summary>
     public static bool ReconnectAndRejoin()
     {

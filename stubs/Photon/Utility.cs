@@ -10,28 +10,62 @@ public static class SceneManagerHelper
 }
 
 /// <summary>
-/// Follows the pointer: a drag is the pointer moving while the first button is held, DragVector
-/// the way it went since the press. inputHitPos keeps the last point a press hit (nothing sets it:
-/// no camera ray is cast here).
+/// The pointer on the camera it sits on: a press of the first button casts a ray through the
+/// pointer and sends OnPress to what it hits (inputHitPos keeps the point hit), the release sends
+/// OnRelease to that object and OnClick too if the pointer is still on it; a press of the second
+/// button sends OnPressRight. A drag is the pointer moving while the first button is held,
+/// DragVector the way it went since the press.
 /// </summary>
 public class InputToEvent : MonoBehaviour
 {
     public static Vector3 inputHitPos;
     Vector2 pressPosition;
     bool pressed;
+    GameObject pressedObject;
 
     public bool Dragging { get; private set; }
     public Vector2 DragVector { get { return Dragging ? (Vector2)Input.mousePosition - pressPosition : Vector2.zero; } }
 
     void Update()
     {
+        if (pressed && !Input.GetKey(KeyCode.Mouse0))
+        {
+            pressed = false;
+            GameObject released = pressedObject;
+            pressedObject = null;
+            if (released != null)
+            {
+                released.SendMessage("OnRelease", SendMessageOptions.DontRequireReceiver);
+                RaycastHit now;
+                if (Hit(out now) && now.collider.gameObject == released) released.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            }
+        }
         if (Input.GetMouseButtonDown(0))
         {
             pressed = true;
             pressPosition = Input.mousePosition;
+            RaycastHit hit;
+            if (Hit(out hit))
+            {
+                inputHitPos = hit.point;
+                pressedObject = hit.collider.gameObject;
+                pressedObject.SendMessage("OnPress", SendMessageOptions.DontRequireReceiver);
+            }
         }
-        else if (!Input.GetKey(KeyCode.Mouse0)) pressed = false;
+        if (Input.GetMouseButtonDown(1))
+        {
+            RaycastHit hit;
+            if (Hit(out hit)) hit.collider.gameObject.SendMessage("OnPressRight", SendMessageOptions.DontRequireReceiver);
+        }
         Dragging = pressed && ((Vector2)Input.mousePosition - pressPosition).sqrMagnitude > 0f;
+    }
+
+    /// <summary>What the ray from this camera through the pointer hits first.</summary>
+    bool Hit(out RaycastHit hit)
+    {
+        Camera camera = GetComponent<Camera>();
+        hit = new RaycastHit();
+        return camera != null && Physics.Raycast(camera.ScreenPointToRay(Input.mousePosition), out hit, 1000f, Physics.DefaultRaycastLayers);
     }
 }
 

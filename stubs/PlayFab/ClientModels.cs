@@ -125,6 +125,9 @@ namespace PlayFab.ClientModels
 
     public class LogStatement
     {
+        public string Level;
+        public string Message;
+        public object Data;
     }
 
     public class GetFriendsListRequest

@@ -116,14 +116,17 @@ namespace PlayFab
         }
 
         /// <summary>The title's CloudScript is the game server's own and is not rebuilt here: the call prints
-        /// the function and its parameter and answers success with no FunctionResult.</summary>
+        /// the function and its parameter and answers success with no FunctionResult and one log statement
+        /// recording the call.</summary>
         public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             Title.Answer("/Client/ExecuteCloudScript", () =>
             {
                 Title.CheckLogin();
-                Debug.Log("[PlayFab] CloudScript " + request.FunctionName + " " + JsonConvert.SerializeObject(request.FunctionParameter));
-                return new ExecuteCloudScriptResult { FunctionResult = null, Logs = new List<LogStatement>() };
+                string call = "CloudScript " + request.FunctionName + " " + JsonConvert.SerializeObject(request.FunctionParameter);
+                Debug.Log("[PlayFab] " + call);
+                var log = new LogStatement { Level = "Info", Message = call, Data = request.FunctionParameter };
+                return new ExecuteCloudScriptResult { FunctionResult = null, Logs = new List<LogStatement> { log } };
             }, resultCallback, errorCallback);
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for a PlayFab title's backend, in-process: catalogs, random result tables and the start of a
 // new account come from title.json; accounts, inventories, currencies, user data, display names and
-// friends are kept in memory for the process. Every answer is queued and given on a later frame.
+// friends are kept in memory for the process, or in Accounts.json of the folder that GAME_SAVE_DIR
+// names (Host.SaveFolder), read at the start and written after each frame's answers. Every answer is
+// queued and given on a later frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -93,6 +95,7 @@ namespace PlayFab
 
         static Title()
         {
+            Reset();
             Host.FrameStarted += AnswerPending;
             Host.HostReset += Reset;
         }
@@ -103,7 +106,11 @@ namespace PlayFab
             accounts.Clear();
             pending.Clear();
             current = null;
+            string saved = SavedAccounts;
+            if (saved != null && File.Exists(saved)) accounts.AddRange(JsonConvert.DeserializeObject<List<Account>>(File.ReadAllText(saved)));
         }
+
+        static string SavedAccounts { get { string folder = Host.SaveFolder; return folder == null ? null : Path.Combine(folder, "Accounts.json"); } }
 
         static TitleFile Data
         {
@@ -158,6 +165,8 @@ namespace PlayFab
                 try { answer(); }
                 catch (Exception e) { Host.LogException(e); }
             }
+            string saved = SavedAccounts;
+            if (saved != null) File.WriteAllText(saved, JsonConvert.SerializeObject(accounts));
         }
 
         // ---- accounts ------------------------------------------------------------------------------

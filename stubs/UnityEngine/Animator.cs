@@ -1,6 +1,7 @@
 // Stand-in for Unity's Animator and its small types: the animator keeps its parameters and the
 // states the program's start gives it; no clips play. The only animation events raised are those
-// registered with AddTriggerEvent, after the delay given.
+// registered with AddTriggerEvent, after the delay given, and with AddRepeatingEvent, while its
+// parameter holds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -42,6 +43,17 @@ namespace UnityEngine
             public int whenValue;
         }
 
+        /// <summary>An animation event on a looping clip that plays while a float parameter is above a value (a walk clip's footstep).</summary>
+        [Serializable]
+        class RepeatingEvent
+        {
+            public string parameter;
+            public float above;
+            public float period;
+            public string function;
+            public int argument;
+        }
+
         /// <summary>The state a layer stands in, as the start set it.</summary>
         [Serializable]
         class LayerState
@@ -59,18 +71,25 @@ namespace UnityEngine
         }
 
         static readonly List<Pending> pending = new List<Pending>();
+        static readonly List<Animator> animators = new List<Animator>();
 
         Dictionary<string, float> floats = new Dictionary<string, float>();
         Dictionary<string, int> ints = new Dictionary<string, int>();
         Dictionary<string, bool> bools = new Dictionary<string, bool>();
         List<TriggerEvent> triggerEvents = new List<TriggerEvent>();
         List<LayerState> states = new List<LayerState>();
+        List<RepeatingEvent> repeatingEvents = new List<RepeatingEvent>();
+        readonly Dictionary<RepeatingEvent, float> played = new Dictionary<RepeatingEvent, float>();
 
         static Animator()
         {
             Host.FrameStarted += RaiseDueEvents;
+            Host.FrameStarted += RaiseRepeatingEvents;
             Host.HostReset += pending.Clear;
+            Host.HostReset += animators.Clear;
         }
+
+        public Animator() { animators.Add(this); }
 
         public float speed { get; set; } = 1f;
 
@@ -86,6 +105,17 @@ namespace UnityEngine
         public void AddTriggerEvent(string trigger, float delay, string function, string whenInteger = null, int whenValue = 0)
         {
             triggerEvents.Add(new TriggerEvent { trigger = trigger, delay = delay, function = function, whenInteger = whenInteger, whenValue = whenValue });
+        }
+
+        /// <summary>
+        /// Stands for an animation event on a looping clip that plays while the float parameter is
+        /// above the value (a walk clip's footstep): every period seconds of that play, the host sends
+        /// function with argument to the animator's GameObject by SendMessage rules. Kept in a
+        /// serialized field, so clones of a prefab keep it.
+        /// </summary>
+        public void AddRepeatingEvent(string parameter, float above, float period, string function, int argument)
+        {
+            repeatingEvents.Add(new RepeatingEvent { parameter = parameter, above = above, period = period, function = function, argument = argument });
         }
 
         /// <summary>Sets the state that a layer reports: its tag and, if clipLength is above zero, a clip of that length named stateName.</summary>
@@ -144,11 +174,40 @@ namespace UnityEngine
                 pending.Remove(p);
                 Animator a = p.animator;
                 if (a.destroyed || a.gameObject == null || !a.isActiveAndEnabled) continue;
-                bool received = false;
-                foreach (MonoBehaviour mb in a.gameObject.GetComponents<MonoBehaviour>())
-                    if (!mb.destroyed) received |= Messages.Send(mb, p.ev.function, null);
-                if (!received) Debug.LogError("'" + a.gameObject.name + "' AnimationEvent '" + p.ev.function + "' has no receiver!");
+                a.Raise(p.ev.function, null);
             }
+        }
+
+        /// <summary>A looping clip's event comes each period of the time its parameter holds; the clip starts over when it holds again.</summary>
+        static void RaiseRepeatingEvents()
+        {
+            animators.RemoveAll(a => a.destroyed);
+            foreach (Animator a in animators.ToArray())
+            {
+                if (a.repeatingEvents.Count == 0 || a.gameObject == null || a.gameObject.isAsset || !a.isActiveAndEnabled) continue;
+                foreach (RepeatingEvent e in a.repeatingEvents)
+                {
+                    if (a.GetFloat(e.parameter) <= e.above) { a.played.Remove(e); continue; }
+                    float time;
+                    a.played.TryGetValue(e, out time);
+                    time += Time.deltaTime * a.speed;
+                    if (time >= e.period)
+                    {
+                        time -= e.period;
+                        a.Raise(e.function, e.argument);
+                    }
+                    a.played[e] = time;
+                }
+            }
+        }
+
+        /// <summary>Sends an animation event's function to the animator's GameObject, with its argument if the receiver takes one.</summary>
+        void Raise(string function, object argument)
+        {
+            bool received = false;
+            foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
+                if (!mb.destroyed) received |= Messages.Send(mb, function, argument);
+            if (!received) Debug.LogError("'" + gameObject.name + "' AnimationEvent '" + function + "' has no receiver!");
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Camera (a plain perspective projection over Screen.width/height), Light,
-// Gizmos and the immediate-mode GUI: they hold their values; nothing is drawn.
+// Gizmos and the immediate-mode GUI: they hold their values; nothing is drawn (a GUI label's text is kept).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -27,6 +27,16 @@ namespace UnityEngine
                     if (Live(c) && c.CompareTag("MainCamera")) return c;
                 return null;
             }
+        }
+
+        /// <summary>Each enabled camera renders: the started scripts on its GameObject get OnPreRender, then OnPostRender.</summary>
+        internal static void Render()
+        {
+            cameras.RemoveAll(c => c.destroyed);
+            foreach (Camera c in cameras.ToArray())
+                foreach (string message in new[] { "OnPreRender", "OnPostRender" })
+                    foreach (MonoBehaviour mb in c.GetComponents<MonoBehaviour>())
+                        if (Live(c) && !mb.destroyed && mb.enabled && mb.started) Messages.Call(mb, message);
         }
 
         static bool Live(Camera c) { return c.gameObject != null && !c.gameObject.isAsset && c.isActiveAndEnabled; }
@@ -123,11 +133,21 @@ namespace UnityEngine
 
     public static class GUI
     {
-        static GUI() { Host.HostReset += () => color = Color.white; }
+        static GUI() { Host.HostReset += () => { color = Color.white; labels.Clear(); }; }
 
         public static Color color { get; set; } = Color.white;
 
-        /// <summary>Nothing is drawn.</summary>
-        public static void Label(Rect position, string text, GUIStyle style) { }
+        /// <summary>The labels that each script drew in the last GUI pass, which the console device's `show` prints.</summary>
+        internal static readonly Dictionary<MonoBehaviour, List<string>> labels = new Dictionary<MonoBehaviour, List<string>>();
+        internal static MonoBehaviour drawing;
+
+        /// <summary>Nothing is drawn; the text is kept for the script drawing it.</summary>
+        public static void Label(Rect position, string text, GUIStyle style)
+        {
+            if (drawing == null) return;
+            List<string> drawn;
+            if (!labels.TryGetValue(drawing, out drawn)) labels[drawing] = drawn = new List<string>();
+            drawn.Add(text);
+        }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the screen and the hands of a player: the commands that the host loop reads between
-// frames (click, type, key, axis, wait, show, quit).
+// frames (click, type, key, hold, release, axis, wait, show, disconnect, quit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,6 +24,11 @@ namespace UnityEngine
                     int frames;
                     return int.TryParse(rest, out frames) ? Math.Max(0, frames) : 1;
                 case "key": Input.Press(rest); return 1;
+                case "hold": Input.Hold(rest); return 1;
+                case "release":
+                    if (!Input.Release(rest)) Console.Out.WriteLine(rest + " is not held");
+                    return 1;
+                case "disconnect": PhotonNetwork.Drop(); return 1;
                 case "axis":
                 {
                     string[] a = rest.Split(' ');
@@ -41,27 +46,50 @@ namespace UnityEngine
                 }
                 case "show": Show(rest); return 0;
                 default:
-                    Console.Out.WriteLine("unknown command: " + command + " (click, type, key, axis, wait, show, quit)");
+                    Console.Out.WriteLine("unknown command: " + command + " (click, type, key, hold, release, axis, wait, show, disconnect, quit)");
                     return 0;
             }
         }
 
-        static IEnumerable<GameObject> Named(string name)
+        /// <summary>The scene's objects in hierarchy order: each root, then its children depth first.</summary>
+        static IEnumerable<GameObject> Hierarchy()
         {
-            return Host.SceneObjects().Where(g => g.name == name && g.activeInHierarchy);
+            foreach (GameObject root in Host.SceneObjects().Where(g => g.transform.parent == null).ToArray())
+                foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+                    yield return t.gameObject;
         }
 
-        /// <summary>Clicks the active Button or Toggle of that name.</summary>
+        /// <summary>The active objects that match: NAME is every one of that name, NAME#N the N-th of them (from 1) in hierarchy order.</summary>
+        static IEnumerable<GameObject> Named(string name, Func<GameObject, string, bool> match = null)
+        {
+            match = match ?? ((g, n) => g.name == n);
+            int hash = name.LastIndexOf('#'), nth = 0;
+            if (hash <= 0 || !int.TryParse(name.Substring(hash + 1), out nth) || nth < 1) nth = 0;
+            string plain = nth > 0 ? name.Substring(0, hash) : name;
+            IEnumerable<GameObject> found = Hierarchy().Where(g => g.activeInHierarchy && match(g, plain));
+            return nth > 0 ? found.Skip(nth - 1).Take(1) : found;
+        }
+
+        /// <summary>Whether the object shows that text (a Text or TMP text under it says just that).</summary>
+        static bool Shows(GameObject go, string text)
+        {
+            return go.GetComponentsInChildren<Component>().Any(c => (c is Text t ? t.text : c is TMPro.TMP_Text tm ? tm.text : null)?.Trim() == text);
+        }
+
+        /// <summary>Clicks the active Button or Toggle of that name, else one that shows that text.</summary>
         public static bool Click(string name)
         {
-            foreach (GameObject go in Named(name))
-            {
-                var button = go.GetComponent<Button>();
-                if (button != null && button.enabled && button.interactable) { button.onClick.Invoke(); return true; }
-                var toggle = go.GetComponent<Toggle>();
-                if (toggle != null && toggle.enabled && toggle.interactable) { toggle.isOn = !toggle.isOn; return true; }
-            }
+            if (Named(name).Any(Press) || Named(name, (g, text) => (g.GetComponent<Button>() != null || g.GetComponent<Toggle>() != null) && Shows(g, text)).Any(Press)) return true;
             Console.Out.WriteLine("no active button named " + name);
+            return false;
+        }
+
+        static bool Press(GameObject go)
+        {
+            var button = go.GetComponent<Button>();
+            if (button != null && button.enabled && button.interactable) { button.onClick.Invoke(); return true; }
+            var toggle = go.GetComponent<Toggle>();
+            if (toggle != null && toggle.enabled && toggle.interactable) { toggle.isOn = !toggle.isOn; return true; }
             return false;
         }
 
@@ -89,6 +117,8 @@ namespace UnityEngine
             {
                 string text = c is Text t ? t.text : c is TMPro.TMP_Text tm ? tm.text : c is InputField f ? f.text : null;
                 if (!string.IsNullOrEmpty(text)) lines.Add(c.name + ": " + text);
+                List<string> labels;
+                if (c is MonoBehaviour mb && GUI.labels.TryGetValue(mb, out labels)) lines.AddRange(labels.Select(l => c.name + ": " + l));
             }
             string shown = string.Join("\n", lines);
             Console.Out.WriteLine(shown.Length == 0 ? name + ": (no text)" : shown);

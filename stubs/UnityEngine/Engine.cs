@@ -1,5 +1,6 @@
 // Stand-in for Unity's static engine services: Time (a fixed step), Debug (stdout), Application,
-// Screen, PlayerPrefs (kept in memory) and Input (fed by the console device).
+// Screen, PlayerPrefs (kept in memory, or in a file of the folder that GAME_SAVE_DIR names) and Input
+// (fed by the console device).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -77,14 +78,39 @@ namespace UnityEngine
         public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
     }
 
+    /// <summary>The device's preferences: with a save folder they are read from its PlayerPrefs.json at the start and written back on each change.</summary>
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        static PlayerPrefs() { Host.HostReset += values.Clear; }
+
+        static PlayerPrefs()
+        {
+            Load();
+            Host.HostReset += Load;
+        }
+
+        static string File { get { string folder = Host.SaveFolder; return folder == null ? null : System.IO.Path.Combine(folder, "PlayerPrefs.json"); } }
+
+        static void Load()
+        {
+            values.Clear();
+            string file = File;
+            if (file == null || !System.IO.File.Exists(file)) return;
+            foreach (var pair in Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(System.IO.File.ReadAllText(file)))
+                values[pair.Key] = pair.Value is long l ? (int)l : pair.Value;
+        }
+
+        static void Set(string key, object value)
+        {
+            values[key] = value;
+            string file = File;
+            if (file != null) System.IO.File.WriteAllText(file, Newtonsoft.Json.JsonConvert.SerializeObject(values));
+        }
+
         public static int GetInt(string key, int defaultValue) { object v; return values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
-        public static void SetInt(string key, int value) { values[key] = value; }
+        public static void SetInt(string key, int value) { Set(key, value); }
         public static string GetString(string key, string defaultValue) { object v; return values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
-        public static void SetString(string key, string value) { values[key] = value; }
+        public static void SetString(string key, string value) { Set(key, value); }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -104,18 +130,27 @@ namespace UnityEngine
         RightShift = 303, LeftShift = 304, Mouse0 = 323, Mouse1, Mouse2
     }
 
-    /// <summary>Input as the console device sets it: a key or button pressed by `key NAME` is down for one frame.</summary>
+    /// <summary>Input as the console device sets it: a key or button pressed by `key NAME` is down for one frame; one held by `hold NAME` stays down until `release NAME`.</summary>
     public static class Input
     {
         static readonly HashSet<string> queued = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        static readonly HashSet<string> pressed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        static readonly HashSet<string> held = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        static readonly HashSet<string> heldBefore = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         static readonly HashSet<string> down = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         static readonly HashSet<string> up = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>(StringComparer.OrdinalIgnoreCase);
 
-        internal static void Reset() { queued.Clear(); down.Clear(); up.Clear(); axes.Clear(); mousePosition = Vector3.zero; }
+        internal static void Reset() { queued.Clear(); pressed.Clear(); held.Clear(); heldBefore.Clear(); down.Clear(); up.Clear(); axes.Clear(); mousePosition = Vector3.zero; }
 
         /// <summary>The console device's `key NAME`: NAME is pressed during the next frame and released after it.</summary>
         public static void Press(string name) { queued.Add(name); }
+
+        /// <summary>The console device's `hold NAME`: NAME goes down in the next frame and stays down.</summary>
+        public static void Hold(string name) { held.Add(name); }
+
+        /// <summary>The console device's `release NAME`: a held NAME comes up in the next frame.</summary>
+        public static bool Release(string name) { return held.Remove(name); }
 
         /// <summary>The console device's `axis NAME VALUE`; the axes "MouseX" and "MouseY" move the pointer.</summary>
         public static void SetAxis(string name, float value)
@@ -125,14 +160,24 @@ namespace UnityEngine
             else axes[name] = value;
         }
 
-        /// <summary>What was pressed last frame is released in this one; what the device pressed since is down.</summary>
+        /// <summary>
+        /// What was pressed last frame is released in this one and what the device pressed since is
+        /// down; a held name is down in the first frame it is held and up in the first after its release.
+        /// </summary>
         internal static void BeginFrame()
         {
             up.Clear();
-            up.UnionWith(down);
-            down.Clear();
-            down.UnionWith(queued);
+            up.UnionWith(pressed);
+            up.ExceptWith(held);
+            up.UnionWith(heldBefore.Where(n => !held.Contains(n)));
+            pressed.Clear();
+            pressed.UnionWith(queued);
             queued.Clear();
+            down.Clear();
+            down.UnionWith(pressed);
+            down.UnionWith(held.Where(n => !heldBefore.Contains(n)));
+            heldBefore.Clear();
+            heldBefore.UnionWith(held);
         }
 
         internal static bool IsDown(string name) { return down.Contains(name); }
@@ -141,10 +186,12 @@ namespace UnityEngine
         public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
         public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
-        public static bool GetButton(string buttonName) { return down.Contains(buttonName); }
+        static bool IsHeld(string name) { return pressed.Contains(name) || held.Contains(name); }
+
+        public static bool GetButton(string buttonName) { return IsHeld(buttonName); }
         public static bool GetButtonDown(string buttonName) { return down.Contains(buttonName); }
         public static bool GetButtonUp(string buttonName) { return up.Contains(buttonName); }
-        public static bool GetKey(KeyCode key) { return down.Contains(key.ToString()); }
+        public static bool GetKey(KeyCode key) { return IsHeld(key.ToString()); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key.ToString()); }
         public static bool GetMouseButtonDown(int button) { return down.Contains("Mouse" + button); }
 

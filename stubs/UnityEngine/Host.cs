@@ -53,6 +53,22 @@ namespace UnityEngine
             foreach (Transform child in go.transform.children) Forget(child.gameObject);
         }
 
+        /// <summary>
+        /// The folder that the environment variable GAME_SAVE_DIR names, where what a device and the
+        /// title keep (PlayerPrefs, the accounts) outlives the program; null when it is not set, and
+        /// they live as long as the program.
+        /// </summary>
+        internal static string SaveFolder
+        {
+            get
+            {
+                string folder = Environment.GetEnvironmentVariable("GAME_SAVE_DIR");
+                if (string.IsNullOrEmpty(folder)) return null;
+                Directory.CreateDirectory(folder);
+                return folder;
+            }
+        }
+
         /// <summary>Raised by Reset, so that the other stand-ins clear their own state.</summary>
         public static event Action HostReset;
 
@@ -342,6 +358,10 @@ namespace UnityEngine
             RunInvokes();
             RunStarts();
             Call("LateUpdate");
+            Camera.Render();
+            GUI.labels.Clear();
+            Call("OnGUI", mb => GUI.drawing = mb);
+            GUI.drawing = null;
             Coroutines.Resume(Coroutines.Phase.EndOfFrame);
             EndOfFrame();
         }
@@ -349,11 +369,12 @@ namespace UnityEngine
         /// <summary>Runs count frames.</summary>
         public static void Frames(int count) { for (int i = 0; i < count && !QuitRequested; i++) Frame(); }
 
-        static void Call(string message)
+        static void Call(string message, Action<MonoBehaviour> before = null)
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
             {
                 if (mb.destroyed || !mb.started || !mb.enabled || !mb.gameObject.activeInHierarchy) continue;
+                before?.Invoke(mb);
                 Messages.Call(mb, message);
             }
         }

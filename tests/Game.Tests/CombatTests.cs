@@ -2,7 +2,6 @@ using System.Linq;
 using dalvinia;
 using GameStart;
 using UnityEngine;
-using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 using static Game.Tests.Play;
 using Object = UnityEngine.Object;
@@ -223,6 +222,30 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
+        [Fact]
+        public void WalkingSoundsThePlayersFootstepsAndAWalkingEnemysSteps()
+        {
+            InLevel();
+            FootStepSoundController feet = Player.GetComponentInChildren<FootStepSoundController>();
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.STOPPED, Playback(feet.eventInstanceFootStep));
+            Do("axis Vertical 1", "wait 20", "axis Vertical 0");
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, Playback(feet.eventInstanceFootStep));
+
+            AI_StateController enemy = WakeEnemies(true)[0];
+            Do("wait 50");
+            var steps = (FMOD.Studio.EventInstance)typeof(EnemyStepSound).GetField("eventInstance_StepSound", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(enemy.GetComponentInChildren<EnemyStepSound>());
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, Playback(steps));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        static FMOD.Studio.PLAYBACK_STATE Playback(FMOD.Studio.EventInstance sound)
+        {
+            FMOD.Studio.PLAYBACK_STATE state;
+            sound.getPlaybackState(out state);
+            return state;
+        }
+
         // ---- targets --------------------------------------------------------------------------------
 
         [Fact]
@@ -274,11 +297,8 @@ namespace Game.Tests
             Do("key Fire1", "wait 30");
             Assert.Equal(29, rifle.currentAmmoMagazine);
 
-            // The fire stick holds the virtual button: a shot each attackSpeed (0.15 s) while held.
-            CrossPlatformInputManager.SetButtonDown("Fire1");
-            Do("wait 50");
-            CrossPlatformInputManager.SetButtonUp("Fire1");
-            Do("wait 2");
+            // Held: a shot each attackSpeed (0.15 s) until released.
+            Do("hold Fire1", "wait 50", "release Fire1", "wait 1");
             int left = rifle.currentAmmoMagazine;
             Assert.InRange(left, 29 - 8, 29 - 5);
             Do("wait 30");
@@ -326,9 +346,7 @@ namespace Game.Tests
             Do("wait 10");
             Weapon rifle = Arms.GetCurrentWeapon();
             rifle.currentAmmoMagazine = 2;
-            CrossPlatformInputManager.SetButtonDown("Fire1");
-            Do("wait 20");
-            CrossPlatformInputManager.SetButtonUp("Fire1");
+            Do("hold Fire1", "wait 20", "release Fire1");
             Assert.Equal(0, rifle.currentAmmoMagazine);
             Assert.True(rifle.reloadStarted);
             Do("wait 110");
@@ -369,6 +387,10 @@ namespace Game.Tests
 
             Do("key f", "wait 2");
             Assert.Same(rifle, Arms.GetCurrentWeapon());
+
+            // Held past 0.6 s, f takes the sword instead.
+            Do("hold f", "wait 40", "release f", "wait 2");
+            Assert.Same(Arms.GetMeleeWeapon(), Arms.GetCurrentWeapon());
             Assert.Empty(Host.Exceptions);
         }
 
@@ -775,9 +797,7 @@ namespace Game.Tests
             Aim(barrel.transform.position);
             Do("wait 10");
             Assert.Same(barrel, Marker.targetGameObject);
-            CrossPlatformInputManager.SetButtonDown("Fire1");
-            Do("wait 40");
-            CrossPlatformInputManager.SetButtonUp("Fire1");
+            Do("hold Fire1", "wait 40", "release Fire1");
             Assert.True(destructable.destroyed);
             Assert.False(destructable.graphicObject.activeSelf);
             Assert.True(destructable.destroyedObject.activeSelf);

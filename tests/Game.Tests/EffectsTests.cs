@@ -329,6 +329,11 @@ namespace Game.Tests
             Host.Frame();
             grabber.PerformanceSpike();
             Assert.Equal(0.7f, grabber.renderingResolutionMultiplier, 3);
+            // The camera renders into a target of the lowered size (0.7 of 1280, a frame's recovery on), and to the screen again after.
+            Host.Frame();
+            var target = (RenderTexture)typeof(SimpleTextureGrabber).GetField("_mainRT", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(grabber);
+            Assert.InRange(target.width, 896, 905);
+            Assert.Null(grabber.GetComponent<Camera>().targetTexture);
             Seconds(2.1f);
             Assert.Equal(1f, grabber.renderingResolutionMultiplier, 2);
         }

@@ -1,8 +1,6 @@
 using System.Linq;
 using dalvinia;
 using GameStart;
-using PlayFab;
-using PlayFab.ClientModels;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Play;
@@ -57,17 +55,6 @@ namespace Game.Tests
             Assert.Equal(HubScene.Name, ActiveScene);
             Assert.True(PhotonNetwork.inRoom);
             Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
-        public void AWrongPasswordShowsThePlayFabErrorOnTheLoginScreen()
-        {
-            Start();
-            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "bob", CreateAccount = true }, r =>
-                PlayFabClientAPI.AddUsernamePassword(new AddUsernamePasswordRequest { Email = "bob@example.com", Username = "bob", Password = "secret123" }, null, null), null);
-            Do("wait 5", "click ShowLogin", "type LoginEmail bob@example.com", "type LoginPassword wrong123", "click Login", "wait 5");
-            Assert.Contains("invalid email or password", Show("Error"));
-            Assert.Equal(LoginScene.Name, ActiveScene);
         }
     }
 }

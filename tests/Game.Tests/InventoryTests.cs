@@ -197,8 +197,9 @@ namespace Game.Tests
             Assert.Contains("price to upgrade is : 20(20) Boggler", shown);
             string printed = Printed(() => Do("click Upgrade", "wait 2"));
             Assert.Contains("[PlayFab] CloudScript UpgradeUserWeaponQuality {\"itemInstanceId\":\"" + rifle + "\"}", printed);
-            // The answer's handler reads the server's first log line (UpgradeSuccess), which the
-            // stand-in's CloudScript, not rebuilt, does not write: that callback throws.
+            // The answer (the call's log line) counts as done: the weapon shows its next quality.
+            Assert.Equal(2, PlayerInventoryRoom.instance.playerInventory.weaponParameters.Single(p => p.ItemInstanceId == rifle).quality);
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]

@@ -40,17 +40,6 @@ namespace Game.Tests
             Do("click ShowRegistration", "type RegisterName alice", "type RegisterEmail alice@example.com", "type RegisterPassword secret123", "click Register", "wait 200");
         }
 
-        /// <summary>The program starts again on the same device: the accounts and scenes are new, the PlayerPrefs that the last run saved are kept.</summary>
-        static void Restart()
-        {
-            string name = PlayerPrefs.GetString("PlayerName", ""), email = PlayerPrefs.GetString("PlayerEmail", "");
-            typeof(PlayFabTesting).GetField("created", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            Scenes.Register();
-            PlayerPrefs.SetString("PlayerName", name);
-            PlayerPrefs.SetString("PlayerEmail", email);
-            Host.Run(new StringReader(""));
-        }
-
         const BindingFlags Internal = BindingFlags.NonPublic | BindingFlags.Instance;
 
         /// <summary>
@@ -143,19 +132,38 @@ namespace Game.Tests
         // ---- the login ------------------------------------------------------------------------------
 
         [Fact]
-        public void AnExistingPlayerLogsInByEmailAndTheHubShowsTheirNameAndIcon()
+        public void AReturningPlayerLogsInByEmailInTheNextRunAndTheHubShowsTheirNameAndIcon()
         {
-            Start();
-            Account("bob");
-            // The icon bob chose in an earlier session.
-            PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest { Data = new Dictionary<string, string> { { "IconId", "1" } } }, null, null);
-            Do("click ShowLogin", "type LoginEmail bob@example.com", "type LoginPassword secret123", "click Login", "wait 200");
-            Assert.Equal(HubScene.Name, ActiveScene);
-            Assert.Equal("PlayerName: bob", Show("PlayerName"));
-            Assert.Same(Chat.iconsDatabase.GetIcon("1").iconSprite, Manager.playericon.sprite);
-            Assert.Equal("1", Manager.GetPlayerStats("bob").playerIconId);
-            Assert.StartsWith("bob", PhotonNetwork.room.Name);
-            Assert.Empty(Host.Exceptions);
+            string folder = Path.Combine(Path.GetTempPath(), "game-save-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GAME_SAVE_DIR", folder);
+            try
+            {
+                ToHub("bob");
+                // The icon bob chose in that session.
+                PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest { Data = new Dictionary<string, string> { { "IconId", "1" } } }, null, null);
+                Do("wait 3");
+
+                // The next run on the same device: the login is offered with the email filled in.
+                Start();
+                Assert.Contains("LoginEmail: bob@example.com", Show("LoginPanel"));
+                Assert.Equal("", Show("ButtonMenu")); // the new player's first screen stays hidden
+                Do("type LoginPassword wrong123", "click Login", "wait 5");
+                Assert.Contains("invalid email or password", Show("Error"));
+                Assert.Equal(LoginScene.Name, ActiveScene);
+
+                Do("type LoginPassword secret123", "click Login", "wait 200");
+                Assert.Equal(HubScene.Name, ActiveScene);
+                Assert.Equal("PlayerName: bob", Show("PlayerName"));
+                Assert.Same(Chat.iconsDatabase.GetIcon("1").iconSprite, Manager.playericon.sprite);
+                Assert.Equal("1", Manager.GetPlayerStats("bob").playerIconId);
+                Assert.StartsWith("bob", PhotonNetwork.room.Name);
+                Assert.Empty(Host.Exceptions);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]
@@ -176,22 +184,6 @@ namespace Game.Tests
             Do("click ShowLogin", "type LoginEmail nobody@example.com", "type LoginPassword secret123", "click Login", "wait 5");
             Assert.Contains("no connection. Retry later.", Show("Error"));
             Assert.Equal(LoginScene.Name, ActiveScene);
-        }
-
-        [Fact]
-        public void AReturningPlayerFindsTheLoginWithTheirEmailFilledIn()
-        {
-            ToHub("alice");
-            Restart();
-            Assert.Contains("LoginEmail: alice@example.com", Show("LoginPanel"));
-            Assert.Equal("", Show("ButtonMenu")); // the new player's first screen stays hidden
-
-            // Logged in by email on a device that had no name saved, the next start offers the login too.
-            Start();
-            Account("bob");
-            Do("click ShowLogin", "type LoginEmail bob@example.com", "type LoginPassword secret123", "click Login", "wait 20");
-            Restart();
-            Assert.Contains("LoginEmail: bob@example.com", Show("LoginPanel"));
         }
 
         [Fact]
@@ -285,32 +277,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AfterADisconnectThePlayerConnectsAgainIntoANewPartyRoom()
+        public void AfterTheNetworkDropsTheRejoinFailsAndThePlayerConnectsAgainIntoANewPartyRoom()
         {
             ToHub();
             string first = PhotonNetwork.room.Name;
-            PhotonNetwork.Disconnect();
-            Do("wait 1");
+            // The room ended with its last player, so the rejoin after the timeout fails.
+            Do("disconnect");
             Assert.True(Manager.alarmMessagesUI.DialogueObjectDisconnected.activeSelf);
             Do("wait 20");
             Assert.False(Manager.alarmMessagesUI.DialogueObjectDisconnected.activeSelf);
             Assert.True(PhotonNetwork.inRoom);
             Assert.NotEqual(first, PhotonNetwork.room.Name);
-            Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
-        public void ATimeoutFromARoomThatIsGoneEndsInANewPartyRoom()
-        {
-            ToHub();
-            string first = PhotonNetwork.room.Name;
-            // PUN's report of a client timeout on the game server, then the connection drops. The room
-            // ended with its last player, so the rejoin fails.
-            Manager.SendMessage("OnConnectionFail", DisconnectCause.DisconnectByClientTimeout);
-            PhotonNetwork.Disconnect();
-            Do("wait 20");
-            Assert.True(PhotonNetwork.inRoom);
-            Assert.NotEqual(first, PhotonNetwork.room.Name);
+            Do("wait 40");
+            Assert.Equal(ExitGames.Client.Photon.Chat.ChatState.ConnectedToFrontEnd, Chat.chatClient.State);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -377,8 +356,7 @@ namespace Game.Tests
             Assert.Equal("carol", tab.nameText.text);
             Assert.DoesNotContain("hi alice", Show("chatFullText"));
 
-            tab.tabButton.onClick.Invoke();
-            Do("wait 1");
+            Do("click carol", "wait 1");
             Assert.Contains("carol: hi alice", Show("chatFullText"));
             Do("type chatInputField hi carol", "click SendChat");
             Wait(carol, 40);

@@ -123,11 +123,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OnClickDisableObjHidesItsObjectWhenClicked()
+        public void TheMouseOnAnObjectClicksItAndTheRightButtonDestroysOne()
         {
-            var button = Spawn<OnClickDisableObj>();
-            button.SendMessage("OnClick");
-            Assert.False(button.gameObject.activeSelf);
+            // The camera that turns the pointer into its objects' events, looking at two objects in the middle of the screen.
+            var camera = Spawn<Camera>(c => c.gameObject.AddComponent<InputToEvent>(), "Camera");
+            var hidden = Spawn<OnClickDisableObj>(c => c.gameObject.AddComponent<BoxCollider>());
+            hidden.transform.position = new Vector3(0f, 0f, 10f);
+            Input.SetAxis("MouseX", Screen.width / 2f);
+            Input.SetAxis("MouseY", Screen.height / 2f);
+            ConsoleDevice.Execute("key Mouse0");
+            Host.Frames(2);
+            Assert.False(hidden.gameObject.activeSelf);
+
+            var removed = Spawn<OnClickRightDestroy>(c => { c.gameObject.AddComponent<BoxCollider>(); c.gameObject.AddComponent<PhotonView>(); });
+            removed.transform.position = new Vector3(0f, 0f, 10f);
+            ConsoleDevice.Execute("key Mouse1");
+            Host.Frames(2);
+            Assert.True(removed == null);
+            Assert.Empty(Host.Exceptions);
         }
 
         // ---- lifetimes ------------------------------------------------------------------------
@@ -367,9 +380,12 @@ namespace Game.Tests
         public void FPSDisplayCapsTheFrameRateAt30WithVSyncOff()
         {
             Application.targetFrameRate = -1;
-            Spawn<FPSDisplay>();
+            Spawn<FPSDisplay>(name: "Fps");
             Assert.Equal(30, Application.targetFrameRate);
             Assert.Equal(0, QualitySettings.vSyncCount);
+            // Its label: the smoothed frame time eases from 0 toward the 20 ms frames.
+            Host.Frames(2);
+            Assert.Equal("Fps: 3.8 ms (263 fps) 1280", ConsoleDevice.Show("Fps"));
         }
 
         [Fact]
