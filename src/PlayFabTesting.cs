@@ -719,8 +719,8 @@ public class PlayFabTesting : MonoBehaviour
 
 	public void EjectCardInWeaponResult(ExecuteCloudScriptResult res)
 	{
-		if (d_getInventoryRequest != null) {
-			d_getInventoryRequest += d_InsertCardsRequest;
+		if (d_InsertCardsRequest != null) {
+			d_InsertCardsRequest.Invoke ();
 		}
 		ReloadInventory ();
 	}

@@ -1,9 +1,11 @@
 // The hub's inventory and card screens: PlayerInventory with its collections, the weapon selection and
-// card modification screens, the item inventory with selling and loot boxes, the card library, the
-// colour pickers, the level and loot box results, and the item and card cells that they instantiate.
+// card modification screens, the item inventory with selling and loot boxes, the card library with the
+// card sale and fusion dialogues, the colour pickers, the level and loot box results, and the item and
+// card cells that they instantiate.
 using dalvinia;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Make = GameStart.Build;
 
@@ -45,6 +47,9 @@ namespace GameStart
             p.armorDatabase = ArmorDatabase();
             UIInventoryItem itemCell = ItemCell();
             UIInventoryCard cardCell = CardCell();
+
+            // The card cells' presses report their pointer to it.
+            Make.Add<TouchHelper>("TouchHelper");
 
             // The player's inventory: loads on Start once PlayFab has logged in.
             GameObject inventoryObject = Make.Object("PlayerInventory");
@@ -99,12 +104,23 @@ namespace GameStart
             Make.Button("CustomisePrimaryWeapon", selection.transform, inv.OpenCustomisationInterfaceForPrimary);
             Make.Button("CustomiseSecondaryWeapon", selection.transform, inv.OpenCustomisationInterfaceForSecondary);
             Make.Button("CustomiseMeleeWeapon", selection.transform, inv.OpenCustomisationInterfaceForMelee);
+            Make.Button("CustomiseHead", selection.transform, inv.OpenCustomisationInterfaceForHead);
+            Make.Button("CustomiseBody", selection.transform, inv.OpenCustomisationInterfaceForBody);
+            Make.Button("CustomiseLegs", selection.transform, inv.OpenCustomisationInterfaceForLegs);
 
             GameObject choice = ws.weaponSelectionPanel = Make.Ui("WeaponChoice", selection.transform, false);
             ws.itemCollectionUI = ItemList("WeaponList", choice.transform, p.itemCollection, itemCell);
             Make.Button("ChooseWeapon", choice.transform, ws.TryToSelectItem);
             choice.transform.Find("ChooseWeapon").GetComponent<Button>().onClick.AddListener(() => choice.SetActive(false));
             Make.Button("CloseWeaponChoice", choice.transform, () => choice.SetActive(false));
+            // The picked weapon's fight stats.
+            var choiceStats = choice.AddComponent<UIWeaponSelectionStats>();
+            choiceStats.uIItemCollection = ws.itemCollectionUI;
+            choiceStats.playerInventory = inv;
+            choiceStats.weaponFightStatsText = Make.Tmp("ChoiceStats", choice.transform);
+            choiceStats.weaponFightLabelsText = Make.Tmp("ChoiceStatLabels", choice.transform);
+            choiceStats.weaponFightPowerText = Make.Tmp("ChoicePower", choice.transform);
+            ws.itemCollectionUI.selectionChanged.AddListener(choiceStats.SelectionChanged);
 
             GameObject character = Make.Ui("Character", selection.transform);
             var ci = inv.characterInterface = character.AddComponent<UICharacterInterface>();
@@ -163,6 +179,11 @@ namespace GameStart
             Make.Button("ShowWeapons", inventory.transform, items.SetFilterWeapons);
             Make.Button("ShowResources", inventory.transform, items.SetFilterResources);
             Make.Button("ShowLootBoxes", inventory.transform, items.SetFilterLootBox);
+            Make.Button("ShowCardItems", inventory.transform, items.SetFilterCards);
+            Make.Button("ShowHeadArmor", inventory.transform, items.SetFilterArmorHead);
+            Make.Button("ShowBodyArmor", inventory.transform, items.SetFilterArmorBody);
+            Make.Button("ShowLegsArmor", inventory.transform, items.SetFilterArmorLegs);
+            Make.Button("ShowCraft", inventory.transform, items.SetFilterCraft);
             var sell = inventory.AddComponent<UISellInventoryItemInfo>();
             sell.itemCollection = items;
             Make.Button("SellItems", inventory.transform, sell.SellSelectedItems);
@@ -200,6 +221,7 @@ namespace GameStart
             Make.Button("ShowDeimosCards", cards.transform, cardList.SetFilterDeimos);
             Make.Button("ShowPhobosCards", cards.transform, cardList.SetFilterPhobos);
             Make.Button("ShowMarsCards", cards.transform, cardList.SetFilterMars);
+            BuildCardFusion(p, cards.transform, cardList);
 
             // ---- Character colours and the colour picker ----
             GameObject characterCustom = p.uiCharacterCustomisation = Make.Ui("CharacterCustomisation", canvas, false);
@@ -284,6 +306,43 @@ namespace GameStart
             inv.cardsUIInsertionAlertObject.SetActive(false);
             inv.cardsUIEjectionAlertObject = Make.Tmp("CardsEjectionAlert", mod.transform, "ejecting card").gameObject;
             inv.cardsUIEjectionAlertObject.SetActive(false);
+        }
+
+        /// <summary>The card library's sale and fusion: a tap picks a card (one with copies asks how many),
+        /// SellCards sells the picks; the fusion preview opens for one picked card, and its BeginFusion
+        /// is empty in the first commit.</summary>
+        static void BuildCardFusion(Panels p, Transform cards, UICardCollection cardList)
+        {
+            var fusion = cards.gameObject.AddComponent<UICardFusionCollection>();
+            fusion.cardSharedDefault = p.cardShared;
+            cardList.cardsCouldBeSelected = true;
+            cardList.fusionCollection = fusion;
+            fusion.textCreditsCount = Make.Tmp("CardsCredits", cards);
+            fusion.textCuberiumCount = Make.Tmp("CardsCyberium", cards);
+            fusion.sellingCreditsPriceText = Make.Tmp("SellingCredits", cards);
+            fusion.sellingCyberiumPriceText = Make.Tmp("SellingCyberium", cards);
+            fusion.descriptionText = Make.Tmp("SelectedCards", cards);
+            var sell = cards.gameObject.AddComponent<UISellInventoryItemInfo>();
+            sell.cardCollection = fusion;
+            Make.Button("SellCards", cards, sell.SellSelectedItems);
+
+            GameObject count = fusion.countSelectionDialogue = Make.Ui("CardCount", cards, false);
+            fusion.inputSelectionCount = Make.Input("SelectionCount", count.transform);
+            fusion.inputSelectionCount.onEndEdit.AddListener(_ => fusion.SelectionCountFieldChanged());
+            fusion.cardsSelectionMaxCount = Make.Tmp("SelectionMaxCount", count.transform);
+            Make.Button("SelectMore", count.transform, fusion.SelectMore);
+            Make.Button("SelectLess", count.transform, fusion.SelectLess);
+            Make.Button("AcceptCount", count.transform, fusion.AcceptSelectedCount);
+
+            GameObject fuse = fusion.fusionDialogue = Make.Ui("CardFusion", cards, false);
+            fusion.fusionCardUI = Card("FusionCard", fuse.transform);
+            fusion.creditsCostText = Make.Tmp("FusionCredits", fuse.transform);
+            fusion.cyberiumCostText = Make.Tmp("FusionCyberium", fuse.transform);
+            Make.Button("FusionMore", fuse.transform, fusion.FusionMore);
+            Make.Button("FusionLess", fuse.transform, fusion.FusionLess);
+            Make.Button("BeginFusion", fuse.transform, fusion.BeginFusion);
+            Make.Button("CloseFusion", fuse.transform, () => fuse.SetActive(false));
+            Make.Button("OpenFusion", cards, fusion.OpenFusion);
         }
 
         static RoomResultInterface Results(string name, Transform canvas, UIInventoryItem itemCell, UIInventoryCard cardCell)
@@ -378,8 +437,9 @@ namespace GameStart
             return cell;
         }
 
-        /// <summary>The lists' card cell prefab; its buttons stand for a tap (PickCard) and a double tap
-        /// (InsertCard: the library puts the card in the first free slot for its type).</summary>
+        /// <summary>The lists' card cell prefab; its buttons stand for a tap (PickCard: the pointer going
+        /// down on the cell's UICardClickEvents) and a double tap (InsertCard: the library puts the card
+        /// in the first free slot for its type).</summary>
         static UIInventoryCard CardCell()
         {
             UIInventoryCard cell = null;
@@ -387,10 +447,10 @@ namespace GameStart
             {
                 root.AddComponent<RectTransform>();
                 cell = Card(root);
-                cell.gameObject.AddComponent<UICardClickEvents>();
-                GameObject pick = Make.Ui("PickCard", cell.transform);
-                pick.AddComponent<Image>();
-                pick.AddComponent<Button>().onClick.AddListener(cell.PointerDown);
+                var press = Make.Ui("PickCard", cell.transform).AddComponent<CardPress>();
+                press.cell = cell.gameObject.AddComponent<UICardClickEvents>();
+                press.gameObject.AddComponent<Image>();
+                press.gameObject.AddComponent<Button>().onClick.AddListener(press.Press);
                 GameObject insert = Make.Ui("InsertCard", cell.transform);
                 insert.AddComponent<Image>();
                 insert.AddComponent<Button>().onClick.AddListener(cell.DoubleTap);
@@ -459,5 +519,14 @@ namespace GameStart
             });
             return db;
         }
+    }
+
+    /// <summary>The pointer going down on a card cell, as the EventSystem hands it to the cell's
+    /// UICardClickEvents (the mouse, pointer -1).</summary>
+    public class CardPress : MonoBehaviour
+    {
+        public UICardClickEvents cell;
+
+        public void Press() { cell.OnPointerDown(new PointerEventData(EventSystem.current) { pointerId = -1 }); }
     }
 }

@@ -34,6 +34,8 @@ namespace dalvinia
             {
                 InventoryItem ii = new InventoryItem();
                 ii.itemName = pi.itemId;
+                ii.itemID = pi.itemId;
+                ii.itemCount = pi.count;
                 ii.itemType = pi.itemType;
                 ii.item_level = pi.level;
                 ii.item_quality = pi.quality;

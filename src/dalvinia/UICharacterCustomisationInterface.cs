@@ -79,18 +79,22 @@ namespace dalvinia
                         if(counter == 0)
                         {
                             colorButton1Image.color = PhotonChatClient.instance.colorPalletesDatabase.GetColorFor(split2[0], split2[1]);
+                            color1PalleteAndIndex = s;
                         }
                         else if(counter == 1)
                         {
                             colorButton2Image.color = PhotonChatClient.instance.colorPalletesDatabase.GetColorFor(split2[0], split2[1]);
+                            color2PalleteAndIndex = s;
                         }
                         else if(counter == 2)
                         {
                             colorButton3Image.color = PhotonChatClient.instance.colorPalletesDatabase.GetColorFor(split2[0], split2[1]);
+                            color3PalleteAndIndex = s;
                         }
                         else if(counter == 3)
                         {
                             colorButton4Image.color = PhotonChatClient.instance.colorPalletesDatabase.GetColorFor(split2[0], split2[1]);
+                            color4PalleteAndIndex = s;
                         }
                     }
                 }
@@ -98,8 +102,6 @@ namespace dalvinia
                 counter++;
             }
 
-            // The PalleteAndIndex fields are not set from the loaded string, so saving before
-            // choosing every colour sends the earlier values for unchanged ones.
             characterColors.ColorsLoaded(colors);
         }
 
@@ -150,8 +152,8 @@ namespace dalvinia
 
 		public void SaveColors()
         {
-            // Unpicked colours are null and concatenate as empty, e.g. only colour 2 set gives
-            // ",p:i,,".
+            // Colours neither loaded nor picked are null and concatenate as empty, e.g. only colour
+            // 2 set gives ",p:i,,".
             string cols = color1PalleteAndIndex + "," + color2PalleteAndIndex + "," + color3PalleteAndIndex + "," + color4PalleteAndIndex;
 
             // Colours are applied locally before the save request, so they show even if the save

@@ -26,13 +26,7 @@ namespace dalvinia
 					{
 						foreach (var inv_item in PlayFabTesting.instance.playerInventory.Inventory)
      					{
-						 if (inv_item.ItemId == item.data.itemID) {
-							int int_qual = 0;
-							// A missing Quality key throws, and an unparsable value leaves quality
-							// 0.
-							int.TryParse(inv_item.CustomData["Quality"],out int_qual);
-							if(item.data.item_quality == int_qual)
-							{
+						 if (inv_item.ItemInstanceId == item.data.itemInstanceID) {
 								ct++;
 								if(ct == 1)
 								{
@@ -40,14 +34,10 @@ namespace dalvinia
 								}else{
 									str+="," + inv_item.ItemInstanceId;	
 								}
-								// With one selection, only the first matching instance is sold.
-								// With several, every instance matching both ID and quality is
-								// added.
 								if(itemCollection.selectedItems.Count == 1)
 								{
 									break;
 								}
-							}
 						}
      					}
 					}
@@ -69,6 +59,7 @@ namespace dalvinia
 					string str = string.Empty;
 					foreach (UIInventoryCard  card in cardCollection.selectedCards)
 					{
+						int taken = 0;
 						foreach (var inv_item in PlayFabTesting.instance.playerInventory.Inventory)
      					{
 						 if (inv_item.ItemId == card.cardData.cardID) {
@@ -79,7 +70,7 @@ namespace dalvinia
 							}else{
 								str+="," + inv_item.ItemInstanceId;	
 							}
-							if(cardCollection.selectedCards.Count == 1)
+							if(++taken == card.selectedCount)
 							{
 								break;
 							}

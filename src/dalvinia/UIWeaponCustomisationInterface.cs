@@ -126,8 +126,8 @@ namespace dalvinia
                 characterViewport.SetActive(true);
             }
 
-            // LoadColors only sets the button images. The colorNPalleteAndIndex fields keep their
-            // previous values until the user picks a new colour.
+            // LoadColors sets the button images and the saved pallete:index pairs, so an unpicked
+            // colour is saved as it was.
             LoadColors(colors);
         }
 
@@ -141,6 +141,7 @@ namespace dalvinia
 
         public void LoadColors(string colors)
         {
+            color1PalleteAndIndex = color2PalleteAndIndex = color3PalleteAndIndex = color4PalleteAndIndex = null;
             // An empty or null list leaves the button colours as they were.
             if (colors == null || colors.Length == 0)
             {
@@ -167,18 +168,22 @@ namespace dalvinia
                         if (index == 0)
                         {
                             colorButton1Image.color = PhotonChatClient.instance.colorPalletesDatabase.GetColorFor(colorSplit[0], colorSplit[1]);
+                            color1PalleteAndIndex = color;
                         }
                         else if (index == 1)
                         {
                             colorButton2Image.color = PhotonChatClient.instance.colorPalletesDatabase.GetColorFor(colorSplit[0], colorSplit[1]);
+                            color2PalleteAndIndex = color;
                         }
                         else if (index == 2)
                         {
                             colorButton3Image.color = PhotonChatClient.instance.colorPalletesDatabase.GetColorFor(colorSplit[0], colorSplit[1]);
+                            color3PalleteAndIndex = color;
                         }
                         else if (index == 3)
                         {
                             colorButton4Image.color = PhotonChatClient.instance.colorPalletesDatabase.GetColorFor(colorSplit[0], colorSplit[1]);
+                            color4PalleteAndIndex = color;
                         }
                     }
                 }
@@ -242,8 +247,8 @@ namespace dalvinia
 
             string colorsToSave = color1PalleteAndIndex + "," + color2PalleteAndIndex + "," + color3PalleteAndIndex + "," + color4PalleteAndIndex;
 
-            // Any slot the user did not pick in this session is still null and concatenates as
-            // empty. For example, if only colour 2 was picked, this sends ",p:3,,".
+            // A slot neither saved nor picked is null and concatenates as empty. For example, if
+            // only colour 2 was picked on a weapon with no saved colours, this sends ",p:3,,".
             PlayFabTesting.instance.ChangeWeaponColors(selectedWeaponID, colorsToSave, ColorsChanged);
 
         }

@@ -430,6 +430,7 @@ namespace dalvinia
 
             currentSelection = 0;
             weaponSelectionPanel.SetActive(true);
+            itemCollectionUI.selectedItems.Clear();
             // The filter is set after loading, so it applies to the fresh list.
             itemCollectionUI.LoadItems();
             itemCollectionUI.SetFilterWeaponsPrimary();
@@ -440,6 +441,7 @@ namespace dalvinia
 
             currentSelection = 1;
             weaponSelectionPanel.SetActive(true);
+            itemCollectionUI.selectedItems.Clear();
             itemCollectionUI.LoadItems();
             itemCollectionUI.SetFilterWeaponsSecondary();
         }
@@ -448,6 +450,7 @@ namespace dalvinia
         {
             currentSelection = 2;
             weaponSelectionPanel.SetActive(true);
+            itemCollectionUI.selectedItems.Clear();
             itemCollectionUI.LoadItems();
             itemCollectionUI.SetFilterWeaponsMelee();
         }

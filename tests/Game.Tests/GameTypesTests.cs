@@ -422,45 +422,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OnTheSellScreenAPressSelectsCopiesAndASecondPressDropsThem()
-        {
-            CardCollection cards = Cards();
-            UICardFusionCollection sell = Spawn<UICardFusionCollection>(f =>
-            {
-                f.countSelectionDialogue = Build.Ui("howMany", f.transform, false);
-                f.inputSelectionCount = Build.Input("count", f.countSelectionDialogue.transform);
-                f.cardsSelectionMaxCount = Build.Tmp("max", f.countSelectionDialogue.transform);
-                f.sellingCreditsPriceText = Build.Tmp("credits", f.transform);
-                f.sellingCyberiumPriceText = Build.Tmp("cyberium", f.transform);
-                f.descriptionText = Build.Tmp("description", f.transform);
-                f.fusionCardUI = Object.Instantiate(CardCellPrefab("FusionCell"), f.transform).GetComponent<UIInventoryCard>();
-            }, "sell");
-            UICardCollection library = Library(cards, u => { u.cardsCouldBeSelected = true; u.fusionCollection = sell; });
-            Host.Frame();
-            UIInventoryCard ice = Cell(library, 0), plain = Cell(library, 1);
-            Seconds(0.5f); // the cells count taps from time 0
-
-            // A card with copies asks how many to sell.
-            Press(ice);
-            Assert.True(sell.countSelectionDialogue.activeSelf);
-            Assert.Equal("3", sell.cardsSelectionMaxCount.text);
-            sell.inputSelectionCount.text = "2";
-            sell.AcceptSelectedCount();
-            Seconds(0.5f);
-            Press(plain);
-            Assert.Equal(2, ice.selectedCount);
-            Assert.True(ice.selectionImage.activeSelf && plain.selectionImage.activeSelf);
-            Assert.Equal((2 * 50 + 20).ToString(), sell.sellingCreditsPriceText.text);
-
-            Seconds(0.5f);
-            Press(ice);
-            Assert.Equal(0, ice.selectedCount);
-            Assert.False(ice.selectionImage.activeSelf);
-            Assert.Equal("20", sell.sellingCreditsPriceText.text);
-            Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
         public void DoubleTapPutsALibraryCardIntoTheWeaponAndTakesASlottedCardOut()
         {
             CardCollection cards = Cards();

@@ -47,21 +47,6 @@ namespace Game.Tests
 
         static string[] CardNames(string list) { return Cells<UIInventoryCard>(list).Select(c => c.nameText.text).ToArray(); }
 
-        /// <summary>Taps a button of a list cell (the cells' buttons share their names, so the console names
-        /// only the first).</summary>
-        static void Tap(Component cell, string button)
-        {
-            cell.transform.Find(button).GetComponent<Button>().onClick.Invoke();
-            Do("wait 1");
-        }
-
-        static UIInventoryItem Item(string list, string name, int nth = 0)
-        {
-            return Cells<UIInventoryItem>(list).Where(c => c.nameText.text == name).ElementAt(nth);
-        }
-
-        static UIInventoryCard Card(string list, string name) { return Cells<UIInventoryCard>(list).Single(c => c.nameText.text == name); }
-
         static ItemInstance Owned(string itemId, int nth = 0)
         {
             return PlayFabTesting.instance.playerInventory.Inventory.Where(i => i.ItemId == itemId).ElementAt(nth);
@@ -86,8 +71,8 @@ namespace Game.Tests
 
             Assert.Equal("1000", Show("Credits").Split(": ")[1]);
             Assert.Equal("50", Show("Cyberium").Split(": ")[1]);
-            Assert.Equal(new[] { "Rifle", "Rifle", "Pistol", "Sword", "Weapon box", "Helmet", "Vest", "Greaves", "Sharp rounds", "Quick hands", "Scrap", "Boggler" }, ItemNames("InventoryItems"));
-            Assert.Equal("x10", Item("InventoryItems", "Scrap").countText.text);
+            Assert.Equal(new[] { "Rifle", "Rifle", "Pistol", "Sword", "Weapon box", "Helmet", "Vest", "Greaves", "Sharp rounds", "Sharp rounds", "Quick hands", "Scrap", "Boggler" }, ItemNames("InventoryItems"));
+            Assert.Contains("ItemCellName: Scrap\nItemCellCount: x10", Show("InventoryItems"));
             Assert.Empty(Host.Exceptions);
         }
 
@@ -118,8 +103,7 @@ namespace Game.Tests
             Do("click ShowModification", "click SelectPrimaryWeapon");
             Assert.Equal(new[] { "Rifle", "Rifle" }, ItemNames("WeaponList"));
 
-            Tap(Item("WeaponList", "Rifle", 1), "PickItem");
-            Do("click ChooseWeapon", "wait 5");
+            Do("click PickItem#2", "click ChooseWeapon", "wait 5");
             Assert.Equal("rifle_01," + second + ",1", UserData("weapon_primary"));
             Assert.Equal(second, PlayerInventoryRoom.instance.weaponParametersPrimary.ItemInstanceId);
 
@@ -129,6 +113,21 @@ namespace Game.Tests
             Do("wait 60");
             Assert.Equal(second, PlayerInventoryRoom.instance.weaponParametersPrimary.ItemInstanceId);
             Assert.Equal(second, PlayerInventoryRoom.instance.playerInventory.weaponSelectionInterface.weaponPrimaryCardUI.data.itemInstanceID);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AChoiceListShowsThePickedWeaponsStatsAndOpensWithNothingPicked()
+        {
+            ToHub();
+            Do("click ShowModification", "click SelectMeleeWeapon", "click PickItem#1");
+            Assert.StartsWith("ChoiceStats: 40 \n40 \n", Show("ChoiceStats")); // the sword's damage
+            Do("click ChooseWeapon", "wait 5");
+
+            // Confirmed with no pick, the primary choice takes its list's first weapon, not the sword.
+            Do("click SelectPrimaryWeapon", "click ChooseWeapon", "wait 5");
+            Assert.Equal("rifle_01," + Owned("rifle_01").ItemInstanceId + ",1", UserData("weapon_primary"));
+            Assert.Equal("sword_01," + Owned("sword_01").ItemInstanceId + ",1", UserData("weapon_melee"));
             Assert.Empty(Host.Exceptions);
         }
 
@@ -148,6 +147,12 @@ namespace Game.Tests
             Assert.Equal(new[] { "Scrap" }, ItemNames("InventoryItems"));
             Do("type SearchItems vest");
             Assert.Equal(new[] { "Vest" }, ItemNames("InventoryItems"));
+            Do("type SearchItems ", "click ShowCardItems");
+            Assert.Equal(new[] { "Sharp rounds", "Sharp rounds", "Quick hands" }, ItemNames("InventoryItems"));
+            Do("click ShowHeadArmor");
+            Assert.Equal(new[] { "Helmet" }, ItemNames("InventoryItems"));
+            Do("click ShowCraft");
+            Assert.Empty(ItemNames("InventoryItems"));
             Assert.Empty(Host.Exceptions);
         }
 
@@ -157,29 +162,27 @@ namespace Game.Tests
             ToHub();
             Do("click ShowInventory");
 
-            Tap(Item("InventoryItems", "Rifle"), "PickItem");
+            Do("click PickItem#1");
             Assert.Equal("type: weapon \nname: Rifle\nCR: 300\nAn automatic rifle: quick shots, a large magazine.\n", Named<TMPro.TextMeshProUGUI>("ItemDescription").text);
-            Tap(Item("InventoryItems", "Pistol"), "PickItem");
+            Do("click PickItem#3");
             Assert.Equal("Selected items: 2", Named<TMPro.TextMeshProUGUI>("ItemDescription").text);
 
-            Tap(Item("InventoryItems", "Rifle"), "PickItem");
-            Tap(Item("InventoryItems", "Pistol"), "PickItem");
-            Tap(Item("InventoryItems", "Scrap"), "PickItem");
+            Do("click PickItem#1", "click PickItem#3", "click PickItem#12"); // the rifle and the pistol off, the scrap on
             Assert.Equal("type: resource \nname: Scrap\ncount: 10\nSalvaged parts, used for upgrades.\n", Named<TMPro.TextMeshProUGUI>("ItemDescription").text);
             Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void SellingAsksTheServerToSellTheSelectedInstances()
+        public void SellingAsksTheServerToSellTheInstancesOfThePickedCells()
         {
             ToHub();
             Do("click ShowInventory");
-            string pistol = Owned("pistol_01").ItemInstanceId, sword = Owned("sword_01").ItemInstanceId;
 
-            Tap(Item("InventoryItems", "Pistol"), "PickItem");
-            Assert.Contains("[PlayFab] CloudScript SellItem {\"itemInstanceId\":\"" + pistol + "\"}", Printed(() => Do("click SellItems", "wait 2")));
-            Tap(Item("InventoryItems", "Sword"), "PickItem");
-            Assert.Contains("[PlayFab] CloudScript SellItems {\"itemInstancesId\":\"" + pistol + "," + sword + "\"}", Printed(() => Do("click SellItems", "wait 2")));
+            Do("click PickItem#2"); // the second rifle, not the equipped first one
+            Assert.Contains("[PlayFab] CloudScript SellItem {\"itemInstanceId\":\"" + Owned("rifle_01", 1).ItemInstanceId + "\"}", Printed(() => Do("click SellItems", "wait 2")));
+            Do("click PickItem#2", "click PickItem#5", "click PickItem#9", "click PickItem#12"); // the rifle off; the weapon box, a card and the scrap on
+            string sold = string.Join(",", Owned("weapon_box_01").ItemInstanceId, Owned("card_damage_01").ItemInstanceId, Owned("scrap_01").ItemInstanceId);
+            Assert.Contains("[PlayFab] CloudScript SellItems {\"itemInstancesId\":\"" + sold + "\"}", Printed(() => Do("click SellItems", "wait 2")));
             Assert.Empty(Host.Exceptions);
         }
 
@@ -190,8 +193,7 @@ namespace Game.Tests
             Do("click ShowInventory");
             string rifle = Owned("rifle_01").ItemInstanceId;
 
-            Tap(Item("InventoryItems", "Rifle"), "PickItem");
-            Do("click UpgradeWeapon");
+            Do("click PickItem#1", "click UpgradeWeapon");
             string shown = Show("WeaponUpgrade");
             Assert.Contains("UpgradeToQuality: 2", shown);
             Assert.Contains("price to upgrade is : 20(20) Boggler", shown);
@@ -209,8 +211,7 @@ namespace Game.Tests
             Do("click ShowInventory", "click ShowLootBoxes");
             string box = Owned("weapon_box_01").ItemInstanceId;
 
-            Tap(Item("InventoryItems", "Weapon box"), "PickItem");
-            Do("click LootBoxInfo", "wait 2");
+            Do("click PickItem#1", "click LootBoxInfo", "wait 2");
             string odds = Show("LootBoxTable");
             Assert.Contains("rifle_01 </color> 40%", odds);
             Assert.Contains("pistol_01 </color> 35%", odds);
@@ -229,7 +230,7 @@ namespace Game.Tests
             Do("click ShowCards");
 
             Assert.Equal(new[] { "Sharp rounds", "Quick hands" }, CardNames("CardList"));
-            Assert.Equal(" + 0.10 damage\n", Card("CardList", "Sharp rounds").descriptionText.text);
+            Assert.Contains("CardCellName: Sharp rounds\nCardCellDescription:  + 0.10 damage\n\nCardCellCopies: x2", Show("CardList"));
             Do("click ShowDeimosCards");
             Assert.Equal(new[] { "Sharp rounds" }, CardNames("CardList"));
             Do("click ShowPhobosCards");
@@ -253,12 +254,10 @@ namespace Game.Tests
             Assert.DoesNotContain("SlotLocked5", slots);
 
             // Phobos goes in slots 1 and 2, both locked: a double tap finds no place, a drop on the Deimos slot is refused.
-            Tap(Card("CardLibrary", "Quick hands"), "InsertCard");
-            Tap(Card("CardLibrary", "Quick hands"), "PickCard");
-            Do("click DropCardInSlot5");
+            Do("click InsertCard#2", "click PickCard#2", "click DropCardInSlot5");
             Assert.All(rifle.weaponCards, c => Assert.Equal("", c.cardID));
 
-            Tap(Card("CardLibrary", "Sharp rounds"), "InsertCard");
+            Do("click InsertCard#1");
             Assert.Equal("card_damage_01", rifle.weaponCards[5].cardID);
             Assert.Contains("SlotCard5Name: Sharp rounds", Show("WeaponCards"));
             Assert.Equal(new[] { "Quick hands" }, CardNames("CardLibrary"));
@@ -273,16 +272,14 @@ namespace Game.Tests
             string card = Owned("card_damage_01").ItemInstanceId;
             Do("click ShowModification", "click ModifyPrimaryWeapon");
 
-            Tap(Card("CardLibrary", "Sharp rounds"), "InsertCard");
+            Do("click InsertCard#1");
             string printed = Printed(() => Do("click ApplyCards", "wait 2"));
             Assert.Contains("[PlayFab] CloudScript InsertCardsInWeapon {\"itemInstanceId\":\",,,,," + card + "\",\"weaponItemInstanceId\":\"" + rifle + "\"}", printed);
             Assert.False(Named<Transform>("Modification").Find("CardModification").gameObject.activeSelf);
 
             // The server keeps its own copy (its CloudScript is not rebuilt): the weapon holds no card
             // when reloaded, and a cancelled placement goes back to that.
-            Do("wait 40", "click ModifyPrimaryWeapon");
-            Tap(Card("CardLibrary", "Sharp rounds"), "InsertCard");
-            Do("click CancelCards", "click ModifyPrimaryWeapon");
+            Do("wait 40", "click ModifyPrimaryWeapon", "click InsertCard#1", "click CancelCards", "click ModifyPrimaryWeapon");
             Assert.Equal("", PlayerInventoryRoom.instance.weaponParametersPrimary.weaponCards[5].cardID);
             Assert.DoesNotContain("SlotCard5Name", Show("WeaponCards"));
             Assert.Equal(new[] { "Sharp rounds", "Quick hands" }, CardNames("CardLibrary"));
@@ -290,7 +287,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EjectingASavedCardShowsItsPriceAndAsksTheServer()
+        public void EjectingASavedCardShowsItsPriceAndAsksTheServerOnce()
         {
             ToHub();
             string sword = PlayerInventoryRoom.instance.weaponParametersMelee.ItemInstanceId;
@@ -301,32 +298,33 @@ namespace Game.Tests
             Assert.Equal("10(50)", Show("EjectionCost").Split(": ")[1]);
             string printed = Printed(() => Do("click ConfirmEject", "wait 2"));
             Assert.Contains("[PlayFab] CloudScript EjectCardFromWeapon {\"cardId\":\"card_crit_01\",\"weaponInstanceId\":\"" + sword + "\"}", printed);
+
+            // The server keeps the card (its CloudScript is not rebuilt); a later sale's reload leaves it be.
+            Do("wait 40", "click CancelCards", "click ModifyMeleeWeapon", "click CancelCards", "click ShowInventory", "click PickItem#3", "click SellItems", "wait 40");
+            Assert.Equal("card_crit_01", PlayerInventoryRoom.instance.weaponParametersMelee.weaponCards[5].cardID);
             Assert.Empty(Host.Exceptions);
         }
 
         // ---- colours ----------------------------------------------------------------------------
 
-        /// <summary>Picks the nth colour of the picker's shown palette.</summary>
-        static void PickColor(int nth)
-        {
-            Do("wait 1");
-            Tap(Named<Transform>("Colors").GetChild(nth), "PickColor");
-        }
-
         [Fact]
-        public void AWeaponsPickedColoursAreSentToTheServer()
+        public void AWeaponsOrArmoursPickedColoursAreSentToTheServerWithItsSavedOnes()
         {
             ToHub();
             string rifle = PlayerInventoryRoom.instance.weaponParametersPrimary.ItemInstanceId;
             Do("click ShowModification", "click CustomisePrimaryWeapon");
             Assert.Equal("CustomisedWeaponName: rifle_01", Show("CustomisedWeaponName"));
 
-            Do("click WeaponColor2");
-            PickColor(2);
+            Do("click WeaponColor2", "click PickColor#3");
             Assert.Equal(Color.red, Named<Image>("WeaponColor2").color);
             Assert.False(Named<Transform>("HubMenu").Find("ColorSelection").gameObject.activeSelf);
-            string printed = Printed(() => Do("click SaveWeaponColors", "wait 2"));
+            string printed = Printed(() => Do("click SaveWeaponColors", "wait 40"));
             Assert.Contains("[PlayFab] CloudScript UpdateWeaponColors {\"ColorsString\":\",c:2,,\",\"weaponItemInstanceId\":\"" + rifle + "\"}", printed);
+
+            // The helmet (saved "c:2,c:3,c:4"): its first colour picked, the rifle's pick left behind.
+            Do("click CustomiseHead", "click WeaponColor1", "click PickColor#2");
+            printed = Printed(() => Do("click SaveWeaponColors", "wait 2"));
+            Assert.Contains("[PlayFab] CloudScript UpdateWeaponColors {\"ColorsString\":\"c:1,c:3,c:4,\",\"weaponItemInstanceId\":\"" + Owned("head_01").ItemInstanceId + "\"}", printed);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -334,9 +332,7 @@ namespace Game.Tests
         public void CharacterColoursAreSavedInTheUserDataAndShownAgainFromIt()
         {
             ToHub();
-            Do("click ShowCharacterCustomisation", "click CharacterColor1", "wait 1");
-            Named<Transform>("Palettes").GetChild(1).GetComponent<Button>().onClick.Invoke(); // "Greys"
-            PickColor(1);
+            Do("click ShowCharacterCustomisation", "click CharacterColor1", "click Greys", "click PickColor#2");
             Assert.Equal(Color.gray, Named<Image>("CharacterColor1").color);
             Do("click SaveCharacterColors", "wait 2");
             Assert.Equal("g:1,,,", UserData("CharacterColors"));
@@ -345,6 +341,8 @@ namespace Game.Tests
             Do("wait 60", "click ShowCharacterCustomisation");
             Assert.Equal(Color.gray, Named<Image>("CharacterColor1").color);
             Assert.Equal(Color.white, Named<Image>("CharacterColor2").color);
+            Do("click CharacterColor2", "click PickColor#1", "click SaveCharacterColors", "wait 2");
+            Assert.Equal("g:1,c:0,,", UserData("CharacterColors"));
             Assert.Empty(Host.Exceptions);
         }
 
@@ -360,7 +358,7 @@ namespace Game.Tests
             string printed = Printed(() => { PhotonGameManager.instance.partyManager.RoomComplete(); Do("wait 2"); });
             Assert.Contains("[PlayFab] CloudScript AddResource {\"resourceId\":\"scrap_01\",\"count\":5}", printed);
             Assert.Equal("LevelResultsHeader: U WIN", Show("LevelResultsHeader"));
-            Assert.Equal(new[] { "scrap_01" }, ItemNames("LevelResultsItems"));
+            Assert.Contains("ItemCellName: Scrap\nItemCellCount: x5", Show("LevelResultsItems"));
             Assert.Empty(Host.Exceptions);
         }
 
@@ -608,11 +606,10 @@ namespace Game.Tests
             Assert.Equal("alice", tab.nameText.text);
             Assert.Equal("main", tabs.GetSelectedTabName());
 
-            tab.tabButton.onClick.Invoke();
+            Do("click alice");
             Assert.Equal("alice:alice", tabs.GetSelectedTabName());
             Assert.False(tabs.tabButtons[0].isSelected);
-            tab.CloseTab(); // its close button
-            Do("wait 1");
+            Do("click TabClose");
             Assert.Equal(new[] { "main" }, tabs.tabButtons.Select(t => t.tabName));
             Assert.Equal("main", tabs.GetSelectedTabName());
             Assert.Equal(1, tabs.tabsTransform.childCount);
@@ -656,34 +653,30 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChoosingHowManyCopiesToSellStaysBetweenOneAndTheCopiesOwned()
+        public void OnTheCardsScreenPicksChooseHowManyCopiesToSellAndOnePickOpensTheFusion()
         {
-            UICardFusionCollection sell = Spawn<UICardFusionCollection>(f =>
-            {
-                f.countSelectionDialogue = Build.Ui("HowMany", f.transform, false);
-                f.inputSelectionCount = Build.Input("Count", f.countSelectionDialogue.transform);
-                f.cardsSelectionMaxCount = Build.Tmp("Max", f.countSelectionDialogue.transform);
-                f.sellingCreditsPriceText = Build.Tmp("Credits", f.transform);
-                f.sellingCyberiumPriceText = Build.Tmp("Cyberium", f.transform);
-                f.descriptionText = Build.Tmp("Description", f.transform);
-                f.fusionCardUI = Build.Ui("FusionCard", f.transform).AddComponent<UIInventoryCard>();
-            }, "SellCards");
-            UIInventoryCard card = Build.Ui("Card", sell.transform).AddComponent<UIInventoryCard>();
-            card.cardData = new InventoryCard { cardID = "card_damage_01", dublicatesCount = 2, crPrice = 50, cbPrice = 5 };
+            ToHub();
+            Do("click ShowCards", "click PickCard#1"); // two copies of Sharp rounds: how many?
+            Assert.Contains("SelectionMaxCount: 2", Show("CardCount"));
+            Do("click SelectMore", "click SelectMore");
+            Assert.Equal("SelectionCount: 2", Show("SelectionCount").Split('\n')[0]);
+            Do("click SelectLess", "click SelectLess");
+            Assert.Equal("SelectionCount: 1", Show("SelectionCount").Split('\n')[0]);
+            Do("click SelectMore", "click AcceptCount", "click PickCard#2");
+            Assert.Equal("SellingCredits: 320", Show("SellingCredits")); // 2 x 100 + 120
+            Assert.Equal("SellingCyberium: 32", Show("SellingCyberium"));
 
-            sell.CardSelected(card); // a press on a card with copies
-            Assert.True(sell.countSelectionDialogue.activeSelf);
-            Assert.Equal("3", sell.cardsSelectionMaxCount.text);
-            for (int i = 0; i < 3; i++) sell.SelectMore();
-            Assert.Equal("3", sell.inputSelectionCount.text);
-            for (int i = 0; i < 3; i++) sell.SelectLess();
-            Assert.Equal("1", sell.inputSelectionCount.text);
-            sell.SelectMore();
-            sell.AcceptSelectedCount();
-            Assert.Equal(2, card.selectedCount);
-            Assert.False(sell.countSelectionDialogue.activeSelf);
-            Assert.Equal("100", sell.sellingCreditsPriceText.text);
-            Assert.Equal("10", sell.sellingCyberiumPriceText.text);
+            // A second press drops a pick; the sale sends the copies chosen.
+            Do("click PickCard#2");
+            Assert.Equal("SellingCredits: 200", Show("SellingCredits"));
+            string sharp = string.Join(",", PlayFabTesting.instance.playerInventory.Inventory.Where(i => i.ItemId == "card_damage_01").Select(i => i.ItemInstanceId));
+            Assert.Contains("[PlayFab] CloudScript SellItems {\"itemInstancesId\":\"" + sharp + "\"}", Printed(() => Do("click SellCards", "wait 2")));
+
+            // The fusion previews the one picked card; BeginFusion is empty in the first commit.
+            Do("click OpenFusion");
+            Assert.Equal("FusionCardName: Sharp rounds", Show("FusionCardName"));
+            Assert.Equal("FusionCredits: 0", Show("FusionCredits"));
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
