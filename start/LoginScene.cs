@@ -1,5 +1,5 @@
 // The first scene: the login and registration screen with PlayFabTesting, its fields, panels and
-// the buttons wired to Login, RegisterUser and AnonymousRegistrationLogin.
+// the buttons wired to Login, RegisterUser, AnonymousRegistrationLogin and the developers' LoginAs_*.
 using Make = GameStart.Build;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -44,6 +44,14 @@ namespace GameStart
             login.emailField_Login = Make.Input("LoginEmail", loginPanel.transform);
             login.passwordField_Login = Make.Input("LoginPassword", loginPanel.transform);
             Make.Button("Login", loginPanel.transform, login.Login);
+
+            // The developers' logins, beside both panels; their accounts' passwords are placeholders.
+            GameObject devLogin = Make.Ui("DevLogin", ui);
+            Make.Button("LoginAs_dalvinia", devLogin.transform, login.LoginAs_dalvinia);
+            Make.Button("LoginAs_tester", devLogin.transform, login.LoginAs_tester);
+            Make.Button("LoginAs_noname", devLogin.transform, login.LoginAs_noname);
+            Make.Button("LoginAs_Cookie", devLogin.transform, login.LoginAs_Cookie);
+            Make.Button("LoginAs_Cat", devLogin.transform, login.LoginAs_Cat);
 
             login.uiError = Make.Ui("Error", ui, false);
             login.textErrorInfo = Make.Text("ErrorInfo", login.uiError.transform);

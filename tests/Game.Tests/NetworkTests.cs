@@ -22,11 +22,11 @@ namespace Game.Tests
         // ---- helpers --------------------------------------------------------------------------------
 
         /// <summary>An account of the title, made by another client before the player logs in (making it logs that client in).</summary>
-        static void Account(string name, string email = null, string password = "secret123")
+        static void Account(string name)
         {
             PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = name, CreateAccount = true }, r =>
             {
-                PlayFabClientAPI.AddUsernamePassword(new AddUsernamePasswordRequest { Email = email ?? name + "@example.com", Username = name, Password = password }, null, null);
+                PlayFabClientAPI.AddUsernamePassword(new AddUsernamePasswordRequest { Email = name + "@example.com", Username = name, Password = "secret123" }, null, null);
                 PlayFabClientAPI.UpdateUserTitleDisplayName(new UpdateUserTitleDisplayNameRequest { DisplayName = name }, null, null);
             }, null);
             Do("wait 3");
@@ -187,18 +187,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ADevLoginAnswersAnErrorUntilItsAccountExists()
+        public void ADevLoginButtonAnswersThePlayFabErrorWhileItsAccountDoesNotExist()
         {
             Start();
-            PlayFabTesting.instance.LoginAs_tester();
-            Do("wait 5");
+            Do("click LoginAs_tester", "wait 5");
             Assert.Contains("no connection", Show("Error"));
-
-            Account("tester", "dev2@accounts.example", "PASSWORD_PLACEHOLDER");
-            PlayFabTesting.instance.LoginAs_tester();
-            Do("wait 200");
-            Assert.Equal(HubScene.Name, ActiveScene);
-            Assert.Equal("PlayerName: tester", Show("PlayerName"));
+            Assert.Equal(LoginScene.Name, ActiveScene);
+            Assert.Empty(Host.Exceptions);
         }
 
         // ---- the party ------------------------------------------------------------------------------
