@@ -56,14 +56,14 @@ namespace GameStart
             return room;
         }
 
-        /// <summary>PhotonGameManager and the screens it shows, under it so that they go with it into the map.</summary>
+        /// <summary>PhotonGameManager and the screens it shows (with the player's icon and name), under it so that they go with it into the map.</summary>
         static PhotonGameManager Manager()
         {
             Canvas canvas = Make.Canvas("PhotonGameManager");
             var manager = canvas.gameObject.AddComponent<PhotonGameManager>();
             Transform ui = canvas.transform;
 
-            manager.alarmMessagesUI = Make.Fill(Make.Ui("AlarmMessages", ui).AddComponent<AlarmMessagesUI>(), "DialogueObjectHostMigration", "DialogueObjectDisconnected");
+            manager.alarmMessagesUI = Make.Fill(Make.Ui("AlarmMessages", ui).AddComponent<AlarmMessagesUI>(), "!DialogueObjectHostMigration", "!DialogueObjectDisconnected");
             var connecting = Make.Ui("ConnectingScreen", ui).AddComponent<ConnectingUIManager>();
             manager.connectingUIManager = Make.Fill(connecting, "loadingTexts");
             manager.uiConnectingToServer = connecting.gameObject;
@@ -74,7 +74,9 @@ namespace GameStart
             party.partyMember_3 = PartyMember("PartyMember3", party.transform);
             party.partyMember_4 = PartyMember("PartyMember4", party.transform);
             Make.Fill(party, "partyMemberAddObject", "!partyContextMenuObject", "partyContextMenuRectTransform", "partyContextMenu_MHWeaponName", "partyContextMenu_OHWeaponName",
-                "partyContextMenu_MEWeaponName", "partyInviteButtonObject", "!partyCountdownButtonObject", "partyCountdownButtonText", "partyCountdownLocationNameText");
+                "partyContextMenu_MEWeaponName", "partyInviteButtonObject", "!partyCountdownButtonObject");
+            party.partyCountdownButtonText = Make.Tmp("partyCountdownButtonText", party.partyCountdownButtonObject.transform);
+            party.partyCountdownLocationNameText = Make.Tmp("partyCountdownLocationNameText", party.partyCountdownButtonObject.transform);
             Make.Button("LeaveParty", party.partyContextMenuObject.transform, party.LeaveParty);
             manager.partyInterface = party;
 
@@ -84,6 +86,8 @@ namespace GameStart
             manager.uiLoadingMap = loading.gameObject;
 
             Make.Fill(manager, "!deathUI", "!syncAnimationObject");
+            manager.playericon = Make.Image("PlayerIcon", ui);
+            manager.playerNameText = Make.Tmp("PlayerName", ui);
             manager.deathUI.AddComponent<UIDeathScreen>();
             return manager;
         }
@@ -196,8 +200,6 @@ namespace GameStart
             manager.mainMenu = mainMenu;
             menu.uiFriends = chat.friendsInterface.gameObject;
             Make.Fill(menu, "!uiSync", "!uiMenu", "uiOfflinePlayerName");
-            manager.playericon = Make.Image("PlayerIcon", ui);
-            manager.playerNameText = Make.Tmp("PlayerName", ui);
         }
     }
 }

@@ -262,6 +262,7 @@ namespace Game.Tests
         {
             ToHub();
             PartyManager old = Manager.partyManager;
+            Assert.False(Manager.alarmMessagesUI.DialogueObjectHostMigration.activeSelf);
             // PUN's report that this client became the master of the party room.
             Manager.SendMessage("OnMasterClientSwitched", PhotonNetwork.player);
             Do("wait 2");
@@ -312,7 +313,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ALostRoomShowsTheLossAndTakesThePartyBackToTheHub()
+        public void ALostRoomShowsTheLossAndTakesThePartyBackToTheHubWithThePlayersNameAndNoCountdown()
         {
             ToHub();
             ToMap();
@@ -323,6 +324,8 @@ namespace Game.Tests
             Do("wait 200");
             Assert.Equal(HubScene.Name, ActiveScene);
             Assert.True(PhotonNetwork.inRoom);
+            Assert.Equal("PlayerName: alice", Show("PlayerName"));
+            Assert.DoesNotContain(MapScene.Name, Show("Party"));
             Assert.Empty(Host.Exceptions);
         }
 
