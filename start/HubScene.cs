@@ -138,9 +138,15 @@ namespace GameStart
                 new PlayerIconsDatabase.PlayerIcon { iconId = "1", iconSprite = Resources.Load<Sprite>("icons/1") }
             };
             Make.Fill(chat, "chatUIConnectingObject", "chatUIInterfaceObject", "chatUIInterfaceMainObject", "chatFullText", "chatFullTextObject", "chatLastMessage",
-                "chatLastMessageObject", "chatInputField", "chatScrollRect", "!uiPartyInviteDialogueObject", "!sendPrivateMessageInterface",
-                "privateMessageNameInput", "privateMessageInput");
+                "chatLastMessageObject", "chatInputField", "chatScrollRect", "!uiPartyInviteDialogueObject");
             Make.Button("SendChat", chat.chatInputField.transform, chat.SendChatMessage);
+
+            // A private message: its dialogue opens blank from the chat, or for a friend from their line.
+            GameObject message = chat.sendPrivateMessageInterface = Make.Ui("sendPrivateMessageInterface", ui, false);
+            chat.privateMessageNameInput = Make.Input("privateMessageNameInput", message.transform);
+            chat.privateMessageInput = Make.Input("privateMessageInput", message.transform);
+            Make.Button("SendPrivateMessage", message.transform, () => { chat.SendPrivateMessageTo(); message.SetActive(false); });
+            Make.Button("ShowPrivateMessage", chat.chatUIInterfaceObject.transform, chat.ShowPrivateMessageDialogue);
 
             // A party invite names who sent it; accepting leaves this party for theirs.
             GameObject invite = chat.uiPartyInviteDialogueObject;
@@ -153,8 +159,9 @@ namespace GameStart
         static void FriendEntry(GameObject go)
         {
             go.AddComponent<RectTransform>();
-            var friend = Make.Fill(go.AddComponent<UI_Friend>(), "nameLabelText", "activityLabelText", "statusOnline", "statusOffline", "messageButton", "removeButton", "butonsPanel");
+            var friend = Make.Fill(go.AddComponent<UI_Friend>(), "nameLabelText", "activityLabelText", "statusOnline", "statusOffline", "removeButton", "butonsPanel");
             friend.addToPartyButton = Make.Button("InviteToParty", go.transform, friend.AddToParty).gameObject;
+            friend.messageButton = Make.Button("MessageFriend", go.transform, friend.OpenPrivateMessage).gameObject;
         }
 
         /// <summary>The hub's own menus: the main menu's panels, the map with its locations.</summary>

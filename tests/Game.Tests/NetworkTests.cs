@@ -420,6 +420,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APrivateMessageWrittenToAFriendReachesThemAndOpensTheirTab()
+        {
+            ChatPeer carol = ToHubWithFriend();
+            Do("click ShowFriends", "click MessageFriend", "type privateMessageInput hello carol", "click SendPrivateMessage");
+            Wait(carol, 40);
+            Assert.Contains("alice: hello carol", carol.Private);
+            Do("click carol", "wait 1");
+            Assert.Contains("alice: hello carol", Show("chatFullText"));
+
+            // The dialogue opened from the chat, with the name typed.
+            Do("click ShowPrivateMessage", "type privateMessageNameInput carol", "type privateMessageInput again", "click SendPrivateMessage");
+            Wait(carol, 40);
+            Assert.Contains("alice: again", carol.Private);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void AFriendInvitedToThePartyGetsTheRoomsName()
         {
             ChatPeer carol = ToHubWithFriend();
