@@ -69,15 +69,21 @@ namespace GameStart
             manager.uiConnectingToServer = connecting.gameObject;
 
             var party = Make.Ui("Party", ui).AddComponent<PartyInterface>();
-            party.partyMember_1 = PartyMember("PartyMember1", party.transform);
-            party.partyMember_2 = PartyMember("PartyMember2", party.transform);
-            party.partyMember_3 = PartyMember("PartyMember3", party.transform);
-            party.partyMember_4 = PartyMember("PartyMember4", party.transform);
-            Make.Fill(party, "partyMemberAddObject", "!partyContextMenuObject", "partyContextMenuRectTransform", "partyContextMenu_MHWeaponName", "partyContextMenu_OHWeaponName",
-                "partyContextMenu_MEWeaponName", "partyInviteButtonObject", "!partyCountdownButtonObject");
+            party.partyMember_1 = PartyMember(party, 1);
+            party.partyMember_2 = PartyMember(party, 2);
+            party.partyMember_3 = PartyMember(party, 3);
+            party.partyMember_4 = PartyMember(party, 4);
+            Make.Fill(party, "partyMemberAddObject", "partyInviteButtonObject", "!partyCountdownButtonObject");
             party.partyCountdownButtonText = Make.Tmp("partyCountdownButtonText", party.partyCountdownButtonObject.transform);
             party.partyCountdownLocationNameText = Make.Tmp("partyCountdownLocationNameText", party.partyCountdownButtonObject.transform);
-            Make.Button("LeaveParty", party.partyContextMenuObject.transform, party.LeaveParty);
+            // The context menu that a member's slot opens under it: the member's weapons, leave the party, or kick the member.
+            GameObject context = party.partyContextMenuObject = Make.Ui("partyContextMenuObject", party.transform, false);
+            party.partyContextMenuRectTransform = (RectTransform)context.transform;
+            party.partyContextMenu_MHWeaponName = Make.Tmp("partyContextMenu_MHWeaponName", context.transform);
+            party.partyContextMenu_OHWeaponName = Make.Tmp("partyContextMenu_OHWeaponName", context.transform);
+            party.partyContextMenu_MEWeaponName = Make.Tmp("partyContextMenu_MEWeaponName", context.transform);
+            party.partyContextMenu_LeaveGroupButton = Make.Button("LeaveParty", context.transform, () => { party.LeaveParty(); context.SetActive(false); }).gameObject;
+            party.partyContextMenu_KickPlayerButton = Make.Button("KickPlayer", context.transform, () => { party.KickSelectedPartyMember(); context.SetActive(false); }).gameObject;
             manager.partyInterface = party;
 
             var loading = Make.Ui("MapLoadingScreen", ui, false).AddComponent<MapLoadingScreenUI>();
@@ -92,10 +98,12 @@ namespace GameStart
             return manager;
         }
 
-        static PartyMember PartyMember(string name, Transform parent)
+        /// <summary>A member's slot in the party panel; a click opens the party's context menu for that member.</summary>
+        static PartyMember PartyMember(PartyInterface party, int id)
         {
-            var member = Make.Ui(name, parent).AddComponent<PartyMember>();
+            var member = Make.Ui("PartyMember" + id, party.transform).AddComponent<PartyMember>();
             member.rect = (RectTransform)member.transform;
+            member.gameObject.AddComponent<Button>().onClick.AddListener(() => party.PartyMemberClick(id));
             return Make.Fill(member, "nameText", "powerText", "playerBars", "playerAvatar", "playerIconImage", "rectHealthBarRect");
         }
 

@@ -199,13 +199,20 @@ namespace Game.Tests
         // ---- the party ------------------------------------------------------------------------------
 
         [Fact]
-        public void LeavingThePartyMakesANewPartyRoom()
+        public void AMembersSlotOpensTheMenuToKickThemOrToLeaveTheParty()
         {
             ToHub();
             string first = PhotonNetwork.room.Name;
-            // The player opens the party menu from their slot, then leaves.
-            Manager.partyInterface.PartyMemberClick(1);
-            Do("click LeaveParty", "wait 20");
+            Joins(PhotonNetwork.room, "bob");
+            Manager.partyManager.GetComponent<PhotonView>().RPC("UpdatePartyInterfaceStats_RPC", PhotonTargets.All, "bob", "rifle_01", "pistol_01", "sword_01", "head_01", "body_01", "legs_01", "1", ",,,,", ",,,,", ",,,,", ",,,,", ",,,,", ",,,,", "42");
+            Do("click PartyMember2");
+            Assert.Contains("partyContextMenu_MHWeaponName: " + WeaponsDatabase.instance.GetWeaponData("rifle_01").textname, Show("partyContextMenuObject"));
+            // The kick goes to bob's client alone (the stand-in has no other clients): the host stays in its room.
+            Do("click KickPlayer", "wait 20");
+            Assert.Equal("bob", Manager.partyInterface.selectedPlayerName);
+            Assert.Equal(first, PhotonNetwork.room.Name);
+
+            Do("click PartyMember2", "click LeaveParty", "wait 20");
             Assert.True(PhotonNetwork.inRoom);
             Assert.StartsWith("alice", PhotonNetwork.room.Name);
             Assert.NotEqual(first, PhotonNetwork.room.Name);
