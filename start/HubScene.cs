@@ -172,7 +172,7 @@ namespace GameStart
             friend.messageButton = Make.Button("MessageFriend", go.transform, friend.OpenPrivateMessage).gameObject;
         }
 
-        /// <summary>The hub's own menus: the main menu's panels, the map with its locations.</summary>
+        /// <summary>The hub's own menus: the main menu's panels and sounds, the map with its locations.</summary>
         static void Menus(PhotonGameManager manager, PhotonChatClient chat, PlayerInventoryRoom room, GameObject camera)
         {
             Canvas canvas = Make.Canvas("HubMenu");
@@ -215,6 +215,19 @@ namespace GameStart
             manager.mainMenu = mainMenu;
             menu.uiFriends = chat.friendsInterface.gameObject;
             Make.Fill(menu, "!uiSync", "!uiMenu", "uiOfflinePlayerName");
+
+            // The menu's sounds: a main menu button clicks and opens its panel.
+            var sounds = Make.Add<MenuSoundManager>("MenuSounds", ui);
+            sounds.buttonClick = "event:/sfx/button_click";
+            sounds.buttonClose = "event:/sfx/button_close";
+            sounds.buttonConfirm = "event:/sfx/button_confirm";
+            sounds.buttonWrong = "event:/sfx/button_wrong";
+            sounds.buttonOpen = "event:/sfx/button_open";
+            foreach (Button button in mainMenu.GetComponentsInChildren<Button>())
+            {
+                button.onClick.AddListener(sounds.Play_buttonClick);
+                button.onClick.AddListener(sounds.Play_buttonOpen);
+            }
         }
     }
 }

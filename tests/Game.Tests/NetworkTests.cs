@@ -467,6 +467,25 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
+        [Fact]
+        public void AMainMenuButtonPlaysTheMenusClickAndOpenSounds()
+        {
+            ToHub();
+            var sounds = UnityEngine.Object.FindObjectOfType<MenuSoundManager>();
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.STOPPED, Playback(sounds, "buttonOpenEvent"));
+            Do("click ShowInventory");
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, Playback(sounds, "buttonClickEvent"));
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, Playback(sounds, "buttonOpenEvent"));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        static FMOD.Studio.PLAYBACK_STATE Playback(MenuSoundManager sounds, string field)
+        {
+            FMOD.Studio.PLAYBACK_STATE state;
+            ((FMOD.Studio.EventInstance)typeof(MenuSoundManager).GetField(field, Internal).GetValue(sounds)).getPlaybackState(out state);
+            return state;
+        }
+
         // ---- the player's data ----------------------------------------------------------------------
 
         [Fact]
