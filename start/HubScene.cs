@@ -56,26 +56,34 @@ namespace GameStart
             return room;
         }
 
-        /// <summary>PhotonGameManager and the screens it shows, under it so that they go with it into the map.</summary>
+        /// <summary>PhotonGameManager and the screens it shows (with the player's icon and name), under it so that they go with it into the map.</summary>
         static PhotonGameManager Manager()
         {
             Canvas canvas = Make.Canvas("PhotonGameManager");
             var manager = canvas.gameObject.AddComponent<PhotonGameManager>();
             Transform ui = canvas.transform;
 
-            manager.alarmMessagesUI = Make.Fill(Make.Ui("AlarmMessages", ui).AddComponent<AlarmMessagesUI>(), "DialogueObjectHostMigration", "DialogueObjectDisconnected");
+            manager.alarmMessagesUI = Make.Fill(Make.Ui("AlarmMessages", ui).AddComponent<AlarmMessagesUI>(), "!DialogueObjectHostMigration", "!DialogueObjectDisconnected");
             var connecting = Make.Ui("ConnectingScreen", ui).AddComponent<ConnectingUIManager>();
             manager.connectingUIManager = Make.Fill(connecting, "loadingTexts");
             manager.uiConnectingToServer = connecting.gameObject;
 
             var party = Make.Ui("Party", ui).AddComponent<PartyInterface>();
-            party.partyMember_1 = PartyMember("PartyMember1", party.transform);
-            party.partyMember_2 = PartyMember("PartyMember2", party.transform);
-            party.partyMember_3 = PartyMember("PartyMember3", party.transform);
-            party.partyMember_4 = PartyMember("PartyMember4", party.transform);
-            Make.Fill(party, "partyMemberAddObject", "!partyContextMenuObject", "partyContextMenuRectTransform", "partyContextMenu_MHWeaponName", "partyContextMenu_OHWeaponName",
-                "partyContextMenu_MEWeaponName", "partyInviteButtonObject", "!partyCountdownButtonObject", "partyCountdownButtonText", "partyCountdownLocationNameText");
-            Make.Button("LeaveParty", party.partyContextMenuObject.transform, party.LeaveParty);
+            party.partyMember_1 = PartyMember(party, 1);
+            party.partyMember_2 = PartyMember(party, 2);
+            party.partyMember_3 = PartyMember(party, 3);
+            party.partyMember_4 = PartyMember(party, 4);
+            Make.Fill(party, "partyMemberAddObject", "partyInviteButtonObject", "!partyCountdownButtonObject");
+            party.partyCountdownButtonText = Make.Tmp("partyCountdownButtonText", party.partyCountdownButtonObject.transform);
+            party.partyCountdownLocationNameText = Make.Tmp("partyCountdownLocationNameText", party.partyCountdownButtonObject.transform);
+            // The context menu that a member's slot opens under it: the member's weapons, leave the party, or kick the member.
+            GameObject context = party.partyContextMenuObject = Make.Ui("partyContextMenuObject", party.transform, false);
+            party.partyContextMenuRectTransform = (RectTransform)context.transform;
+            party.partyContextMenu_MHWeaponName = Make.Tmp("partyContextMenu_MHWeaponName", context.transform);
+            party.partyContextMenu_OHWeaponName = Make.Tmp("partyContextMenu_OHWeaponName", context.transform);
+            party.partyContextMenu_MEWeaponName = Make.Tmp("partyContextMenu_MEWeaponName", context.transform);
+            party.partyContextMenu_LeaveGroupButton = Make.Button("LeaveParty", context.transform, () => { party.LeaveParty(); context.SetActive(false); }).gameObject;
+            party.partyContextMenu_KickPlayerButton = Make.Button("KickPlayer", context.transform, () => { party.KickSelectedPartyMember(); context.SetActive(false); }).gameObject;
             manager.partyInterface = party;
 
             var loading = Make.Ui("MapLoadingScreen", ui, false).AddComponent<MapLoadingScreenUI>();
@@ -84,14 +92,18 @@ namespace GameStart
             manager.uiLoadingMap = loading.gameObject;
 
             Make.Fill(manager, "!deathUI", "!syncAnimationObject");
+            manager.playericon = Make.Image("PlayerIcon", ui);
+            manager.playerNameText = Make.Tmp("PlayerName", ui);
             manager.deathUI.AddComponent<UIDeathScreen>();
             return manager;
         }
 
-        static PartyMember PartyMember(string name, Transform parent)
+        /// <summary>A member's slot in the party panel; a click opens the party's context menu for that member.</summary>
+        static PartyMember PartyMember(PartyInterface party, int id)
         {
-            var member = Make.Ui(name, parent).AddComponent<PartyMember>();
+            var member = Make.Ui("PartyMember" + id, party.transform).AddComponent<PartyMember>();
             member.rect = (RectTransform)member.transform;
+            member.gameObject.AddComponent<Button>().onClick.AddListener(() => party.PartyMemberClick(id));
             return Make.Fill(member, "nameText", "powerText", "playerBars", "playerAvatar", "playerIconImage", "rectHealthBarRect");
         }
 
@@ -134,9 +146,15 @@ namespace GameStart
                 new PlayerIconsDatabase.PlayerIcon { iconId = "1", iconSprite = Resources.Load<Sprite>("icons/1") }
             };
             Make.Fill(chat, "chatUIConnectingObject", "chatUIInterfaceObject", "chatUIInterfaceMainObject", "chatFullText", "chatFullTextObject", "chatLastMessage",
-                "chatLastMessageObject", "chatInputField", "chatScrollRect", "!uiPartyInviteDialogueObject", "!sendPrivateMessageInterface",
-                "privateMessageNameInput", "privateMessageInput");
+                "chatLastMessageObject", "chatInputField", "chatScrollRect", "!uiPartyInviteDialogueObject");
             Make.Button("SendChat", chat.chatInputField.transform, chat.SendChatMessage);
+
+            // A private message: its dialogue opens blank from the chat, or for a friend from their line.
+            GameObject message = chat.sendPrivateMessageInterface = Make.Ui("sendPrivateMessageInterface", ui, false);
+            chat.privateMessageNameInput = Make.Input("privateMessageNameInput", message.transform);
+            chat.privateMessageInput = Make.Input("privateMessageInput", message.transform);
+            Make.Button("SendPrivateMessage", message.transform, () => { chat.SendPrivateMessageTo(); message.SetActive(false); });
+            Make.Button("ShowPrivateMessage", chat.chatUIInterfaceObject.transform, chat.ShowPrivateMessageDialogue);
 
             // A party invite names who sent it; accepting leaves this party for theirs.
             GameObject invite = chat.uiPartyInviteDialogueObject;
@@ -149,11 +167,12 @@ namespace GameStart
         static void FriendEntry(GameObject go)
         {
             go.AddComponent<RectTransform>();
-            var friend = Make.Fill(go.AddComponent<UI_Friend>(), "nameLabelText", "activityLabelText", "statusOnline", "statusOffline", "messageButton", "removeButton", "butonsPanel");
+            var friend = Make.Fill(go.AddComponent<UI_Friend>(), "nameLabelText", "activityLabelText", "statusOnline", "statusOffline", "removeButton", "butonsPanel");
             friend.addToPartyButton = Make.Button("InviteToParty", go.transform, friend.AddToParty).gameObject;
+            friend.messageButton = Make.Button("MessageFriend", go.transform, friend.OpenPrivateMessage).gameObject;
         }
 
-        /// <summary>The hub's own menus: the main menu's panels, the map with its locations.</summary>
+        /// <summary>The hub's own menus: the main menu's panels and sounds, the map with its locations.</summary>
         static void Menus(PhotonGameManager manager, PhotonChatClient chat, PlayerInventoryRoom room, GameObject camera)
         {
             Canvas canvas = Make.Canvas("HubMenu");
@@ -196,8 +215,19 @@ namespace GameStart
             manager.mainMenu = mainMenu;
             menu.uiFriends = chat.friendsInterface.gameObject;
             Make.Fill(menu, "!uiSync", "!uiMenu", "uiOfflinePlayerName");
-            manager.playericon = Make.Image("PlayerIcon", ui);
-            manager.playerNameText = Make.Tmp("PlayerName", ui);
+
+            // The menu's sounds: a main menu button clicks and opens its panel.
+            var sounds = Make.Add<MenuSoundManager>("MenuSounds", ui);
+            sounds.buttonClick = "event:/sfx/button_click";
+            sounds.buttonClose = "event:/sfx/button_close";
+            sounds.buttonConfirm = "event:/sfx/button_confirm";
+            sounds.buttonWrong = "event:/sfx/button_wrong";
+            sounds.buttonOpen = "event:/sfx/button_open";
+            foreach (Button button in mainMenu.GetComponentsInChildren<Button>())
+            {
+                button.onClick.AddListener(sounds.Play_buttonClick);
+                button.onClick.AddListener(sounds.Play_buttonOpen);
+            }
         }
     }
 }

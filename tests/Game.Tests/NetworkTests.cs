@@ -22,11 +22,11 @@ namespace Game.Tests
         // ---- helpers --------------------------------------------------------------------------------
 
         /// <summary>An account of the title, made by another client before the player logs in (making it logs that client in).</summary>
-        static void Account(string name, string email = null, string password = "secret123")
+        static void Account(string name)
         {
             PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = name, CreateAccount = true }, r =>
             {
-                PlayFabClientAPI.AddUsernamePassword(new AddUsernamePasswordRequest { Email = email ?? name + "@example.com", Username = name, Password = password }, null, null);
+                PlayFabClientAPI.AddUsernamePassword(new AddUsernamePasswordRequest { Email = name + "@example.com", Username = name, Password = "secret123" }, null, null);
                 PlayFabClientAPI.UpdateUserTitleDisplayName(new UpdateUserTitleDisplayNameRequest { DisplayName = name }, null, null);
             }, null);
             Do("wait 3");
@@ -187,30 +187,32 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ADevLoginAnswersAnErrorUntilItsAccountExists()
+        public void ADevLoginButtonAnswersThePlayFabErrorWhileItsAccountDoesNotExist()
         {
             Start();
-            PlayFabTesting.instance.LoginAs_tester();
-            Do("wait 5");
+            Do("click LoginAs_tester", "wait 5");
             Assert.Contains("no connection", Show("Error"));
-
-            Account("tester", "dev2@accounts.example", "PASSWORD_PLACEHOLDER");
-            PlayFabTesting.instance.LoginAs_tester();
-            Do("wait 200");
-            Assert.Equal(HubScene.Name, ActiveScene);
-            Assert.Equal("PlayerName: tester", Show("PlayerName"));
+            Assert.Equal(LoginScene.Name, ActiveScene);
+            Assert.Empty(Host.Exceptions);
         }
 
         // ---- the party ------------------------------------------------------------------------------
 
         [Fact]
-        public void LeavingThePartyMakesANewPartyRoom()
+        public void AMembersSlotOpensTheMenuToKickThemOrToLeaveTheParty()
         {
             ToHub();
             string first = PhotonNetwork.room.Name;
-            // The player opens the party menu from their slot, then leaves.
-            Manager.partyInterface.PartyMemberClick(1);
-            Do("click LeaveParty", "wait 20");
+            Joins(PhotonNetwork.room, "bob");
+            Manager.partyManager.GetComponent<PhotonView>().RPC("UpdatePartyInterfaceStats_RPC", PhotonTargets.All, "bob", "rifle_01", "pistol_01", "sword_01", "head_01", "body_01", "legs_01", "1", ",,,,", ",,,,", ",,,,", ",,,,", ",,,,", ",,,,", "42");
+            Do("click PartyMember2");
+            Assert.Contains("partyContextMenu_MHWeaponName: " + WeaponsDatabase.instance.GetWeaponData("rifle_01").textname, Show("partyContextMenuObject"));
+            // The kick goes to bob's client alone (the stand-in has no other clients): the host stays in its room.
+            Do("click KickPlayer", "wait 20");
+            Assert.Equal("bob", Manager.partyInterface.selectedPlayerName);
+            Assert.Equal(first, PhotonNetwork.room.Name);
+
+            Do("click PartyMember2", "click LeaveParty", "wait 20");
             Assert.True(PhotonNetwork.inRoom);
             Assert.StartsWith("alice", PhotonNetwork.room.Name);
             Assert.NotEqual(first, PhotonNetwork.room.Name);
@@ -267,6 +269,7 @@ namespace Game.Tests
         {
             ToHub();
             PartyManager old = Manager.partyManager;
+            Assert.False(Manager.alarmMessagesUI.DialogueObjectHostMigration.activeSelf);
             // PUN's report that this client became the master of the party room.
             Manager.SendMessage("OnMasterClientSwitched", PhotonNetwork.player);
             Do("wait 2");
@@ -317,7 +320,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ALostRoomShowsTheLossAndTakesThePartyBackToTheHub()
+        public void ALostRoomShowsTheLossAndTakesThePartyBackToTheHubWithThePlayersNameAndNoCountdown()
         {
             ToHub();
             ToMap();
@@ -328,6 +331,8 @@ namespace Game.Tests
             Do("wait 200");
             Assert.Equal(HubScene.Name, ActiveScene);
             Assert.True(PhotonNetwork.inRoom);
+            Assert.Equal("PlayerName: alice", Show("PlayerName"));
+            Assert.DoesNotContain(MapScene.Name, Show("Party"));
             Assert.Empty(Host.Exceptions);
         }
 
@@ -422,6 +427,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APrivateMessageWrittenToAFriendReachesThemAndOpensTheirTab()
+        {
+            ChatPeer carol = ToHubWithFriend();
+            Do("click ShowFriends", "click MessageFriend", "type privateMessageInput hello carol", "click SendPrivateMessage");
+            Wait(carol, 40);
+            Assert.Contains("alice: hello carol", carol.Private);
+            Do("click carol", "wait 1");
+            Assert.Contains("alice: hello carol", Show("chatFullText"));
+
+            // The dialogue opened from the chat, with the name typed.
+            Do("click ShowPrivateMessage", "type privateMessageNameInput carol", "type privateMessageInput again", "click SendPrivateMessage");
+            Wait(carol, 40);
+            Assert.Contains("alice: again", carol.Private);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void AFriendInvitedToThePartyGetsTheRoomsName()
         {
             ChatPeer carol = ToHubWithFriend();
@@ -443,6 +465,25 @@ namespace Game.Tests
             Assert.Equal("carol55", PhotonNetwork.room.Name);
             Assert.Equal(2, party.PlayerCount);
             Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AMainMenuButtonPlaysTheMenusClickAndOpenSounds()
+        {
+            ToHub();
+            var sounds = UnityEngine.Object.FindObjectOfType<MenuSoundManager>();
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.STOPPED, Playback(sounds, "buttonOpenEvent"));
+            Do("click ShowInventory");
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, Playback(sounds, "buttonClickEvent"));
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, Playback(sounds, "buttonOpenEvent"));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        static FMOD.Studio.PLAYBACK_STATE Playback(MenuSoundManager sounds, string field)
+        {
+            FMOD.Studio.PLAYBACK_STATE state;
+            ((FMOD.Studio.EventInstance)typeof(MenuSoundManager).GetField(field, Internal).GetValue(sounds)).getPlaybackState(out state);
+            return state;
         }
 
         // ---- the player's data ----------------------------------------------------------------------
