@@ -599,8 +599,7 @@ namespace Game.Tests
             UI_TabGroup tabs = PhotonChatClient.instance.chatTabsGroup;
             Assert.Equal(new[] { "main" }, tabs.tabButtons.Select(t => t.tabName));
 
-            PhotonChatClient.instance.SendPrivateMessage("alice", "hello");
-            Do("wait 60");
+            Do("click ShowPrivateMessage", "type privateMessageNameInput alice", "type privateMessageInput hello", "click SendPrivateMessage", "wait 60");
             UI_TabButton tab = tabs.tabButtons.Last();
             Assert.Equal("alice:alice", tab.tabName);
             Assert.Equal("alice", tab.nameText.text);
