@@ -2,7 +2,6 @@ using System.Linq;
 using dalvinia;
 using GameStart;
 using UnityEngine;
-using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 using static Game.Tests.Play;
 using Object = UnityEngine.Object;
@@ -201,16 +200,6 @@ namespace Game.Tests
             return ints.TryGetValue(name, out value) ? value : 0;
         }
 
-        /// <summary>Taps a button of the active hub list cell showing that name (the cells' buttons share their names).</summary>
-        static void TapCell(string name, string button)
-        {
-            Component cell = Object.FindObjectsOfType<UIInventoryItem>().Where(c => c.nameText.text == name).Cast<Component>()
-                .Concat(Object.FindObjectsOfType<UIInventoryCard>().Where(c => c.nameText.text == name))
-                .First(c => c.gameObject.activeInHierarchy && c.transform.Find(button));
-            cell.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Do("wait 1");
-        }
-
         // ---- move and aim ---------------------------------------------------------------------------
 
         [Fact]
@@ -232,6 +221,30 @@ namespace Game.Tests
             Do("wait 20");
             Assert.InRange(Vector3.Angle(player.forward, Vector3.right), 0f, 5f);
             Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void WalkingSoundsThePlayersFootstepsAndAWalkingEnemysSteps()
+        {
+            InLevel();
+            FootStepSoundController feet = Player.GetComponentInChildren<FootStepSoundController>();
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.STOPPED, Playback(feet.eventInstanceFootStep));
+            Do("axis Vertical 1", "wait 20", "axis Vertical 0");
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, Playback(feet.eventInstanceFootStep));
+
+            AI_StateController enemy = WakeEnemies(true)[0];
+            Do("wait 50");
+            var steps = (FMOD.Studio.EventInstance)typeof(EnemyStepSound).GetField("eventInstance_StepSound", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(enemy.GetComponentInChildren<EnemyStepSound>());
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, Playback(steps));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        static FMOD.Studio.PLAYBACK_STATE Playback(FMOD.Studio.EventInstance sound)
+        {
+            FMOD.Studio.PLAYBACK_STATE state;
+            sound.getPlaybackState(out state);
+            return state;
         }
 
         // ---- targets --------------------------------------------------------------------------------
@@ -285,11 +298,8 @@ namespace Game.Tests
             Do("key Fire1", "wait 30");
             Assert.Equal(29, rifle.currentAmmoMagazine);
 
-            // The fire stick holds the virtual button: a shot each attackSpeed (0.15 s) while held.
-            CrossPlatformInputManager.SetButtonDown("Fire1");
-            Do("wait 50");
-            CrossPlatformInputManager.SetButtonUp("Fire1");
-            Do("wait 2");
+            // Held: a shot each attackSpeed (0.15 s) until released.
+            Do("hold Fire1", "wait 50", "release Fire1", "wait 1");
             int left = rifle.currentAmmoMagazine;
             Assert.InRange(left, 29 - 8, 29 - 5);
             Do("wait 30");
@@ -337,9 +347,7 @@ namespace Game.Tests
             Do("wait 10");
             Weapon rifle = Arms.GetCurrentWeapon();
             rifle.currentAmmoMagazine = 2;
-            CrossPlatformInputManager.SetButtonDown("Fire1");
-            Do("wait 20");
-            CrossPlatformInputManager.SetButtonUp("Fire1");
+            Do("hold Fire1", "wait 20", "release Fire1");
             Assert.Equal(0, rifle.currentAmmoMagazine);
             Assert.True(rifle.reloadStarted);
             Do("wait 110");
@@ -380,6 +388,10 @@ namespace Game.Tests
 
             Do("key f", "wait 2");
             Assert.Same(rifle, Arms.GetCurrentWeapon());
+
+            // Held past 0.6 s, f takes the sword instead.
+            Do("hold f", "wait 40", "release f", "wait 2");
+            Assert.Same(Arms.GetMeleeWeapon(), Arms.GetCurrentWeapon());
             Assert.Empty(Host.Exceptions);
         }
 
@@ -498,9 +510,7 @@ namespace Game.Tests
         public void TheLaserChosenInTheHubBurnsWhatItsBeamTouchesWhileFire1IsHeld()
         {
             ToHub();
-            Do("click ShowModification", "click SelectPrimaryWeapon");
-            TapCell("Laser", "PickItem");
-            Do("click ChooseWeapon", "wait 5");
+            Do("click ShowModification", "click SelectPrimaryWeapon", "click PickItem#3", "click ChooseWeapon", "wait 5"); // Rifle, Rifle, Laser
             ToMap();
             Weapon laser = Arms.GetMainHandWeapon();
             Assert.Equal(PlayerPrefabs.LaserId, laser.weaponNameInBase);
@@ -509,14 +519,12 @@ namespace Game.Tests
             Do("wait 10");
             float before = Hitpoints(enemy.livingForm);
 
-            CrossPlatformInputManager.SetButtonDown("Fire1");
-            Do("wait 50");
+            Do("hold Fire1", "wait 50");
             Assert.True(laser.laserWeaponDamageCollider.activeSelf);
             // 5 as the beam touches, then 5 each 0.2 s; each 0.1 s spends a charge.
             Assert.InRange(before - Hitpoints(enemy.livingForm), 25f, 35f);
             Assert.InRange(laser.currentAmmoMagazine, 50 - 11, 50 - 9);
-            CrossPlatformInputManager.SetButtonUp("Fire1");
-            Do("wait 10");
+            Do("release Fire1", "wait 10");
             Assert.False(laser.laserWeaponDamageCollider.activeSelf);
             Assert.Empty(Host.Exceptions);
         }
@@ -525,8 +533,7 @@ namespace Game.Tests
         public void ACardsFireSetsAlightWhatThePlayersBulletsHit()
         {
             ToHub();
-            Do("click ShowModification", "click ModifyPrimaryWeapon");
-            TapCell("Hot rounds", "InsertCard");
+            Do("click ShowModification", "click ModifyPrimaryWeapon", "click InsertCard#3"); // Sharp rounds, Quick hands, Hot rounds
             ToMap();
             AI_StateController enemy = WakeUnarmedEnemies()[0];
             Aim(enemy.transform.position);
@@ -844,9 +851,7 @@ namespace Game.Tests
             Aim(barrel.transform.position);
             Do("wait 10");
             Assert.Same(barrel, Marker.targetGameObject);
-            CrossPlatformInputManager.SetButtonDown("Fire1");
-            Do("wait 40");
-            CrossPlatformInputManager.SetButtonUp("Fire1");
+            Do("hold Fire1", "wait 40", "release Fire1");
             Assert.True(destructable.destroyed);
             Assert.False(destructable.graphicObject.activeSelf);
             Assert.True(destructable.destroyedObject.activeSelf);
