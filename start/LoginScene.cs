@@ -1,5 +1,6 @@
 // The first scene: the login and registration screen with PlayFabTesting, its fields, panels and
-// the buttons wired to Login, RegisterUser and AnonymousRegistrationLogin, and the demo level's loader.
+// the buttons wired to Login, RegisterUser, AnonymousRegistrationLogin and the developers' LoginAs_*,
+// and the demo level's loader.
 using Make = GameStart.Build;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -45,18 +46,27 @@ namespace GameStart
             login.passwordField_Login = Make.Input("LoginPassword", loginPanel.transform);
             Make.Button("Login", loginPanel.transform, login.Login);
 
+            // The developers' logins, beside both panels; their accounts' passwords are placeholders.
+            GameObject devLogin = Make.Ui("DevLogin", ui);
+            Make.Button("LoginAs_dalvinia", devLogin.transform, login.LoginAs_dalvinia);
+            Make.Button("LoginAs_tester", devLogin.transform, login.LoginAs_tester);
+            Make.Button("LoginAs_noname", devLogin.transform, login.LoginAs_noname);
+            Make.Button("LoginAs_Cookie", devLogin.transform, login.LoginAs_Cookie);
+            Make.Button("LoginAs_Cat", devLogin.transform, login.LoginAs_Cat);
+
             login.uiError = Make.Ui("Error", ui, false);
             login.textErrorInfo = Make.Text("ErrorInfo", login.uiError.transform);
             login.textErrorId = Make.Text("ErrorId", login.uiError.transform);
             Make.Fill(login, "nameText", "idText", "!uiConnectingCenter", "!uiLoadingCorner", "!uiLoadingCenter");
 
-            // The demo level without an account: its loader and loading screen live on over the load.
-            var demo = Make.Add<LoadDemoLevel>("DemoLoader");
+            // The demo level without an account: its loader, with the loading screen that lives on over
+            // the load, wakes when the demo is asked for (its Awake keeps it and fits the resolution).
+            var demo = Make.Add<LoadDemoLevel>("DemoLoader", null, false);
             demo.levelName = DemoScene.Name;
             demo.mainScreen = canvas.gameObject;
             demo.loadingScreen = Make.Canvas("DemoLoadingScreen", demo.transform, false).gameObject;
             Make.Text("DemoLoadingText", demo.loadingScreen.transform, "Loading the demo...");
-            Make.Button("PlayDemo", ui, demo.LoadLevel);
+            Make.Button("PlayDemo", ui, () => { demo.gameObject.SetActive(true); demo.LoadLevel(); });
         }
     }
 }

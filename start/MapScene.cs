@@ -54,16 +54,18 @@ namespace GameStart
             route.delay = 0.1f;
             room.gameRoomControlsManager.mapNavigationPointRenderer = route;
 
-            // The player's camera follows the player and the enemies near it.
+            // The player's camera follows the player and the enemies near it, turned 45 degrees as
+            // the player's controller turns the stick, so up on the stick is up the screen.
             GameObject cameraObject = GameStart.Build.Object("PlayerCamera");
             cameraObject.tag = "MainCamera";
-            cameraObject.transform.position = new Vector3(0f, 20f, -12f);
-            cameraObject.transform.rotation = Quaternion.Euler(55f, 0f, 0f);
+            Vector3 offset = Quaternion.Euler(0f, 45f, 0f) * new Vector3(0f, 20f, -12f);
+            cameraObject.transform.position = offset;
+            cameraObject.transform.rotation = Quaternion.Euler(55f, 45f, 0f);
             var camera = cameraObject.AddComponent<Camera>();
             var follow = cameraObject.AddComponent<MultipleTargetCamera>();
             follow.cam = camera;
             follow.updateType = MultipleTargetCamera.e_updateType.type_late;
-            follow.offset1 = follow.offset2 = follow.offset3 = follow.offset4 = new Vector3(0f, 20f, -12f);
+            follow.offset1 = follow.offset2 = follow.offset3 = follow.offset4 = offset;
             follow.speed = 5f;
             var shake = cameraObject.AddComponent<ShakeTransform>();
             var glitch = cameraObject.AddComponent<UI_CamGlitch>();
@@ -75,6 +77,10 @@ namespace GameStart
             spotter.mainCamera = camera;
             spotter.mapNavigationCamera = mapCamera;
             spotter.cameraShake = shake;
+            // The player's camera renders through the scaled target that the room's spikes lower; the map's camera sees without fog.
+            spotter.cameraTextureGrabber = cameraObject.AddComponent<SimpleTextureGrabber>();
+            mapCamera.gameObject.AddComponent<NoFog>();
+            RenderSettings.fog = true;
             room.playerCamera = camera;
             room.playerMapCamera = mapCamera;
             room.cameraSpotter = spotter;
@@ -209,6 +215,10 @@ namespace GameStart
             controls.buttonSlide = GameStart.Build.Button("Slide", t, null);
             controls.buttonFastSword = GameStart.Build.Button("FastSword", t, null);
             controls.buttonRevive = GameStart.Build.Button("Revive", t, null);
+            // The camera's distance: each tap takes the next preset, the first being the camera's own.
+            var distances = GameStart.Build.Ui("CameraDistances", t).AddComponent<PlayerCameraDistancesSwitcher>();
+            distances.variants = new[] { CameraPreset(20f, 12f, 2f, 4f), CameraPreset(26f, 16f, 3f, 6f), CameraPreset(15f, 9f, 1.5f, 3f) };
+            GameStart.Build.Button("CameraDistance", distances.transform, distances.ApplyNectVariant);
 
             // The weapon panel: its button swaps the gun, its animator shows the weapon's kind.
             var weapons = GameStart.Build.Ui("WeaponPanel", t).AddComponent<PlayerWeaponStats>();
@@ -232,6 +242,13 @@ namespace GameStart
             room.uiLoadingScreen = GameStart.Build.Ui("LoadingScreen", t);
             GameStart.Build.Text("LoadingText", room.uiLoadingScreen.transform, "Loading...");
             return controls;
+        }
+
+        /// <summary>A camera preset: that high and that far behind the point it follows, turned as the camera is; how far ahead of the player that point goes.</summary>
+        static SPlayerCameraDistancesSwitcherVariant CameraPreset(float height, float back, float idle, float run)
+        {
+            Vector3 offset = Quaternion.Euler(0f, 45f, 0f) * new Vector3(0f, height, -back);
+            return new SPlayerCameraDistancesSwitcherVariant { offset1 = offset, offset2 = offset, offset3 = offset, speed = 5f, watchIdleDistance = idle, watchRunDistance = run };
         }
 
         static MapMarker EmoteBubble(string name, Transform hud)

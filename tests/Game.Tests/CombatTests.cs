@@ -2,7 +2,6 @@ using System.Linq;
 using dalvinia;
 using GameStart;
 using UnityEngine;
-using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 using static Game.Tests.Play;
 using Object = UnityEngine.Object;
@@ -196,16 +195,41 @@ namespace Game.Tests
             Vector3 start = player.position;
 
             Do("axis Vertical 1", "wait 50", "axis Vertical 0");
-            // Up on the stick is up the screen: the camera looks along +z turned 45 degrees; 5 units a second.
-            Vector3 walked = player.position - start;
+            // Up on the stick is up the screen (the camera's look on the ground); 5 units a second.
+            Vector3 walked = player.position - start, up = Camera.main.transform.forward;
+            up.y = 0f;
             Assert.InRange(walked.magnitude, 4.5f, 5.5f);
-            Assert.InRange(Vector3.Angle(walked, Quaternion.Euler(0f, 45f, 0f) * Vector3.forward), 0f, 1f);
+            Assert.InRange(Vector3.Angle(walked, up), 0f, 1f);
 
             Do("wait 100");
             Aim(player.position + Vector3.right * 8f);
             Do("wait 20");
             Assert.InRange(Vector3.Angle(player.forward, Vector3.right), 0f, 5f);
             Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void WalkingSoundsThePlayersFootstepsAndAWalkingEnemysSteps()
+        {
+            InLevel();
+            FootStepSoundController feet = Player.GetComponentInChildren<FootStepSoundController>();
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.STOPPED, Playback(feet.eventInstanceFootStep));
+            Do("axis Vertical 1", "wait 20", "axis Vertical 0");
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, Playback(feet.eventInstanceFootStep));
+
+            AI_StateController enemy = WakeEnemies(true)[0];
+            Do("wait 50");
+            var steps = (FMOD.Studio.EventInstance)typeof(EnemyStepSound).GetField("eventInstance_StepSound", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(enemy.GetComponentInChildren<EnemyStepSound>());
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, Playback(steps));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        static FMOD.Studio.PLAYBACK_STATE Playback(FMOD.Studio.EventInstance sound)
+        {
+            FMOD.Studio.PLAYBACK_STATE state;
+            sound.getPlaybackState(out state);
+            return state;
         }
 
         // ---- targets --------------------------------------------------------------------------------
@@ -259,11 +283,8 @@ namespace Game.Tests
             Do("key Fire1", "wait 30");
             Assert.Equal(29, rifle.currentAmmoMagazine);
 
-            // The fire stick holds the virtual button: a shot each attackSpeed (0.15 s) while held.
-            CrossPlatformInputManager.SetButtonDown("Fire1");
-            Do("wait 50");
-            CrossPlatformInputManager.SetButtonUp("Fire1");
-            Do("wait 2");
+            // Held: a shot each attackSpeed (0.15 s) until released.
+            Do("hold Fire1", "wait 50", "release Fire1", "wait 1");
             int left = rifle.currentAmmoMagazine;
             Assert.InRange(left, 29 - 8, 29 - 5);
             Do("wait 30");
@@ -311,9 +332,7 @@ namespace Game.Tests
             Do("wait 10");
             Weapon rifle = Arms.GetCurrentWeapon();
             rifle.currentAmmoMagazine = 2;
-            CrossPlatformInputManager.SetButtonDown("Fire1");
-            Do("wait 20");
-            CrossPlatformInputManager.SetButtonUp("Fire1");
+            Do("hold Fire1", "wait 20", "release Fire1");
             Assert.Equal(0, rifle.currentAmmoMagazine);
             Assert.True(rifle.reloadStarted);
             Do("wait 110");
@@ -354,6 +373,10 @@ namespace Game.Tests
 
             Do("key f", "wait 2");
             Assert.Same(rifle, Arms.GetCurrentWeapon());
+
+            // Held past 0.6 s, f takes the sword instead.
+            Do("hold f", "wait 40", "release f", "wait 2");
+            Assert.Same(Arms.GetMeleeWeapon(), Arms.GetCurrentWeapon());
             Assert.Empty(Host.Exceptions);
         }
 
@@ -400,13 +423,19 @@ namespace Game.Tests
         // ---- slide ------------------------------------------------------------------------------------------
 
         [Fact]
-        public void Fire2SlidesOutOfTheAttackableLayerForAMomentAndTheSlideButtonToo()
+        public void Fire2SlidesOnAlongTheRunOutOfTheAttackableLayerForAMomentAndTheSlideButtonToo()
         {
             InLevel();
+            Do("axis Horizontal 1", "wait 10", "axis Horizontal 0");
+            Vector3 start = Player.transform.position;
             Do("key Fire2", "wait 2");
             Assert.Equal(11, Player.layer);
             Do("wait 60");
             Assert.Equal(LayerMask.NameToLayer("Attackable"), Player.layer);
+            // Pushed on at 9 a second for about 1.15 s, the way the player last ran.
+            Vector3 slid = Player.transform.position - start;
+            Assert.InRange(slid.magnitude, 9f, 11f);
+            Assert.InRange(Vector3.Angle(slid, Quaternion.Euler(0f, 45f, 0f) * Vector3.right), 0f, 1f);
 
             Do("click Slide", "wait 2");
             Assert.Equal(11, Player.layer);
@@ -449,6 +478,53 @@ namespace Game.Tests
             Assert.Equal(190f, Life.healthMax, 3);
             Assert.Equal(190f, Life.health, 3);
             Assert.Equal(190f, Life.shields, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ACardInsertedInTheHubChangesTheWeaponInTheLevel()
+        {
+            ToHub();
+            Do("click ShowModification", "click ModifyPrimaryWeapon", "click InsertCard", "wait 2"); // Sharp rounds: +10% damage
+            ToMap();
+            Assert.Equal(12f * 1.1f, Arms.GetMainHandWeapon().damage.damageImpact, 3);
+            Assert.Equal(15f * 1.05f, Arms.GetMeleeWeapon().damage.critChance, 3); // the sword's own Weak spot
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void TheLaserChosenInTheHubBurnsWhatItsBeamTouchesWhileFire1IsHeld()
+        {
+            ToHub();
+            Do("click ShowModification", "click SelectPrimaryWeapon", "click PickItem#3", "click ChooseWeapon", "wait 5"); // Rifle, Rifle, Laser
+            ToMap();
+            Weapon laser = Arms.GetMainHandWeapon();
+            Assert.Equal(PlayerPrefabs.LaserId, laser.weaponNameInBase);
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            Aim(enemy.transform.position);
+            Do("wait 10");
+            float before = Hitpoints(enemy.livingForm);
+
+            Do("hold Fire1", "wait 50");
+            Assert.True(laser.laserWeaponDamageCollider.activeSelf);
+            // 5 as the beam touches, then 5 each 0.2 s; each 0.1 s spends a charge.
+            Assert.InRange(before - Hitpoints(enemy.livingForm), 25f, 35f);
+            Assert.InRange(laser.currentAmmoMagazine, 50 - 11, 50 - 9);
+            Do("release Fire1", "wait 10");
+            Assert.False(laser.laserWeaponDamageCollider.activeSelf);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ACardsFireSetsAlightWhatThePlayersBulletsHit()
+        {
+            ToHub();
+            Do("click ShowModification", "click ModifyPrimaryWeapon", "click InsertCard#3"); // Sharp rounds, Quick hands, Hot rounds
+            ToMap();
+            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            Aim(enemy.transform.position);
+            Do("wait 10", "key Fire1", "wait 10");
+            Assert.True(enemy.livingForm.statusEffectsManager.statusEffectsVisual.fireEffectObject.activeSelf);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -724,9 +800,7 @@ namespace Game.Tests
             Aim(barrel.transform.position);
             Do("wait 10");
             Assert.Same(barrel.gameObject, Marker.targetGameObject);
-            CrossPlatformInputManager.SetButtonDown("Fire1");
-            Do("wait 40");
-            CrossPlatformInputManager.SetButtonUp("Fire1");
+            Do("hold Fire1", "wait 40", "release Fire1");
             Assert.True(barrel.destroyed);
             Assert.False(barrel.graphicObject.activeSelf);
             Assert.True(barrel.destroyedObject.activeSelf);
@@ -1007,7 +1081,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheCameraFollowsThePlayerAndTakesInTheEnemiesNearIt()
+        public void TheCameraFollowsThePlayerAndTakesInTheEnemiesNearItAtTheDistanceTheHudSwitches()
         {
             InLevel();
             MultipleTargetCamera follow = Object.FindObjectOfType<MultipleTargetCamera>();
@@ -1018,11 +1092,17 @@ namespace Game.Tests
             AI_StateController[] enemies = WakeUnarmedEnemies();
             AI_StateController enemy = enemies[0];
             foreach (AI_StateController other in enemies.Skip(1)) other.transform.position += Vector3.forward * 200f;
-            StandBy(enemy, 4f);
+            StandBy(enemy, 2.5f); // the camera looks 2 ahead of the player, and takes in what is within 5 of that
             Do("wait 220"); // the spotter looks every two seconds, then the camera moves over
             Assert.Contains(enemy.transform, follow.targets);
             Vector3 between = (look.position + enemy.transform.position) / 2f;
             Assert.InRange(Vector3.Distance(between + follow.offset1, follow.transform.position), 0f, 1f);
+
+            // The HUD's next preset: the camera higher and farther back, the look point farther ahead on a run.
+            Do("click CameraDistance", "wait 120");
+            between = (look.position + enemy.transform.position) / 2f;
+            Assert.InRange(Vector3.Distance(between + Quaternion.Euler(0f, 45f, 0f) * new Vector3(0f, 26f, -16f), follow.transform.position), 0f, 1f);
+            Assert.Equal(6f, Player.GetComponent<CharacterMovement>().watchRunDistance);
             Assert.Empty(Host.Exceptions);
         }
     }

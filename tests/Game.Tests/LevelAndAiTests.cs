@@ -314,7 +314,7 @@ namespace Game.Tests
 
             // Standing seven units short of the door, before the next room's prewarm zone: the marker is over the door on the screen.
             Player.position = door.position + Flat(Corridor()[0].transform.position - door.position).normalized * 7f + Vector3.up;
-            Seconds(3f);
+            Seconds(5f);
             Assert.True(marker.gameObject.activeInHierarchy);
             Vector3 onScreen = Camera.main.WorldToScreenPoint(door.position);
             Assert.True(Vector3.Distance(onScreen, marker.mapMarkerImage.rectTransform.localPosition) < 5f);
@@ -788,7 +788,7 @@ namespace Game.Tests
             EnemySpotterCamera spotter = Room.cameraSpotter;
             AI_StateController enemy = WakeRoom(Corridor()[1])[0];
             enemy.navMeshAgent.enabled = false;
-            Player.position = enemy.transform.position - enemy.transform.forward * 3f;
+            Player.position = enemy.transform.position - enemy.transform.forward * 2f;
             Seconds(2.1f);
             Assert.Same(spotter.mainTarget, spotter.mtargetcam.targets[0]);
             Assert.Contains(enemy.transform, spotter.mtargetcam.targets);

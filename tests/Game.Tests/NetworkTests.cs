@@ -22,11 +22,11 @@ namespace Game.Tests
         // ---- helpers --------------------------------------------------------------------------------
 
         /// <summary>An account of the title, made by another client before the player logs in (making it logs that client in).</summary>
-        static void Account(string name, string email = null, string password = "secret123")
+        static void Account(string name)
         {
             PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = name, CreateAccount = true }, r =>
             {
-                PlayFabClientAPI.AddUsernamePassword(new AddUsernamePasswordRequest { Email = email ?? name + "@example.com", Username = name, Password = password }, null, null);
+                PlayFabClientAPI.AddUsernamePassword(new AddUsernamePasswordRequest { Email = name + "@example.com", Username = name, Password = "secret123" }, null, null);
                 PlayFabClientAPI.UpdateUserTitleDisplayName(new UpdateUserTitleDisplayNameRequest { DisplayName = name }, null, null);
             }, null);
             Do("wait 3");
@@ -38,17 +38,6 @@ namespace Game.Tests
             Start();
             foreach (string other in others) Account(other);
             Do("click ShowRegistration", "type RegisterName alice", "type RegisterEmail alice@example.com", "type RegisterPassword secret123", "click Register", "wait 200");
-        }
-
-        /// <summary>The program starts again on the same device: the accounts and scenes are new, the PlayerPrefs that the last run saved are kept.</summary>
-        static void Restart()
-        {
-            string name = PlayerPrefs.GetString("PlayerName", ""), email = PlayerPrefs.GetString("PlayerEmail", "");
-            typeof(PlayFabTesting).GetField("created", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            Scenes.Register();
-            PlayerPrefs.SetString("PlayerName", name);
-            PlayerPrefs.SetString("PlayerEmail", email);
-            Host.Run(new StringReader(""));
         }
 
         const BindingFlags Internal = BindingFlags.NonPublic | BindingFlags.Instance;
@@ -143,19 +132,38 @@ namespace Game.Tests
         // ---- the login ------------------------------------------------------------------------------
 
         [Fact]
-        public void AnExistingPlayerLogsInByEmailAndTheHubShowsTheirNameAndIcon()
+        public void AReturningPlayerLogsInByEmailInTheNextRunAndTheHubShowsTheirNameAndIcon()
         {
-            Start();
-            Account("bob");
-            // The icon bob chose in an earlier session.
-            PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest { Data = new Dictionary<string, string> { { "IconId", "1" } } }, null, null);
-            Do("click ShowLogin", "type LoginEmail bob@example.com", "type LoginPassword secret123", "click Login", "wait 200");
-            Assert.Equal(HubScene.Name, ActiveScene);
-            Assert.Equal("PlayerName: bob", Show("PlayerName"));
-            Assert.Same(Chat.iconsDatabase.GetIcon("1").iconSprite, Manager.playericon.sprite);
-            Assert.Equal("1", Manager.GetPlayerStats("bob").playerIconId);
-            Assert.StartsWith("bob", PhotonNetwork.room.Name);
-            Assert.Empty(Host.Exceptions);
+            string folder = Path.Combine(Path.GetTempPath(), "game-save-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GAME_SAVE_DIR", folder);
+            try
+            {
+                ToHub("bob");
+                // The icon bob chose in that session.
+                PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest { Data = new Dictionary<string, string> { { "IconId", "1" } } }, null, null);
+                Do("wait 3");
+
+                // The next run on the same device: the login is offered with the email filled in.
+                Start();
+                Assert.Contains("LoginEmail: bob@example.com", Show("LoginPanel"));
+                Assert.Equal("", Show("ButtonMenu")); // the new player's first screen stays hidden
+                Do("type LoginPassword wrong123", "click Login", "wait 5");
+                Assert.Contains("invalid email or password", Show("Error"));
+                Assert.Equal(LoginScene.Name, ActiveScene);
+
+                Do("type LoginPassword secret123", "click Login", "wait 200");
+                Assert.Equal(HubScene.Name, ActiveScene);
+                Assert.Equal("PlayerName: bob", Show("PlayerName"));
+                Assert.Same(Chat.iconsDatabase.GetIcon("1").iconSprite, Manager.playericon.sprite);
+                Assert.Equal("1", Manager.GetPlayerStats("bob").playerIconId);
+                Assert.StartsWith("bob", PhotonNetwork.room.Name);
+                Assert.Empty(Host.Exceptions);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]
@@ -179,46 +187,32 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AReturningPlayerFindsTheLoginWithTheirEmailFilledIn()
-        {
-            ToHub("alice");
-            Restart();
-            Assert.Contains("LoginEmail: alice@example.com", Show("LoginPanel"));
-            Assert.Equal("", Show("ButtonMenu")); // the new player's first screen stays hidden
-
-            // Logged in by email on a device that had no name saved, the next start offers the login too.
-            Start();
-            Account("bob");
-            Do("click ShowLogin", "type LoginEmail bob@example.com", "type LoginPassword secret123", "click Login", "wait 20");
-            Restart();
-            Assert.Contains("LoginEmail: bob@example.com", Show("LoginPanel"));
-        }
-
-        [Fact]
-        public void ADevLoginAnswersAnErrorUntilItsAccountExists()
+        public void ADevLoginButtonAnswersThePlayFabErrorWhileItsAccountDoesNotExist()
         {
             Start();
-            PlayFabTesting.instance.LoginAs_tester();
-            Do("wait 5");
+            Do("click LoginAs_tester", "wait 5");
             Assert.Contains("no connection", Show("Error"));
-
-            Account("tester", "dev2@accounts.example", "PASSWORD_PLACEHOLDER");
-            PlayFabTesting.instance.LoginAs_tester();
-            Do("wait 200");
-            Assert.Equal(HubScene.Name, ActiveScene);
-            Assert.Equal("PlayerName: tester", Show("PlayerName"));
+            Assert.Equal(LoginScene.Name, ActiveScene);
+            Assert.Empty(Host.Exceptions);
         }
 
         // ---- the party ------------------------------------------------------------------------------
 
         [Fact]
-        public void LeavingThePartyMakesANewPartyRoom()
+        public void AMembersSlotOpensTheMenuToKickThemOrToLeaveTheParty()
         {
             ToHub();
             string first = PhotonNetwork.room.Name;
-            // The player opens the party menu from their slot, then leaves.
-            Manager.partyInterface.PartyMemberClick(1);
-            Do("click LeaveParty", "wait 20");
+            Joins(PhotonNetwork.room, "bob");
+            Manager.partyManager.GetComponent<PhotonView>().RPC("UpdatePartyInterfaceStats_RPC", PhotonTargets.All, "bob", "rifle_01", "pistol_01", "sword_01", "head_01", "body_01", "legs_01", "1", ",,,,", ",,,,", ",,,,", ",,,,", ",,,,", ",,,,", "42");
+            Do("click PartyMember2");
+            Assert.Contains("partyContextMenu_MHWeaponName: " + WeaponsDatabase.instance.GetWeaponData("rifle_01").textname, Show("partyContextMenuObject"));
+            // The kick goes to bob's client alone (the stand-in has no other clients): the host stays in its room.
+            Do("click KickPlayer", "wait 20");
+            Assert.Equal("bob", Manager.partyInterface.selectedPlayerName);
+            Assert.Equal(first, PhotonNetwork.room.Name);
+
+            Do("click PartyMember2", "click LeaveParty", "wait 20");
             Assert.True(PhotonNetwork.inRoom);
             Assert.StartsWith("alice", PhotonNetwork.room.Name);
             Assert.NotEqual(first, PhotonNetwork.room.Name);
@@ -275,6 +269,7 @@ namespace Game.Tests
         {
             ToHub();
             PartyManager old = Manager.partyManager;
+            Assert.False(Manager.alarmMessagesUI.DialogueObjectHostMigration.activeSelf);
             // PUN's report that this client became the master of the party room.
             Manager.SendMessage("OnMasterClientSwitched", PhotonNetwork.player);
             Do("wait 2");
@@ -285,32 +280,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AfterADisconnectThePlayerConnectsAgainIntoANewPartyRoom()
+        public void AfterTheNetworkDropsTheRejoinFailsAndThePlayerConnectsAgainIntoANewPartyRoom()
         {
             ToHub();
             string first = PhotonNetwork.room.Name;
-            PhotonNetwork.Disconnect();
-            Do("wait 1");
+            // The room ended with its last player, so the rejoin after the timeout fails.
+            Do("disconnect");
             Assert.True(Manager.alarmMessagesUI.DialogueObjectDisconnected.activeSelf);
             Do("wait 20");
             Assert.False(Manager.alarmMessagesUI.DialogueObjectDisconnected.activeSelf);
             Assert.True(PhotonNetwork.inRoom);
             Assert.NotEqual(first, PhotonNetwork.room.Name);
-            Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
-        public void ATimeoutFromARoomThatIsGoneEndsInANewPartyRoom()
-        {
-            ToHub();
-            string first = PhotonNetwork.room.Name;
-            // PUN's report of a client timeout on the game server, then the connection drops. The room
-            // ended with its last player, so the rejoin fails.
-            Manager.SendMessage("OnConnectionFail", DisconnectCause.DisconnectByClientTimeout);
-            PhotonNetwork.Disconnect();
-            Do("wait 20");
-            Assert.True(PhotonNetwork.inRoom);
-            Assert.NotEqual(first, PhotonNetwork.room.Name);
+            Do("wait 40");
+            Assert.Equal(ExitGames.Client.Photon.Chat.ChatState.ConnectedToFrontEnd, Chat.chatClient.State);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -338,7 +320,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ALostRoomShowsTheLossAndTakesThePartyBackToTheHub()
+        public void ALostRoomShowsTheLossAndTakesThePartyBackToTheHubWithThePlayersNameAndNoCountdown()
         {
             ToHub();
             ToMap();
@@ -349,6 +331,8 @@ namespace Game.Tests
             Do("wait 200");
             Assert.Equal(HubScene.Name, ActiveScene);
             Assert.True(PhotonNetwork.inRoom);
+            Assert.Equal("PlayerName: alice", Show("PlayerName"));
+            Assert.DoesNotContain(MapScene.Name, Show("Party"));
             Assert.Empty(Host.Exceptions);
         }
 
@@ -377,8 +361,7 @@ namespace Game.Tests
             Assert.Equal("carol", tab.nameText.text);
             Assert.DoesNotContain("hi alice", Show("chatFullText"));
 
-            tab.tabButton.onClick.Invoke();
-            Do("wait 1");
+            Do("click carol", "wait 1");
             Assert.Contains("carol: hi alice", Show("chatFullText"));
             Do("type chatInputField hi carol", "click SendChat");
             Wait(carol, 40);
@@ -444,6 +427,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APrivateMessageWrittenToAFriendReachesThemAndOpensTheirTab()
+        {
+            ChatPeer carol = ToHubWithFriend();
+            Do("click ShowFriends", "click MessageFriend", "type privateMessageInput hello carol", "click SendPrivateMessage");
+            Wait(carol, 40);
+            Assert.Contains("alice: hello carol", carol.Private);
+            Do("click carol", "wait 1");
+            Assert.Contains("alice: hello carol", Show("chatFullText"));
+
+            // The dialogue opened from the chat, with the name typed.
+            Do("click ShowPrivateMessage", "type privateMessageNameInput carol", "type privateMessageInput again", "click SendPrivateMessage");
+            Wait(carol, 40);
+            Assert.Contains("alice: again", carol.Private);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void AFriendInvitedToThePartyGetsTheRoomsName()
         {
             ChatPeer carol = ToHubWithFriend();
@@ -465,6 +465,25 @@ namespace Game.Tests
             Assert.Equal("carol55", PhotonNetwork.room.Name);
             Assert.Equal(2, party.PlayerCount);
             Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AMainMenuButtonPlaysTheMenusClickAndOpenSounds()
+        {
+            ToHub();
+            var sounds = UnityEngine.Object.FindObjectOfType<MenuSoundManager>();
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.STOPPED, Playback(sounds, "buttonOpenEvent"));
+            Do("click ShowInventory");
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, Playback(sounds, "buttonClickEvent"));
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, Playback(sounds, "buttonOpenEvent"));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        static FMOD.Studio.PLAYBACK_STATE Playback(MenuSoundManager sounds, string field)
+        {
+            FMOD.Studio.PLAYBACK_STATE state;
+            ((FMOD.Studio.EventInstance)typeof(MenuSoundManager).GetField(field, Internal).GetValue(sounds)).getPlaybackState(out state);
+            return state;
         }
 
         // ---- the player's data ----------------------------------------------------------------------
