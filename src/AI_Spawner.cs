@@ -1630,8 +1630,8 @@ public class AI_Spawner : MonoBehaviour
 
                 spawnedNPC[i].poolSpawned[j].transform.position = positions[foundID];
                 
-                spawnedNPC[i].poolSpawned[j].livingForm.health = health[foundID];
-                spawnedNPC[i].poolSpawned[j].livingForm.shields = shields[foundID];
+                spawnedNPC[i].poolSpawned[j].livingForm.health = spawnedNPC[i].poolSpawned[j].livingForm.healthMax * health[foundID];
+                spawnedNPC[i].poolSpawned[j].livingForm.shields = spawnedNPC[i].poolSpawned[j].livingForm.shieldsMax * shields[foundID];
                 if (Quaternion.Angle(spawnedNPC[i].poolSpawned[j].transform.rotation, rotations[foundID]) > 15)
                 {
                     spawnedNPC[i].poolSpawned[j].transform.rotation = rotations[foundID];

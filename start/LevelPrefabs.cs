@@ -19,8 +19,14 @@ namespace GameStart
         /// <summary>The door prefab that the tiles put on their open sides.</summary>
         public const string DoorName = "Level/Door";
 
-        /// <summary>The spawner whose enemies come one at a time in two waves.</summary>
+        /// <summary>The spawner whose enemies come one at a time in two waves: a soldier, then a swordsman.</summary>
         public const string WavesSpawnerName = "AI_Spawner_Waves";
+        /// <summary>The rooms' spawnerSetNames: the guard and the stalker; the swordsman and the marksman; two jumpers.</summary>
+        public static readonly string[] SpawnerSetNames = { "AI_Spawner_Guards", "AI_Spawner_Blades", "AI_Spawner_Jumpers" };
+        /// <summary>The boss room's spawner of the skill users.</summary>
+        public const string SkillsSpawnerName = "AI_Spawner_Skills";
+        /// <summary>A room's spawn point that drops its enemy in (AI_SpawnPoint.spawnInJumpState), the third.</summary>
+        public const int JumpInPointIndex = 2;
 
         /// <summary>The generator prefab's LevelGenerator (the first map location's levelGeneratorFromLocation).</summary>
         public static LevelGenerator Generator;
@@ -44,7 +50,7 @@ namespace GameStart
             GameObject rifle = Host.Prefab("Level/EnemyRifle", Rifle);
             StatesDatabase = ScriptableObject.CreateInstance<AI_StatesDataBaseSO>();
             // A health pick-up heals a quarter of the maximum (LivingForm.AddHealthPercentFloat takes a fraction).
-            var loot = new EnemyLoot
+            loot = new EnemyLoot
             {
                 health = Loot("Level/Loot/Health", ELootDropItemType.health, 0, 0.25f),
                 rifleAmmo = Loot("Level/Loot/RifleAmmo", ELootDropItemType.ammoRifle, 30, 0f),
@@ -62,9 +68,16 @@ namespace GameStart
             };
             RoomProps.Register();
             lootBoxDrop = loot.card;
-            Enemy = Host.Prefab("Level/Enemy", go => BuildEnemy(go, rifle.GetComponent<Weapon>(), States(), loot));
-            Host.Prefab(SpawnerName, go => Spawner(go, new AI_SpawnerItem { description = "soldier", prefabToSpawn = Enemy, countMax = 2, countToKill = 2 }));
-            Host.Prefab(WavesSpawnerName, go => Spawner(go, Wave(0), Wave(1)));
+            EnemyPrefabs.Register(rifle.GetComponent<Weapon>(), StatesDatabase);
+            Enemy = EnemyPrefabs.Soldier;
+            Host.Prefab(SpawnerName, go => Spawner(go, Item("soldier", Enemy, 2)));
+            Host.Prefab(WavesSpawnerName, go => Spawner(go, Item("soldier", Enemy, 1), Item("swordsman", EnemyPrefabs.Swordsman, 1, 1)));
+            // The spawners the rooms name in spawnerSetNames, for the rules that pick one (manualSpawnerSelection).
+            Host.Prefab(SpawnerSetNames[0], go => Spawner(go, Item("guard", EnemyPrefabs.Guard, 1), Item("stalker", EnemyPrefabs.Stalker, 1)));
+            Host.Prefab(SpawnerSetNames[1], go => Spawner(go, Item("swordsman", EnemyPrefabs.Swordsman, 1), Item("marksman", EnemyPrefabs.Marksman, 1)));
+            Host.Prefab(SpawnerSetNames[2], go => Spawner(go, Item("jumper", EnemyPrefabs.Jumper, 2, 0, JumpInPointIndex)));
+            // The boss room's: one of each skill user.
+            Host.Prefab(SkillsSpawnerName, go => Spawner(go, System.Array.ConvertAll(EnemyPrefabs.SkillUsers, user => Item(user.name, user, 1))));
             door = Host.Prefab(DoorName, Door);
             crate = Host.Prefab("Level/LootCrate", go => go.AddComponent<MeshRenderer>());
 
@@ -174,17 +187,22 @@ namespace GameStart
         }
 
         /// <summary>
-        /// A room with a spawner: spawn points, a patrol round, two places for its loot crate (the
-        /// generator keeps one), two furnishings, one of which the generator shows, and its props.
+        /// A room with a spawner (and the spawners of the rules that pick one): spawn points, one of
+        /// them a jump-in point, a patrol round, two places for its loot crate (the generator keeps
+        /// one), two furnishings, one of which the generator shows, and its props.
         /// </summary>
         public static LevelTile Room(GameObject go, string spawnerName, bool top, bool bottom, bool left, bool right)
         {
             LevelTile tile = Tile(go, door, top, bottom, left, right);
             tile.spawnerName = spawnerName;
+            tile.spawnerSetNames = SpawnerSetNames;
             tile.spawnerPosition = Build.Object("SpawnerPosition", go.transform).transform;
             tile.aiSpawnPointsTransform = Build.Object("SpawnPoints", go.transform).transform;
             foreach (float x in new[] { -8f, 8f })
                 Build.Add<AI_SpawnPoint>("SpawnPoint", tile.aiSpawnPointsTransform).transform.localPosition = new Vector3(x, 0f, 8f);
+            var jumpIn = Build.Add<AI_SpawnPoint>("JumpInPoint", tile.aiSpawnPointsTransform);
+            jumpIn.transform.localPosition = new Vector3(0f, 0f, 10f);
+            jumpIn.spawnInJumpState = true;
             tile.wayPointsTransform = Build.Object("WayPoints", go.transform).transform;
             foreach (Vector3 p in new[] { new Vector3(-10f, 0f, 10f), new Vector3(10f, 0f, 10f), new Vector3(10f, 0f, -10f), new Vector3(-10f, 0f, -10f) })
                 Build.Add<AI_NavigationPoint>("WayPoint", tile.wayPointsTransform).transform.localPosition = p;
@@ -235,10 +253,10 @@ namespace GameStart
             prewarm.gameObject.layer = go.layer;
         }
 
-        /// <summary>One enemy as a wave of its own, the group after group's.</summary>
-        static AI_SpawnerItem Wave(int group)
+        /// <summary>A spawner's entry: so many enemies of a kind, in that wave, at a preferred spawn point if one is given.</summary>
+        static AI_SpawnerItem Item(string description, GameObject enemy, int count, int group = 0, int preferredSpawnPoint = -1)
         {
-            return new AI_SpawnerItem { description = "wave" + group, spawnGroup = group, prefabToSpawn = Enemy, countMax = 1, countToKill = 1 };
+            return new AI_SpawnerItem { description = description, spawnGroup = group, prefabToSpawn = enemy, countMax = count, countToKill = count, preferredSpawnPoint = preferredSpawnPoint };
         }
 
         /// <summary>The pick-ups an enemy may leave behind.</summary>
@@ -260,11 +278,21 @@ namespace GameStart
             });
         }
 
-        static void BuildEnemy(GameObject go, Weapon rifle, AI_State[] states, EnemyLoot loot)
+        static EnemyLoot loot;
+
+        /// <summary>
+        /// An enemy's body: its model (with the bones a ragdoll takes the pose of), eyes, hand,
+        /// agent, body, living form with its health bar (shown once hurt), colours, rifle, controller
+        /// with the states given (the first the spawn state, the last the remain state), stats and loot.
+        /// </summary>
+        public static AI_StateController BuildEnemy(GameObject go, Weapon rifle, AI_State[] states)
         {
             go.tag = "NPC";
             go.layer = 9;
             GameObject model = Build.Object("Model", go.transform);
+            Transform hips = Build.Object("Hips", model.transform).transform;
+            hips.localPosition = new Vector3(0f, 1f, 0f);
+            Build.Object("Head", hips).transform.localPosition = new Vector3(0f, 0.7f, 0f);
             var animator = model.AddComponent<Animator>();
             // The walk clip's steps, while the enemy moves.
             animator.AddRepeatingEvent("MoveSpeed", 0.1f, 0.4f, "StepSound", 0);
@@ -317,6 +345,8 @@ namespace GameStart
             controller.enemyStats = stats;
             livingForm.takeDamage_Event.AddListener(controller.TakenDamage);
             livingForm.statusEffectsPrefab = PlayerPrefabs.StatusEffectsPrefab;
+            livingForm.uiStatsPrefab = PlayerPrefabs.LivingFormUIPrefab;
+            controller.aiColors = colors;
 
             var drop = go.AddComponent<EnemyLootDrop>();
             drop.dropTable = new[]
@@ -328,6 +358,7 @@ namespace GameStart
             drop.healthDrop = new EnemyLootDropItem { prefab = loot.health, chance = 30f };
             drop.ammoMainHandDrop = new EnemyLootDropItem { prefab = loot.rifleAmmo, chance = 30f, count = 30 };
             drop.ammoOffHandDrop = new EnemyLootDropItem { prefab = loot.pistolAmmo, chance = 30f, count = 12 };
+            return controller;
         }
 
         /// <summary>The enemy rifle; WeaponsDatabase's "enemy_rifle" (params/w_e) overrides these values when it is loaded.</summary>
@@ -383,62 +414,6 @@ namespace GameStart
             text.colorCryo = Color.cyan;
             text.colorFire = Color.red;
             text.colorToxin = Color.green;
-        }
-
-        // ---- AI states -------------------------------------------------------------------------
-
-        /// <summary>
-        /// Patrol, chase, attack, take cover and run away, then the remain state last. Each transition
-        /// goes to its state when the decision holds and stays (remain) otherwise, except that an
-        /// attack whose target left the weapon's range goes back to chasing it.
-        /// </summary>
-        static AI_State[] States()
-        {
-            AI_State patrol = State("Patrol"), chase = State("Chase"), attack = State("Attack");
-            AI_State cover = State("TakeCover"), flee = State("RunAway"), remain = State("RemainInState");
-            var look = Asset<AI_LookDecision>("Look");
-            var dead = Asset<AI_TargetIsDeadDecision>("TargetIsDead");
-            var inRange = Asset<AI_RangeAttackDecision>("RangeAttack");
-            var takeCover = Asset<AI_TakeCoverTacticDecision>("TakeCoverTactic");
-            var coverTaken = Asset<AI_CoverIsTaken>("CoverIsTaken");
-            var scared = Asset<AI_RunAwayDecision>("RunAway");
-            var brave = Asset<AI_HasBraveryDecision>("HasBravery");
-
-            patrol.actions = new AI_Action[] { Asset<AI_Action_Patrol>("Patrol") };
-            patrol.transitions = new[] { To(look, chase, remain), To(scared, flee, remain) };
-            chase.actions = new AI_Action[] { Asset<AI_Action_MoveToTarget>("MoveToTarget") };
-            chase.transitions = new[] { To(dead, patrol, remain), To(inRange, attack, remain), To(scared, flee, remain) };
-            attack.actions = new AI_Action[] { Asset<AI_Action_AttackTarget>("AttackTarget") };
-            attack.transitions = new[] { To(dead, patrol, remain), To(inRange, remain, chase), To(takeCover, cover, remain), To(scared, flee, remain) };
-            cover.actions = new AI_Action[] { Asset<AI_Action_MoveToCover>("MoveToCover") };
-            cover.transitions = new[] { To(dead, patrol, remain), To(coverTaken, attack, remain), To(scared, flee, remain) };
-            flee.actions = new AI_Action[] { Asset<AI_Action_RunAway>("RunAway") };
-            flee.transitions = new[] { To(brave, patrol, remain) };
-
-            var states = new[] { patrol, chase, attack, cover, flee, remain };
-            StatesDatabase.states = new List<AI_State>(states);
-            return states;
-        }
-
-        static AI_State State(string name)
-        {
-            AI_State s = Asset<AI_State>(name);
-            s.actions = new AI_Action[0];
-            s.transitions = new AI_Transition[0];
-            s.transitionActions = new AI_Action[0];
-            return s;
-        }
-
-        static AI_Transition To(AI_Decision decision, AI_State trueState, AI_State falseState)
-        {
-            return new AI_Transition { decision = decision, trueState = trueState, falseState = falseState, frequency = AI_DecisionFrequency.fast };
-        }
-
-        static T Asset<T>(string name) where T : ScriptableObject
-        {
-            T asset = ScriptableObject.CreateInstance<T>();
-            asset.name = name;
-            return asset;
         }
     }
 }

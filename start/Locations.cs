@@ -30,19 +30,20 @@ namespace GameStart
             Add("location01", "Location01", MapScene.Name, "Location 01", "Kill every enemy of the level.", LevelPrefabs.GeneratorName, LevelPrefabs.Generator,
                 Rules<RoomRulesKillTask>("Kill", r => { r.taskType = PartyTaskType.killall; r.additionalTileId = -1; }));
 
-            // The boss room that the rules add past the corridor's last room: its spawner and the boss.
+            // The boss room that the rules add past the corridor's last room: its skill users' spawner and the boss.
             LevelTile bossRoom = Host.Prefab("Level/BossRoom", go =>
             {
-                LevelTile tile = LevelPrefabs.Room(go, LevelPrefabs.SpawnerName, false, true, false, false);
+                LevelTile tile = LevelPrefabs.Room(go, LevelPrefabs.SkillsSpawnerName, false, true, false, false);
                 tile.LevelObjects = new[] { Target(go.transform, "Boss", new Vector3(0f, 0f, 6f), 300f) };
             }).GetComponent<LevelTile>();
             Add("boss", "LocationBoss", "photon_scene_boss", "Boss", "Get through the rooms to the boss room past the last one and kill the boss.", "LevelGeneratorBoss",
                 g => { g.manualPlacementForRealChunks = true; g.tileSpecialPrefabs = new[] { bossRoom }; },
                 Rules<RoomRulesKillTargetTask>("KillTarget", r => { r.taskType = PartyTaskType.killall; r.additionalTileId = 0; r.targetsIds = new[] { 0 }; r.killOnlySpecialTargets = true; }));
 
+            // These three rules pick the rooms' spawners by their spawnerSetNames: guards, blades, jumpers.
             Add("targets", "LocationTargets", "photon_scene_targets", "Targets", "Destroy the two cores in the start room.",
                 LevelPrefabs.StartTile("Level/StartRoomTargets", go => Target(go.transform, "CoreA", new Vector3(-8f, 0f, 10f), 100f), go => Target(go.transform, "CoreB", new Vector3(8f, 0f, 10f), 100f)),
-                Rules<RoomRulesKillTargetsTask>("KillTargets", r => r.targetsIDs = new[] { 0, 1 }));
+                Rules<RoomRulesKillTargetsTask>("KillTargets", r => { r.targetsIDs = new[] { 0, 1 }; r.manualSpawnerSelection = 0; }));
 
             // The second data point shows once the first one's data is taken (the rules' phases).
             Add("datasteal", "LocationDataSteal", "photon_scene_datasteal", "Data steal", "Stand on the start room's data points until their data is taken.",
@@ -50,11 +51,13 @@ namespace GameStart
                 Rules<RoomRulesDataStealTask>("DataSteal", r =>
                 {
                     r.dataPointsNeeded = 2;
+                    r.manualSpawnerSelection = 2;
                     r.phases = new[] { Phase(0), Phase(1) };
                 }));
 
-            Add("survive", "LocationSurvive", "photon_scene_survive", "Survive", "Kill two enemies and hold out until the time is up.", LevelPrefabs.GeneratorName, LevelPrefabs.Generator,
-                Rules<RoomRulesSurviveTask>("Survive", r => { r.killCounter = 2; r.surviveTimer = 60f; r.taskType = PartyTaskType.survive; }));
+            Add("survive", "LocationSurvive", "photon_scene_survive", "Survive", "Kill two enemies and hold out until the time is up.", "LevelGeneratorSurvive",
+                LevelPrefabs.Rooms, LevelPrefabs.StartRoom, g => g.generateSpawnersManually = true,
+                Rules<RoomRulesSurviveTask>("Survive", r => { r.killCounter = 2; r.surviveTimer = 60f; r.taskType = PartyTaskType.survive; r.manualSpawnerSelection = 1; }));
 
             // The rooms' enemies come in waves; the core in the start room must live through them.
             LevelTile[] waveRooms = LevelPrefabs.RoomSet("Level/WaveRoom", LevelPrefabs.WavesSpawnerName, true);
@@ -93,10 +96,10 @@ namespace GameStart
             Add(id, button, scene, title, text, generatorName, LevelPrefabs.Rooms, LevelPrefabs.StartRoom, setup, rules);
         }
 
-        /// <summary>A location whose generator is the first one's with another start room.</summary>
+        /// <summary>A location whose generator is the first one's with another start room, the spawners left to its rules.</summary>
         static void Add(string id, string button, string scene, string title, string text, LevelTile start, GameObject rules)
         {
-            Add(id, button, scene, title, text, "LevelGenerator" + title.Replace(" ", ""), LevelPrefabs.Rooms, start, null, rules);
+            Add(id, button, scene, title, text, "LevelGenerator" + title.Replace(" ", ""), LevelPrefabs.Rooms, start, g => g.generateSpawnersManually = true, rules);
         }
 
         static void Add(string id, string button, string scene, string title, string text, string generatorName, LevelTile[] rooms, LevelTile start, GameObject rules)

@@ -1,7 +1,7 @@
-// The rooms' props (LevelPrefabs.Room): two crates with the room's cover points, two explosive
-// barrels and a loot box under the tile's destructableObjectsTransform, a mine, a burning floor, the
-// room's light and a blinking strip that follow the fight music, and the spawn points' effect; the
-// blood decals that the map's pool hands to its BloodDecalSpawner.
+// The rooms' props (LevelPrefabs.Room): two crates with the room's cover and hideout points, two
+// explosive barrels and a loot box under the tile's destructableObjectsTransform, a mine, a burning
+// floor, an alarm console, the room's light and a blinking strip that follow the fight music, and the
+// spawn points' effect; the blood decals that the map's pool hands to its BloodDecalSpawner.
 using dalvinia;
 using UnityEngine;
 using UnityEngine.UI;
@@ -49,13 +49,16 @@ namespace GameStart
         public static void Place(GameObject room, LevelTile tile, GameObject containerLoot)
         {
             tile.destructableObjectsTransform = Build.Object("Destructables", room.transform).transform;
-            CoverCrate(tile.destructableObjectsTransform, new Vector3(-6f, 0f, 3f));
-            CoverCrate(tile.destructableObjectsTransform, new Vector3(6f, 0f, 3f));
+            CoverCrate(tile.destructableObjectsTransform, new Vector3(-6f, 0f, 3f), ENavigationPointType.cover);
+            CoverCrate(tile.destructableObjectsTransform, new Vector3(6f, 0f, 3f), ENavigationPointType.cover);
+            CoverCrate(tile.destructableObjectsTransform, new Vector3(0f, 0f, 5f), ENavigationPointType.hideout);
             Barrel(tile.destructableObjectsTransform, new Vector3(12f, 0f, 6f));
             Barrel(tile.destructableObjectsTransform, new Vector3(6f, 0f, 12f));
             LootBox(tile.destructableObjectsTransform, new Vector3(12f, 0f, -5f), containerLoot);
             Mine(room.transform, new Vector3(-12f, 0f, 6f));
             BurningFloor(room.transform, new Vector3(-13f, 0f, -5f));
+
+            AlarmConsole(room.transform, new Vector3(0f, 0f, -13f));
 
             Light light = Build.Add<Light>("RoomLight", room.transform);
             light.transform.localPosition = new Vector3(0f, 8f, 0f);
@@ -81,6 +84,22 @@ namespace GameStart
                 point.spawnAnimatorObjectPrefab = SpawnEffect;
                 point.hideAnimatorObjectAfter = 1f;
             }
+        }
+
+        /// <summary>
+        /// The alarm console with its alert point, where a guard runs to set it off; an alerted
+        /// console rouses every enemy around it (AI_AlertConsole, listed by AI_InteractiveObjectsManager).
+        /// </summary>
+        static void AlarmConsole(Transform parent, Vector3 position)
+        {
+            var console = Build.Add<AI_AlertConsole>("AlarmConsole", parent);
+            console.transform.localPosition = position;
+            console.transformToShowInActiveState = Build.Object("Siren", console.transform).transform;
+            var point = Build.Add<AI_NavigationPoint>("AlertPoint", console.transform);
+            point.pointType = ENavigationPointType.alert;
+            point.alertConsole = console;
+            point.transform.localPosition = new Vector3(0f, 0f, 1.5f);
+            point.gameObject.AddComponent<SphereCollider>().isTrigger = true;
         }
 
         /// <summary>A blast of the given damage that strikes what stands within its range once it is switched on.</summary>
@@ -121,11 +140,11 @@ namespace GameStart
         }
 
         /// <summary>
-        /// A crate with the cover point behind it, which AI_Spawner hands the room's enemies (a
-        /// crate's cover goes with it when it breaks); the shots it stops break it, leaving the
+        /// A crate with the cover (or hideout) point behind it, which AI_Spawner hands the room's
+        /// enemies (a crate's cover goes with it when it breaks); the shots it stops break it, leaving the
         /// simple containers' loot. It is no one's target.
         /// </summary>
-        static void CoverCrate(Transform parent, Vector3 position)
+        static void CoverCrate(Transform parent, Vector3 position, ENavigationPointType pointType)
         {
             GameObject crate = Build.Object("CoverCrate", parent);
             crate.tag = "Barrel";
@@ -146,8 +165,8 @@ namespace GameStart
             destructable.destroyedObject = Build.Object("Wreck", crate.transform, false);
             destructable.lootSpawnShift = Vector3.back * 1.5f;
             shell.takeDamage_Event.AddListener(destructable.TakenDamage);
-            var cover = Build.Add<AI_NavigationPoint>("CoverPoint", crate.transform);
-            cover.pointType = ENavigationPointType.cover;
+            var cover = Build.Add<AI_NavigationPoint>(pointType == ENavigationPointType.cover ? "CoverPoint" : "HideoutPoint", crate.transform);
+            cover.pointType = pointType;
             cover.transform.localPosition = new Vector3(0f, 0f, 1f);
             cover.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
         }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's navigation (UnityEngine.AI), plain: there is no baked mesh, the mesh is the flat
-// plane an agent stands on, every path is the straight line to the target on that plane, and an agent
-// with a destination moves straight at its speed each frame while it is enabled, active and not stopped.
+// plane an agent stands on, every path is the straight line to the target on that plane, ending where
+// the level's floor ends (as a mesh baked from it would), and an agent with a destination moves
+// straight at its speed each frame while it is enabled, active and not stopped.
 using System;
 using System.Collections.Generic;
 
@@ -77,9 +78,32 @@ namespace UnityEngine.AI
                 Debug.LogError("\"SetDestination\" can only be called on an active agent that has been placed on a NavMesh.");
                 return false;
             }
-            this.target = new Vector3(target.x, transform.position.y, target.z);
+            this.target = FloorEnd(transform.position, new Vector3(target.x, transform.position.y, target.z));
             hasRoute = true;
             return true;
+        }
+
+        /// <summary>
+        /// The end of the straight path from start toward target on the floor: the target if there is
+        /// floor under it, else the last point of the line that still has floor under it. An agent with
+        /// no floor under it at all stands on the unbounded plane.
+        /// </summary>
+        static Vector3 FloorEnd(Vector3 start, Vector3 target)
+        {
+            if (!Floored(start) || Floored(target)) return target;
+            Vector3 near = start, far = target;
+            for (int i = 0; i < 12; i++)
+            {
+                Vector3 middle = (near + far) / 2f;
+                if (Floored(middle)) near = middle; else far = middle;
+            }
+            return near;
+        }
+
+        /// <summary>Whether a collider of the Default layer, where a level's floor lies, is within a unit and a half below the point.</summary>
+        static bool Floored(Vector3 point)
+        {
+            return Physics.Raycast(point + Vector3.up, Vector3.down, 2.5f, 1 << 0);
         }
 
         void ResetPath() { hasRoute = false; currentVelocity = Vector3.zero; }
@@ -100,7 +124,7 @@ namespace UnityEngine.AI
                 path.status = NavMeshPathStatus.PathInvalid;
                 return false;
             }
-            path.points = new[] { transform.position, new Vector3(targetPosition.x, transform.position.y, targetPosition.z) };
+            path.points = new[] { transform.position, FloorEnd(transform.position, new Vector3(targetPosition.x, transform.position.y, targetPosition.z)) };
             path.status = NavMeshPathStatus.PathComplete;
             return true;
         }

@@ -1,7 +1,9 @@
-// Stand-in for Unity's coroutines and their yield instructions.
+// Stand-in for Unity's coroutines and their yield instructions; waits of seconds end in the order of
+// their ends.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -97,9 +99,15 @@ namespace UnityEngine
             running.Remove(c);
         }
 
+        /// <summary>
+        /// Resumes the coroutines whose wait is over; those waiting out seconds go in the order their
+        /// waits end, as Unity's delayed calls do.
+        /// </summary>
         internal static void Resume(Phase phase)
         {
-            foreach (Coroutine c in running.ToArray())
+            Coroutine[] due = running.ToArray();
+            if (phase == Phase.Update) due = due.OrderBy(c => c.waitingOn is WaitForSeconds ? c.resumeAt : float.NegativeInfinity).ToArray();
+            foreach (Coroutine c in due)
             {
                 if (c.done) continue;
                 if (c.owner.destroyed) { Finish(c); continue; }

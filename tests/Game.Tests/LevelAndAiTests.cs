@@ -815,7 +815,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnEnemyReloadingInAFightTakesTheNearestCoverAndFightsOnFromIt()
+        public void ASoldierReloadingTakesACoverCallingItOutAndFightsFromItUntilItNoLongerShieldsIt()
         {
             AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
             Assert.Equal("Attack", enemy.currentState.name);
@@ -824,58 +824,46 @@ namespace Game.Tests
             for (int i = 0; i < 200 && !enemy.coverTarget; i++) Do("wait 1");
             AI_NavigationPoint cover = enemy.coverTarget;
             Assert.Contains(cover, room.destructableObjectsTransform.GetComponentsInChildren<AI_NavigationPoint>());
+            Assert.Equal(ENavigationPointType.cover, cover.pointType);
             Assert.Same(enemy.gameObject, cover.capturedBy);
             Assert.Equal("TakeCover", enemy.currentState.name);
+            Assert.True(Playing(enemy, "eventInstance_TakeCover"));
 
-            for (int i = 0; i < 300 && enemy.currentState.name != "Attack"; i++) Do("wait 1");
-            Assert.Equal("Attack", enemy.currentState.name);
+            for (int i = 0; i < 300 && enemy.currentState.name != "AttackFromCover"; i++) Do("wait 1");
+            Assert.Equal("AttackFromCover", enemy.currentState.name);
             Assert.True(Vector3.Distance(cover.transform.position, enemy.transform.position) < 1f);
-            Assert.Same(cover, enemy.coverTarget);
+
+            // Behind the cover's back the player is no longer kept off: the soldier leaves it.
+            Player.position = cover.transform.position - cover.transform.forward * 6f + Vector3.up;
+            for (int i = 0; i < 150 && enemy.currentState.name == "AttackFromCover"; i++) Do("wait 1");
+            Assert.Null(enemy.coverTarget);
+            Assert.Null(cover.capturedBy);
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void AnEnemyReloadingTakesAHideoutThatShieldsItFromThePlayer()
+        public void ASoldierWhoseBraveryFallsTakesACoverToShootFrom()
         {
             AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
-            Vector3 toPlayer = Flat(Player.position - enemy.transform.position).normalized;
-            AI_NavigationPoint hideout = NavPoint(ENavigationPointType.hideout, enemy.transform.position + toPlayer * 3f, Quaternion.LookRotation(toPlayer));
-            enemy.coverPointList.Add(hideout);
-            AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() }), hide = State("Hide", new AI_Action[] { Asset<AI_Action_MoveToCover>() });
-            fight.transitions = new[] { When(Asset<AI_TakeProtectiveCover>(), hide) };
-            hide.transitions = new[] { When(Asset<AI_CoverIsTaken>(), fight) };
-            enemy.currentState = fight;
-
-            enemy.weapons.GetCurrentWeapon().currentAmmoMagazine = 1;
-            for (int i = 0; i < 200 && !enemy.coverTarget; i++) Do("wait 1");
-            Assert.Same(hideout, enemy.coverTarget);
-            for (int i = 0; i < 200 && enemy.currentState != fight; i++) Do("wait 1");
-            Assert.True(Vector3.Distance(hideout.transform.position, enemy.transform.position) < 1f);
-        }
-
-        [Fact]
-        public void AnEnemyWhoseBraveryFallsTakesACoverToShootFrom()
-        {
-            AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
-            AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() }), hide = State("Hide", new AI_Action[] { Asset<AI_Action_MoveToCover>() });
-            fight.transitions = new[] { When(Asset<AI_TakeShootCoverDecision>(), hide) };
-            hide.transitions = new[] { When(Asset<AI_CoverIsTaken>(), fight) };
-            enemy.currentState = fight;
             Seconds(1f);
             Assert.Null(enemy.coverTarget);
 
-            enemy.livingForm.TakeDamage(enemy.livingForm.shields + 90f, PlayerForm);
-            Assert.True(enemy.bravery <= enemy.enemyStats.bravery * 2f / 3f);
+            enemy.livingForm.shields = 0f;
+            enemy.livingForm.TakeDamage(enemy.enemyStats.bravery / 2f, PlayerForm);
+            Assert.True(enemy.bravery <= enemy.enemyStats.bravery * 2f / 3f && enemy.livingForm.health > 15f);
             Do("wait 2");
             Assert.Contains(enemy.coverTarget, room.destructableObjectsTransform.GetComponentsInChildren<AI_NavigationPoint>());
-            for (int i = 0; i < 200 && enemy.currentState != fight; i++) Do("wait 1");
+            for (int i = 0; i < 200 && enemy.currentState.name != "AttackFromCover"; i++) Do("wait 1");
             Assert.True(Vector3.Distance(enemy.coverTarget.transform.position, enemy.transform.position) < 1f);
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void ABadlyHurtEnemyRunsFromThePlayerAndComesBackOnceHealed()
+        public void ABadlyHurtSoldierRunsFromThePlayerNoFurtherThanTheLevelsFloorAndComesBackOnceHealed()
         {
             AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
             float stats = enemy.enemyStats.health;
+            Bounds floor = Generator.GetComponentInChildren<BoxCollider>().bounds;
 
             enemy.livingForm.TakeDamage(enemy.livingForm.shields + enemy.livingForm.health - 10f, PlayerForm);
             Do("wait 2");
@@ -884,192 +872,236 @@ namespace Game.Tests
             Seconds(2f);
             Assert.True(Vector3.Distance(enemy.transform.position, Player.position) > from + 10f);
 
-            for (int i = 0; i < 1500 && enemy.currentState.name == "RunAway"; i++) Do("wait 1");
+            for (int i = 0; i < 1500 && enemy.currentState.name == "RunAway"; i++)
+            {
+                Do("wait 1");
+                Vector3 at = enemy.transform.position;
+                Assert.True(at.x >= floor.min.x && at.x <= floor.max.x && at.z >= floor.min.z && at.z <= floor.max.z);
+            }
             Seconds(1f);
             Assert.NotEqual("RunAway", enemy.currentState.name);
             Assert.True(enemy.livingForm.health > 15f);
             Assert.Equal(stats, enemy.enemyStats.health);
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void AnEnemyRelocatesToAPointFromWhichItStillSeesItsTarget()
+        public void ASoldierShootsTheExplosiveBarrelNextToItsTarget()
         {
             AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
-            AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() }), move = State("Move", new AI_Action[] { Asset<AI_Action_MoveToPoint>() });
-            fight.transitions = new[] { When(Asset<AI_RedislocateDecision>(d => { d.redislocateOn_Random = true; d.randomRange_Random = 1; d.allowRedislocateMultiple = false; }), move) };
-            move.transitions = new[] { When(Asset<AI_ArrivedOnPoint>(), fight) };
-            Vector3 stood = enemy.transform.position;
-            enemy.currentState = fight;
-
-            // Each decision rolls a point; one from which a wall hides the target is not taken.
-            for (int i = 0; i < 100 && enemy.currentState != move; i++) Do("wait 1");
-            Assert.Same(move, enemy.currentState);
-            Assert.True(enemy.redislocateDone);
-            Vector3 point = enemy.movePoint;
-            Assert.True(Mathf.Abs(point.x - stood.x) <= 15f && Mathf.Abs(point.z - stood.z) <= 15f && point != stood);
-            for (int i = 0; i < 300 && enemy.currentState != fight; i++) Do("wait 1");
-            Assert.True(Vector3.Distance(Flat(point), Flat(enemy.transform.position)) <= enemy.navMeshAgent.stoppingDistance + 0.1f);
-        }
-
-        [Fact]
-        public void AnEnemyNearAnAlarmConsoleRunsToItAndItsAlarmRousesTheRoom()
-        {
-            ToHub(); ToMap();
-            LevelTile room = Corridor()[1];
-            List<AI_StateController> enemies = WakeRoom(room);
-            AI_StateController enemy = enemies[0];
-            var console = GameStart.Build.Add<AI_AlertConsole>("AlarmConsole", null, false);
-            console.transform.position = enemy.transform.position + enemy.transform.forward * 3f;
-            console.transformToShowInActiveState = GameStart.Build.Object("Siren", console.transform).transform;
-            console.gameObject.SetActive(true);
-            AI_NavigationPoint point = NavPoint(ENavigationPointType.alert, console.transform.position, Quaternion.identity);
-            point.alertConsole = console;
-            point.gameObject.AddComponent<SphereCollider>().isTrigger = true;
-            Do("wait 1");
-
-            AI_State guard = State("Guard", new AI_Action[] { Asset<AI_Action_Patrol>() }), run = State("RunToConsole", new AI_Action[] { Asset<AI_Action_MoveToTarget>() }), use = State("UseConsole", new AI_Action[] { Asset<AI_Action_UseAlert>() });
-            guard.transitions = new[] { When(Asset<AI_RunToAlertDecision>(), run) };
-            run.transitions = new[] { When(Asset<AI_AlertIsTakenDecision>(), use) };
-            use.transitions = new[] { When(Asset<AI_AlertIsStarted>(), guard) };
-            enemy.currentState = guard;
-            Do("wait 2");
-            Assert.Same(point.transform, enemy.chaseTarget);
-            for (int i = 0; i < 200 && !console.isAlerted; i++) Do("wait 1");
-            Assert.True(console.isAlerted && console.transformToShowInActiveState.gameObject.activeSelf);
-            Assert.Null(point.capturedBy);
-            Assert.False(enemies[1].alarmed);
-            Seconds(2.1f);
-            Assert.All(enemies, e => Assert.True(e.alarmed));
-            Assert.Same(guard, enemy.currentState);
-        }
-
-        [Fact]
-        public void AnEnemyTurnsStealthyAndShowsItselfAgainWhenItAttacks()
-        {
-            ToHub(); ToMap();
-            LevelTile room = Corridor()[1];
-            AI_StateController enemy = WakeRoom(room)[0];
-            Renderer skin = enemy.stealthObjectRenderers[0];
-            AI_State sneak = State("Sneak", new AI_Action[] { Asset<AI_Action_Patrol>() });
-            sneak.transitions = new[] { When(Asset<AI_ChangeStealthModeDecision>(d => d.activateStealth = true), Remain), When(Asset<AI_RangeAttackDecision>(), StartState("Attack")) };
-            enemy.currentState = sneak;
-            Do("wait 2");
-            Assert.True(enemy.stealthIsActive);
-            Assert.Same(enemy.stealthMaterial, skin.sharedMaterial);
-            Assert.Equal(11, enemy.gameObject.layer);
-
-            InFrontOf(enemy, 10f);
-            Do("wait 2");
-            Assert.False(enemy.stealthIsActive);
-            Assert.NotSame(enemy.stealthMaterial, skin.sharedMaterial);
-            Assert.Equal(9, enemy.gameObject.layer);
-            Assert.Equal("Attack", enemy.currentState.name);
-        }
-
-        [Fact]
-        public void AnEnemyWithASkillUsesItOnATargetInItsReach()
-        {
-            ToHub();
-            GameObject skill = Host.Prefab("Test/Skill", go => { var k = go.AddComponent<SpecialSkill>(); k.distanceMin = 2f; k.distanceMax = 25f; });
-            LevelPrefabs.Enemy.GetComponent<AI_StateController>().specialSkill1Prefab = skill;
-            ToMap();
-            LevelTile room = Corridor()[1];
-            List<AI_StateController> enemies = WakeRoom(room);
-            Kill(enemies[1].livingForm);
-            AI_StateController enemy = enemies[0];
-            Assert.Same(enemy, enemy.specialSkill.statesController);
-            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
-            AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() }), use = State("UseSkill", new AI_Action[] { Asset<AI_Action_UseSpecialSkill>() });
-            fight.transitions = new[] { When(Asset<AI_UseSkillDecision>(), use) };
-            use.transitions = new[] { When(Asset<AI_SpecialSkillUsedDecision>(), fight) };
-            Assert.False(enemy.specialSkill.skillStarted);
-            enemy.currentState = fight;
-
-            Do("wait 3");
-            Assert.True(enemy.specialSkill.skillStarted && enemy.specialSkill.skillCompleted);
-            Assert.Same(Player, enemy.specialSkill.tagetTransform);
-            Assert.Same(fight, enemy.currentState);
-        }
-
-        [Fact]
-        public void AnEnemyFromAJumpPointDropsInThenLandsAndGoesOnPatrol()
-        {
-            ToHub();
-            AI_State jump = State("JumpIn", new AI_Action[] { Asset<AI_Action_JumpInAnimated>() });
-            jump.transitions = new[] { When(Asset<AI_JumpInAnimatedEndedDecision>(), StartState("Patrol")) };
-            LevelPrefabs.Enemy.GetComponent<AI_StateController>().jumpInState = jump;
-            ToMap();
-            LevelTile room = Corridor()[1];
-            foreach (AI_SpawnPoint point in room.spawner.aiSpawnPoints) point.spawnInJumpState = true;
-            AI_StateController enemy = WakeRoom(room, 1)[0];
-            Do("wait 2");
-            Assert.Same(jump, enemy.currentState);
-            Assert.True(enemy.animator.GetBool("FreeFly"));
-            Assert.Equal(0, enemy.gameObject.layer);
-            Assert.InRange(enemy.animator.transform.localPosition.y, 5f, 15f);
-
-            Seconds(1.2f);
-            Assert.False(enemy.animator.GetBool("FreeFly"));
-            Assert.Equal(Vector3.zero, enemy.animator.transform.localPosition);
-            Assert.Equal(9, enemy.gameObject.layer);
-            Seconds(1.2f);
-            Assert.Equal("Patrol", enemy.currentState.name);
-        }
-
-        [Fact]
-        public void AnEnemyTakesItsBladeForAClosePlayerAndItsRifleForAFarOne()
-        {
-            ToHub();
-            Weapon blade = Host.Prefab("Test/EnemyBlade", go =>
-            {
-                var w = go.AddComponent<Weapon>();
-                w.weaponType = EBaseWeaponStatsWeaponType.melee;
-                w.weaponOwner = EWeaponOwner.enemy;
-                w.weaponNameInBase = "enemy_sword";
-                w.attackRange = 2f;
-            }).GetComponent<Weapon>();
-            AI_Weapons arms = LevelPrefabs.Enemy.GetComponent<AI_Weapons>();
-            arms.meleeWeaponPrefab = blade;
-            arms.meleeWeaponTransform = arms.mainHandWeaponTransform;
-            ToMap();
-            LevelTile room = Corridor()[1];
-            List<AI_StateController> enemies = WakeRoom(room);
-            Kill(enemies[1].livingForm);
-            AI_StateController enemy = enemies[0];
-            Engage(enemy, room.transform.position + new Vector3(0f, 1f, -10f));
-            AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() }), close = State("Close", new AI_Action[] { Asset<AI_Action_MoveToTarget>() });
-            fight.transitions = new[] { When(Asset<AI_SwitchToWeaponDecision>(d => { d.typeToSwitch = EBaseWeaponStatsWeaponType.melee; d.distanceMin = 0f; d.distanceMax = 6f; }), close) };
-            close.transitions = new[] { When(Asset<AI_SwitchToWeaponDecision>(d => { d.typeToSwitch = EBaseWeaponStatsWeaponType.rifle; d.distanceMin = 8f; d.distanceMax = 60f; }), fight) };
-            enemy.currentState = fight;
-
-            InFrontOf(enemy, 4f);
-            Do("wait 2");
-            Assert.Equal(EBaseWeaponStatsWeaponType.melee, enemy.GetCurrentWeaponType());
-            Assert.Same(close, enemy.currentState);
-            InFrontOf(enemy, -15f);
-            Do("wait 2");
-            Assert.Equal(EBaseWeaponStatsWeaponType.rifle, enemy.GetCurrentWeaponType());
-            Assert.Same(fight, enemy.currentState);
-        }
-
-        [Fact]
-        public void AnEnemyShootsAnExplosiveBarrelNextToItsTarget()
-        {
-            AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
-            AI_State fight = State("Fight", new AI_Action[] { Asset<AI_Action_AttackTarget>() });
-            fight.transitions = new[] { When(Asset<AI_TryToAttackDestructable>(d => d.destructablesMask = LayerMask.GetMask("Attackable")), Remain) };
-            enemy.currentState = fight;
             Do("wait 2");
             Assert.Same(Player, enemy.chaseTarget);
 
-            GameObject barrel = Target(null, "Barrel");
-            barrel.tag = "Barrel";
-            barrel.layer = LayerMask.NameToLayer("Attackable");
-            barrel.AddComponent<DestructableObject>().isExplosion = true;
-            barrel.transform.position = Player.position + Vector3.right;
-            Do("wait 2");
+            DestructableObject barrel = room.destructableObjectsTransform.GetComponentsInChildren<DestructableObject>().First(d => d.isExplosion);
+            Player.position = barrel.transform.position + Vector3.left * 1.5f + Vector3.up;
+            for (int i = 0; i < 100 && enemy.chaseTarget != barrel.transform; i++) Do("wait 1");
             Assert.Same(barrel.transform, enemy.chaseTarget);
-            Assert.Same(barrel.GetComponent<LivingForm>(), enemy.chaseTargetLivingForm);
+            Assert.Same(barrel.livingForm, enemy.chaseTargetLivingForm);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void WhenThePlayerDiesTheEnemiesFightingItGoBackToTheirRoundsAndKeepGoing()
+        {
+            AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
+            Assert.Equal("Attack", enemy.currentState.name);
+            PlayerForm.TakeDamage(PlayerForm.shields + PlayerForm.health + 1f, null);
+            PlayerForm.TakeDamage(PlayerForm.shields + PlayerForm.health + 1f, null);
+            Assert.Equal(0f, PlayerForm.health);
+            Seconds(1f);
+            Assert.Equal("Patrol", enemy.currentState.name);
+            Assert.Null(enemy.chaseTarget);
+            Vector3 stood = enemy.transform.position;
+            Seconds(3f);
+            Assert.NotEqual(stood, enemy.transform.position);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AnEnemyShowsItsHealthBarOnceHurtAndFallsAsARagdollThatSpillsBlood()
+        {
+            AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
+            LivingFormUI bar = enemy.livingForm.uiStats;
+            enemy.livingForm.TakeDamage(enemy.livingForm.shields + enemy.livingForm.healthMax / 2f, PlayerForm);
+            Assert.True(bar.gameObject.activeInHierarchy);
+            Assert.Equal(bar.healthShieldsBar.uiTextHealth.text, (enemy.livingForm.healthMax / 2f).ToString("F0"));
+
+            Vector3 fell = enemy.transform.position;
+            Kill(enemy.livingForm);
+            RagdollController ragdoll = room.spawner.GetComponentsInChildren<RagdollController>().OrderBy(r => Vector3.Distance(r.transform.position, fell)).First();
+            Assert.True(Vector3.Distance(Flat(fell), Flat(ragdoll.transform.position)) < 0.01f);
+            Seconds(1f);
+            Assert.Contains(ProjectilesPoolManager.instance.projectileBloodSplatterPools.SelectMany(p => p.instances), d => d.activeSelf && Mathf.Abs(d.transform.position.y + 0.05f) < 0.01f);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AJoiningPlayersEnemiesHaveTheHealthAndShieldsTheMasterSentAsShares()
+        {
+            ToHub(); ToMap();
+            AI_StateController enemy = WakeRoom(Corridor()[1])[0];
+            AI_Spawner spawner = enemy.m_AI_Spawner;
+            int id = spawner.spawnedNPC.SelectMany(i => i.poolSpawned).ToList().IndexOf(enemy);
+            spawner.AI_SpawnerSyncFullDataInitial_RPC(new[] { enemy.transform.position }, new[] { enemy.transform.rotation }, new[] { true }, new[] { 0 }, new[] { 0 },
+                new[] { enemy.movePoint }, new[] { AI_StatesDataBase.instance.GetState(enemy.currentState) }, new[] { 0.5f }, new[] { 0.25f }, new[] { false },
+                new[] { Vector3.zero }, new[] { enemy.transform.position }, new short[] { 100 }, new byte[] { 0 }, new[] { (byte)id });
+            Assert.Equal(enemy.livingForm.healthMax / 2f, enemy.livingForm.health, 3);
+            Assert.Equal(enemy.livingForm.shieldsMax / 4f, enemy.livingForm.shields, 3);
+        }
+
+        [Fact]
+        public void TheMarksmanMovesWhenShotAtHidesWhileReloadingAndStepsBackFromAClosePlayer()
+        {
+            ToHub(); ToMap("LocationSurvive");
+            LevelTile room = Corridor()[1];
+            List<AI_StateController> enemies = WakeRoom(room);
+            AI_StateController marksman = Kind(enemies, EnemyPrefabs.Marksman);
+            Kill(Kind(enemies, EnemyPrefabs.Swordsman).livingForm);
+            Engage(marksman, room.transform.position + new Vector3(0f, 1f, -10f), "MarksmanAttack");
+            Assert.Equal("MarksmanAttack", marksman.currentState.name);
+
+            // Shot at in the middle of the room, clear of its props, it moves to another spot from which it still sees the player.
+            marksman.navMeshAgent.Warp(room.transform.position + new Vector3(0f, 0f, -2f));
+            Player.position = room.transform.position + new Vector3(0f, 1f, -10f);
+            Aim(marksman.transform.position);
+            Do("wait 5", "key Fire1");
+            for (int i = 0; i < 50 && marksman.currentState.name != "Relocate"; i++) Do("wait 1");
+            Assert.True(marksman.redislocateDone);
+            for (int i = 0; i < 300 && marksman.currentState.name == "Relocate"; i++) Do("wait 1");
+            Assert.Equal("MarksmanAttack", marksman.currentState.name);
+
+            // Reloading four away from the room's hideout, with the player farther before it, it hides there.
+            AI_NavigationPoint hideout = room.destructableObjectsTransform.GetComponentsInChildren<AI_NavigationPoint>().Single(p => p.pointType == ENavigationPointType.hideout);
+            marksman.navMeshAgent.Warp(hideout.transform.position + hideout.transform.right * 4f);
+            Player.position = hideout.transform.position + hideout.transform.forward * 15f + Vector3.up;
+            marksman.weapons.GetCurrentWeapon().currentAmmoMagazine = 1;
+            for (int i = 0; i < 200 && !marksman.coverTarget; i++) Do("wait 1");
+            Assert.Same(hideout, marksman.coverTarget);
+            Assert.Equal("Hide", marksman.currentState.name);
+            for (int i = 0; i < 300 && marksman.currentState.name == "Hide"; i++) Do("wait 1");
+            Seconds(3f);
+
+            // A player coming within six makes it step back.
+            InFrontOf(marksman, 4f);
+            for (int i = 0; i < 50 && marksman.currentState.name != "Relocate"; i++) Do("wait 1");
+            Assert.Equal("Relocate", marksman.currentState.name);
+            for (int i = 0; i < 150 && marksman.currentState.name == "Relocate"; i++) Do("wait 1");
+            Assert.True(Vector3.Distance(Flat(marksman.transform.position), Flat(Player.position)) > 6f);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void TheSwordsmanCutsAClosePlayerWithItsBladeAndShootsAFarOne()
+        {
+            ToHub(); ToMap("LocationSurvive");
+            LevelTile room = Corridor()[1];
+            List<AI_StateController> enemies = WakeRoom(room);
+            AI_StateController swordsman = Kind(enemies, EnemyPrefabs.Swordsman);
+            Kill(Kind(enemies, EnemyPrefabs.Marksman).livingForm);
+            Engage(swordsman, room.transform.position + new Vector3(0f, 1f, -10f), "SwordsmanAttack");
+            Assert.Equal(EBaseWeaponStatsWeaponType.rifle, swordsman.GetCurrentWeaponType());
+
+            InFrontOf(swordsman, 4f);
+            float before = PlayerForm.health + PlayerForm.shields;
+            for (int i = 0; i < 100 && swordsman.GetCurrentWeaponType() != EBaseWeaponStatsWeaponType.melee; i++) Do("wait 1");
+            Assert.Equal(EBaseWeaponStatsWeaponType.melee, swordsman.GetCurrentWeaponType());
+            for (int i = 0; i < 200 && PlayerForm.health + PlayerForm.shields >= before; i++) { Do("wait 1"); InFrontOf(swordsman, 1.5f); }
+            Assert.True(PlayerForm.health + PlayerForm.shields < before);
+
+            InFrontOf(swordsman, 15f);
+            for (int i = 0; i < 100 && swordsman.GetCurrentWeaponType() != EBaseWeaponStatsWeaponType.rifle; i++) Do("wait 1");
+            Assert.Equal(EBaseWeaponStatsWeaponType.rifle, swordsman.GetCurrentWeaponType());
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AGuardThatSeesAPlayerRunsToTheRoomsAlarmConsoleWhoseAlarmRousesTheRoom()
+        {
+            ToHub(); ToMap("LocationTargets");
+            LevelTile room = Corridor()[1];
+            List<AI_StateController> enemies = WakeRoom(room);
+            AI_StateController guard = Kind(enemies, EnemyPrefabs.Guard);
+            AI_AlertConsole console = room.GetComponentInChildren<AI_AlertConsole>();
+            Assert.False(console.isAlerted);
+
+            for (int i = 0; i < 200 && guard.currentState.name != "RunToConsole"; i++) { InFrontOf(guard, 10f); Do("wait 1"); }
+            Assert.Equal("RunToConsole", guard.currentState.name);
+            AI_NavigationPoint point = guard.chaseTargetPoint;
+            console = point.alertConsole;
+            Player.position = AllTiles().OrderByDescending(t => Vector3.Distance(t.transform.position, room.transform.position)).First().transform.position + Vector3.up;
+            for (int i = 0; i < 400 && !console.isAlerted; i++) Do("wait 1");
+            Assert.True(console.isAlerted && console.transformToShowInActiveState.gameObject.activeSelf);
+            Do("wait 2");
+            Assert.DoesNotContain(guard.currentState.name, new[] { "RunToConsole", "UseConsole" });
+            Assert.Null(point.capturedBy);
+            // (A stealthy enemy is on no layer the console looks at.)
+            foreach (AI_StateController e in enemies) e.alarmed = false;
+            Seconds(2.1f);
+            Assert.All(enemies.Where(e => !e.stealthIsActive), e => Assert.True(e.alarmed));
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void TheStalkerTurnsStealthyOnItsRoundsAndShowsItselfAgainWhileItAttacks()
+        {
+            ToHub(); ToMap("LocationTargets");
+            AI_StateController stalker = Kind(WakeRoom(Corridor()[1]), EnemyPrefabs.Stalker);
+            Renderer skin = stalker.stealthObjectRenderers[0];
+            Do("wait 2");
+            Assert.True(stalker.stealthIsActive);
+            Assert.Same(stalker.stealthMaterial, skin.sharedMaterial);
+            Assert.Equal(11, stalker.gameObject.layer);
+
+            for (int i = 0; i < 300 && stalker.stealthIsActive; i++) { Do("wait 1"); if (i < 50) InFrontOf(stalker, 10f); }
+            Assert.False(stalker.stealthIsActive);
+            Assert.NotSame(stalker.stealthMaterial, skin.sharedMaterial);
+            Assert.Equal(9, stalker.gameObject.layer);
+            Assert.Equal("StalkerAttack", stalker.currentState.name);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AJumperDropsInFromItsRoomsJumpInPointThenLandsAndGoesOnPatrol()
+        {
+            ToHub(); ToMap("LocationDataSteal");
+            LevelTile room = Corridor()[1];
+            AI_StateController jumper = WakeRoom(room, 1)[0];
+            Do("wait 2");
+            Assert.Equal("JumpIn", jumper.currentState.name);
+            Assert.True(Vector3.Distance(Flat(room.spawner.aiSpawnPoints[LevelPrefabs.JumpInPointIndex].transform.position), Flat(jumper.transform.position)) < 1.5f);
+            Assert.True(jumper.animator.GetBool("FreeFly"));
+            Assert.Equal(0, jumper.gameObject.layer);
+            Assert.InRange(jumper.animator.transform.localPosition.y, 5f, 15f);
+
+            Seconds(1.2f);
+            Assert.False(jumper.animator.GetBool("FreeFly"));
+            Assert.Equal(Vector3.zero, jumper.animator.transform.localPosition);
+            Assert.Equal(9, jumper.gameObject.layer);
+            Seconds(1.2f);
+            Assert.Equal("Patrol", jumper.currentState.name);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ASkillUserOfTheBossRoomUsesItsSkillOnATargetInItsReachCallingOutItsGrenade()
+        {
+            ToHub(); ToMap("LocationBoss");
+            LevelTile boss = Corridor().Last();
+            List<AI_StateController> users = EnterRoom(boss, EnemyPrefabs.SkillUsers.Length);
+            AI_StateController grenadier = Kind(users, EnemyPrefabs.SkillUsers.Last());
+            foreach (AI_StateController other in users.Where(u => u != grenadier)) other.transform.position += Vector3.forward * 300f;
+            Engage(grenadier, grenadier.transform.position + grenadier.transform.forward * 10f + Vector3.up, "GrenadierAttack");
+            Assert.Same(grenadier, grenadier.specialSkill.statesController);
+            // Past its first cooldown (a grenadier spawned waits some seconds before its first throw).
+            for (int i = 0; i < 600 && grenadier.currentState.name != "GrenadierUseSkill"; i++) Do("wait 1");
+            Assert.Equal("GrenadierUseSkill", grenadier.currentState.name);
+            for (int i = 0; i < 100 && !grenadier.specialSkill.skillStarted; i++) Do("wait 1");
+            Assert.True(grenadier.specialSkill.skillStarted);
+            Assert.Same(Player, grenadier.specialSkill.tagetTransform);
+            Assert.True(Playing(grenadier, "eventInstance_ThrowGrenade"));
+            for (int i = 0; i < 300 && grenadier.currentState.name == "GrenadierUseSkill"; i++) Do("wait 1");
+            Assert.Equal("GrenadierAttack", grenadier.currentState.name);
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
@@ -1159,17 +1191,6 @@ namespace Game.Tests
             return Result();
         }
 
-        /// <summary>A living thing to destroy or defend, with 100 health.</summary>
-        static GameObject Target(Transform parent, string name)
-        {
-            GameObject go = GameStart.Build.Object(name, parent, false);
-            go.AddComponent<BoxCollider>();
-            LivingForm form = go.AddComponent<LivingForm>();
-            form.health = form.healthMax = 100f;
-            go.SetActive(true);
-            return go;
-        }
-
         /// <summary>Unlocks the room's spawner while the player stands far off, out of the enemies' sight, and waits until they are up.</summary>
         static List<AI_StateController> WakeRoom(LevelTile room, int count = 2)
         {
@@ -1188,47 +1209,21 @@ namespace Game.Tests
             Player.position = new Vector3(ahead.x, Player.position.y, ahead.z);
         }
 
-        static AI_State Remain { get { return LevelPrefabs.Enemy.GetComponent<AI_StateController>().remainState; } }
-
-        /// <summary>One of the start's enemy states, by name.</summary>
-        static AI_State StartState(string name) { return LevelPrefabs.StatesDatabase.states.Single(s => s.name == name); }
-
-        /// <summary>An AI asset of the game's own class, as the editor's asset would hold it.</summary>
-        static T Asset<T>(Action<T> setup = null) where T : ScriptableObject
-        {
-            T asset = ScriptableObject.CreateInstance<T>();
-            asset.name = typeof(T).Name;
-            setup?.Invoke(asset);
-            return asset;
-        }
-
-        static AI_State State(string name, AI_Action[] actions)
-        {
-            AI_State state = Asset<AI_State>();
-            state.name = name;
-            state.actions = actions;
-            state.transitions = new AI_Transition[0];
-            state.transitionActions = new AI_Action[0];
-            return state;
-        }
-
-        /// <summary>A transition checked at every tick: to then when the decision holds, else stay.</summary>
-        static AI_Transition When(AI_Decision decision, AI_State then)
-        {
-            return new AI_Transition { decision = decision, trueState = then, falseState = Remain, frequency = AI_DecisionFrequency.fast };
-        }
-
-        static AI_NavigationPoint NavPoint(ENavigationPointType type, Vector3 position, Quaternion rotation)
-        {
-            var point = GameStart.Build.Add<AI_NavigationPoint>(type + "Point", null, false);
-            point.pointType = type;
-            point.transform.position = position;
-            point.transform.rotation = rotation;
-            point.gameObject.SetActive(true);
-            return point;
-        }
-
         static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0f, v.z); }
+
+        /// <summary>The awake enemy of that kind among those given.</summary>
+        static AI_StateController Kind(List<AI_StateController> enemies, GameObject kind)
+        {
+            return enemies.First(e => e.m_AI_Spawner.spawnedNPC.Single(i => i.poolSpawned.Contains(e)).prefabToSpawn == kind);
+        }
+
+        /// <summary>Whether the enemy's event instance of that name (one of AI_StateController's sounds) plays.</summary>
+        static bool Playing(AI_StateController enemy, string instance)
+        {
+            var sound = (FMOD.Studio.EventInstance)typeof(AI_StateController).GetField(instance, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(enemy);
+            sound.getPlaybackState(out FMOD.Studio.PLAYBACK_STATE state);
+            return state == FMOD.Studio.PLAYBACK_STATE.PLAYING;
+        }
 
         /// <summary>The player stands at the place and grazes the enemy with a shot, which turns it on them; then waits until it attacks.</summary>
         /// <summary>From a fresh start: the corridor's first room woken with one of its two enemies left, engaging the player 10 units south of the room's middle.</summary>
@@ -1242,11 +1237,11 @@ namespace Game.Tests
             return enemies[0];
         }
 
-        static void Engage(AI_StateController enemy, Vector3 at)
+        static void Engage(AI_StateController enemy, Vector3 at, string attack = "Attack")
         {
             Player.position = at;
             enemy.livingForm.TakeDamage(1f, PlayerForm);
-            for (int i = 0; i < 200 && enemy.currentState.name != "Attack"; i++) Do("wait 1");
+            for (int i = 0; i < 200 && enemy.currentState.name != attack; i++) Do("wait 1");
         }
     }
 }
