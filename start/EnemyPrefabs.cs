@@ -75,8 +75,9 @@ namespace GameStart
                     s.effectTime = 0.3f;
                     s.effectTimeAfter = 0.1f;
                     s.startPosition = Build.Object("Start", go.transform).transform;
+                    s.startPosition.localPosition = new Vector3(0f, 0f, 2.5f);
                     s.endPosition = Build.Object("End", go.transform).transform;
-                    s.endPosition.localPosition = new Vector3(0f, 0f, 6f);
+                    s.endPosition.localPosition = new Vector3(0f, 0f, 8f);
                     s.damageCollider = Blast(go.transform, 25f, 1.5f, EEffectAffectGroup.player);
                     s.effectObject = s.damageCollider.gameObject;
                 }),

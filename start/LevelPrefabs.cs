@@ -334,7 +334,7 @@ namespace GameStart
             controller.spawnState = states[0];
             controller.remainState = states[states.Length - 1];
             controller.stealthObjectRenderers = new List<Renderer> { skin };
-            controller.stealthMaterial = new Material(Shader.Find("Stealth"));
+            controller.stealthMaterial = new Material(Shader.Find("Stealth")) { name = "Stealth" };
             var stats = ScriptableObject.CreateInstance<AI_Stats>();
             stats.name = "SoldierStats";
             stats.health = 100f;

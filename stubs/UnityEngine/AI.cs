@@ -78,10 +78,17 @@ namespace UnityEngine.AI
                 Debug.LogError("\"SetDestination\" can only be called on an active agent that has been placed on a NavMesh.");
                 return false;
             }
-            this.target = FloorEnd(transform.position, new Vector3(target.x, transform.position.y, target.z));
+            Vector3 flat = new Vector3(target.x, transform.position.y, target.z);
+            // The AI asks for the same destination several times a frame; whether the floor reaches
+            // there is known from the last time it asked for that point.
+            if (flat != askedTarget) { askedTarget = flat; askedTargetFloored = Floored(flat); }
+            this.target = askedTargetFloored ? flat : FloorEnd(transform.position, flat);
             hasRoute = true;
             return true;
         }
+
+        Vector3 askedTarget = new Vector3(float.NaN, 0f, 0f);
+        bool askedTargetFloored;
 
         /// <summary>
         /// The end of the straight path from start toward target on the floor: the target if there is
@@ -97,7 +104,8 @@ namespace UnityEngine.AI
                 Vector3 middle = (near + far) / 2f;
                 if (Floored(middle)) near = middle; else far = middle;
             }
-            return near;
+            // An agent already at the edge stays where it stands.
+            return Vector3.Distance(near, start) < 0.1f ? start : near;
         }
 
         /// <summary>Whether a collider of the Default layer, where a level's floor lies, is within a unit and a half below the point.</summary>

@@ -192,6 +192,8 @@ namespace UnityEngine
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
+        static int passes;
+
         internal static void Reset() { colliders.Clear(); bodies.Clear(); touching.Clear(); }
 
         static IEnumerable<Collider> Candidates(int mask)
@@ -387,7 +389,9 @@ namespace UnityEngine
             Collider[] live = Candidates(AllLayers).ToArray();
             var body = new Rigidbody[live.Length];
             var box = new Bounds[live.Length];
+            Transform.frozen = ++passes;
             for (int i = 0; i < live.Length; i++) { body[i] = live[i].attachedRigidbody; box[i] = live[i].bounds; }
+            Transform.frozen = 0;
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < live.Length; i++)
             {

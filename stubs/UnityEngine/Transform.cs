@@ -83,9 +83,22 @@ namespace UnityEngine
             set { localPos = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
         }
 
+        /// <summary>While nonzero (Physics.Simulate's pass over the colliders, which moves nothing), world values are kept once worked out.</summary>
+        internal static int frozen;
+        [System.NonSerialized] int rotationStamp, scaleStamp, matrixStamp;
+        [System.NonSerialized] Quaternion frozenRotation;
+        [System.NonSerialized] Vector3 frozenScale;
+        [System.NonSerialized] Matrix4x4 frozenMatrix;
+
         public Quaternion rotation
         {
-            get { return parentTransform == null ? localRot : parentTransform.rotation * localRot; }
+            get
+            {
+                if (frozen != 0 && rotationStamp == frozen) return frozenRotation;
+                Quaternion r = parentTransform == null ? localRot : parentTransform.rotation * localRot;
+                if (frozen != 0) { rotationStamp = frozen; frozenRotation = r; }
+                return r;
+            }
             set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
 
@@ -96,8 +109,11 @@ namespace UnityEngine
             get
             {
                 if (parentTransform == null) return localScl;
+                if (frozen != 0 && scaleStamp == frozen) return frozenScale;
                 Vector3 p = parentTransform.lossyScale;
-                return new Vector3(p.x * localScl.x, p.y * localScl.y, p.z * localScl.z);
+                var scale = new Vector3(p.x * localScl.x, p.y * localScl.y, p.z * localScl.z);
+                if (frozen != 0) { scaleStamp = frozen; frozenScale = scale; }
+                return scale;
             }
         }
 
@@ -109,8 +125,11 @@ namespace UnityEngine
         {
             get
             {
+                if (frozen != 0 && matrixStamp == frozen) return frozenMatrix;
                 Matrix4x4 local = Matrix4x4.TRS(localPos, localRot, localScl);
-                return parentTransform == null ? local : parentTransform.localToWorldMatrix * local;
+                Matrix4x4 world = parentTransform == null ? local : parentTransform.localToWorldMatrix * local;
+                if (frozen != 0) { matrixStamp = frozen; frozenMatrix = world; }
+                return world;
             }
         }
 

@@ -126,17 +126,6 @@ namespace Game.Tests
             return form;
         }
 
-        /// <summary>A blast as a level prefab holds it: an EffectDamageCollider that strikes when it is switched on.</summary>
-        static EffectDamageCollider Blast(Transform parent, float damage, float range, EEffectAffectGroup group)
-        {
-            EffectDamageCollider blast = Build.Add<EffectDamageCollider>("Blast", parent, false);
-            blast.affectDamage = damage;
-            blast.range = range;
-            blast.affectGroup = group;
-            blast.affectMask = LayerMask.GetMask("Attackable", "AttackableNPC");
-            return blast;
-        }
-
         /// <summary>The room's enemies with empty guns, so only what a test sets off touches the player.</summary>
         static AI_StateController[] WakeUnarmedEnemies(bool loose = false)
         {
@@ -151,31 +140,12 @@ namespace Game.Tests
             return enemies;
         }
 
-        /// <summary>
-        /// The enemy's special skill, as AI_StateController.Awake makes it from specialSkill1Prefab: a
-        /// child given the enemy's animator, living form and controller.
-        /// </summary>
-        static T Skill<T>(AI_StateController enemy, System.Action<T> setup) where T : SpecialSkill
-        {
-            GameObject go = Build.Object(typeof(T).Name, enemy.transform, false);
-            T skill = go.AddComponent<T>();
-            setup(skill);
-            go.SetActive(true);
-            skill.animator = enemy.animator;
-            skill.livingForm = enemy.livingForm;
-            skill.statesController = enemy;
-            enemy.specialSkill = skill;
-            return skill;
-        }
-
         /// <summary>The AI's "use special skill" action on an enemy that chases the player.</summary>
         static void UseSkill(AI_StateController enemy)
         {
             enemy.chaseTarget = Player.transform;
             ScriptableObject.CreateInstance<AI_Action_UseSpecialSkill>().Act(enemy);
         }
-
-        static GameObject Part(string name, Transform parent) { return Build.Object(name, parent, false); }
 
         /// <summary>An integer parameter the scripts set on an Animator (the game itself only writes them).</summary>
         static int Integer(Animator animator, string name)
@@ -854,213 +824,157 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
-        // ---- enemy skills -------------------------------------------------------------------------------------
+        // ---- the boss room's skill users -----------------------------------------------------------------------
 
-        [Fact]
-        public void ABladeSkillStrikesWhereItsSweepStarts()
+        /// <summary>
+        /// From a fresh start: the boss room's skill users woken with empty guns, holding their ground
+        /// far off each in its own spot; Near brings one to the player.
+        /// </summary>
+        static AI_StateController[] BossRoomSkillUsers()
         {
-            InLevel();
-            AI_StateController enemy = WakeUnarmedEnemies()[0];
-            StandBy(enemy, 3f);
-            BladeDirectionalAreaSkill blade = Skill<BladeDirectionalAreaSkill>(enemy, b =>
+            ToHub();
+            ToMap("LocationBoss");
+            LevelTile boss = GameRoomManager.instance.levelGenerator.levelTiles.SelectMany(column => column).Where(t => t != null).OrderBy(t => t.tileIndex).Last();
+            Player.transform.position = boss.transform.position + Vector3.up;
+            AI_StateController[] users = boss.spawner.spawnedNPC.SelectMany(i => i.poolSpawned).ToArray();
+            for (int i = 0; i < 200 && !users.All(u => u.gameObject.activeInHierarchy); i++) Do("wait 5");
+            Assert.Equal(EnemyPrefabs.SkillUsers.Length, users.Count(u => u.gameObject.activeInHierarchy));
+            for (int i = 0; i < users.Length; i++)
             {
-                b.effectTimeInitial = b.effectTimeAfterAnimation = 0.05f;
-                b.effectTime = 0.3f;
-                b.effectTimeAfter = 0.1f;
-                b.startPosition = Build.Object("Start", b.transform).transform;
-                b.endPosition = Build.Object("End", b.transform).transform;
-                b.damageCollider = Blast(b.transform, 25f, 1.5f, EEffectAffectGroup.player);
-                b.effectObject = b.damageCollider.gameObject;
-            });
-            blade.startPosition.position = Player.transform.position;
-            blade.endPosition.position = Player.transform.position + Vector3.right * 6f;
-            UseSkill(enemy);
-            Assert.True(blade.skillStarted);
-            Do("wait 10");
-            Assert.Equal(75f, Life.shields, 3);
-            Assert.Empty(Host.Exceptions);
+                users[i].navMeshAgent.enabled = false;
+                Weapon gun = users[i].weapons.GetCurrentWeapon();
+                gun.currentAmmoMagazine = gun.currentAmmo = 0;
+                users[i].transform.position = boss.transform.position + new Vector3(200f + 30f * i, 0f, 0f);
+            }
+            return users;
         }
 
-        [Fact]
-        public void ACircleDamageSkillPulsesOnThePlayersShieldsAndNoFurther()
+        /// <summary>The skill user of that kind put at distance from the player, which stands fresh (full shields and health).</summary>
+        static AI_StateController Near(AI_StateController[] users, int kind, float distance)
         {
-            InLevel();
-            AI_StateController enemy = WakeUnarmedEnemies()[0];
-            StandBy(enemy, 3f);
-            Skill<CircleDamageAreaSkill>(enemy, c =>
-            {
-                c.damageBase = 20f;
-                c.pulses = 2;
-                c.effectTimeInitial = c.effectTimeAfterAnimation = c.effectTimeAfterParticles = c.effectTimeAfterPulseActivation = c.effectTimePulse = 0.05f;
-                c.affectRange = 5f;
-                c.affectGroup = EEffectAffectGroup.player;
-                c.warningObject = Part("Warning", c.transform);
-                c.effectObject = Part("Effect", c.transform);
-                c.sparksParticles = Build.Add<ParticleSystem>("Sparks", c.transform);
-            });
+            AI_StateController user = users.Single(u => u.name.StartsWith(EnemyPrefabs.SkillUsers[kind].name));
+            user.transform.position = Player.transform.position + Vector3.forward * distance - Vector3.up;
+            user.transform.rotation = Quaternion.LookRotation(Vector3.back);
+            Life.shields = Life.shieldsMax;
+            Life.health = Life.healthMax;
+            return user;
+        }
+
+        /// <summary>The enemy away again, far off.</summary>
+        static void Away(AI_StateController user) { user.transform.position += Vector3.forward * 300f; }
+
+        [Fact]
+        public void TheBossRoomsSkillUsersStrikeThePlayerWithTheirBladeCircleVampireBombAndGrenadeCallingOutTheLastTwo()
+        {
+            AI_StateController[] users = BossRoomSkillUsers();
+
+            // The blade's sweep strikes where it starts.
+            AI_StateController blade = Near(users, 0, 3f);
+            UseSkill(blade);
+            Assert.True(blade.specialSkill.skillStarted);
+            Do("wait 10");
+            Assert.Equal(75f, Life.shields, 3);
+            Away(blade);
+
+            // The circle pulses twice on the shields and no further.
+            AI_StateController circle = Near(users, 1, 3f);
             Life.shields = 30f;
-            UseSkill(enemy);
+            UseSkill(circle);
             Do("wait 12");
             Assert.Equal(10f, Life.shields, 3);
             Do("wait 12");
             Assert.Equal(0f, Life.shields, 3);
             Assert.Equal(100f, Life.health, 3);
+            Away(circle);
+
+            // The vampire drains the player's shields into its own.
+            AI_StateController vampire = Near(users, 5, 3f);
+            Life.shields = 50f;
+            vampire.livingForm.shields = 10f;
+            UseSkill(vampire);
+            Do("wait 12");
+            Assert.Equal(30f, Life.shields, 3);
+            Assert.Equal(10f + 1.2f * 20f, vampire.livingForm.shields, 3);
+            Away(vampire);
+
+            // Left to its states, the bomber that the player has hurt calls out its death and blows up,
+            // its blast breaking the shields into health (the 20 they took are not taken from health
+            // again), and dies of it, counted as killed.
+            AI_StateController bomber = Near(users, 6, 3f);
+            Life.shields = 20f;
+            bomber.livingForm.TakeDamage(1f, Life);
+            for (int i = 0; i < 100 && !bomber.specialSkill.skillStarted; i++) Do("wait 1");
+            Assert.Equal("BomberUseSkill", bomber.currentState.name);
+            Assert.True(Playing(bomber, "eventInstance_Death"));
+            for (int i = 0; i < 100 && bomber.livingForm.health > 0f; i++) Do("wait 1");
+            Assert.Equal(0f, Life.shields, 3);
+            Assert.Equal(90f, Life.health, 3);
+            Assert.Equal(1, GameRoomManager.instance.gameRoomControlsManager.killsCount);
+
+            // The grenade lands where the player stood and pulses there.
+            AI_StateController grenadier = Near(users, 7, 8f);
+            Vector3 stood = Player.transform.position;
+            UseSkill(grenadier);
+            Assert.Null(grenadier.specialSkill.transform.parent);
+            Assert.Equal(stood, grenadier.specialSkill.transform.position);
+            Do("wait 40");
+            Assert.Equal(70f, Life.shields, 3);
+
+            // Left to its states, the grenadier throws at the player in its reach again (its skill's
+            // decision, action and used decision), calling out its grenade.
+            grenadier.navMeshAgent.enabled = true;
+            grenadier.livingForm.TakeDamage(1f, Life);
+            for (int i = 0; i < 600 && grenadier.currentState.name != "GrenadierUseSkill"; i++) Do("wait 1");
+            Assert.Equal("GrenadierUseSkill", grenadier.currentState.name);
+            for (int i = 0; i < 100 && !grenadier.specialSkill.skillStarted; i++) Do("wait 1");
+            Assert.Same(Player.transform, grenadier.specialSkill.tagetTransform);
+            Assert.True(Playing(grenadier, "eventInstance_ThrowGrenade"));
+            for (int i = 0; i < 300 && grenadier.currentState.name == "GrenadierUseSkill"; i++) Do("wait 1");
+            Assert.Equal("GrenadierAttack", grenadier.currentState.name);
             Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
-        public void APushOutSkillKnocksThePlayerAwayFromTheEnemy()
+        public void TheBossRoomsSkillUsersPushStunAndRamThePlayer()
         {
-            InLevel();
-            AI_StateController enemy = WakeUnarmedEnemies()[0];
-            StandBy(enemy, 3f);
-            Skill<CirclePushOutSkill>(enemy, c =>
-            {
-                c.effectTimeInitial = c.effectTimeAfterAnimation = 0.02f;
-                c.forceSize = 20f;
-                c.affectRange = 5f;
-                c.affectGroup = EEffectAffectGroup.player;
-                c.effectObject = Part("Effect", c.transform);
-                c.effectObject2 = Part("Effect2", c.transform);
-            });
-            Vector3 away = Player.transform.position - enemy.transform.position;
+            AI_StateController[] users = BossRoomSkillUsers();
+
+            // The push out knocks the player away from the enemy: 20 a second, two thirds of it left
+            // each tenth, about 4 units in all.
+            AI_StateController push = Near(users, 2, 3f);
+            Vector3 away = Player.transform.position - push.transform.position;
             away.y = 0f;
-            UseSkill(enemy);
+            UseSkill(push);
             Do("wait 60");
-            Vector3 after = Player.transform.position - enemy.transform.position;
+            Vector3 after = Player.transform.position - push.transform.position;
             after.y = 0f;
-            // 20 a second, two thirds of it left each tenth: about 4 units in all.
             Assert.InRange(after.magnitude - away.magnitude, 3f, 5f);
             Assert.InRange(Vector3.Angle(away, after), 0f, 5f);
-            Assert.Empty(Host.Exceptions);
-        }
+            Away(push);
 
-        [Fact]
-        public void ASmashHitStunsAPlayerWithinReachSoItCannotWalkForAWhile()
-        {
-            InLevel();
-            AI_StateController enemy = WakeUnarmedEnemies()[0];
-            StandBy(enemy, 2f);
-            Skill<SmashHitDirectionalSkill>(enemy, c =>
-            {
-                c.effectTimeInitial = c.effectTimeAfterAnimation = 0.02f;
-                c.statusEffect = new LivingFormStatusEffect { statusEffect = ELivingFormStatus.stun, currentEffectTime = 1f };
-                c.forceSize = 5f;
-            });
-            UseSkill(enemy);
+            // The smash hit carries a stun: the player within reach cannot walk for a while.
+            AI_StateController smash = Near(users, 3, 2f);
+            UseSkill(smash);
             Do("wait 4");
             Assert.True(Life.IsUnderEffect(ELivingFormStatus.stun));
             Assert.InRange(WalkASecond(30), 0f, 0.01f);
             Do("wait 20");
             Assert.False(Life.IsUnderEffect(ELivingFormStatus.stun));
             Assert.InRange(WalkASecond(), 4.5f, 5.5f);
-            Assert.Empty(Host.Exceptions);
-        }
+            Away(smash);
 
-        [Fact]
-        public void ADirectionalRamTurnsTheEnemyAtThePlayerWithoutItsAgentForTheCharge()
-        {
-            InLevel();
-            AI_StateController enemy = WakeUnarmedEnemies(loose: true)[0];
-            StandBy(enemy, 6f);
-            Skill<DirectionalRamSkill>(enemy, c =>
-            {
-                c.effectTimeInitial = c.effectTimeAfterAnimation = 0.05f;
-                c.effectTimePost = 0.3f;
-                c.effectObject = Part("Effect", c.transform);
-            });
-            UseSkill(enemy);
-            Assert.False(enemy.navMeshAgent.enabled);
+            // The ram turns the enemy at the player and charges without its agent.
+            AI_StateController ram = Near(users, 4, 6f);
+            ram.navMeshAgent.enabled = true;
+            UseSkill(ram);
+            Assert.False(ram.navMeshAgent.enabled);
             Do("wait 4");
-            Vector3 toPlayer = Player.transform.position - enemy.transform.position, facing = enemy.transform.forward;
+            Vector3 toPlayer = Player.transform.position - ram.transform.position, facing = ram.transform.forward;
             toPlayer.y = facing.y = 0f;
             Assert.InRange(Vector3.Angle(facing, toPlayer), 0f, 2f);
             Do("wait 25");
-            Assert.True(enemy.navMeshAgent.enabled);
-            Assert.True(enemy.specialSkill.skillCompleted);
-            Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
-        public void AVampireDrainsThePlayersShieldsIntoItsOwn()
-        {
-            InLevel();
-            AI_StateController enemy = WakeUnarmedEnemies()[0];
-            StandBy(enemy, 3f);
-            Skill<VampireSkill>(enemy, c =>
-            {
-                c.damageBase = 20f;
-                c.effectTimeInitial = c.effectTimeAfterAnimation = c.effectTimeAfterParticles = c.effectTimeAfterPulseActivation = c.effectTimePulse = 0.05f;
-                c.affectRange = 5f;
-                c.warningObject = Part("Warning", c.transform);
-                c.effectObject = Part("Effect", c.transform);
-                c.sparksParticles = Build.Add<ParticleSystem>("Sparks", c.transform);
-            });
-            Life.shields = 50f;
-            enemy.livingForm.shields = 10f;
-            UseSkill(enemy);
-            Do("wait 12");
-            Assert.Equal(30f, Life.shields, 3);
-            Assert.Equal(10f + 1.2f * 20f, enemy.livingForm.shields, 3);
-            Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
-        public void ABomberBlowsUpBreakingShieldsIntoHealthAndDiesOfIt()
-        {
-            InLevel();
-            AI_StateController enemy = WakeUnarmedEnemies()[0];
-            StandBy(enemy, 3f);
-            Skill<ExplosionSkill>(enemy, c =>
-            {
-                c.damageBase = 30f;
-                c.effectTimeInitial = c.effectTimeInitialAfterAnimation = c.effectTimeAfterEffect = 0.05f;
-                c.affectRange = 5f;
-                c.warningObject = Part("Warning", c.transform);
-                c.effectObject = Part("Effect", c.transform);
-                c.FMODEvent_TriggerSound = "event:/enemies/bomber_trigger";
-                c.FMODEvent_ExplosionSound = "event:/enemies/bomber_explosion";
-            });
-            Life.shields = 20f;
-            Do("wait 1");
-            UseSkill(enemy);
-            Do("wait 6");
-            // The 20 the shields took are not taken from health again.
-            Assert.Equal(0f, Life.shields, 3);
-            Assert.Equal(90f, Life.health, 3);
-            Do("wait 5");
-            Assert.Equal(0f, enemy.livingForm.health);
-            Assert.Equal(1, GameRoomManager.instance.gameRoomControlsManager.killsCount); // counted as killed
-            Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
-        public void AGrenadeLandsWhereThePlayerStoodAndPulsesThere()
-        {
-            InLevel();
-            AI_StateController enemy = WakeUnarmedEnemies()[0];
-            StandBy(enemy, 8f);
-            GrenadeSkill grenade = Skill<GrenadeSkill>(enemy, c =>
-            {
-                c.damageBase = 15f;
-                c.pulses = 2;
-                c.effectTimeInitial1 = c.effectTimeInitial2 = 0.1f;
-                c.effectTimePulse = 0.2f;
-                c.affectRange = 3f;
-                c.affectGroup = EEffectAffectGroup.player;
-                c.grenadeObject = Part("Grenade", c.transform);
-                c.grenadeTrail = Part("Trail", c.transform);
-                c.effectObject = Part("Effect", c.transform);
-                c.warningObject = Part("Warning", c.transform);
-                c.FMODEvent_Explode = "event:/enemies/grenade_explode";
-                c.FMODEvent_Prepare = "event:/enemies/grenade_prepare";
-            });
-            Vector3 stood = Player.transform.position;
-            UseSkill(enemy);
-            Assert.Null(grenade.transform.parent);
-            Assert.Equal(stood, grenade.transform.position);
-            Do("wait 40");
-            Assert.Equal(70f, Life.shields, 3);
+            Assert.True(ram.navMeshAgent.enabled);
+            Assert.True(ram.specialSkill.skillCompleted);
             Assert.Empty(Host.Exceptions);
         }
 

@@ -32,18 +32,23 @@ namespace Game.Tests
             Assert.All(spawners, s => Assert.NotEmpty(s.spawnedNPC[0].poolSpawned));
             Assert.Contains("Kill: 0/", Show("TaskStats"));
 
-            // The player walks into each room in turn and shoots what it finds there, its health
-            // kept up (as the level's pick-ups would) so that the walk lasts to the level's end.
+            // The player walks into each room in turn and shoots what it finds there, its health and
+            // its rifle's reserve kept up (as the level's pick-ups would) so that the walk lasts to the
+            // level's end. The enemies it faces stand their ground: a soldier cornered while running
+            // away gets its health back faster than one rifle takes it.
             RoomResultInterface results = PhotonGameManager.instance.roomResultInterface;
+            Weapon rifle = room.localPlayerCharacterWeapons.GetMainHandWeapon();
             for (int step = 0; step < 3000 && !results.gameObject.activeInHierarchy; step++)
             {
                 room.localPlayerLivingForm.health = room.localPlayerLivingForm.healthMax;
+                rifle.currentAmmo = rifle.currentAmmoMax;
                 AI_StateController enemy = spawners.SelectMany(s => s.spawnedNPC[0].poolSpawned)
                     .Where(e => e.gameObject.activeInHierarchy && e.livingForm.health > 0f)
                     .OrderBy(e => Vector3.Distance(e.transform.position, player.position)).FirstOrDefault();
                 if (enemy == null) player.position = spawners[step / 100 % spawners.Length].transform.position + Vector3.up;
                 else
                 {
+                    enemy.couldBeScared = false;
                     player.position = enemy.transform.position + (player.position - enemy.transform.position).normalized * 6f;
                     Aim(enemy.transform.position);
                     Do("key Fire1");

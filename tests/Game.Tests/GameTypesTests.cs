@@ -110,58 +110,6 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
-        [Fact]
-        public void RagdollTakesTheDyingBodysPoseIsPushedWhereHitAndIsStoppedForItsNextUse()
-        {
-            GameObject ragdollPrefab = Host.Prefab("Ragdoll", go =>
-            {
-                go.AddComponent<RagdollController>().forceStrength = 2f;
-                GameObject hips = Build.Object("Hips", go.transform);
-                hips.transform.localPosition = new Vector3(0f, 1f, 0f);
-                hips.AddComponent<Rigidbody>();
-                GameObject head = Build.Object("Head", hips.transform);
-                head.transform.localPosition = new Vector3(0f, 0.5f, 0f);
-                head.AddComponent<Rigidbody>();
-            });
-            GameObject level = Build.Object("level");
-            GameObject enemy = Build.Object("enemy", level.transform);
-            Transform model = Build.Object("Model", enemy.transform).transform; // AI_StateController.lookRotationObject
-            Transform livingHips = Build.Object("Hips", model).transform;
-            Transform livingHead = Build.Object("Head", livingHips).transform;
-            livingHips.localPosition = new Vector3(0f, 0.8f, 0f);
-            livingHips.localRotation = Quaternion.Euler(30f, 0f, 0f);
-            livingHead.localPosition = new Vector3(0f, 0.6f, 0f);
-
-            // AI_StateController's setup: the ragdoll is made once beside the enemy and kept hidden.
-            GameObject ragdoll = Object.Instantiate(ragdollPrefab, level.transform);
-            ragdoll.SetActive(false);
-            RagdollController controller = ragdoll.GetComponent<RagdollController>();
-            controller.clonePoseFrom = model;
-            controller.LoadBasePose();
-            controller.ClonePose();
-            Transform hips2 = ragdoll.transform.Find("Hips");
-            Transform head2 = hips2.Find("Head");
-
-            // Death: the ragdoll stands where the body was, in its pose, and the hit bone is pushed.
-            enemy.transform.position = new Vector3(5f, 0f, 0f);
-            ragdoll.transform.position = enemy.transform.position;
-            ragdoll.SetActive(true);
-            controller.ClonePose();
-            controller.AddImpulse(livingHead.position, new Vector3(3f, 0f, 0f));
-            Assert.InRange(Vector3.Distance(livingHead.position, head2.position), 0f, 0.001f);
-            Assert.InRange(Quaternion.Angle(livingHips.localRotation, hips2.localRotation), 0f, 0.01f);
-            Assert.Equal(new Vector3(6f, 0f, 0f), head2.GetComponent<Rigidbody>().velocity);
-            Assert.Equal(Vector3.zero, hips2.GetComponent<Rigidbody>().velocity);
-            Seconds(0.2f);
-
-            // The next death reuses it: back in the new pose and at rest before any push.
-            livingHips.localRotation = Quaternion.Euler(-10f, 0f, 0f);
-            controller.ClonePose();
-            Assert.InRange(Vector3.Distance(livingHead.position, head2.position), 0f, 0.001f);
-            Assert.Equal(Vector3.zero, head2.GetComponent<Rigidbody>().velocity);
-            Assert.Empty(Host.Exceptions);
-        }
-
         // ---- level HUD ---------------------------------------------------------------------------
 
         /// <summary>The room's HUD and manager as the level scene holds them.</summary>

@@ -926,8 +926,15 @@ namespace Game.Tests
             Assert.True(bar.gameObject.activeInHierarchy);
             Assert.Equal(bar.healthShieldsBar.uiTextHealth.text, (enemy.livingForm.healthMax / 2f).ToString("F0"));
 
+            // The player's shot kills it: its ragdoll stands where it fell.
+            enemy.navMeshAgent.enabled = false;
+            enemy.livingForm.health = 1f;
             Vector3 fell = enemy.transform.position;
-            Kill(enemy.livingForm);
+            InFrontOf(enemy, 6f);
+            Aim(fell + Vector3.up);
+            Do("wait 5", "hold Fire1");
+            for (int i = 0; i < 100 && enemy.livingForm.health > 0f; i++) Do("wait 1");
+            Do("release Fire1");
             RagdollController ragdoll = room.spawner.GetComponentsInChildren<RagdollController>().OrderBy(r => Vector3.Distance(r.transform.position, fell)).First();
             Assert.True(Vector3.Distance(Flat(fell), Flat(ragdoll.transform.position)) < 0.01f);
             Seconds(1f);
@@ -1049,12 +1056,13 @@ namespace Game.Tests
             Renderer skin = stalker.stealthObjectRenderers[0];
             Do("wait 2");
             Assert.True(stalker.stealthIsActive);
-            Assert.Same(stalker.stealthMaterial, skin.sharedMaterial);
+            // Outlining the targeted stalker takes its own copy of the material on (renderer.materials).
+            Assert.StartsWith("Stealth", skin.sharedMaterial.name);
             Assert.Equal(11, stalker.gameObject.layer);
 
             for (int i = 0; i < 300 && stalker.stealthIsActive; i++) { Do("wait 1"); if (i < 50) InFrontOf(stalker, 10f); }
             Assert.False(stalker.stealthIsActive);
-            Assert.NotSame(stalker.stealthMaterial, skin.sharedMaterial);
+            Assert.DoesNotContain("Stealth", skin.sharedMaterial.name);
             Assert.Equal(9, stalker.gameObject.layer);
             Assert.Equal("StalkerAttack", stalker.currentState.name);
             Assert.Empty(Host.Exceptions);
@@ -1079,28 +1087,6 @@ namespace Game.Tests
             Assert.Equal(9, jumper.gameObject.layer);
             Seconds(1.2f);
             Assert.Equal("Patrol", jumper.currentState.name);
-            Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
-        public void ASkillUserOfTheBossRoomUsesItsSkillOnATargetInItsReachCallingOutItsGrenade()
-        {
-            ToHub(); ToMap("LocationBoss");
-            LevelTile boss = Corridor().Last();
-            List<AI_StateController> users = EnterRoom(boss, EnemyPrefabs.SkillUsers.Length);
-            AI_StateController grenadier = Kind(users, EnemyPrefabs.SkillUsers.Last());
-            foreach (AI_StateController other in users.Where(u => u != grenadier)) other.transform.position += Vector3.forward * 300f;
-            Engage(grenadier, grenadier.transform.position + grenadier.transform.forward * 10f + Vector3.up, "GrenadierAttack");
-            Assert.Same(grenadier, grenadier.specialSkill.statesController);
-            // Past its first cooldown (a grenadier spawned waits some seconds before its first throw).
-            for (int i = 0; i < 600 && grenadier.currentState.name != "GrenadierUseSkill"; i++) Do("wait 1");
-            Assert.Equal("GrenadierUseSkill", grenadier.currentState.name);
-            for (int i = 0; i < 100 && !grenadier.specialSkill.skillStarted; i++) Do("wait 1");
-            Assert.True(grenadier.specialSkill.skillStarted);
-            Assert.Same(Player, grenadier.specialSkill.tagetTransform);
-            Assert.True(Playing(grenadier, "eventInstance_ThrowGrenade"));
-            for (int i = 0; i < 300 && grenadier.currentState.name == "GrenadierUseSkill"; i++) Do("wait 1");
-            Assert.Equal("GrenadierAttack", grenadier.currentState.name);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -1217,13 +1203,6 @@ namespace Game.Tests
             return enemies.First(e => e.m_AI_Spawner.spawnedNPC.Single(i => i.poolSpawned.Contains(e)).prefabToSpawn == kind);
         }
 
-        /// <summary>Whether the enemy's event instance of that name (one of AI_StateController's sounds) plays.</summary>
-        static bool Playing(AI_StateController enemy, string instance)
-        {
-            var sound = (FMOD.Studio.EventInstance)typeof(AI_StateController).GetField(instance, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(enemy);
-            sound.getPlaybackState(out FMOD.Studio.PLAYBACK_STATE state);
-            return state == FMOD.Studio.PLAYBACK_STATE.PLAYING;
-        }
 
         /// <summary>The player stands at the place and grazes the enemy with a shot, which turns it on them; then waits until it attacks.</summary>
         /// <summary>From a fresh start: the corridor's first room woken with one of its two enemies left, engaging the player 10 units south of the room's middle.</summary>

@@ -38,6 +38,14 @@ namespace Game.Tests
             Do("click ShowMap", "click " + location, "click StartMap", "wait 600");
         }
 
+        /// <summary>Whether the enemy's event instance of that name (one of AI_StateController's sounds) plays.</summary>
+        public static bool Playing(AI_StateController enemy, string instance)
+        {
+            var sound = (FMOD.Studio.EventInstance)typeof(AI_StateController).GetField(instance, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(enemy);
+            sound.getPlaybackState(out FMOD.Studio.PLAYBACK_STATE state);
+            return state == FMOD.Studio.PLAYBACK_STATE.PLAYING;
+        }
+
         /// <summary>Points the pointer at a place in the world, as the player's mouse would.</summary>
         public static void Aim(Vector3 at)
         {
