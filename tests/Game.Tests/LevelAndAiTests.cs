@@ -859,6 +859,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASoldierTurnsOnANearerPlayerAndChasesATargetThatGotFar()
+        {
+            AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
+            Assert.Same(Player, enemy.chaseTarget);
+
+            // A party member's character comes nearer than the player: the soldier goes for it.
+            var ally = new GameObject("Ally") { tag = "Player" };
+            ally.SetActive(false);
+            ally.transform.position = enemy.transform.position + enemy.transform.forward * 3f;
+            var form = ally.AddComponent<LivingForm>();
+            var stats = ally.AddComponent<CharacterStats>();
+            stats.livingForm = form;
+            stats.isOffline = true;
+            ally.SetActive(true);
+            form.health = form.healthMax;
+            GameRoomManager.instance.AddPlayer(ally, "bob");
+            for (int i = 0; i < 50 && enemy.chaseTarget != ally.transform; i++) Do("wait 1");
+            Assert.Same(ally.transform, enemy.chaseTarget);
+
+            // It walks off, over 40 units away: the soldier chases it.
+            ally.transform.position = enemy.transform.position + enemy.transform.forward * 45f;
+            for (int i = 0; i < 50 && enemy.currentState.name != "Chase"; i++) Do("wait 1");
+            Assert.Equal("Chase", enemy.currentState.name);
+            Assert.Same(ally.transform, enemy.chaseTarget);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void ABadlyHurtSoldierRunsFromThePlayerNoFurtherThanTheLevelsFloorAndComesBackOnceHealed()
         {
             AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
@@ -1018,6 +1046,11 @@ namespace Game.Tests
             InFrontOf(swordsman, 15f);
             for (int i = 0; i < 100 && swordsman.GetCurrentWeaponType() != EBaseWeaponStatsWeaponType.rifle; i++) Do("wait 1");
             Assert.Equal(EBaseWeaponStatsWeaponType.rifle, swordsman.GetCurrentWeaponType());
+
+            // A player over 25 units off is chased.
+            InFrontOf(swordsman, 30f);
+            for (int i = 0; i < 50 && swordsman.currentState.name != "SwordsmanChase"; i++) Do("wait 1");
+            Assert.Equal("SwordsmanChase", swordsman.currentState.name);
             Assert.Empty(Host.Exceptions);
         }
 
