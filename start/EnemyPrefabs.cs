@@ -385,18 +385,7 @@ namespace GameStart
             w.attackSpeed = 1f;
             w.objectGraphicModel = Build.Object("Model", go.transform);
             w.shootingPoint = go.transform;
-            GameObject edge = Build.Object("MeleeDamage", go.transform, false);
-            edge.transform.localPosition = new Vector3(0f, 0f, 0.9f);
-            BoxCollider box = edge.AddComponent<BoxCollider>();
-            box.isTrigger = true;
-            box.size = new Vector3(2.6f, 3f, 2.6f);
-            Projectile hit = edge.AddComponent<Projectile>();
-            hit.speed = 0f;
-            hit.speedRndAdd = 0f;
-            hit.needAutoDestroy = false;
-            hit.destroyOnCollisionWithEnemy = false;
-            hit.comboMultiplier = 0f;
-            w.meleeProjectiles = new[] { hit };
+            w.meleeProjectiles = new[] { PlayerPrefabs.MeleeEdge(go.transform, new Vector3(0f, 0f, 0.9f)) };
         }
 
         /// <summary>

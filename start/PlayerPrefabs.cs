@@ -295,25 +295,32 @@ namespace GameStart
             Host.Prefab("Weapons/" + id, go =>
             {
                 weapon = NewWeapon(go, id, EBaseWeaponStatsWeaponType.melee, 2, ECardWeaponType.melee, holster);
-                GameObject edge = Build.Object("MeleeDamage", go.transform, false);
-                edge.transform.localPosition = new Vector3(-0.3f, 0f, 0.9f);
-                BoxCollider box = edge.AddComponent<BoxCollider>();
-                box.isTrigger = true;
-                box.size = new Vector3(2.6f, 3f, 2.6f);
-                Projectile hit = edge.AddComponent<Projectile>();
-                // It stays on the sword: it neither flies, nor expires, nor goes when it hits.
-                hit.speed = 0f;
-                hit.speedRndAdd = 0f;
-                hit.needAutoDestroy = false;
-                hit.destroyOnCollisionWithEnemy = false;
+                Projectile hit = MeleeEdge(go.transform, new Vector3(-0.3f, 0f, 0.9f));
                 hit.impactForce = 6f;
-                // The weapon gives its comboMultiplier (0) to the bullets it fires, not to these.
-                hit.comboMultiplier = 0f;
                 SetHitEffects(hit, "sword");
                 weapon.meleeProjectiles = new[] { hit };
                 weapon.shootingPoint = go.transform;
             });
             return weapon;
+        }
+
+        /// <summary>A blade's edge: a trigger in front of it, off until the attack clip's events hold it out.</summary>
+        internal static Projectile MeleeEdge(Transform blade, Vector3 localPosition)
+        {
+            GameObject edge = Build.Object("MeleeDamage", blade, false);
+            edge.transform.localPosition = localPosition;
+            BoxCollider box = edge.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(2.6f, 3f, 2.6f);
+            Projectile hit = edge.AddComponent<Projectile>();
+            // It stays on the blade: it neither flies, nor expires, nor goes when it hits.
+            hit.speed = 0f;
+            hit.speedRndAdd = 0f;
+            hit.needAutoDestroy = false;
+            hit.destroyOnCollisionWithEnemy = false;
+            // The weapon gives its comboMultiplier (0) to the bullets it fires, not to these.
+            hit.comboMultiplier = 0f;
+            return hit;
         }
 
         /// <summary>
