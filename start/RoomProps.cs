@@ -116,27 +116,35 @@ namespace GameStart
         /// <summary>A barrel that breaks when shot, blows up around it (twice as hard on NPCs) and leaves the simple containers' loot (through LootManager).</summary>
         static void Barrel(Transform parent, Vector3 position)
         {
-            GameObject barrel = Build.Object("ExplosiveBarrel", parent);
-            barrel.tag = "Barrel";
+            DestructableObject destructable = Destructable(parent, "ExplosiveBarrel", position, new Vector3(1f, 2f, 1f), 20f);
+            GameObject barrel = destructable.gameObject;
             barrel.layer = LayerMask.NameToLayer("AttackableNPC");
-            barrel.transform.localPosition = position;
-            var body = barrel.AddComponent<BoxCollider>();
-            body.center = new Vector3(0f, 1f, 0f);
-            body.size = new Vector3(1f, 2f, 1f);
-            LivingForm shell = barrel.AddComponent<LivingForm>();
-            shell.healthMax = shell.health = 20f;
-            shell.shieldsMax = shell.shields = 0f;
-            shell.structureMaterial = ELivingFormMaterial.metal;
-            shell.enemyGroup = 1;
-            DestructableObject destructable = barrel.AddComponent<DestructableObject>();
-            destructable.livingForm = shell;
-            destructable.fxObject = Build.Add<ParticleSystem>("Fx", barrel.transform);
-            destructable.graphicObject = Build.Object("Model", barrel.transform);
-            destructable.destroyedObject = Build.Object("Wreck", barrel.transform, false);
             destructable.explosiveDamageAreaObject = Blast(barrel.transform, 30f, 3f, EEffectAffectGroup.all);
             destructable.explosiveDamageAreaObject.GetComponent<EffectDamageCollider>().npcDamageMultiplier = 2f;
             destructable.lootSpawnShift = Vector3.back * 2f;
+        }
+
+        /// <summary>A metal body tagged Barrel, standing on the floor, that breaks when its health is shot away.</summary>
+        static DestructableObject Destructable(Transform parent, string name, Vector3 position, Vector3 size, float health)
+        {
+            GameObject go = Build.Object(name, parent);
+            go.tag = "Barrel";
+            go.transform.localPosition = position;
+            var body = go.AddComponent<BoxCollider>();
+            body.center = new Vector3(0f, size.y / 2f, 0f);
+            body.size = size;
+            LivingForm shell = go.AddComponent<LivingForm>();
+            shell.healthMax = shell.health = health;
+            shell.shieldsMax = shell.shields = 0f;
+            shell.structureMaterial = ELivingFormMaterial.metal;
+            shell.enemyGroup = 1;
+            DestructableObject destructable = go.AddComponent<DestructableObject>();
+            destructable.livingForm = shell;
+            destructable.fxObject = Build.Add<ParticleSystem>("Fx", go.transform);
+            destructable.graphicObject = Build.Object("Model", go.transform);
+            destructable.destroyedObject = Build.Object("Wreck", go.transform, false);
             shell.takeDamage_Event.AddListener(destructable.TakenDamage);
+            return destructable;
         }
 
         /// <summary>
@@ -146,25 +154,10 @@ namespace GameStart
         /// </summary>
         static void CoverCrate(Transform parent, Vector3 position, ENavigationPointType pointType)
         {
-            GameObject crate = Build.Object("CoverCrate", parent);
-            crate.tag = "Barrel";
-            crate.transform.localPosition = position;
-            var body = crate.AddComponent<BoxCollider>();
-            body.center = new Vector3(0f, 0.75f, 0f);
-            body.size = new Vector3(1.5f, 1.5f, 1.5f);
-            LivingForm shell = crate.AddComponent<LivingForm>();
-            shell.healthMax = shell.health = 60f;
-            shell.shieldsMax = shell.shields = 0f;
-            shell.structureMaterial = ELivingFormMaterial.metal;
-            shell.enemyGroup = 1;
-            DestructableObject destructable = crate.AddComponent<DestructableObject>();
-            destructable.livingForm = shell;
+            DestructableObject destructable = Destructable(parent, "CoverCrate", position, new Vector3(1.5f, 1.5f, 1.5f), 60f);
+            GameObject crate = destructable.gameObject;
             destructable.isExplosion = false;
-            destructable.fxObject = Build.Add<ParticleSystem>("Fx", crate.transform);
-            destructable.graphicObject = Build.Object("Model", crate.transform);
-            destructable.destroyedObject = Build.Object("Wreck", crate.transform, false);
             destructable.lootSpawnShift = Vector3.back * 1.5f;
-            shell.takeDamage_Event.AddListener(destructable.TakenDamage);
             var cover = Build.Add<AI_NavigationPoint>(pointType == ENavigationPointType.cover ? "CoverPoint" : "HideoutPoint", crate.transform);
             cover.pointType = pointType;
             cover.transform.localPosition = new Vector3(0f, 0f, 1f);
