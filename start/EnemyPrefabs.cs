@@ -78,7 +78,7 @@ namespace GameStart
                     s.startPosition.localPosition = new Vector3(0f, 0f, 2.5f);
                     s.endPosition = Build.Object("End", go.transform).transform;
                     s.endPosition.localPosition = new Vector3(0f, 0f, 8f);
-                    s.damageCollider = Blast(go.transform, 25f, 1.5f, EEffectAffectGroup.player);
+                    s.damageCollider = RoomProps.Blast(go.transform, 25f, 1.5f, EEffectAffectGroup.player);
                     s.effectObject = s.damageCollider.gameObject;
                 }),
                 SkillUser("CircleDamage", rifle, ragdoll, null, go =>
@@ -195,11 +195,9 @@ namespace GameStart
             var scared = Asset<AI_RunAwayDecision>("RunAway");
             var barrels = Asset<AI_TryToAttackDestructable>("TryToAttackDestructable", d => d.destructablesMask = LayerMask.GetMask("AttackableNPC"));
 
-            patrol.actions = new AI_Action[] { Asset<AI_Action_Patrol>("Patrol") };
+            Hunt(patrol, chase, attack);
             patrol.transitions = new[] { To(Asset<AI_LookDecision>("Look"), chase, remain), To(scared, flee, remain) };
-            chase.actions = new AI_Action[] { Asset<AI_Action_MoveToTarget>("MoveToTarget") };
             chase.transitions = new[] { To(inRange, attack, remain), To(scared, flee, remain), To(dead, patrol, remain) };
-            attack.actions = new AI_Action[] { Asset<AI_Action_AttackTarget>("AttackTarget") };
             attack.transitions = new[]
             {
                 To(Asset<AI_SwitchTargetDecision>("SwitchTarget"), chase, remain),
@@ -233,11 +231,9 @@ namespace GameStart
             var dead = Asset<AI_TargetIsDeadDecision>("TargetIsDead");
             var inRange = Asset<AI_RangeAttackDecision>("RangeAttack");
 
-            patrol.actions = new AI_Action[] { Asset<AI_Action_Patrol>("Patrol") };
+            Hunt(patrol, chase, attack);
             patrol.transitions = new[] { To(Asset<AI_LookDecision>("Look"), chase, remain) };
-            chase.actions = new AI_Action[] { Asset<AI_Action_MoveToTarget>("MoveToTarget") };
             chase.transitions = new[] { To(inRange, attack, remain), To(dead, patrol, remain) };
-            attack.actions = new AI_Action[] { Asset<AI_Action_AttackTarget>("AttackTarget") };
             attack.transitions = new[]
             {
                 To(inRange, remain, chase),
@@ -264,16 +260,14 @@ namespace GameStart
             var dead = Asset<AI_TargetIsDeadDecision>("TargetIsDead");
             var inRange = Asset<AI_RangeAttackDecision>("RangeAttack");
 
-            patrol.actions = new AI_Action[] { Asset<AI_Action_Patrol>("Patrol") };
+            Hunt(patrol, chase, attack);
             patrol.transitions = new[] { To(Asset<AI_LookDecision>("Look"), chase, remain) };
-            chase.actions = new AI_Action[] { Asset<AI_Action_MoveToTarget>("MoveToTarget") };
             chase.transitions = new[]
             {
                 To(Asset<AI_SwitchToWeaponDecision>("SwitchToRifle", d => { d.typeToSwitch = EBaseWeaponStatsWeaponType.rifle; d.distanceMin = 10f; d.distanceMax = 60f; }), remain, remain),
                 To(inRange, attack, remain),
                 To(dead, patrol, remain),
             };
-            attack.actions = new AI_Action[] { Asset<AI_Action_AttackTarget>("AttackTarget") };
             attack.transitions = new[]
             {
                 To(Asset<AI_SwitchToWeaponDecision>("SwitchToBlade", d => { d.typeToSwitch = EBaseWeaponStatsWeaponType.melee; d.distanceMin = 0f; d.distanceMax = 6f; }), remain, remain),
@@ -295,11 +289,9 @@ namespace GameStart
             var dead = Asset<AI_TargetIsDeadDecision>("TargetIsDead");
             var inRange = Asset<AI_RangeAttackDecision>("RangeAttack");
 
-            patrol.actions = new AI_Action[] { Asset<AI_Action_Patrol>("Patrol") };
+            Hunt(patrol, chase, attack);
             patrol.transitions = new[] { To(Asset<AI_LookDecision>("Look"), chase, remain) };
-            chase.actions = new AI_Action[] { Asset<AI_Action_MoveToTarget>("MoveToTarget") };
             chase.transitions = new[] { To(inRange, attack, remain), To(dead, patrol, remain), To(Asset<AI_RunToAlertDecision>("RunToAlert", d => d.lookRange = 30f), run, remain) };
-            attack.actions = new AI_Action[] { Asset<AI_Action_AttackTarget>("AttackTarget") };
             attack.transitions = new[] { To(inRange, remain, chase), To(dead, patrol, remain) };
             run.actions = chase.actions;
             run.transitions = new[] { To(Asset<AI_AlertIsTakenDecision>("AlertIsTaken"), use, remain) };
@@ -316,11 +308,9 @@ namespace GameStart
             var inRange = Asset<AI_RangeAttackDecision>("RangeAttack");
             var hide = Asset<AI_ChangeStealthModeDecision>("StealthOn", d => d.activateStealth = true);
 
-            patrol.actions = new AI_Action[] { Asset<AI_Action_Patrol>("Patrol") };
+            Hunt(patrol, chase, attack);
             patrol.transitions = new[] { To(hide, remain, remain), To(Asset<AI_LookDecision>("Look"), chase, remain) };
-            chase.actions = new AI_Action[] { Asset<AI_Action_MoveToTarget>("MoveToTarget") };
             chase.transitions = new[] { To(hide, remain, remain), To(inRange, attack, remain), To(dead, patrol, remain) };
-            attack.actions = new AI_Action[] { Asset<AI_Action_AttackTarget>("AttackTarget") };
             attack.transitions = new[] { To(Asset<AI_ChangeStealthModeDecision>("StealthOff", d => d.activateStealth = false), remain, remain), To(inRange, remain, chase), To(dead, patrol, remain) };
             return Keep(patrol, chase, attack, remain);
         }
@@ -335,11 +325,9 @@ namespace GameStart
             AI_State use = State(name + "UseSkill"), remain = State("RemainInState");
             var dead = Asset<AI_TargetIsDeadDecision>("TargetIsDead");
             var inRange = Asset<AI_RangeAttackDecision>("RangeAttack");
-            patrol.actions = new AI_Action[] { Asset<AI_Action_Patrol>("Patrol") };
+            Hunt(patrol, chase, attack);
             patrol.transitions = new[] { To(Asset<AI_LookDecision>("Look"), chase, remain) };
-            chase.actions = new AI_Action[] { Asset<AI_Action_MoveToTarget>("MoveToTarget") };
             chase.transitions = new[] { To(inRange, attack, remain), To(dead, patrol, remain) };
-            attack.actions = new AI_Action[] { Asset<AI_Action_AttackTarget>("AttackTarget") };
             attack.transitions = new[] { To(inRange, remain, chase), To(Asset<AI_UseSkillDecision>("UseSkill"), use, remain), To(dead, patrol, remain) };
             use.actions = new AI_Action[] { Asset<AI_Action_UseSpecialSkill>("UseSpecialSkill") };
             if (sound != null) use.transitionActions = new[] { sound };
@@ -360,17 +348,6 @@ namespace GameStart
         }
 
         static GameObject Part(string name, Transform parent) { return Build.Object(name, parent, false); }
-
-        /// <summary>A blow of the given damage that strikes what stands within its range once it is switched on.</summary>
-        static EffectDamageCollider Blast(Transform parent, float damage, float range, EEffectAffectGroup group)
-        {
-            EffectDamageCollider blast = Build.Add<EffectDamageCollider>("Blast", parent, false);
-            blast.affectDamage = damage;
-            blast.range = range;
-            blast.affectGroup = group;
-            blast.affectMask = LayerMask.GetMask("Attackable", "AttackableNPC");
-            return blast;
-        }
 
         // ---- blade and ragdoll -----------------------------------------------------------------
 
@@ -428,6 +405,14 @@ namespace GameStart
         static AI_Transition To(AI_Decision decision, AI_State trueState, AI_State falseState)
         {
             return new AI_Transition { decision = decision, trueState = trueState, falseState = falseState, frequency = AI_DecisionFrequency.fast };
+        }
+
+        /// <summary>The actions of the three states every kind has: it patrols, chases what it saw and attacks it.</summary>
+        static void Hunt(AI_State patrol, AI_State chase, AI_State attack)
+        {
+            patrol.actions = new AI_Action[] { Asset<AI_Action_Patrol>("Patrol") };
+            chase.actions = new AI_Action[] { Asset<AI_Action_MoveToTarget>("MoveToTarget") };
+            attack.actions = new AI_Action[] { Asset<AI_Action_AttackTarget>("AttackTarget") };
         }
 
         static T Asset<T>(string name, Action<T> setup = null) where T : ScriptableObject

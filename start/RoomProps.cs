@@ -103,14 +103,14 @@ namespace GameStart
         }
 
         /// <summary>A blast of the given damage that strikes what stands within its range once it is switched on.</summary>
-        static GameObject Blast(Transform parent, float damage, float range, EEffectAffectGroup group)
+        internal static EffectDamageCollider Blast(Transform parent, float damage, float range, EEffectAffectGroup group)
         {
             EffectDamageCollider blast = Build.Add<EffectDamageCollider>("Blast", parent, false);
             blast.affectDamage = damage;
             blast.range = range;
             blast.affectGroup = group;
             blast.affectMask = LayerMask.GetMask("Attackable", "AttackableNPC");
-            return blast.gameObject;
+            return blast;
         }
 
         /// <summary>A barrel that breaks when shot, blows up around it (twice as hard on NPCs) and leaves the simple containers' loot (through LootManager).</summary>
@@ -119,8 +119,9 @@ namespace GameStart
             DestructableObject destructable = Destructable(parent, "ExplosiveBarrel", position, new Vector3(1f, 2f, 1f), 20f);
             GameObject barrel = destructable.gameObject;
             barrel.layer = LayerMask.NameToLayer("AttackableNPC");
-            destructable.explosiveDamageAreaObject = Blast(barrel.transform, 30f, 3f, EEffectAffectGroup.all);
-            destructable.explosiveDamageAreaObject.GetComponent<EffectDamageCollider>().npcDamageMultiplier = 2f;
+            EffectDamageCollider blast = Blast(barrel.transform, 30f, 3f, EEffectAffectGroup.all);
+            blast.npcDamageMultiplier = 2f;
+            destructable.explosiveDamageAreaObject = blast.gameObject;
             destructable.lootSpawnShift = Vector3.back * 2f;
         }
 
@@ -201,7 +202,7 @@ namespace GameStart
             wreck.livingForm = shell;
             wreck.fxObject = Build.Add<ParticleSystem>("Fx", mine.transform);
             wreck.lootQuality = 0;
-            wreck.explosiveDamageAreaObject = Blast(mine.transform, 30f, 3f, EEffectAffectGroup.player);
+            wreck.explosiveDamageAreaObject = Blast(mine.transform, 30f, 3f, EEffectAffectGroup.player).gameObject;
             shell.takeDamage_Event.AddListener(wreck.TakenDamage);
             ExplosiveMineCollider fuse = Build.Add<ExplosiveMineCollider>("Fuse", mine.transform);
             fuse.livingForm = shell;
