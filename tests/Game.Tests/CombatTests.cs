@@ -31,7 +31,8 @@ namespace Game.Tests
 
         /// <summary>
         /// The player walks into the room nearest to the start, whose spawner wakes its enemies; the
-        /// player then stands 6 units from the first one. Unless let loose, the enemies hold their
+        /// player then stands 5 units from the first one, where the player's pick (what stands nearest
+        /// five units along the aim) finds it rather than a barrel or enemy beyond. Unless let loose, the enemies hold their
         /// ground (their agents off), so where they stand stays where a test put them. Answers the
         /// room's enemies.
         /// </summary>
@@ -44,7 +45,7 @@ namespace Game.Tests
             for (int i = 0; i < 100 && !enemies.All(e => e.gameObject.activeInHierarchy); i++) Do("wait 5");
             Assert.All(enemies, e => Assert.True(e.gameObject.activeInHierarchy));
             if (!loose) foreach (AI_StateController e in enemies) e.navMeshAgent.enabled = false;
-            StandBy(enemies[0], 6f);
+            StandBy(enemies[0], 5f);
             return enemies;
         }
 
@@ -470,7 +471,9 @@ namespace Game.Tests
             ToMap();
             Weapon laser = Arms.GetMainHandWeapon();
             Assert.Equal(PlayerPrefabs.LaserId, laser.weaponNameInBase);
-            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            AI_StateController[] enemies = WakeUnarmedEnemies();
+            AI_StateController enemy = enemies[0];
+            foreach (AI_StateController other in enemies.Skip(1)) other.transform.position += Vector3.forward * 200f;
             Aim(enemy.transform.position);
             Do("wait 10");
             float before = Hitpoints(enemy.livingForm);
