@@ -69,10 +69,11 @@ namespace GameStart
                 waveRooms, LevelPrefabs.StartTile("Level/StartRoomPhases", go => Build.Object("Barrier", go.transform, false).transform.localPosition = new Vector3(0f, 0f, 12f)),
                 Rules<RoomRulesPhasesTask>("Phases", r => r.phases = new[] { Phase(0) }));
 
-            // The random layout: rooms scattered on a small grid, every door of a cleared room open.
+            // The random layout: rooms scattered on a small grid, every door of a cleared room open;
+            // no bridges, so a layout of one lone tile (no room fits it) is made again.
             LevelTile[] randomRooms = LevelPrefabs.RoomSet("Level/RandomRoom", LevelPrefabs.SpawnerName, false);
             Add("random", "LocationRandom", "photon_scene_random", "Random", "Rooms scattered at random; kill every enemy.", "LevelGeneratorRandom",
-                randomRooms, LevelPrefabs.StartRoom, g => { g.levelType = ELevelGeneratorType.random; g.levelSize = 3; g.chunksCountMin = 4; g.chunksCountMax = 7; },
+                randomRooms, LevelPrefabs.StartRoom, g => { g.levelType = ELevelGeneratorType.random; g.levelSize = 3; g.chunksCountMin = 4; g.chunksCountMax = 7; g.tileBridgesPrefabs = new LevelTile[0]; g.avoidEmptyRealTiles = true; },
                 Get("location01").Rules);
 
             Add("elite", "LocationElite", "photon_scene_elite", "Elite", "For players far stronger than a new one.", "LevelGeneratorElite",
