@@ -892,6 +892,8 @@ namespace Game.Tests
             AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
             float stats = enemy.enemyStats.health;
             Bounds floor = Generator.GetComponentInChildren<BoxCollider>().bounds;
+            // Its run may take it into the next room, whose burning floor or mine would end it there.
+            foreach (Transform hazard in Object.FindObjectsOfType<Transform>().Where(t => t.name == "BurningFloor" || t.name == "Mine").ToArray()) hazard.gameObject.SetActive(false);
 
             enemy.livingForm.TakeDamage(enemy.livingForm.shields + enemy.livingForm.health - 10f, PlayerForm);
             Do("wait 2");
