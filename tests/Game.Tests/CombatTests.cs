@@ -227,7 +227,8 @@ namespace Game.Tests
             InLevel();
             AI_StateController[] enemies = WakeEnemies();
             AI_StateController clicked = enemies[1];
-            StandBy(clicked, 6f);
+            foreach (AI_StateController other in enemies.Where(e => e != clicked)) other.transform.position += Vector3.forward * 200f;
+            StandBy(clicked, 5f);
             Aim(clicked.transform.position + Vector3.up * 1.3f);
             Do("key Fire1", "wait 2");
             Assert.Same(clicked.gameObject, Marker.targetGameObject);
