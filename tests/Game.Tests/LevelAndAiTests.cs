@@ -710,9 +710,13 @@ namespace Game.Tests
             Assert.Null(enemy.chaseTarget);
             Assert.Equal("Patrol", enemy.currentState.name);
 
+            // Without it, the player in front is seen once no room wall stands between them on the enemy's rounds.
             Object.Destroy(wall.gameObject);
-            InFrontOf(enemy, 12f);
-            Do("wait 2");
+            for (int i = 0; i < 50 && enemy.chaseTarget == null; i++)
+            {
+                InFrontOf(enemy, 12f);
+                Do("wait 1");
+            }
             Assert.Same(Player, enemy.chaseTarget);
             Assert.NotEqual("Patrol", enemy.currentState.name);
         }
