@@ -59,6 +59,12 @@ namespace Game.Tests
             player.position = new Vector3(enemy.transform.position.x, player.position.y, enemy.transform.position.z) + away.normalized * distance;
         }
 
+        /// <summary>Sends the enemies but the one kept 200 units north, out of the player's aim and reach.</summary>
+        static void SendOthersAway(AI_StateController[] enemies, AI_StateController kept)
+        {
+            foreach (AI_StateController other in enemies.Where(e => e != kept)) other.transform.position += Vector3.forward * 200f;
+        }
+
         static float Hitpoints(LivingForm form) { return form.shields + form.health; }
 
         /// <summary>
@@ -227,7 +233,7 @@ namespace Game.Tests
             InLevel();
             AI_StateController[] enemies = WakeEnemies();
             AI_StateController clicked = enemies[1];
-            foreach (AI_StateController other in enemies.Where(e => e != clicked)) other.transform.position += Vector3.forward * 200f;
+            SendOthersAway(enemies, clicked);
             StandBy(clicked, 5f);
             Aim(clicked.transform.position + Vector3.up * 1.3f);
             Do("key Fire1", "wait 2");
@@ -372,7 +378,7 @@ namespace Game.Tests
             InLevel();
             AI_StateController[] enemies = WakeUnarmedEnemies();
             AI_StateController enemy = enemies[0];
-            foreach (AI_StateController other in enemies.Skip(1)) other.transform.position += Vector3.forward * 200f;
+            SendOthersAway(enemies, enemy);
             StandBy(enemy, 2f);
             Aim(enemy.transform.position);
             float before = Hitpoints(enemy.livingForm);
@@ -474,7 +480,7 @@ namespace Game.Tests
             Assert.Equal(PlayerPrefabs.LaserId, laser.weaponNameInBase);
             AI_StateController[] enemies = WakeUnarmedEnemies();
             AI_StateController enemy = enemies[0];
-            foreach (AI_StateController other in enemies.Skip(1)) other.transform.position += Vector3.forward * 200f;
+            SendOthersAway(enemies, enemy);
             Aim(enemy.transform.position);
             Do("wait 10");
             float before = Hitpoints(enemy.livingForm);
@@ -1009,7 +1015,7 @@ namespace Game.Tests
 
             AI_StateController[] enemies = WakeUnarmedEnemies();
             AI_StateController enemy = enemies[0];
-            foreach (AI_StateController other in enemies.Skip(1)) other.transform.position += Vector3.forward * 200f;
+            SendOthersAway(enemies, enemy);
             StandBy(enemy, 2.5f); // the camera looks 2 ahead of the player, and takes in what is within 5 of that
             Do("wait 220"); // the spotter looks every two seconds, then the camera moves over
             Assert.Contains(enemy.transform, follow.targets);
