@@ -32,9 +32,9 @@ namespace Game.Tests
         /// <summary>
         /// The player walks into the room nearest to the start, whose spawner wakes its enemies; the
         /// player then stands 5 units from the first one, where the player's pick (what stands nearest
-        /// five units along the aim) finds it rather than a barrel or enemy beyond. Unless let loose, the enemies hold their
-        /// ground (their agents off), so where they stand stays where a test put them. Answers the
-        /// room's enemies.
+        /// five units along the aim) finds it rather than a barrel or enemy beyond. Unless let loose,
+        /// the enemies hold their ground (their agents off), so where they stand stays where a test put
+        /// them. Answers the room's enemies.
         /// </summary>
         static AI_StateController[] WakeEnemies(bool loose = false)
         {
