@@ -424,6 +424,7 @@ public class GameRoomManager : MonoBehaviour
 	{
 		if(cameraTextureGrabber)
 		{
+			cameraTextureGrabber.PerformanceSpike();
 		}
 	}
 

@@ -77,8 +77,10 @@ namespace GameStart
             spotter.mainCamera = camera;
             spotter.mapNavigationCamera = mapCamera;
             spotter.cameraShake = shake;
-            // The player's camera renders through the scaled target that the room's spikes lower; the map's camera sees without fog.
+            // The player's camera renders through the scaled target that the room's spikes (its blasts)
+            // lower, down to half; the map's camera sees without fog.
             spotter.cameraTextureGrabber = cameraObject.AddComponent<SimpleTextureGrabber>();
+            spotter.cameraTextureGrabber.renderingResolutionMultiplierMin = 0.5f;
             mapCamera.gameObject.AddComponent<NoFog>();
             RenderSettings.fog = true;
             room.playerCamera = camera;

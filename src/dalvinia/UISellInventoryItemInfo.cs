@@ -63,16 +63,16 @@ namespace dalvinia
 						foreach (var inv_item in PlayFabTesting.instance.playerInventory.Inventory)
      					{
 						 if (inv_item.ItemId == card.cardData.cardID) {
+							if(taken++ >= card.selectedCount)
+							{
+								break;
+							}
 							ct++;
 							if(ct == 1)
 							{
 								str+=inv_item.ItemInstanceId;
 							}else{
 								str+="," + inv_item.ItemInstanceId;	
-							}
-							if(++taken == card.selectedCount)
-							{
-								break;
 							}
 						}
      					}
