@@ -78,8 +78,10 @@ namespace GameStart
                     s.startPosition.localPosition = new Vector3(0f, 0f, 2.5f);
                     s.endPosition = Build.Object("End", go.transform).transform;
                     s.endPosition.localPosition = new Vector3(0f, 0f, 8f);
-                    s.damageCollider = RoomProps.Blast(go.transform, 25f, 1.5f, EEffectAffectGroup.player);
+                    s.damageCollider = Strike(go.transform, 25f, 1.5f);
+                    // The sweep is the blast, which strikes as it shows and hides when the sweep is over.
                     s.effectObject = s.damageCollider.gameObject;
+                    s.effectObject.AddComponent<AutoHide>().timer = s.effectTime;
                 }),
                 SkillUser("CircleDamage", rifle, ragdoll, null, go =>
                 {
@@ -120,7 +122,9 @@ namespace GameStart
                     Reach(s, 3f, 12f);
                     s.effectTimeInitial = s.effectTimeAfterAnimation = 0.05f;
                     s.effectTimePost = 0.3f;
-                    s.effectObject = Part("Effect", go.transform);
+                    // The charge: a blast along the ram's reach ahead of the user, which strikes as it shows.
+                    s.effectObject = Strike(go.transform, 20f, 6f).gameObject;
+                    s.effectObject.transform.localPosition = new Vector3(0f, 0f, 6f);
                 }),
                 SkillUser("Vampire", rifle, ragdoll, null, go =>
                 {
@@ -192,7 +196,9 @@ namespace GameStart
             AI_State fromCover = State("AttackFromCover"), flee = State("RunAway"), remain = State("RemainInState");
             var dead = Asset<AI_TargetIsDeadDecision>("TargetIsDead");
             var inRange = Asset<AI_RangeAttackDecision>("RangeAttack");
-            var scared = Asset<AI_RunAwayDecision>("RunAway");
+            // Badly hurt (below a tenth of its health) it runs; cornered, it gathers courage and its
+            // health comes back no further than that tenth, so the next hit after its return kills it.
+            var scared = Asset<AI_RunAwayDecision>("RunAway", d => { d.minimalHealth = 10f; d.minimalBravery = 0f; });
             var barrels = Asset<AI_TryToAttackDestructable>("TryToAttackDestructable", d => d.destructablesMask = LayerMask.GetMask("AttackableNPC"));
 
             Hunt(patrol, chase, attack);
@@ -214,7 +220,7 @@ namespace GameStart
             cover.transitions = new[] { To(Asset<AI_CoverIsTaken>("CoverIsTaken"), fromCover, remain), To(scared, flee, remain), To(dead, patrol, remain) };
             fromCover.actions = attack.actions;
             fromCover.transitions = new[] { To(Asset<AI_LostCoverDecision>("LostCover"), attack, remain), To(scared, flee, remain), To(dead, patrol, remain) };
-            flee.actions = new AI_Action[] { Asset<AI_Action_RunAway>("RunAway") };
+            flee.actions = new AI_Action[] { Asset<AI_Action_RunAway>("RunAway", a => a.regenerateHealthMax = 10f) };
             flee.transitions = new[] { To(Asset<AI_HasBraveryDecision>("HasBravery"), patrol, remain) };
             return Keep(patrol, chase, attack, cover, fromCover, flee, remain);
         }
@@ -349,6 +355,14 @@ namespace GameStart
 
         static GameObject Part(string name, Transform parent) { return Build.Object(name, parent, false); }
 
+        /// <summary>A skill's blast: it strikes the players (their layer), not the enemies around its user.</summary>
+        static EffectDamageCollider Strike(Transform parent, float damage, float range)
+        {
+            EffectDamageCollider blast = RoomProps.Blast(parent, damage, range, EEffectAffectGroup.player);
+            blast.affectMask = LayerMask.GetMask("Attackable");
+            return blast;
+        }
+
         // ---- blade and ragdoll -----------------------------------------------------------------
 
         /// <summary>The enemy blade ("enemy_sword" of params/w_e): its edge hurts while the attack clip's events hold it out.</summary>
@@ -362,7 +376,11 @@ namespace GameStart
             w.attackSpeed = 1f;
             w.objectGraphicModel = Build.Object("Model", go.transform);
             w.shootingPoint = go.transform;
-            w.meleeProjectiles = new[] { PlayerPrefabs.MeleeEdge(go.transform, new Vector3(0f, 0f, 0.9f)) };
+            Projectile edge = PlayerPrefabs.MeleeEdge(go.transform, new Vector3(0f, 0f, 0.9f));
+            // It cuts the players, and not the swordsman's own side.
+            edge.allowSameGroupDamage = false;
+            PlayerPrefabs.SetHitEffects(edge, "enemy_sword");
+            w.meleeProjectiles = new[] { edge };
         }
 
         /// <summary>

@@ -57,7 +57,6 @@ namespace GameStart
                 pistolAmmo = Loot("Level/Loot/PistolAmmo", ELootDropItemType.ammoPistol, 12, 0f),
                 scrap = Loot("Level/Loot/Scrap", ELootDropItemType.resource, 1, 0f, "scrap_01"),
                 card = Loot("Level/Loot/Card", ELootDropItemType.card, 1, 0f, "card_damage_01"),
-                weaponBox = Loot("Level/Loot/WeaponBox", ELootDropItemType.box, 1, 0f, "weapon_box_01"),
             };
             // What a broken barrel leaves (LootManager.lootFromSimpleContainers): mostly ammo.
             ContainerLoot = new[]
@@ -75,7 +74,12 @@ namespace GameStart
             // The spawners the rooms name in spawnerSetNames, for the rules that pick one (manualSpawnerSelection).
             Host.Prefab(SpawnerSetNames[0], go => Spawner(go, Item("guard", EnemyPrefabs.Guard, 1), Item("stalker", EnemyPrefabs.Stalker, 1)));
             Host.Prefab(SpawnerSetNames[1], go => Spawner(go, Item("swordsman", EnemyPrefabs.Swordsman, 1), Item("marksman", EnemyPrefabs.Marksman, 1)));
-            Host.Prefab(SpawnerSetNames[2], go => Spawner(go, Item("jumper", EnemyPrefabs.Jumper, 2, 0, JumpInPointIndex)));
+            // The data steal's: its jumpers come again while the data is taken, each point taken moving it to the next.
+            Host.Prefab(SpawnerSetNames[2], go =>
+            {
+                Spawner(go, Item("jumper", EnemyPrefabs.Jumper, 2, 0, JumpInPointIndex));
+                go.GetComponent<AI_Spawner>().spawnerType = AI_SpawnerType.datasteal;
+            });
             // The boss room's: one of each skill user.
             Host.Prefab(SkillsSpawnerName, go => Spawner(go, System.Array.ConvertAll(EnemyPrefabs.SkillUsers, user => Item(user.name, user, 1))));
             door = Host.Prefab(DoorName, Door);
@@ -260,7 +264,7 @@ namespace GameStart
         }
 
         /// <summary>The pick-ups an enemy may leave behind.</summary>
-        class EnemyLoot { public GameObject health, rifleAmmo, pistolAmmo, scrap, card, weaponBox; }
+        class EnemyLoot { public GameObject health, rifleAmmo, pistolAmmo, scrap, card; }
 
         /// <summary>A pick-up that the player's loot collector takes when it walks over it.</summary>
         static GameObject Loot(string path, ELootDropItemType type, int count, float percent, string itemId = "")
@@ -353,7 +357,6 @@ namespace GameStart
             {
                 new EnemyLootDropItem { prefab = loot.scrap, chance = 30f, count = 1 },
                 new EnemyLootDropItem { prefab = loot.card, chance = 5f, count = 1 },
-                new EnemyLootDropItem { prefab = loot.weaponBox, chance = 3f, count = 1 },
             };
             drop.healthDrop = new EnemyLootDropItem { prefab = loot.health, chance = 30f };
             drop.ammoMainHandDrop = new EnemyLootDropItem { prefab = loot.rifleAmmo, chance = 30f, count = 30 };
@@ -390,6 +393,8 @@ namespace GameStart
             p.speed = 40f;
             p.destroyAfter = 1.5f;
             p.spherecastPrecision = true;
+            // It hurts the players, and not the shooter's own side.
+            p.allowSameGroupDamage = false;
             p.projectileSplatter_Human = PlayerPrefabs.BloodPrefabs[0];
             p.projectileSplatter_Alien = PlayerPrefabs.BloodPrefabs[1];
             p.projectileSplatter_Metal = PlayerPrefabs.BloodPrefabs[2];

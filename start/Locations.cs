@@ -46,8 +46,10 @@ namespace GameStart
                 Rules<RoomRulesKillTargetsTask>("KillTargets", r => { r.targetsIDs = new[] { 0, 1 }; r.manualSpawnerSelection = 0; }));
 
             // The second data point shows once the first one's data is taken (the rules' phases).
-            Add("datasteal", "LocationDataSteal", "photon_scene_datasteal", "Data steal", "Stand on the start room's data points until their data is taken.",
+            // The rules drive one spawner, so the corridor holds one room past the start room.
+            Add("datasteal", "LocationDataSteal", "photon_scene_datasteal", "Data steal", "Stand on the start room's data points until their data is taken.", "LevelGeneratorDataSteal", LevelPrefabs.Rooms,
                 LevelPrefabs.StartTile("Level/StartRoomDataSteal", go => DataPoint(go.transform, "DataPointA", new Vector3(8f, 0f, 8f)), go => DataPoint(go.transform, "DataPointB", new Vector3(-8f, 0f, 8f))),
+                g => { g.generateSpawnersManually = true; g.chunksCountMin = 2; g.chunksCountMax = 3; },
                 Rules<RoomRulesDataStealTask>("DataSteal", r =>
                 {
                     r.dataPointsNeeded = 2;
@@ -154,6 +156,8 @@ namespace GameStart
         static void DefendedCore(Transform parent, Vector3 position)
         {
             LivingForm core = Target(parent, "DefendedCore", position, 200f).GetComponent<LivingForm>();
+            // On the players' side: the enemies' shots hurt it.
+            core.enemyGroup = 0;
             var defence = core.gameObject.AddComponent<DefenceTargetDeath>();
             defence.livingForm = core;
             core.healthIsZero.AddListener(defence.TookDamage);

@@ -188,12 +188,12 @@ namespace GameStart
             flyBySphere.isTrigger = true;
             flyBySphere.radius = 7f;
             stats.flyBySoundTrigger = flyBy;
-            // The trigger that picks up the loot the player walks over (LootDropItem).
+            // The trigger that picks up the loot the player walks over (LootDropItem): round the
+            // player's root, which stands one above the floor, it reaches down to the loot there.
             LootCollector collector = Build.Add<LootCollector>("LootCollector", go.transform);
             collector.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
             SphereCollider reach = collector.gameObject.AddComponent<SphereCollider>();
             reach.isTrigger = true;
-            reach.center = new Vector3(0f, 1f, 0f);
             reach.radius = 1.5f;
             collector.player = stats;
 
@@ -404,7 +404,7 @@ namespace GameStart
             return projectile;
         }
 
-        static void SetHitEffects(Projectile projectile, string kind)
+        internal static void SetHitEffects(Projectile projectile, string kind)
         {
             projectile.projectileSplatter_Human = BloodPrefabs[0];
             projectile.projectileSplatter_Alien = BloodPrefabs[1];

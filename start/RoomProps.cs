@@ -138,7 +138,8 @@ namespace GameStart
             shell.healthMax = shell.health = health;
             shell.shieldsMax = shell.shields = 0f;
             shell.structureMaterial = ELivingFormMaterial.metal;
-            shell.enemyGroup = 1;
+            // Neutral (neither the players' 0 nor the enemies' 1): both sides' shots break it.
+            shell.enemyGroup = 2;
             DestructableObject destructable = go.AddComponent<DestructableObject>();
             destructable.livingForm = shell;
             destructable.fxObject = Build.Add<ParticleSystem>("Fx", go.transform);
@@ -207,9 +208,11 @@ namespace GameStart
             ExplosiveMineCollider fuse = Build.Add<ExplosiveMineCollider>("Fuse", mine.transform);
             fuse.livingForm = shell;
             fuse.delay = 1f;
+            // The pad reaches from the floor up to the body of a player walking over it.
             var pad = fuse.gameObject.AddComponent<BoxCollider>();
             pad.isTrigger = true;
-            pad.size = new Vector3(2f, 1f, 2f);
+            pad.center = new Vector3(0f, 1f, 0f);
+            pad.size = new Vector3(2f, 2f, 2f);
             fuse.warningObject = Build.Object("Warning", fuse.transform, false);
         }
 

@@ -566,6 +566,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEnemysBulletPassesItsRoomMateUnhurtOnItsWayToThePlayer()
+        {
+            InLevel();
+            AI_StateController[] enemies = WakeUnarmedEnemies();
+            LivingForm mate = enemies[1].livingForm;
+            mate.transform.position = new Vector3(Player.transform.position.x, 0f, Player.transform.position.z + 2f);
+            float unhurt = Hitpoints(mate);
+            Vector3 target = Player.transform.position + Vector3.up * 1.5f;
+            Shot(LevelPrefabs.EnemyProjectile, target + Vector3.forward * 3.5f, target, Impact(10f), 0, enemies[0].livingForm, EWeaponOwner.enemy);
+            Do("wait 10");
+            Assert.Equal(unhurt, Hitpoints(mate), 3);
+            Assert.Equal(90f, Life.shields, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void APlayersLethalHitLeavesItTwoHealthOnceThenKillsIt()
         {
             InLevel();
@@ -755,16 +771,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARoomsMineThePlayerStepsOnBlowsUpAfterItsDelay()
+        public void ARoomsMineThePlayerWalksOntoBlowsUpAfterItsDelay()
         {
             InLevel();
             Transform mine = QuietRoom().transform.Find("Mine");
             ExplosiveMineCollider fuse = mine.GetComponentInChildren<ExplosiveMineCollider>();
-            Player.transform.position = mine.position;
-            Do("wait 2");
+            WalkTo(mine.position);
             Assert.True(fuse.warningObject.activeSelf);
             Assert.Equal(100f, Life.shields, 3);
-            Do("wait 55");
+            Do("wait 50");
             Assert.False(fuse.gameObject.activeSelf);
             Assert.True(mine.GetComponent<DestructableObject>().destroyed);
             Assert.Equal(70f, Life.shields, 3);
@@ -780,15 +795,19 @@ namespace Game.Tests
             Aim(barrel.transform.position);
             Do("wait 10");
             Assert.Same(barrel.gameObject, Marker.targetGameObject);
-            Do("hold Fire1", "wait 40", "release Fire1");
+            Do("hold Fire1");
+            for (int i = 0; i < 60 && !barrel.destroyed; i++) Do("wait 1");
+            Do("release Fire1");
             Assert.True(barrel.destroyed);
+            // Its blast is a spike: the camera renders at a lowered resolution for a while.
+            Assert.True(GameRoomManager.instance.cameraTextureGrabber.renderingResolutionMultiplier < 1f);
             Assert.False(barrel.graphicObject.activeSelf);
             Assert.True(barrel.destroyedObject.activeSelf);
             LootDropItem loot = Object.FindObjectOfType<LootDropItem>();
             Assert.Contains(GameRoomManager.instance.lootManager.lootFromSimpleContainers, i => loot.name.StartsWith(i.prefab.name));
 
             // The player walks over it and it flies to the player.
-            Player.transform.position = loot.transform.position;
+            WalkTo(loot.transform.position);
             Do("wait 40");
             Assert.Null(Object.FindObjectOfType<LootDropItem>());
             Assert.Empty(Host.Exceptions);
@@ -813,7 +832,7 @@ namespace Game.Tests
             Do("click UseLootBox", "wait 5");
             Assert.False(box.ObjectToEnable.activeSelf);
 
-            Player.transform.position = card.transform.position;
+            WalkTo(card.transform.position);
             Do("wait 40");
             Assert.Null(box.GetComponentInChildren<LootDropItem>());
             Player.transform.position = box.transform.position + Vector3.back * 6f;
@@ -827,7 +846,11 @@ namespace Game.Tests
         {
             InLevel();
             Life.health = 50f;
-            Object.Instantiate(Resources.Load<GameObject>("Level/Loot/Health")).transform.position = Player.transform.position + Vector3.right;
+            Transform health = Object.Instantiate(Resources.Load<GameObject>("Level/Loot/Health")).transform;
+            health.position = new Vector3(Player.transform.position.x + 4f, 0f, Player.transform.position.z);
+            Do("wait 5");
+            Assert.Equal(50f, Life.health, 3);
+            WalkTo(health.position);
             Do("wait 40");
             Assert.Equal(75f, Life.health, 3);
             Assert.Contains("HealthText: 75", Show("PlayerHealth"));
@@ -941,6 +964,14 @@ namespace Game.Tests
             Assert.True(Playing(grenadier, "eventInstance_ThrowGrenade"));
             for (int i = 0; i < 300 && grenadier.currentState.name == "GrenadierUseSkill"; i++) Do("wait 1");
             Assert.Equal("GrenadierAttack", grenadier.currentState.name);
+            Away(grenadier);
+
+            // The blade strikes again on its next use, once its cooldown is over.
+            for (int i = 0; i < 300 && blade.specialSkill.skillStarted; i++) Do("wait 1");
+            Near(users, 0, 3f);
+            UseSkill(blade);
+            Do("wait 10");
+            Assert.Equal(75f, Life.shields, 3);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -973,7 +1004,7 @@ namespace Game.Tests
             Assert.InRange(WalkASecond(), 4.5f, 5.5f);
             Away(smash);
 
-            // The ram turns the enemy at the player and charges without its agent.
+            // The ram turns the enemy at the player and charges without its agent, striking the player.
             AI_StateController ram = Near(users, 4, 6f);
             ram.navMeshAgent.enabled = true;
             UseSkill(ram);
@@ -982,7 +1013,9 @@ namespace Game.Tests
             Vector3 toPlayer = Player.transform.position - ram.transform.position, facing = ram.transform.forward;
             toPlayer.y = facing.y = 0f;
             Assert.InRange(Vector3.Angle(facing, toPlayer), 0f, 2f);
-            Do("wait 25");
+            Do("wait 5");
+            Assert.Equal(80f, Life.shields, 3);
+            Do("wait 20");
             Assert.True(ram.navMeshAgent.enabled);
             Assert.True(ram.specialSkill.skillCompleted);
             Assert.Empty(Host.Exceptions);

@@ -32,24 +32,27 @@ namespace Game.Tests
             Assert.All(spawners, s => Assert.NotEmpty(s.spawnedNPC[0].poolSpawned));
             Assert.Contains("Kill: 0/", Show("TaskStats"));
 
-            // The player walks into each room in turn and shoots what it finds there, its health and
-            // its rifle's reserve kept up (as the level's pick-ups would) so that the walk lasts to the
-            // level's end. The enemies it faces stand their ground: a soldier cornered while running
-            // away gets its health back faster than one rifle takes it.
+            // The player walks into each room in turn, up to what it finds there, and shoots it, its
+            // health and its rifle's reserve kept up (as the level's pick-ups would) so that the walk
+            // lasts to the level's end. A soldier that runs off badly hurt comes back to be finished.
             RoomResultInterface results = PhotonGameManager.instance.roomResultInterface;
             Weapon rifle = room.localPlayerCharacterWeapons.GetMainHandWeapon();
-            for (int step = 0; step < 3000 && !results.gameObject.activeInHierarchy; step++)
+            AI_Spawner[] rooms = spawners.OrderBy(s => s.levelTile.tileIndex).ToArray();
+            for (int step = 0; step < 1500 && !results.gameObject.activeInHierarchy; step++)
             {
                 room.localPlayerLivingForm.health = room.localPlayerLivingForm.healthMax;
                 rifle.currentAmmo = rifle.currentAmmoMax;
                 AI_StateController enemy = spawners.SelectMany(s => s.spawnedNPC[0].poolSpawned)
                     .Where(e => e.gameObject.activeInHierarchy && e.livingForm.health > 0f)
                     .OrderBy(e => Vector3.Distance(e.transform.position, player.position)).FirstOrDefault();
-                if (enemy == null) player.position = spawners[step / 100 % spawners.Length].transform.position + Vector3.up;
+                if (enemy == null)
+                    WalkTo((rooms.FirstOrDefault(s => s.spawnedNPC[0].countToKill > 0) ?? rooms.Last()).transform.position, 2f);
                 else
                 {
-                    enemy.couldBeScared = false;
-                    player.position = enemy.transform.position + (player.position - enemy.transform.position).normalized * 6f;
+                    Vector3 away = player.position - enemy.transform.position;
+                    away.y = 0f;
+                    if (away.magnitude > 7f) WalkTo(enemy.transform.position, 7f);
+                    else if (away.magnitude < 3f) WalkTo(enemy.transform.position + away.normalized * 5f); // too close to shoot it
                     Aim(enemy.transform.position);
                     Do("key Fire1");
                 }
@@ -61,6 +64,17 @@ namespace Game.Tests
             Do("wait 300");
             Assert.Equal(HubScene.Name, ActiveScene);
             Assert.True(PhotonNetwork.inRoom);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void TheReadmesExampleWalksToTheFirstRoomsEastBarrelAndFiresAtWhatTheAimPicksThere()
+        {
+            ToHub();
+            Do("click ShowMap", "click Location01", "click StartMap", "wait 600",
+                "axis Horizontal -1", "axis Vertical 1", "wait 280", "axis Horizontal 1", "wait 40", "axis Horizontal 0", "axis Vertical 0",
+                "axis MouseX 640", "axis MouseY 719", "wait 100", "key Fire1", "wait 50");
+            Assert.Contains("AmmoMagazine: 29", Show("HudCanvas"));
             Assert.Empty(Host.Exceptions);
         }
 

@@ -400,38 +400,46 @@ namespace Game.Tests
         // ---- objectives: a location for each room rule ------------------------------------------------
 
         [Fact]
-        public void TheDataStealLocationsPointsGiveTheirDataToAPlayerStandingOnThemInTurnAndTheLastWins()
+        public void TheDataStealLocationsPointsGiveTheirDataToAPlayerStandingOnThemInTurnWakingItsSpawnerAndTheLastWins()
         {
             ToHub(); ToMap("LocationDataSteal");
             Seconds(1f);
+            // The rules drive the level's one spawner, in its one room past the start room.
+            AI_Spawner spawner = Assert.Single(Generator.spawners);
             GameObject[] points = Corridor()[0].LevelObjects;
             DataCollectionPoint first = points[0].GetComponent<DataCollectionPoint>();
             Assert.True(points[0].activeSelf);
             Assert.False(points[1].activeSelf);
             Assert.Contains("Data points left: 2", Show("TaskStats"));
 
-            // Standing on it takes a unit a second and starts the fight; leaving pauses it.
-            Player.position = points[0].transform.position + Vector3.up;
-            Seconds(1.1f);
-            Assert.True(Generator.spawners[0].isFightStarted);
-            Assert.Equal(2f, first.dataNeeded);
+            // Walking onto it starts the fight, its jumpers dropping in, and takes a unit a second;
+            // walking off pauses it.
+            WalkTo(points[0].transform.position);
+            Assert.True(spawner.isFightStarted);
+            for (int i = 0; i < 100 && first.dataNeeded > 2f; i++) Do("wait 1");
             Assert.True(first.objectWhileStealing.activeSelf && !first.objectWhileNotStealing.activeSelf);
-            Player.position = Corridor()[0].transform.position + Vector3.up;
+            WalkTo(Corridor()[0].transform.position);
+            float left = first.dataNeeded;
             Seconds(2f);
-            Assert.Equal(2f, first.dataNeeded);
+            Assert.Equal(left, first.dataNeeded);
             Assert.True(first.objectWhileNotStealing.activeSelf);
+            Assert.NotEmpty(Awake(spawner));
 
-            // The first point's data taken, the rules' next phase shows the second point.
-            Player.position = points[0].transform.position + Vector3.up;
-            Seconds(2.1f);
+            // The first point's data taken, the spawner moves on to the next point and the rules' next
+            // phase shows the second point.
+            WalkTo(points[0].transform.position);
+            for (int i = 0; i < 300 && points[0].activeSelf; i++) Do("wait 1");
             Assert.False(points[0].activeSelf);
             Assert.True(points[1].activeSelf);
+            Assert.Contains("Get to the next point", Show("MessageGetToNextPoint"));
             Seconds(1f);
             Assert.Contains("Data points left: 1", Show("TaskStats"));
 
-            Player.position = points[1].transform.position + Vector3.up;
-            Seconds(3.1f);
+            // The last one's data taken, the spawner's enemies die at once and the level is won.
+            WalkTo(points[1].transform.position);
+            for (int i = 0; i < 300 && points[1].activeSelf; i++) Do("wait 1");
             Assert.False(points[1].activeSelf);
+            Assert.DoesNotContain(Awake(spawner), e => e.livingForm.health > 0f);
             Assert.Null(Result());
             Assert.Equal("U WIN", AwaitResult(6f));
             Assert.Empty(Host.Exceptions);
@@ -891,7 +899,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ABadlyHurtSoldierRunsFromThePlayerNoFurtherThanTheLevelsFloorAndComesBackOnceHealed()
+        public void ABadlyHurtSoldierRunsFromThePlayerNoFurtherThanTheLevelsFloorAndComesBackWithATenthOfItsHealthAtMost()
         {
             AI_StateController enemy = LoneEnemyEngaged(out LevelTile room);
             float stats = enemy.enemyStats.health;
@@ -899,7 +907,7 @@ namespace Game.Tests
             // Its run may take it into the next room, whose burning floor or mine would end it there.
             foreach (Transform hazard in Object.FindObjectsOfType<Transform>().Where(t => t.name == "BurningFloor" || t.name == "Mine").ToArray()) hazard.gameObject.SetActive(false);
 
-            enemy.livingForm.TakeDamage(enemy.livingForm.shields + enemy.livingForm.health - 10f, PlayerForm);
+            enemy.livingForm.TakeDamage(enemy.livingForm.shields + enemy.livingForm.health - 5f, PlayerForm);
             Do("wait 2");
             Assert.Equal("RunAway", enemy.currentState.name);
             float from = Vector3.Distance(enemy.transform.position, Player.position);
@@ -914,8 +922,11 @@ namespace Game.Tests
             }
             Seconds(1f);
             Assert.NotEqual("RunAway", enemy.currentState.name);
-            Assert.True(enemy.livingForm.health > 15f);
+            // Cornered, it took back health up to a tenth of it and no more: a rifle's hit kills it.
+            Assert.Equal(10f, enemy.livingForm.health);
             Assert.Equal(stats, enemy.enemyStats.health);
+            enemy.livingForm.TakeDamage(12f, PlayerForm);
+            Assert.Equal(0f, enemy.livingForm.health);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -931,6 +942,8 @@ namespace Game.Tests
             for (int i = 0; i < 100 && enemy.chaseTarget != barrel.transform; i++) Do("wait 1");
             Assert.Same(barrel.transform, enemy.chaseTarget);
             Assert.Same(barrel.livingForm, enemy.chaseTargetLivingForm);
+            for (int i = 0; i < 1000 && !barrel.destroyed; i++) Do("wait 1");
+            Assert.True(barrel.destroyed);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -1032,13 +1045,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSwordsmanCutsAClosePlayerWithItsBladeAndShootsAFarOne()
+        public void TheSwordsmanCutsAClosePlayerWithItsBladeSparingTheMarksmanBesideAndShootsAFarOne()
         {
             ToHub(); ToMap("LocationSurvive");
             LevelTile room = Corridor()[1];
             List<AI_StateController> enemies = WakeRoom(room);
             AI_StateController swordsman = Kind(enemies, EnemyPrefabs.Swordsman);
-            Kill(Kind(enemies, EnemyPrefabs.Marksman).livingForm);
+            // The marksman, its gun empty and its agent off, stands by the player within the blade's reach.
+            AI_StateController marksman = Kind(enemies, EnemyPrefabs.Marksman);
+            marksman.navMeshAgent.enabled = false;
+            marksman.weapons.GetCurrentWeapon().currentAmmoMagazine = marksman.weapons.GetCurrentWeapon().currentAmmo = 0;
             Engage(swordsman, room.transform.position + new Vector3(0f, 1f, -10f), "SwordsmanAttack");
             Assert.Equal(EBaseWeaponStatsWeaponType.rifle, swordsman.GetCurrentWeaponType());
 
@@ -1046,8 +1062,17 @@ namespace Game.Tests
             float before = PlayerForm.health + PlayerForm.shields;
             for (int i = 0; i < 100 && swordsman.GetCurrentWeaponType() != EBaseWeaponStatsWeaponType.melee; i++) Do("wait 1");
             Assert.Equal(EBaseWeaponStatsWeaponType.melee, swordsman.GetCurrentWeaponType());
-            for (int i = 0; i < 200 && PlayerForm.health + PlayerForm.shields >= before; i++) { Do("wait 1"); InFrontOf(swordsman, 1.5f); }
+            float unhurt = marksman.livingForm.health + marksman.livingForm.shields;
+            for (int i = 0; i < 200 && PlayerForm.health + PlayerForm.shields >= before; i++)
+            {
+                Do("wait 1");
+                InFrontOf(swordsman, 1.5f);
+                marksman.transform.position = swordsman.transform.position + swordsman.transform.forward * 1.3f + swordsman.transform.right * 0.8f;
+            }
             Assert.True(PlayerForm.health + PlayerForm.shields < before);
+            Do("wait 25"); // the swing's end
+            Assert.Equal(unhurt, marksman.livingForm.health + marksman.livingForm.shields);
+            Kill(marksman.livingForm);
 
             InFrontOf(swordsman, 15f);
             for (int i = 0; i < 100 && swordsman.GetCurrentWeaponType() != EBaseWeaponStatsWeaponType.rifle; i++) Do("wait 1");

@@ -46,6 +46,24 @@ namespace Game.Tests
             return state == FMOD.Studio.PLAYBACK_STATE.PLAYING;
         }
 
+        /// <summary>
+        /// Walks the local player with the axes toward a place on the floor, as a player holding the
+        /// stick that way would (up the screen is north-east), until it stands within reach of it.
+        /// </summary>
+        public static void WalkTo(Vector3 to, float within = 0.5f)
+        {
+            Transform player = GameRoomManager.instance.localPlayerObject.transform;
+            for (int step = 0; step < 1000; step++)
+            {
+                Vector3 way = to - player.position;
+                way.y = 0f;
+                if (way.magnitude <= within) break;
+                Vector3 stick = Quaternion.Euler(0f, -45f, 0f) * way.normalized;
+                Do("axis Horizontal " + stick.x.ToString(CultureInfo.InvariantCulture), "axis Vertical " + stick.z.ToString(CultureInfo.InvariantCulture));
+            }
+            Do("axis Horizontal 0", "axis Vertical 0");
+        }
+
         /// <summary>Points the pointer at a place in the world, as the player's mouse would.</summary>
         public static void Aim(Vector3 at)
         {
