@@ -1,9 +1,10 @@
 // Stand-in for the screen and the hands of a player: the commands that the host loop reads between
-// frames (click, type, key, hold, release, axis, wait, show, disconnect, quit).
+// frames (click, type, key, hold, release, axis, drag, wait, show, disconnect, quit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace UnityEngine
@@ -38,6 +39,16 @@ namespace UnityEngine
                     return 1;
                 }
                 case "click": Click(rest); return 1;
+                case "drag":
+                {
+                    string[] a = rest.Split(' ');
+                    float x, y;
+                    int count;
+                    if (a.Length == 4 && float.TryParse(a[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(a[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y)
+                        && int.TryParse(a[3], out count) && count > 0) Drag(a[0], new Vector2(x, y), count);
+                    else Console.Out.WriteLine("usage: drag NAME DX DY FRAMES");
+                    return 1;
+                }
                 case "type":
                 {
                     string[] a = rest.Split(new[] { ' ' }, 2);
@@ -46,7 +57,7 @@ namespace UnityEngine
                 }
                 case "show": Show(rest); return 0;
                 default:
-                    Console.Out.WriteLine("unknown command: " + command + " (click, type, key, hold, release, axis, wait, show, disconnect, quit)");
+                    Console.Out.WriteLine("unknown command: " + command + " (click, type, key, hold, release, axis, drag, wait, show, disconnect, quit)");
                     return 0;
             }
         }
@@ -91,6 +102,42 @@ namespace UnityEngine
             var toggle = go.GetComponent<Toggle>();
             if (toggle != null && toggle.enabled && toggle.interactable) { toggle.isOn = !toggle.isOn; return true; }
             return false;
+        }
+
+        /// <summary>
+        /// Drags on the active object of that name by offset (screen pixels) over that many frames,
+        /// from where it stands, handing its pointer and drag handlers one PointerEventData as Unity's
+        /// EventSystem does: the press, the drag's begin, a move a frame with its position and delta,
+        /// the drag's end, the release. The frames pass inside the command.
+        /// </summary>
+        static void Drag(string name, Vector2 offset, int frames)
+        {
+            GameObject go = Named(name).FirstOrDefault();
+            if (go == null) { Console.Out.WriteLine("no active object named " + name); return; }
+            Vector2 at = go.transform.position;
+            var pointer = new PointerEventData(EventSystem.current) { position = at, pressPosition = at };
+            Send<IPointerDownHandler>(go, h => h.OnPointerDown(pointer));
+            for (int i = 0; i < frames; i++)
+            {
+                Host.Frames(1);
+                pointer.delta = offset / frames;
+                pointer.position += pointer.delta;
+                if (i == 0) Send<IBeginDragHandler>(go, h => h.OnBeginDrag(pointer));
+                Send<IDragHandler>(go, h => h.OnDrag(pointer));
+            }
+            Host.Frames(1);
+            Send<IEndDragHandler>(go, h => h.OnEndDrag(pointer));
+            Send<IPointerUpHandler>(go, h => h.OnPointerUp(pointer));
+        }
+
+        /// <summary>Calls each handler of that kind on the object; what one throws is logged, as Unity's ExecuteEvents does.</summary>
+        static void Send<T>(GameObject go, Action<T> call)
+        {
+            foreach (T handler in go.GetComponents<T>())
+            {
+                try { call(handler); }
+                catch (Exception e) { Host.LogException(e); }
+            }
         }
 
         /// <summary>Types text into the active input field of that name.</summary>

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.EventSystems' EventSystem, PointerEventData and the pointer handler
 // interfaces. The console device has no pointer over the UI, so IsPointerOverGameObject answers false;
-// the handlers run when a caller passes them a PointerEventData.
+// the handlers run when a caller passes them a PointerEventData (the console device's `drag`).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
