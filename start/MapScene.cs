@@ -215,6 +215,10 @@ namespace GameStart
             controls.buttonSlide = GameStart.Build.Button("Slide", t, null);
             controls.buttonFastSword = GameStart.Build.Button("FastSword", t, null);
             controls.buttonRevive = GameStart.Build.Button("Revive", t, null);
+            // The touch stick: a drag on it writes the Horizontal and Vertical axes the player walks by, its release zeroes them.
+            var stick = GameStart.Build.Ui("IOStick", t).AddComponent<IOStick>();
+            stick.stickBaseTransform = GameStart.Build.Image("StickBase", stick.transform).transform;
+            stick.stickTransform = GameStart.Build.Image("Stick", stick.transform).transform;
             // The camera's distance: each tap takes the next preset, the first being the camera's own.
             var distances = GameStart.Build.Ui("CameraDistances", t).AddComponent<PlayerCameraDistancesSwitcher>();
             distances.variants = new[] { CameraPreset(20f, 12f, 2f, 4f), CameraPreset(26f, 16f, 3f, 6f), CameraPreset(15f, 9f, 1.5f, 3f) };

@@ -288,6 +288,21 @@ namespace Game.Tests
             Assert.NotEqual(yaw, model.eulerAngles.y, 3);
         }
 
+        [Fact]
+        public void ADragOnTheHudsTouchStickWalksThePlayerUpTheScreenAndItsReleaseStopsIt()
+        {
+            Play.ToHub();
+            Play.ToMap();
+            Transform player = GameRoomManager.instance.localPlayerObject.transform;
+            Vector3 from = player.position;
+            Play.Do("drag IOStick 0 200 50");
+            Vector3 walked = player.position - from;
+            Assert.True(walked.x > 2f && Mathf.Abs(walked.x - walked.z) < 0.01f, "walked north-east, up the screen");
+            Play.Do("wait 20");
+            Assert.InRange(Vector3.Distance(from + walked, player.position), 0f, 1e-4f);
+            Assert.Empty(Host.Exceptions);
+        }
+
         // ---- meshes ---------------------------------------------------------------------------
 
         [Fact]
