@@ -143,6 +143,7 @@ namespace GameStart
             wc.secondaryViewport = Make.Ui("SecondaryViewport", custom.transform, false);
             wc.meleeViewport = Make.Ui("MeleeViewport", custom.transform, false);
             wc.characterViewport = Make.Ui("CharacterViewport", custom.transform, false);
+            DragTurns(wc.characterViewport, skin);
             wc.characterCameraTransform = camera;
             wc.characterCameraTransform0 = views[0];
             wc.characterCameraTransform1 = views[1];
@@ -229,6 +230,7 @@ namespace GameStart
             Make.Button("CloseCharacterCustomisation", characterCustom.transform, characterMenu.Show_CharacterCustomisation);
             var cc = characterCustom.AddComponent<UICharacterCustomisationInterface>();
             cc.characterViewport = Make.Ui("CharacterColorsViewport", characterCustom.transform);
+            DragTurns(cc.characterViewport, skin);
             cc.characterColors = characterColors;
             cc.colorButton1Image = Make.Button("CharacterColor1", characterCustom.transform, cc.ChangeColor1).GetComponent<Image>();
             cc.colorButton2Image = Make.Button("CharacterColor2", characterCustom.transform, cc.ChangeColor2).GetComponent<Image>();
@@ -243,6 +245,14 @@ namespace GameStart
             p.levelResults = Results("LevelResults", resultsCanvas ?? canvas, itemCell, cardCell);
             p.lootBoxResults = Results("LootBoxResults", resultsCanvas ?? canvas, itemCell, cardCell);
             return p;
+        }
+
+        /// <summary>A drag on a character viewport turns the showcase's character about its place (DragRotation).</summary>
+        static void DragTurns(GameObject viewport, CharacterSkinnedMeshItem skin)
+        {
+            var drag = viewport.AddComponent<DragRotation>();
+            drag.rotateObject = skin.rootBone;
+            drag.rotateAround = skin.transform;
         }
 
         static void BuildCardModification(Panels p, Transform parent, UIInventoryCard cardCell)

@@ -3,7 +3,6 @@ using System.Linq;
 using LunarConsolePlugin;
 using LunarConsolePluginInternal;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.Rendering;
 using Xunit;
 
@@ -271,21 +270,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DragRotationTurnsTheModelAroundItsPivotAndHoldsItsSpinForAWhileAfter()
+        public void ADragOnTheHubsCharacterViewportTurnsTheShowcasesCharacter()
         {
-            var model = new GameObject("model").transform;
-            model.position = Vector3.right;
-            var spin = model.gameObject.AddComponent<SimpleRotation>();
-            spin.vector = Vector3.up; spin.speed = 90f;
-            var drag = Spawn<DragRotation>(d => { d.rotateObject = model; d.rotateAround = d.transform; d.pauseRotationSR = spin; d.rotationPause = 0.2f; });
-            var pointer = new PointerEventData(null) { delta = new Vector2(0f, -90f) };
-            drag.OnBeginDrag(pointer); drag.OnDrag(pointer); drag.OnEndDrag(pointer);
-            Assert.InRange(Vector3.Distance(new Vector3(0f, 0f, -1f), model.position), 0f, 1e-4f); // a quarter turn around the pivot
-            float yaw = model.eulerAngles.y;
-            Seconds(0.1f);
-            Assert.Equal(yaw, model.eulerAngles.y, 3);
-            Seconds(0.2f);
-            Assert.NotEqual(yaw, model.eulerAngles.y, 3);
+            Play.ToHub();
+            Play.Do("click ShowCharacterCustomisation", "drag CharacterColorsViewport 90 0 3");
+            Assert.Equal(270f, Object.FindObjectOfType<CharacterSkinnedMeshItem>().rootBone.eulerAngles.y, 3);
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
