@@ -17,6 +17,8 @@ namespace GameStart
             public string Id, Button, Scene, Title, Text, GeneratorName;
             public LevelGenerator Generator;
             public GameObject Rules;
+            /// <summary>Whether its map starts as a night room (GameRoomManager.isNightRoom), its players starting in the start room's dark part.</summary>
+            public bool Night;
         }
 
         public static readonly List<Location> All = new List<Location>();
@@ -59,11 +61,13 @@ namespace GameStart
                 LevelPrefabs.Rooms, LevelPrefabs.StartRoom, g => g.generateSpawnersManually = true,
                 Rules<RoomRulesSurviveTask>("Survive", r => { r.killCounter = 2; r.surviveTimer = 60f; r.taskType = PartyTaskType.survive; r.manualSpawnerSelection = 1; }));
 
-            // The rooms' enemies come in waves; the core in the start room must live through them.
+            // The rooms' enemies come in waves; the core in the start room must live through them. The
+            // map starts as a night room, its players in the start room's dark middle.
             LevelTile[] waveRooms = LevelPrefabs.RoomSet("Level/WaveRoom", LevelPrefabs.WavesSpawnerName, true);
             Add("waves", "LocationWaves", "photon_scene_waves", "Waves", "Survive the waves while the core in the start room stands.", "LevelGeneratorWaves",
-                waveRooms, LevelPrefabs.StartTile("Level/StartRoomWaves", go => DefendedCore(go.transform, new Vector3(0f, 0f, 8f))),
+                waveRooms, LevelPrefabs.StartTile("Level/StartRoomWaves", go => DefendedCore(go.transform, new Vector3(0f, 0f, 8f)), RoomProps.NightZone),
                 Rules<RoomRulesTaskSurviveWaves>("SurviveWaves", r => r.taskType = PartyTaskType.waves));
+            Get("waves").Night = true;
 
             Add("phases", "LocationPhases", "photon_scene_phases", "Phases", "Each wave's end moves the level on to its next phase.", "LevelGeneratorPhases",
                 waveRooms, LevelPrefabs.StartTile("Level/StartRoomPhases", go => Build.Object("Barrier", go.transform, false).transform.localPosition = new Vector3(0f, 0f, 12f)),

@@ -22,6 +22,7 @@ namespace GameStart
             GameRoomManager room = Level();
             room.levelGeneratorInstancePrefabName = location.GeneratorName;
             room.roomRulesPrefab = new[] { location.Rules };
+            room.isNightRoom = location.Night;
         }
 
         /// <summary>A level's managers, camera and HUD, as every map scene (and the demo level) holds them.</summary>

@@ -369,6 +369,8 @@ namespace GameStart
             weapon.enemyTo = 1;
             weapon.prefabHolsterModel = holster;
             weapon.objectGraphicModel = Build.Object("Model", go.transform);
+            // The lamp that Weapon.Awake shows when the weapon wakes in a night room.
+            weapon.nightLamp = Build.Add<Light>("NightLamp", go.transform).gameObject;
             string kind = id.Split('_')[0];
             weapon.FMODEvent_Shoot_Local = "event:/weapons/" + kind + "_shot";
             weapon.FMODEvent_Shoot_Enemy = "event:/weapons/" + kind + "_shot_enemy";

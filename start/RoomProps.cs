@@ -45,6 +45,28 @@ namespace GameStart
             return spawner;
         }
 
+        /// <summary>
+        /// A room's dark part, 10 by 10 about its middle: a player walking in makes the room a night room
+        /// (NoLightZoneTrigger, reaching up to the player's body) and walking out makes it day again; its
+        /// night light shows only in the night (ActivateOnNight); the room's FakeLight fills its box.
+        /// </summary>
+        public static void NightZone(GameObject room)
+        {
+            GameObject dark = Build.Object("DarkPart", room.transform);
+            dark.layer = LayerMask.NameToLayer("Ignore Raycast");
+            var area = dark.AddComponent<BoxCollider>();
+            area.isTrigger = true;
+            area.center = new Vector3(0f, 2f, 0f);
+            area.size = new Vector3(10f, 4f, 10f);
+            dark.AddComponent<NoLightZoneTrigger>().enableLight = true;
+            Light night = Build.Add<Light>("NightLight", dark.transform);
+            night.transform.localPosition = new Vector3(0f, 3f, 0f);
+            night.gameObject.AddComponent<ActivateOnNight>();
+            var fake = Build.Add<FakeLight>("FakeLight", room.transform);
+            fake.color = Color.white;
+            fake.size = new Vector3(LevelPrefabs.TileSize, 8f, LevelPrefabs.TileSize);
+        }
+
         /// <summary>Puts the props into a room, clear of its patrol round, covers, spawn points and doors.</summary>
         public static void Place(GameObject room, LevelTile tile, GameObject containerLoot)
         {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using dalvinia;
 using LunarConsolePlugin;
 using LunarConsolePluginInternal;
 using UnityEngine;
@@ -70,14 +71,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ActivateOnNightHidesOutsideNightRoomsAndFollowsTheLightChanges()
+        public void TheWavesMapStartsInTheDarkPartsNightWithTheLampsOnAndItsNightLightFollowsThePlayerOutAndIn()
         {
-            GameRoomManager room = Scenery.Room();
-            var lamp = Spawn<ActivateOnNight>();
-            Host.Frame();
-            Assert.False(lamp.gameObject.activeSelf);
-            room.ChangeLight(true);
-            Assert.True(lamp.gameObject.activeSelf);
+            Play.ToHub();
+            Play.ToMap("LocationWaves");
+            GameObject nightLight = Object.FindObjectOfType<ActivateOnNight>().gameObject;
+            Assert.True(nightLight.activeSelf);
+            Assert.All(GameRoomManager.instance.localPlayerObject.GetComponentsInChildren<Weapon>(true), w => Assert.True(w.nightLamp.activeSelf));
+            Play.Do("axis Vertical -1", "wait 100", "axis Vertical 0");
+            Assert.False(nightLight.activeSelf);
+            Play.Do("axis Vertical 1", "wait 100", "axis Vertical 0");
+            Assert.True(nightLight.activeSelf);
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
