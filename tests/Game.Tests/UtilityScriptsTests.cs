@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using dalvinia;
 using LunarConsolePlugin;
 using LunarConsolePluginInternal;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.Rendering;
 using Xunit;
 
@@ -71,14 +71,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ActivateOnNightHidesOutsideNightRoomsAndFollowsTheLightChanges()
+        public void TheWavesMapStartsInTheDarkPartsNightWithTheLampsOnAndItsNightLightFollowsThePlayerOutAndIn()
         {
-            GameRoomManager room = Scenery.Room();
-            var lamp = Spawn<ActivateOnNight>();
-            Host.Frame();
-            Assert.False(lamp.gameObject.activeSelf);
-            room.ChangeLight(true);
-            Assert.True(lamp.gameObject.activeSelf);
+            Play.ToHub();
+            Play.ToMap("LocationWaves");
+            GameObject nightLight = Object.FindObjectOfType<ActivateOnNight>().gameObject;
+            Assert.True(nightLight.activeSelf);
+            Assert.All(GameRoomManager.instance.localPlayerObject.GetComponentsInChildren<Weapon>(true), w => Assert.True(w.nightLamp.activeSelf));
+            Play.Do("axis Vertical -1", "wait 100", "axis Vertical 0");
+            Assert.False(nightLight.activeSelf);
+            Play.Do("axis Vertical 1", "wait 100", "axis Vertical 0");
+            Assert.True(nightLight.activeSelf);
+            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
@@ -271,21 +275,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DragRotationTurnsTheModelAroundItsPivotAndHoldsItsSpinForAWhileAfter()
+        public void ADragOnTheHubsCharacterViewportTurnsTheShowcasesCharacter()
         {
-            var model = new GameObject("model").transform;
-            model.position = Vector3.right;
-            var spin = model.gameObject.AddComponent<SimpleRotation>();
-            spin.vector = Vector3.up; spin.speed = 90f;
-            var drag = Spawn<DragRotation>(d => { d.rotateObject = model; d.rotateAround = d.transform; d.pauseRotationSR = spin; d.rotationPause = 0.2f; });
-            var pointer = new PointerEventData(null) { delta = new Vector2(0f, -90f) };
-            drag.OnBeginDrag(pointer); drag.OnDrag(pointer); drag.OnEndDrag(pointer);
-            Assert.InRange(Vector3.Distance(new Vector3(0f, 0f, -1f), model.position), 0f, 1e-4f); // a quarter turn around the pivot
-            float yaw = model.eulerAngles.y;
-            Seconds(0.1f);
-            Assert.Equal(yaw, model.eulerAngles.y, 3);
-            Seconds(0.2f);
-            Assert.NotEqual(yaw, model.eulerAngles.y, 3);
+            Play.ToHub();
+            Play.Do("click ShowCharacterCustomisation", "drag CharacterColorsViewport 90 0 3");
+            Assert.Equal(270f, Object.FindObjectOfType<CharacterSkinnedMeshItem>().rootBone.eulerAngles.y, 3);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void ADragOnTheHudsTouchStickWalksThePlayerUpTheScreenAndItsReleaseStopsIt()
+        {
+            Play.ToHub();
+            Play.ToMap();
+            Transform player = GameRoomManager.instance.localPlayerObject.transform;
+            Vector3 from = player.position;
+            Play.Do("drag IOStick 0 200 50");
+            Vector3 walked = player.position - from;
+            Assert.True(walked.x > 2f && Mathf.Abs(walked.x - walked.z) < 0.01f, "walked north-east, up the screen");
+            Play.Do("wait 20");
+            Assert.InRange(Vector3.Distance(from + walked, player.position), 0f, 1e-4f);
+            Assert.Empty(Host.Exceptions);
         }
 
         // ---- meshes ---------------------------------------------------------------------------
