@@ -1051,7 +1051,9 @@ namespace Game.Tests
             LevelTile room = Corridor()[1];
             List<AI_StateController> enemies = WakeRoom(room);
             AI_StateController swordsman = Kind(enemies, EnemyPrefabs.Swordsman);
-            // The marksman, its gun empty and its agent off, stands by the player within the blade's reach.
+            // The marksman, its gun empty and its agent off, stands by the player within the blade's reach;
+            // the room's barrels, burning floor and mine, which would hurt it too, are out of the way.
+            foreach (string prop in new[] { "Destructables", "BurningFloor", "Mine" }) room.transform.Find(prop).gameObject.SetActive(false);
             AI_StateController marksman = Kind(enemies, EnemyPrefabs.Marksman);
             marksman.navMeshAgent.enabled = false;
             marksman.weapons.GetCurrentWeapon().currentAmmoMagazine = marksman.weapons.GetCurrentWeapon().currentAmmo = 0;
