@@ -106,9 +106,10 @@ namespace UnityEngine
 
         /// <summary>
         /// Drags on the active object of that name by offset (screen pixels) over that many frames,
-        /// from where it stands, handing its pointer and drag handlers one PointerEventData as Unity's
-        /// EventSystem does: the press, the drag's begin, a move a frame with its position and delta,
-        /// the drag's end, the release. The frames pass inside the command.
+        /// from where it stands, handing its pointer and drag handlers one PointerEventData: the press,
+        /// the drag's begin, a move a frame with its position and delta, the drag's end, the release
+        /// (Unity's input module sends the release before the drag's end; none of the handlers here
+        /// depends on the order). The frames pass inside the command.
         /// </summary>
         static void Drag(string name, Vector2 offset, int frames)
         {
