@@ -377,8 +377,6 @@ namespace GameStart
             w.objectGraphicModel = Build.Object("Model", go.transform);
             w.shootingPoint = go.transform;
             Projectile edge = PlayerPrefabs.MeleeEdge(go.transform, new Vector3(0f, 0f, 0.9f));
-            // It cuts the players, and not the swordsman's own side.
-            edge.allowSameGroupDamage = false;
             PlayerPrefabs.SetHitEffects(edge, "enemy_sword");
             w.meleeProjectiles = new[] { edge };
         }

@@ -320,6 +320,8 @@ namespace GameStart
             hit.destroyOnCollisionWithEnemy = false;
             // The weapon gives its comboMultiplier (0) to the bullets it fires, not to these.
             hit.comboMultiplier = 0f;
+            // It cuts the other side, and not its wielder's own.
+            hit.allowSameGroupDamage = false;
             return hit;
         }
 
@@ -401,6 +403,8 @@ namespace GameStart
                 projectile.speed = 40f;
                 projectile.destroyAfter = 1f;
                 projectile.impactForce = 3f;
+                // It hurts the enemies, and not the players' side (the players, the waves' core).
+                projectile.allowSameGroupDamage = false;
                 SetHitEffects(projectile, "bullet");
             });
             return projectile;

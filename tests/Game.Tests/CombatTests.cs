@@ -582,6 +582,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThePlayersShotsAndSwordSpareTheWavesCoreThatItDefends()
+        {
+            ToHub();
+            ToMap("LocationWaves");
+            LivingForm core = Object.FindObjectOfType<DefenceTargetDeath>().livingForm;
+            Aim(core.transform.position + Vector3.up);
+            Do("hold Fire1", "wait 120", "release Fire1");
+            Assert.InRange(Arms.GetMainHandWeapon().currentAmmoMagazine, 0, 25);
+            WalkTo(core.transform.position, 2f);
+            Aim(core.transform.position);
+            Do("key e", "wait 15");
+            Assert.Same(Arms.GetMeleeWeapon(), Arms.GetCurrentWeapon());
+            Assert.Equal(200f, core.health);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void APlayersLethalHitLeavesItTwoHealthOnceThenKillsIt()
         {
             InLevel();
