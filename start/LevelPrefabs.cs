@@ -74,11 +74,14 @@ namespace GameStart
             // The spawners the rooms name in spawnerSetNames, for the rules that pick one (manualSpawnerSelection).
             Host.Prefab(SpawnerSetNames[0], go => Spawner(go, Item("guard", EnemyPrefabs.Guard, 1), Item("stalker", EnemyPrefabs.Stalker, 1)));
             Host.Prefab(SpawnerSetNames[1], go => Spawner(go, Item("swordsman", EnemyPrefabs.Swordsman, 1), Item("marksman", EnemyPrefabs.Marksman, 1)));
-            // The data steal's: its jumpers come again while the data is taken, each point taken moving it to the next.
+            // The data steal's: its jumpers come again while the data is taken, each point taken moving it to the next
+            // point's wave; it passes each second, within a point's three.
             Host.Prefab(SpawnerSetNames[2], go =>
             {
-                Spawner(go, Item("jumper", EnemyPrefabs.Jumper, 2, 0, JumpInPointIndex));
-                go.GetComponent<AI_Spawner>().spawnerType = AI_SpawnerType.datasteal;
+                Spawner(go, Item("jumper", EnemyPrefabs.Jumper, 2, 0, JumpInPointIndex), Item("jumper", EnemyPrefabs.Jumper, 2, 1, JumpInPointIndex));
+                var spawner = go.GetComponent<AI_Spawner>();
+                spawner.spawnerType = AI_SpawnerType.datasteal;
+                spawner.respawnWaveDelay = 1f;
             });
             // The boss room's: one of each skill user.
             Host.Prefab(SkillsSpawnerName, go => Spawner(go, System.Array.ConvertAll(EnemyPrefabs.SkillUsers, user => Item(user.name, user, 1))));

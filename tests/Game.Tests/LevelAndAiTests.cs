@@ -412,7 +412,7 @@ namespace Game.Tests
             Assert.False(points[1].activeSelf);
             Assert.Contains("Data points left: 2", Show("TaskStats"));
 
-            // Walking onto it starts the fight, its jumpers dropping in, and takes a unit a second;
+            // Walking onto it starts the fight, its two jumpers dropping in, and takes a unit a second;
             // walking off pauses it.
             WalkTo(points[0].transform.position);
             Assert.True(spawner.isFightStarted);
@@ -423,7 +423,7 @@ namespace Game.Tests
             Seconds(2f);
             Assert.Equal(left, first.dataNeeded);
             Assert.True(first.objectWhileNotStealing.activeSelf);
-            Assert.NotEmpty(Awake(spawner));
+            Assert.Equal(2, Awake(spawner).Count);
 
             // The first point's data taken, the spawner moves on to the next point and the rules' next
             // phase shows the second point.
@@ -435,9 +435,16 @@ namespace Game.Tests
             Seconds(1f);
             Assert.Contains("Data points left: 1", Show("TaskStats"));
 
-            // The last one's data taken, the spawner's enemies die at once and the level is won.
+            // The next point's wave drops in its own two jumpers while its data is taken; the last one's data
+            // taken, the spawner's enemies die at once and the level is won.
             WalkTo(points[1].transform.position);
-            for (int i = 0; i < 300 && points[1].activeSelf; i++) Do("wait 1");
+            int jumpers = 0;
+            for (int i = 0; i < 300 && points[1].activeSelf; i++)
+            {
+                Do("wait 1");
+                jumpers = Math.Max(jumpers, Awake(spawner).Count(e => spawner.spawnedNPC[1].poolSpawned.Contains(e)));
+            }
+            Assert.Equal(2, jumpers);
             Assert.False(points[1].activeSelf);
             Assert.DoesNotContain(Awake(spawner), e => e.livingForm.health > 0f);
             Assert.Null(Result());
