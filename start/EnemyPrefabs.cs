@@ -70,7 +70,8 @@ namespace GameStart
                 SkillUser("Blade", rifle, ragdoll, null, go =>
                 {
                     var s = go.AddComponent<BladeDirectionalAreaSkill>();
-                    Reach(s, 0f, 8f);
+                    // Used on a player within its blow's reach: the blow strikes once, 1.5 about its start 2.5 ahead.
+                    Reach(s, 0f, 4f);
                     s.effectTimeInitial = s.effectTimeAfterAnimation = 0.05f;
                     s.effectTime = 0.3f;
                     s.effectTimeAfter = 0.1f;

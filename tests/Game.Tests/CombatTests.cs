@@ -983,11 +983,15 @@ namespace Game.Tests
             Assert.Equal("GrenadierAttack", grenadier.currentState.name);
             Away(grenadier);
 
-            // The blade strikes again on its next use, once its cooldown is over.
+            // Once its cooldown is over, the blade user left to its states uses its skill again as the
+            // player walking up to it comes within its blow's reach, and strikes.
             for (int i = 0; i < 300 && blade.specialSkill.skillStarted; i++) Do("wait 1");
-            Near(users, 0, 3f);
-            UseSkill(blade);
-            Do("wait 10");
+            Near(users, 0, 7f);
+            blade.navMeshAgent.enabled = true;
+            blade.livingForm.TakeDamage(1f, Life);
+            Do("axis Horizontal -0.7071", "axis Vertical 0.7071");
+            for (int i = 0; i < 300 && !blade.specialSkill.skillStarted; i++) Do("wait 1");
+            Do("axis Horizontal 0", "axis Vertical 0", "wait 10");
             Assert.Equal(75f, Life.shields, 3);
             Assert.Empty(Host.Exceptions);
         }
