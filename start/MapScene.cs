@@ -23,6 +23,16 @@ namespace GameStart
             room.levelGeneratorInstancePrefabName = location.GeneratorName;
             room.roomRulesPrefab = new[] { location.Rules };
             room.isNightRoom = location.Night;
+            if (location.Night)
+            {
+                // The night room's FakeLight sends its box once, as it wakes: it stands at the start room's
+                // cell (the one past the generator's start, as the corridor begins up the grid).
+                var fake = GameStart.Build.Add<FakeLight>("FakeLight");
+                LevelGenerator g = location.Generator;
+                fake.transform.position = new Vector3(g.levelStartFromX * LevelPrefabs.TileSize, 0f, (g.levelStartFromY + 1) * LevelPrefabs.TileSize);
+                fake.color = Color.white;
+                fake.size = new Vector3(LevelPrefabs.TileSize, 8f, LevelPrefabs.TileSize);
+            }
         }
 
         /// <summary>A level's managers, camera and HUD, as every map scene (and the demo level) holds them.</summary>

@@ -48,7 +48,7 @@ namespace GameStart
         /// <summary>
         /// A room's dark part, 10 by 10 about its middle: a player walking in makes the room a night room
         /// (NoLightZoneTrigger, reaching up to the player's body) and walking out makes it day again; its
-        /// night light shows only in the night (ActivateOnNight); the room's FakeLight fills its box.
+        /// night light shows only in the night (ActivateOnNight). The room's FakeLight is in the map scene.
         /// </summary>
         public static void NightZone(GameObject room)
         {
@@ -62,9 +62,6 @@ namespace GameStart
             Light night = Build.Add<Light>("NightLight", dark.transform);
             night.transform.localPosition = new Vector3(0f, 3f, 0f);
             night.gameObject.AddComponent<ActivateOnNight>();
-            var fake = Build.Add<FakeLight>("FakeLight", room.transform);
-            fake.color = Color.white;
-            fake.size = new Vector3(LevelPrefabs.TileSize, 8f, LevelPrefabs.TileSize);
         }
 
         /// <summary>Puts the props into a room, clear of its patrol round, covers, spawn points and doors.</summary>
