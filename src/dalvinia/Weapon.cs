@@ -1099,6 +1099,7 @@ namespace dalvinia
 				return;
 			}
 			damage.CopyFrom(in_weaponStats.damage);
+			attackPrepare = in_weaponStats.attackPrepare;
 			attackSpeed = in_weaponStats.attackSpeed;
 			attackRange = in_weaponStats.attackRange;
 			minrange = in_weaponStats.minrange;

@@ -261,10 +261,10 @@ namespace Game.Tests
             Do("key Fire1", "wait 30");
             Assert.Equal(29, rifle.currentAmmoMagazine);
 
-            // Held: a shot each attackSpeed (0.15 s) until released.
+            // Held: a shot each attackPrepare and attackSpeed (0.1 + 0.15 s) until released.
             Do("hold Fire1", "wait 50", "release Fire1", "wait 1");
             int left = rifle.currentAmmoMagazine;
-            Assert.InRange(left, 29 - 8, 29 - 5);
+            Assert.InRange(left, 29 - 5, 29 - 3);
             Do("wait 30");
             Assert.Equal(left, rifle.currentAmmoMagazine);
             Assert.Empty(Host.Exceptions);
@@ -467,6 +467,7 @@ namespace Game.Tests
             ToMap();
             Assert.Equal(12f * 1.1f, Arms.GetMainHandWeapon().damage.damageImpact, 3);
             Assert.Equal(15f * 1.05f, Arms.GetMeleeWeapon().damage.critChance, 3); // the sword's own Weak spot
+            Assert.Equal(0.1f, Arms.GetMainHandWeapon().attackPrepare, 3); // the rest of its stats as in the hub
             Assert.Empty(Host.Exceptions);
         }
 
