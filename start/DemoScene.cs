@@ -50,12 +50,11 @@ namespace GameStart
             LevelPrefabs.GeneratorOn(generatorObject, LevelPrefabs.Rooms, LevelPrefabs.StartRoom, null);
             LevelGenerator generator = generatorObject.GetComponent<LevelGenerator>();
 
-            // The offline player, its view the local player's own, stands on the start tile's spawn
-            // (the corridor's first step goes up the grid from its start); the scene links it where
-            // the network would have.
+            // The offline player, its view the local player's own, stands on the start tile's spawn;
+            // the scene links it where the network would have.
             GameObject player = Object.Instantiate(PlayerPrefabs.Player);
             player.GetComponent<PhotonView>().ownerId = PhotonNetwork.player.ID;
-            player.transform.position = new Vector3(generator.levelStartFromX * LevelPrefabs.TileSize, 1f, (generator.levelStartFromY + 1) * LevelPrefabs.TileSize);
+            player.transform.position = LevelPrefabs.StartCell(generator) + Vector3.up;
             player.GetComponent<CharacterStats>().isOffline = true;
             player.GetComponent<CharacterMovement>().isOffline = true;
             player.GetComponent<CharacterFight>().isOffline = true;

@@ -110,6 +110,12 @@ namespace GameStart
             }).GetComponent<LevelGenerator>();
         }
 
+        /// <summary>Where the generator puts the start room: the cell past its start, as the corridor's first step goes up the grid.</summary>
+        public static Vector3 StartCell(LevelGenerator g)
+        {
+            return new Vector3(g.levelStartFromX * TileSize, 0f, (g.levelStartFromY + 1) * TileSize);
+        }
+
         /// <summary>The generator itself; without a PhotonView on its object it builds its level offline, at once.</summary>
         public static void GeneratorOn(GameObject go, LevelTile[] rooms, LevelTile start, System.Action<LevelGenerator> setup)
         {

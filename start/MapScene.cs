@@ -25,11 +25,9 @@ namespace GameStart
             room.isNightRoom = location.Night;
             if (location.Night)
             {
-                // The night room's FakeLight sends its box once, as it wakes: it stands at the start room's
-                // cell (the one past the generator's start, as the corridor begins up the grid).
+                // The night room's FakeLight sends its box once, as it wakes: it stands at the start room's cell.
                 var fake = GameStart.Build.Add<FakeLight>("FakeLight");
-                LevelGenerator g = location.Generator;
-                fake.transform.position = new Vector3(g.levelStartFromX * LevelPrefabs.TileSize, 0f, (g.levelStartFromY + 1) * LevelPrefabs.TileSize);
+                fake.transform.position = LevelPrefabs.StartCell(location.Generator);
                 fake.color = Color.white;
                 fake.size = new Vector3(LevelPrefabs.TileSize, 8f, LevelPrefabs.TileSize);
             }
