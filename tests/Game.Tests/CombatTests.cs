@@ -741,7 +741,7 @@ namespace Game.Tests
         static LevelTile QuietRoom()
         {
             foreach (AI_Spawner spawner in GameRoomManager.instance.levelGenerator.spawners) spawner.LockSpawn();
-            return GameRoomManager.instance.levelGenerator.levelTiles.SelectMany(column => column).Single(t => t != null && t.tileIndex == 1);
+            return AllTiles().Single(t => t.tileIndex == 1);
         }
 
         [Fact]
@@ -885,7 +885,7 @@ namespace Game.Tests
         {
             ToHub();
             ToMap("LocationBoss");
-            LevelTile boss = GameRoomManager.instance.levelGenerator.levelTiles.SelectMany(column => column).Where(t => t != null).OrderBy(t => t.tileIndex).Last();
+            LevelTile boss = AllTiles().OrderBy(t => t.tileIndex).Last();
             Player.transform.position = boss.transform.position + Vector3.up;
             AI_StateController[] users = boss.spawner.spawnedNPC.SelectMany(i => i.poolSpawned).ToArray();
             for (int i = 0; i < 200 && !users.All(u => u.gameObject.activeInHierarchy); i++) Do("wait 5");

@@ -25,7 +25,7 @@ namespace Game.Tests
             Assert.Equal(MapScene.Name, ActiveScene);
             GameRoomManager room = GameRoomManager.instance;
             Transform player = room.localPlayerObject.transform;
-            LevelTile start = room.levelGenerator.levelTiles.SelectMany(column => column).Single(t => t != null && t.idInArrays == 777);
+            LevelTile start = AllTiles().Single(t => t.idInArrays == 777);
             Assert.True(Mathf.Abs(player.position.x - start.transform.position.x) < 15f && Mathf.Abs(player.position.z - start.transform.position.z) < 15f);
             AI_Spawner[] spawners = Object.FindObjectsOfType<AI_Spawner>();
             Assert.NotEmpty(spawners);
@@ -87,7 +87,7 @@ namespace Game.Tests
             Assert.False(PhotonNetwork.connected);
             LevelGenerator level = GameRoomManager.instance.levelGenerator;
             Assert.True(level.isOffline && level.readyForPlacement);
-            LevelTile start = level.levelTiles.SelectMany(column => column).Single(t => t != null && t.tileIndex == 0);
+            LevelTile start = AllTiles().Single(t => t.tileIndex == 0);
             Transform player = GameRoomManager.instance.localPlayerObject.transform;
             Assert.True(Vector3.Distance(start.playerSpawnTransform.position, player.position) < 2f);
             Assert.Equal("", Show("DemoLoader"));

@@ -450,7 +450,7 @@ namespace Game.Tests
             Assert.Equal(FMOD.Studio.PLAYBACK_STATE.STOPPED, State(battle));
 
             LevelGenerator level = GameRoomManager.instance.levelGenerator;
-            LevelTile room = level.levelTiles.SelectMany(column => column).First(t => t != null && t.idInArrays != 777 && t.tileIndex >= 0);
+            LevelTile room = AllTiles().First(t => t.idInArrays != 777 && t.tileIndex >= 0);
             level.CloseDoorsOnTile(room);
             Do("wait 1");
             Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, State(battle));

@@ -442,7 +442,7 @@ namespace Game.Tests
             for (int i = 0; i < 300 && points[1].activeSelf; i++)
             {
                 Do("wait 1");
-                jumpers = Math.Max(jumpers, Awake(spawner).Count(e => spawner.spawnedNPC[1].poolSpawned.Contains(e)));
+                jumpers = Math.Max(jumpers, spawner.spawnedNPC[1].poolSpawned.Count(e => e.gameObject.activeInHierarchy));
             }
             Assert.Equal(2, jumpers);
             Assert.False(points[1].activeSelf);
@@ -1186,8 +1186,6 @@ namespace Game.Tests
         static LivingForm PlayerForm { get { return GameRoomManager.instance.localPlayerLivingForm; } }
 
         static void Seconds(float seconds) { Do("wait " + Mathf.CeilToInt(seconds / Time.Step)); }
-
-        static IEnumerable<LevelTile> AllTiles() { return Generator.levelTiles.SelectMany(column => column).Where(t => t != null); }
 
         /// <summary>The corridor's tiles in walking order: the start tile, then the rooms.</summary>
         static List<LevelTile> Corridor() { return AllTiles().Where(t => t.tileIndex >= 0).OrderBy(t => t.tileIndex).ToList(); }

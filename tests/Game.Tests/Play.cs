@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using GameStart;
 using UnityEngine;
 
@@ -63,6 +65,9 @@ namespace Game.Tests
             }
             Do("axis Horizontal 0", "axis Vertical 0");
         }
+
+        /// <summary>The level's tiles, the generator's empty cells left out.</summary>
+        public static IEnumerable<LevelTile> AllTiles() { return GameRoomManager.instance.levelGenerator.levelTiles.SelectMany(column => column).Where(t => t != null); }
 
         /// <summary>Points the pointer at a place in the world, as the player's mouse would.</summary>
         public static void Aim(Vector3 at)

@@ -79,7 +79,7 @@ namespace Game.Tests
             Assert.True(nightLight.activeSelf);
             // The FakeLight's box is the start room's.
             var globals = (Dictionary<string, object>)typeof(Shader).GetField("globals", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-            LevelTile start = GameRoomManager.instance.levelGenerator.levelTiles.SelectMany(column => column).Single(t => t != null && t.tileIndex == 0);
+            LevelTile start = Play.AllTiles().Single(t => t.tileIndex == 0);
             Assert.Equal((Vector4)start.transform.position, globals["_LightBoxCenter"]);
             Assert.All(GameRoomManager.instance.localPlayerObject.GetComponentsInChildren<Weapon>(true), w => Assert.True(w.nightLamp.activeSelf));
             Play.Do("axis Vertical -1", "wait 100", "axis Vertical 0");
