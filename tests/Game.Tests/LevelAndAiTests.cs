@@ -765,6 +765,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEnemyShowsItsLaserTowardThePlayerWhileItAimsWithItsSoundAndHidesItOnceItShoots()
+        {
+            ToHub(); ToMap();
+            AI_StateController enemy = WakeRoom(Corridor()[1])[0];
+            Seconds(1f);
+            Weapon rifle = enemy.weapons.GetCurrentWeapon();
+            InFrontOf(enemy, 10f);
+            for (int i = 0; i < 150 && !rifle.laserQuad.activeSelf; i++) { Do("wait 1"); if (i < 5) InFrontOf(enemy, 10f); }
+            int magazine = rifle.currentAmmoMagazine;
+            Transform laser = rifle.laserQuad.transform;
+            Vector3 toPlayer = Flat(Player.position - rifle.laserPoint.position).normalized;
+            Assert.True(Vector3.Dot(laser.right, toPlayer) > 0.99f);
+            Assert.Equal(6f, laser.localScale.x * 1.311277f, 2);
+            Assert.True(Vector3.Distance(rifle.laserPoint.position + laser.right * 3f, laser.position) < 0.01f);
+            FMOD.Studio.PLAYBACK_STATE aim;
+            ((FMOD.Studio.EventInstance)typeof(Weapon).GetField("eventInstance_SniperAim", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(rifle)).getPlaybackState(out aim);
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, aim);
+            for (int i = 0; i < 50 && rifle.currentAmmoMagazine == magazine; i++) Do("wait 1");
+            Assert.Equal(magazine - 1, rifle.currentAmmoMagazine);
+            Assert.False(rifle.laserQuad.activeSelf);
+        }
+
+        [Fact]
         public void AHitTakesShieldsThenHealthAndAKillPutsTheEnemyAwayCountedByItsSpawner()
         {
             ToHub(); ToMap();
