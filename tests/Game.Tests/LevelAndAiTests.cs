@@ -779,9 +779,7 @@ namespace Game.Tests
             Assert.True(Vector3.Dot(laser.right, toPlayer) > 0.99f);
             Assert.Equal(6f, laser.localScale.x * 1.311277f, 2);
             Assert.True(Vector3.Distance(rifle.laserPoint.position + laser.right * 3f, laser.position) < 0.01f);
-            FMOD.Studio.PLAYBACK_STATE aim;
-            ((FMOD.Studio.EventInstance)typeof(Weapon).GetField("eventInstance_SniperAim", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(rifle)).getPlaybackState(out aim);
-            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, aim);
+            Assert.True(Playing(rifle, "eventInstance_SniperAim"));
             for (int i = 0; i < 50 && rifle.currentAmmoMagazine == magazine; i++) Do("wait 1");
             Assert.Equal(magazine - 1, rifle.currentAmmoMagazine);
             Assert.False(rifle.laserQuad.activeSelf);

@@ -40,10 +40,10 @@ namespace Game.Tests
             Do("click ShowMap", "click " + location, "click StartMap", "wait 600");
         }
 
-        /// <summary>Whether the enemy's event instance of that name (one of AI_StateController's sounds) plays.</summary>
-        public static bool Playing(AI_StateController enemy, string instance)
+        /// <summary>Whether the script's event instance of that name (one of an enemy's or a weapon's sounds) plays.</summary>
+        public static bool Playing(Component owner, string instance)
         {
-            var sound = (FMOD.Studio.EventInstance)typeof(AI_StateController).GetField(instance, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(enemy);
+            var sound = (FMOD.Studio.EventInstance)owner.GetType().GetField(instance, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
             sound.getPlaybackState(out FMOD.Studio.PLAYBACK_STATE state);
             return state == FMOD.Studio.PLAYBACK_STATE.PLAYING;
         }
