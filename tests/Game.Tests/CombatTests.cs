@@ -196,9 +196,7 @@ namespace Game.Tests
 
             AI_StateController enemy = WakeEnemies(true)[0];
             Do("wait 50");
-            var steps = (FMOD.Studio.EventInstance)typeof(EnemyStepSound).GetField("eventInstance_StepSound", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .GetValue(enemy.GetComponentInChildren<EnemyStepSound>());
-            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, Playback(steps));
+            Assert.True(Playing(enemy.GetComponentInChildren<EnemyStepSound>(), "eventInstance_StepSound"));
             Assert.Empty(Host.Exceptions);
         }
 
