@@ -395,8 +395,7 @@ namespace GameStart
             w.shootingPoint = Build.Object("ShootingPoint", go.transform).transform;
             w.shootingPoint.localPosition = new Vector3(0f, 0f, 0.8f);
             // The aiming laser, drawn from the muzzle toward the target while each shot is prepared, and its sound.
-            w.laserPoint = Build.Object("LaserPoint", go.transform).transform;
-            w.laserPoint.localPosition = w.shootingPoint.localPosition;
+            w.laserPoint = w.shootingPoint;
             w.laserQuad = Build.Object("Laser", go.transform, false);
             w.laserQuad.AddComponent<MeshRenderer>();
             w.FMODEvent_SniperAim = "event:/weapons/enemy_rifle_aim";
