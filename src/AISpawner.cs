@@ -26,7 +26,7 @@ public class AISpawner : MonoBehaviour
     private IEnumerator Spawn()
     {
         yield return new WaitForSeconds(spawnDelay);
-        if (m_PhotonView.isMine && photonSpawn)
+        if (photonSpawn && m_PhotonView.isMine)
         {
             for (int i = 0; i < spawned.Length; i++)
             {
