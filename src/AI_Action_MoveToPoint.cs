@@ -40,7 +40,8 @@ public class AI_Action_MoveToPoint : AI_Action
             {
                 controller.navMeshAgent.speed = controller.enemyStats.runCoverSpeed * controller.speedMultiplier;
                 controller.navMeshAgent.SetDestination(controller.movePoint);
-                controller.transform.LookAt(controller.chaseTarget.position);
+                if (controller.chaseTarget)
+                    controller.transform.LookAt(controller.chaseTarget.position);
                 controller.navMeshAgent.isStopped = false;
             }
 
