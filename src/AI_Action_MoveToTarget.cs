@@ -95,6 +95,7 @@ public class AI_Action_MoveToTarget : AI_Action
             {
                 if (controller.navMeshAgent.isOnNavMesh)
                     controller.navMeshAgent.isStopped = true;
+                return;
             }
         }
 
