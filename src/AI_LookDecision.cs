@@ -15,7 +15,7 @@ public class AI_LookDecision : AI_Decision
 
     /// <summary>
     /// A fixed buffer of 20 hits; any extra hits are dropped, and entries from earlier casts may
-    /// remain.
+    /// remain past the count that a cast returns.
     /// </summary>
     RaycastHit[] hits = new RaycastHit[20];
 
@@ -51,12 +51,13 @@ public class AI_LookDecision : AI_Decision
                 else
                     lookRange = lookRangeOnAlertedState;
 
-                if (Physics.SphereCastNonAlloc(controller.eyes.position, controller.enemyStats.lookSphereCastRadius, controller.eyes.forward.normalized, hits, lookRange) > 0)
+                int hitCount = Physics.SphereCastNonAlloc(controller.eyes.position, controller.enemyStats.lookSphereCastRadius, controller.eyes.forward.normalized, hits, lookRange);
+                if (hitCount > 0)
                 {
-                    // All 20 slots are walked, not just the returned count, so old hits can be
-                    // checked again.
-                    foreach (var hit in hits)
+                    // Only the slots filled by this cast are walked.
+                    for (int i = 0; i < hitCount; i++)
                     {
+                        var hit = hits[i];
                         if (hit.collider != null && hit.collider.CompareTag("Player"))
                         {
                             var c = hit.collider.GetComponent<CharacterStats>();
