@@ -63,9 +63,9 @@ public class AI_RedislocateDecision : AI_Decision
                         // keeping direction but preserving range.
                         controller.movePoint = controller.chaseTarget.position + (controller.movePoint - controller.chaseTarget.position).normalized * Vector3.Distance(controller.chaseTarget.position, controller.transform.position);
                     }
-                    // The new spot counts only if the chase target is visible from it; the chase
-                    // target is read here even when keepRangeToTarget is off.
-                    if (CanViewTargetAtPoint(controller.movePoint, controller.chaseTarget.transform.position))
+                    // The new spot counts only if the chase target is visible from it; with no
+                    // chase target it does not count.
+                    if (controller.chaseTarget && CanViewTargetAtPoint(controller.movePoint, controller.chaseTarget.transform.position))
                     {
                         controller.RedislocateLock(controller.redislocateNormalLock);
                         return true;
@@ -80,7 +80,7 @@ public class AI_RedislocateDecision : AI_Decision
                 {
                     controller.movePoint = controller.chaseTarget.position + (controller.movePoint - controller.chaseTarget.position).normalized * Vector3.Distance(controller.chaseTarget.position, controller.transform.position);
                 }
-                if (CanViewTargetAtPoint(controller.movePoint, controller.chaseTarget.transform.position))
+                if (controller.chaseTarget && CanViewTargetAtPoint(controller.movePoint, controller.chaseTarget.transform.position))
                 {
                     // Being under attack uses the long lock instead of the normal one.
                     controller.RedislocateLock(controller.redislocateLongLock);
@@ -116,7 +116,7 @@ public class AI_RedislocateDecision : AI_Decision
                         // vector and the point stays on the player.
                         controller.movePoint = closestPlayerG.transform.position + (controller.movePoint - closestPlayerG.transform.position).normalized * Vector3.Distance(closestPlayerG.transform.position, controller.transform.position);
                     }
-                    if (CanViewTargetAtPoint(controller.movePoint, controller.chaseTarget.transform.position))
+                    if (controller.chaseTarget && CanViewTargetAtPoint(controller.movePoint, controller.chaseTarget.transform.position))
                     {
                         controller.RedislocateLock(controller.redislocateNormalLock);
                         return true;
