@@ -60,7 +60,7 @@ public class AI_TakeShootCoverDecision : AI_Decision
                     && cover != controller.coverTarget
                     && distance1 < currentBestResult)
                 {
-                    Vector3 direction = controller.transform.position - cover.transform.position;
+                    Vector3 direction = cover.transform.position - controller.transform.position;
                     Vector3 origin = controller.transform.position;
                     Ray ray = new Ray(origin, direction);
 
