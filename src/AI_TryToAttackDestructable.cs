@@ -23,8 +23,9 @@ public class AI_TryToAttackDestructable : AI_Decision
 			int count = Physics.SphereCastNonAlloc(new Ray(controller.chaseTarget.transform.position, Vector3.up), 2, hits, 1, destructablesMask);
 			if (count > 0)
 			{
-				foreach (var hit in hits)
+				for (int i = 0; i < count; i++)
 				{
+					var hit = hits[i];
 					if (hit.collider != null)
                     {
 						if (hit.collider.CompareTag("Barrel"))
