@@ -29,7 +29,10 @@ public class CircleDamageAreaSkill : SpecialSkill
     private int pulsesDone = 0;
     private void Start()
     {
-        damage = damageBase;
+        if (!GameRoomManager.instance.levelGenerator)
+        {
+            damage = damageBase;
+        }
     }
     public override void UseEffect()
     {
@@ -101,9 +104,8 @@ public class CircleDamageAreaSkill : SpecialSkill
 
     public void SpreadDamage()
     {
-        // The mask is passed in the max distance parameter, so the cast distance is the mask's
-        // integer value and no layer filter is applied.
-        RaycastHit[] hits = Physics.SphereCastAll(this.transform.position, affectRange, Vector3.up, (int)affectMask);
+        // Zero-length sweep collects colliders overlapping the sphere, filtered by affectMask.
+        RaycastHit[] hits = Physics.SphereCastAll(this.transform.position, affectRange, Vector3.up, 0f, (int)affectMask);
         foreach (RaycastHit hit in hits)
         {
             if (hit.collider.gameObject.CompareTag("Player"))

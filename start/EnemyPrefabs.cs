@@ -92,6 +92,7 @@ namespace GameStart
                     s.pulses = 2;
                     s.effectTimeInitial = s.effectTimeAfterAnimation = s.effectTimeAfterParticles = s.effectTimeAfterPulseActivation = s.effectTimePulse = 0.05f;
                     s.affectRange = 5f;
+                    s.affectMask = LayerMask.GetMask("Attackable");
                     s.affectGroup = EEffectAffectGroup.player;
                     s.warningObject = Part("Warning", go.transform);
                     s.effectObject = Part("Effect", go.transform);
