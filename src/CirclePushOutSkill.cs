@@ -63,8 +63,8 @@ public class CirclePushOutSkill : SpecialSkill
         yield return new WaitForSeconds(effectTimeAfterAnimation);
         effectObject.SetActive(true);
         effectObject2.SetActive(true);
-        // As in the damage skill, the mask is passed as the cast distance.
-        RaycastHit[] hits = Physics.SphereCastAll(transform.position, affectRange, Vector3.up, (int)affectMask);
+        // Zero cast distance: only colliders overlapping the sphere at its start are hit, filtered by the mask.
+        RaycastHit[] hits = Physics.SphereCastAll(transform.position, affectRange, Vector3.up, 0f, (int)affectMask);
         foreach (RaycastHit hit in hits)
         {
             if (hit.collider.gameObject.CompareTag("Player"))

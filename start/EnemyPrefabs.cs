@@ -105,6 +105,7 @@ namespace GameStart
                     s.effectTimeInitial = s.effectTimeAfterAnimation = 0.02f;
                     s.forceSize = 20f;
                     s.affectRange = 5f;
+                    s.affectMask = LayerMask.GetMask("Attackable");
                     s.affectGroup = EEffectAffectGroup.player;
                     s.effectObject = Part("Effect", go.transform);
                     s.effectObject2 = Part("Effect2", go.transform);
