@@ -73,6 +73,8 @@ public class DataCollectionPoint : MonoBehaviour
     {
         if (capturingProcess_event.isValid())
             capturingProcess_event.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+        capturingStarted_event.release();
+        capturingProcess_event.release();
     }
 
     void OnTriggerEnter(Collider other)
@@ -111,8 +113,8 @@ public class DataCollectionPoint : MonoBehaviour
 
 
 
-                    // Counts only living entrants, while OnTriggerExit decrements for every
-                    // player, so the count is clamped at zero there.
+                    // Counts only living entrants; OnTriggerExit stops collection by the listed
+                    // players' health, not by this count.
                     playersAtPoint++;
                     // Only one collection coroutine runs at a time, however many players enter.
                     if (dataCollecting == null)
@@ -141,7 +143,7 @@ public class DataCollectionPoint : MonoBehaviour
                     objectWhileNotStealing.SetActive(false);
                     objectWhileStealing.SetActive(true);
 
-                    if (dalvinia.PhotonGameManager.instance.partyManager)
+                    if (dalvinia.PhotonGameManager.instance && dalvinia.PhotonGameManager.instance.partyManager)
                     {
                         dalvinia.PhotonGameManager.instance.partyManager.currentTaskState.progress = 100f - (100f / dataNeededInitial) * dataNeeded;
                     }
@@ -179,9 +181,9 @@ public class DataCollectionPoint : MonoBehaviour
             {
                 playersOnPoint.Remove(lv);
             }
-            // Collection stops only when the last counted player leaves, and progress made so far
+            // Collection stops only when no living listed player remains, and progress made so far
             // is kept in dataNeeded.
-            if (playersAtPoint <= 0)
+            if (!AnyLivingPlayerOnPoint())
             {
                 playersAtPoint = 0;
                 if (dataCollecting != null)
@@ -199,9 +201,19 @@ public class DataCollectionPoint : MonoBehaviour
         }
     }
 
+    private bool AnyLivingPlayerOnPoint()
+    {
+        foreach (dalvinia.LivingForm item in playersOnPoint)
+        {
+            if (item && item.health > 0)
+                return true;
+        }
+        return false;
+    }
+
     /// <summary>
     /// Each tick first waits, then requires at least one living listed player; if none is alive the
-    /// loop ends without completing, and dataCollecting is not cleared here.
+    /// loop ends without completing, and dataCollecting is cleared here.
     /// </summary>
     IEnumerator DataCollection()
     {
@@ -222,6 +234,9 @@ public class DataCollectionPoint : MonoBehaviour
             }
             if (interrupted)
             {
+                if (capturingProcess_event.isValid())
+                    capturingProcess_event.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+                dataCollecting = null;
                 break;
             }
             // One unit per tick, so a full capture takes about dataNeeded * dataCollectionTimer
