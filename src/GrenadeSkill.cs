@@ -253,7 +253,7 @@ public class GrenadeSkill : SpecialSkill
 
     public void SpreadDamage()
     {
-        RaycastHit[] hitObjects = Physics.SphereCastAll(transform.position, affectRange, Vector3.up, affectMask);
+        RaycastHit[] hitObjects = Physics.SphereCastAll(transform.position, affectRange, Vector3.up, 0f, affectMask);
 
         foreach (var HitObj in hitObjects)
         {

@@ -162,6 +162,7 @@ namespace GameStart
                     s.effectTimeInitial1 = s.effectTimeInitial2 = 0.1f;
                     s.effectTimePulse = 0.2f;
                     s.affectRange = 3f;
+                    s.affectMask = LayerMask.GetMask("Attackable");
                     s.affectGroup = EEffectAffectGroup.player;
                     s.grenadeObject = Part("Grenade", go.transform);
                     s.grenadeTrail = Part("Trail", go.transform);
