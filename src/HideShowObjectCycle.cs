@@ -33,6 +33,11 @@ public class HideShowObjectCycle : MonoBehaviour
 		waiter = new WaitForSeconds(time);
 		StartCoroutine(Process());
 	}
+
+	private void OnDisable()
+	{
+		StopAllCoroutines();
+	}
 	
 	WaitForSeconds waiter;
 	
