@@ -59,34 +59,34 @@ public class ItemCollection : MonoBehaviour
                     tmpItem.itemType =  EInventoryItemType.card;                          
             }
             
-            // If CustomData is present while ItemClass is null, the class check throws.
-            if(catalogItem.CustomData != null && !catalogItem.ItemClass.Equals("resource") && catalogItem.CustomData.ContainsKey("Quality"))
+            // If CustomData is present while ItemClass is null, the item counts as not a resource.
+            if(catalogItem.CustomData != null && catalogItem.ItemClass != "resource" && catalogItem.CustomData.ContainsKey("Quality"))
             {
                 // TryParse failure sets the field to 0, not to its default of 1.
                 int.TryParse(catalogItem.CustomData["Quality"], out tmpItem.item_quality);                
             }
 
-            if(catalogItem.CustomData != null && !catalogItem.ItemClass.Equals("resource") && catalogItem.CustomData.ContainsKey("Level"))
+            if(catalogItem.CustomData != null && catalogItem.ItemClass != "resource" && catalogItem.CustomData.ContainsKey("Level"))
             {
                 int.TryParse(catalogItem.CustomData["Level"], out tmpItem.item_level);                
             }
 
-            if(catalogItem.CustomData != null && !catalogItem.ItemClass.Equals("resource") && catalogItem.CustomData.ContainsKey("LvMa"))
+            if(catalogItem.CustomData != null && catalogItem.ItemClass != "resource" && catalogItem.CustomData.ContainsKey("LvMa"))
             {
                 int.TryParse(catalogItem.CustomData["LvMa"], out tmpItem.item_level_LvMa);                
             }            
 
-            if(catalogItem.CustomData != null && !catalogItem.ItemClass.Equals("resource") && catalogItem.CustomData.ContainsKey("LvOf"))
+            if(catalogItem.CustomData != null && catalogItem.ItemClass != "resource" && catalogItem.CustomData.ContainsKey("LvOf"))
             {
                 int.TryParse(catalogItem.CustomData["LvOf"], out tmpItem.item_level_LvOf);                
             }  
 
-            if(catalogItem.CustomData != null && !catalogItem.ItemClass.Equals("resource") && catalogItem.CustomData.ContainsKey("LvMe"))
+            if(catalogItem.CustomData != null && catalogItem.ItemClass != "resource" && catalogItem.CustomData.ContainsKey("LvMe"))
             {
                 int.TryParse(catalogItem.CustomData["LvMe"], out tmpItem.item_level_LvMe);                
             }             
 
-            if(catalogItem.CustomData != null && !catalogItem.ItemClass.Equals("resource") && catalogItem.CustomData.ContainsKey("colors"))
+            if(catalogItem.CustomData != null && catalogItem.ItemClass != "resource" && catalogItem.CustomData.ContainsKey("colors"))
             {
                 tmpItem.itemColorsData = catalogItem.CustomData["colors"];
             }
