@@ -175,30 +175,30 @@ public class LevelTile : MonoBehaviour
             }
         }
 
-        // Only the first slot of each side is tested, so a side with slot 1 enabled must also have
-        // slot 2 enabled or the second DoorClose throws.
+        // Only the first slot of each side is tested; the second door is closed only if it
+        // exists.
         if (levelDoor_top1)
         {
             levelDoor_top1.DoorClose();
-            levelDoor_top2.DoorClose();
+            if (levelDoor_top2) levelDoor_top2.DoorClose();
         }
 
         if (levelDoor_left1)
         {
             levelDoor_left1.DoorClose();
-            levelDoor_left2.DoorClose();
+            if (levelDoor_left2) levelDoor_left2.DoorClose();
         }
 
         if (levelDoor_right1)
         {
             levelDoor_right1.DoorClose();
-            levelDoor_right2.DoorClose();
+            if (levelDoor_right2) levelDoor_right2.DoorClose();
         }
 
         if (levelDoor_bot1)
         {
             levelDoor_bot1.DoorClose();
-            levelDoor_bot2.DoorClose();
+            if (levelDoor_bot2) levelDoor_bot2.DoorClose();
         }
 
         // The minimap container is switched on for every tile at load, whatever its state in the
@@ -323,28 +323,28 @@ public class LevelTile : MonoBehaviour
             (previousLevelTile != connectedToTile_top1 && levelDoor_top1))
         {
             levelDoor_top1.DoorClose();
-            levelDoor_top2.DoorClose();
+            if (levelDoor_top2) levelDoor_top2.DoorClose();
         }
 
         if ((!previousLevelTile && levelDoor_left1) ||
             (previousLevelTile && previousLevelTile != connectedToTile_left1 && levelDoor_left1))
         {
             levelDoor_left1.DoorClose();
-            levelDoor_left2.DoorClose();
+            if (levelDoor_left2) levelDoor_left2.DoorClose();
         }
 
         if ((!previousLevelTile && levelDoor_right1) ||
             (previousLevelTile && previousLevelTile != connectedToTile_right1 && levelDoor_right1))
         {
             levelDoor_right1.DoorClose();
-            levelDoor_right2.DoorClose();
+            if (levelDoor_right2) levelDoor_right2.DoorClose();
         }
 
         if ((!previousLevelTile && levelDoor_bot1) ||
             (previousLevelTile && previousLevelTile != connectedToTile_bottom1 && levelDoor_bot1))
         {
             levelDoor_bot1.DoorClose();
-            levelDoor_bot2.DoorClose();
+            if (levelDoor_bot2) levelDoor_bot2.DoorClose();
         }
 
         // The exit marker stays hidden while the room is closed; OpenDoors shows it again.
