@@ -24,6 +24,7 @@ public class MaterialPerOwner : Photon.MonoBehaviour
             // all material changes should happen on every client.
             int playerIndex = System.Array.IndexOf(ExitGames.UtilityScripts.PlayerRoomIndexing.instance.PlayerIds, this.photonView.ownerId);
             // The owner must be listed in PlayerIds. For anyone else, IndexOf gives -1.
+            if (playerIndex < 0) return;
             m_Renderer.material.color = FindObjectOfType<ColorPerPlayer>().Colors[playerIndex];
             this.assignedColorForUserId = this.photonView.ownerId;  // this makes sure we only do this once (for changes)
         }
