@@ -54,8 +54,8 @@ public class MeshCombiner : MonoBehaviour
 		    		{
 		    			vertexCount += curFilter.sharedMesh.vertexCount;
 		    			// Kept under the 16-bit index format's 65535 vertices with some margin. A
-		    			// single mesh above 65000 vertices at index 0 would be moved on forever.
-		    			if (vertexCount > 65000) //unity is fucked up and doesn't allow more than 65535 vertices
+		    			// single mesh above 65000 vertices at index 0 stays alone in its group.
+		    			if (vertexCount > 65000 && i > 0) //unity is fucked up and doesn't allow more than 65535 vertices
 		    			{
 		    				newStartIndex = i;
 		    				found = true;
