@@ -46,7 +46,7 @@ public class MovingRainEffect : MonoBehaviour
                 savedPos = transform.position;
             }
         }
-        else if(GameRoomManager.instance.localPlayerTransform)
+        else if(GameRoomManager.instance && GameRoomManager.instance.localPlayerTransform)
         {
             // Picks up a local player that appears after Start.
             target = GameRoomManager.instance.localPlayerTransform;
