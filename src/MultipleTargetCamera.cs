@@ -200,7 +200,7 @@ public class MultipleTargetCamera : MonoBehaviour
     /// </summary>
     public Vector3 GetCenterPoint()
     {
-        if (!useAdaptiveCenterPoint && targets[0])
+        if (!useAdaptiveCenterPoint && targets.Count > 0 && targets[0])
             return targets[0].position;
 
         if (targets.Count == 1 && targets[0])
