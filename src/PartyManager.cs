@@ -116,9 +116,9 @@ public class PartyManager : MonoBehaviour {
 		colorsOH = PlayerInventoryRoom.instance.weaponParametersSecondary.colorsString;
 		colorsME = PlayerInventoryRoom.instance.weaponParametersMelee.colorsString;
 
-		colorsHead = PlayerInventoryRoom.instance.weaponParametersHead.colorsString;
-		colorsBody = PlayerInventoryRoom.instance.weaponParametersBody.colorsString;
-		colorsLegs = PlayerInventoryRoom.instance.weaponParametersLegs.colorsString;
+		if (PlayerInventoryRoom.instance.weaponParametersHead != null) colorsHead = PlayerInventoryRoom.instance.weaponParametersHead.colorsString;
+		if (PlayerInventoryRoom.instance.weaponParametersBody != null) colorsBody = PlayerInventoryRoom.instance.weaponParametersBody.colorsString;
+		if (PlayerInventoryRoom.instance.weaponParametersLegs != null) colorsLegs = PlayerInventoryRoom.instance.weaponParametersLegs.colorsString;
 
 		if (PhotonGameManager.instance && PlayFabTesting.instance) {
 			m_PhotonView.RPC( "UpdatePartyInterfaceStats_RPC",
@@ -176,7 +176,7 @@ public class PartyManager : MonoBehaviour {
 
 		if (ii == 0) return returnVal;
 
-		returnVal = Mathf.RoundToInt(returnVal / ii);
+		returnVal = Mathf.RoundToInt((returnVal - 1) / (float)ii);
 
 		return returnVal;
 	}
