@@ -46,6 +46,7 @@ public class ScrollTexture : MonoBehaviour
         tickWait = new WaitForSeconds(tickRate);
         tickWaitOutOfView = new WaitForSeconds(tickRateOutOfView);
         waitWait = new WaitForSeconds(waitTime);
+        _MainTexId = Shader.PropertyToID("_MainTex");
         rend = GetComponent<Renderer>();
         if (rend)
         {
@@ -60,6 +61,11 @@ public class ScrollTexture : MonoBehaviour
     void OnEnable()
     {
         StartCoroutine(ScrollCoroutine());
+    }
+
+    void OnDisable()
+    {
+        StopAllCoroutines();
     }
 
     IEnumerator ScrollCoroutine()
