@@ -41,7 +41,8 @@ public class VampireSkill : SpecialSkill
 
     private void Start()
     {
-        damage = damageBase;
+        if (damage == 0)
+            damage = damageBase;
     }
 
     // overriden virtual function from parent script, SpecialSkill.
@@ -124,7 +125,7 @@ public class VampireSkill : SpecialSkill
     public void SpreadDamage()
     {
         float AllDamage = 0;
-        RaycastHit[] hitObjects = Physics.SphereCastAll(transform.position, affectRange, Vector3.up, affectMask);
+        RaycastHit[] hitObjects = Physics.SphereCastAll(transform.position, affectRange, Vector3.up, 0f, affectMask);
 
         foreach (var HitObj in hitObjects)
         {

@@ -136,6 +136,7 @@ namespace GameStart
                     s.damageBase = 20f;
                     s.effectTimeInitial = s.effectTimeAfterAnimation = s.effectTimeAfterParticles = s.effectTimeAfterPulseActivation = s.effectTimePulse = 0.05f;
                     s.affectRange = 5f;
+                    s.affectMask = LayerMask.GetMask("Attackable");
                     s.warningObject = Part("Warning", go.transform);
                     s.effectObject = Part("Effect", go.transform);
                     s.sparksParticles = Build.Add<ParticleSystem>("Sparks", go.transform);
