@@ -236,7 +236,7 @@ namespace dalvinia
         {
             if (m_PhotonView.isMine)
             {
-                if (Vector3.Distance(currentTargetGameObject.transform.position, transform.position) < 2)
+                if (currentTargetGameObject != null && Vector3.Distance(currentTargetGameObject.transform.position, transform.position) < 2)
                 {
                     animator.SetTrigger("Punch");
 
@@ -292,13 +292,19 @@ namespace dalvinia
             m_PhotonView.RPC("Show_RPC", PhotonTargets.Others);
         }
 
+        private void OnEnable()
+        {
+            if (shortWait != null)
+                StartCoroutine(CoroutinedUpdate());
+        }
+
         void OnApplicationQuit()
         {
             isQuitting = true;
         }
         public void OnDestroy()
         {
-            if (isQuitting)
+            if (isQuitting || !gameObject.scene.isLoaded)
                 return;
             GameObject p = Instantiate(deathBodyPrefab);
             p.transform.position = transform.position;

@@ -32,6 +32,7 @@ namespace UnityEngine
 
         public Transform transform { get { return (Transform)components[0]; } }
         public GameObject gameObject { get { return this; } }
+        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(transform.root.gameObject.sceneId); } }
         public bool activeSelf { get { return selfActive; } }
         public bool activeInHierarchy { get { return !destroyed && selfActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
         public int layer { get { return objectLayer; } set { objectLayer = value; } }

@@ -15,6 +15,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(int id) { this.id = id; }
         public string name { get { return SceneManager.NameOf(id); } }
         public int buildIndex { get { return id; } }
+        public bool isLoaded { get { return id == SceneManager.DontDestroyOnLoadScene || (id == SceneManager.ActiveSceneId && !SceneManager.Unloading); } }
     }
 
     public static class SceneManager
@@ -23,6 +24,7 @@ namespace UnityEngine.SceneManagement
         static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
         static readonly List<KeyValuePair<int, AsyncOperation>> pending = new List<KeyValuePair<int, AsyncOperation>>();
         internal static int ActiveSceneId = -1;
+        internal static bool Unloading;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
@@ -70,8 +72,10 @@ namespace UnityEngine.SceneManagement
             {
                 var load = pending[0];
                 pending.RemoveAt(0);
+                Unloading = true;
                 foreach (GameObject go in Host.SceneObjects().Where(g => g.transform.parent == null && g.sceneId != DontDestroyOnLoadScene).ToArray())
                     Host.DestroyNow(go);
+                Unloading = false;
                 ActiveSceneId = load.Key;
                 Time.levelLoadTime = Time.time;
                 Host.BuildScene(scenes[load.Key].Value);
