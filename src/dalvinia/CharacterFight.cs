@@ -184,8 +184,8 @@ namespace dalvinia {
 						distance = 10000;
 						selection = null;
 
-						Physics.OverlapSphereNonAlloc(transform.position, 12f, allOverlappingColliders, (int)gatherLayerMask);
-						for (int a = 0; a < allOverlappingColliders.Length; a++) {
+						int overlapCount = Physics.OverlapSphereNonAlloc(transform.position, 12f, allOverlappingColliders, (int)gatherLayerMask);
+						for (int a = 0; a < overlapCount; a++) {
 							if (!allOverlappingColliders[a]) {
 								continue;
 							}
@@ -302,7 +302,7 @@ namespace dalvinia {
 		}
 
 		public void TouchAttackEnd() {
-			if (characterWeapons.GetCurrentWeapon().currentAmmoMagazine == 0) {
+			if (characterWeapons.GetCurrentWeapon() && characterWeapons.GetCurrentWeapon().currentAmmoMagazine == 0) {
 				if (characterWeapons.GetCurrentWeapon().currentAmmo > 0) {
 					characterStats.characterWeapons.ReloadWeapon();
 				} else {
@@ -648,8 +648,8 @@ namespace dalvinia {
 					playerTransform.rotation = Quaternion.LookRotation(dir.normalized);
 
 					Collider[] meedTargetColliders = Physics.OverlapSphere(c.transform.position, 2f, (int)attackableLayermask);
-					foreach (Collider dg in allOverlappingColliders) {
-						StartCoroutine(SendDamageTo(c.gameObject, 0.5f));
+					foreach (Collider dg in meedTargetColliders) {
+						StartCoroutine(SendDamageTo(dg.gameObject, 0.5f));
 					}
 
 					return;
@@ -761,9 +761,9 @@ namespace dalvinia {
 			yield return new WaitForSeconds(meleeAttackTime / 2);
 			m_PhotonView.RPC("ShootEndedRPC", PhotonTargets.All);
 
-			if (weap.weaponType == EBaseWeaponStatsWeaponType.pistol) {
+			if (weap && weap.weaponType == EBaseWeaponStatsWeaponType.pistol) {
 				TakeOffHandWeapon();
-			} else if (weap.weaponType == EBaseWeaponStatsWeaponType.rifle) {
+			} else if (weap && weap.weaponType == EBaseWeaponStatsWeaponType.rifle) {
 				TakeMainHandWeapon();
 			}
 
@@ -873,7 +873,9 @@ namespace dalvinia {
 				characterStats.characterWeapons.TakeMeleeWeapon();
 				animationController.SetTrigger("SheathSword");
 			}
-			characterMovement.characterController.moveSpeedShooting = characterMovement.characterController.moveSpeedNormal * characterStats.characterWeapons.GetCurrentWeapon().movementSpeedBuff;
+			if (characterStats.characterWeapons.GetCurrentWeapon()) {
+				characterMovement.characterController.moveSpeedShooting = characterMovement.characterController.moveSpeedNormal * characterStats.characterWeapons.GetCurrentWeapon().movementSpeedBuff;
+			}
 		}
 
 		[PunRPC]
