@@ -120,6 +120,16 @@ namespace dalvinia
             {
                 playerCapsuleCollider.center = capsuleColliderCenterNormal;
             }
+
+            //Если подкат был прерван отключением объекта
+            if (isSliding)
+            {
+                isSliding = false;
+                gameObject.layer = 8;
+                characterController.CharacterSlide(runSpeedVec3.normalized, false);
+                characterAnimation.SetBool("IsSliding", false);
+                playerCapsuleCollider.height = 3f;
+            }
         }
 
         private void OnDrawGizmosSelected()
