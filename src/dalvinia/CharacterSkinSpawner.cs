@@ -51,10 +51,15 @@ namespace dalvinia
             }
 
             //init scripts
+            if (!characterSkin)
+            {
+                return;
+            }
+
             if (aiStateController)
             {
                 // characterSkin is null when skinPrefab is unset or lacks CharacterSkinPrefab;
-                // this block and those below read it without checking.
+                // all skin wiring is skipped above in that case.
                 aiStateController.animator = characterSkin.animator;
                 foreach (Renderer item in characterSkin.stealthObjectRenderers)
                 {
