@@ -89,9 +89,12 @@ namespace dalvinia
             // Fallback for characters whose Animator sits on a skin child rather than on this
             // object; GetComponent<CharacterSkin> must then exist or this throws.
             if (!animator) { animator = GetComponent<CharacterSkin>().animator; }
-            // Only starts the stat coroutine for the local owner; weapons spawned later by
-            // LoadWeapons get stats from the second call there.
-            LoadStatsFromRoomInventory();
+            // Only starts the stat coroutine for the local owner once weapons exist; weapons
+            // spawned later by LoadWeapons get stats from the second call there.
+            if (mainHandWeapon || offHandWeapon || meleeWeapon)
+            {
+                LoadStatsFromRoomInventory();
+            }
 
             if (reloadingIndicator)
             {
