@@ -44,6 +44,8 @@ namespace dalvinia
 
         public bool reinitOnEnable;
 
+        private string originalTag;
+
         /// <summary>
         /// Lets a pooled or re-enabled prop be reused: full health, not destroyed, intact graphics
         /// and no live damage area.
@@ -56,6 +58,22 @@ namespace dalvinia
                 livingForm.health = livingForm.healthMax;
                 destroyed = false;
                 graphicObject.SetActive(true);
+                if (disableCollider)
+                {
+                    gameObject.GetComponent<Collider>().enabled = true;
+                }
+                if (collisionObject)
+                {
+                    collisionObject.SetActive(true);
+                }
+                if (destroyedObject)
+                {
+                    destroyedObject.SetActive(false);
+                }
+                if (originalTag != null)
+                {
+                    gameObject.tag = originalTag;
+                }
             }
         }
 
@@ -117,6 +135,7 @@ namespace dalvinia
                 if (needEffects && isExplosion)
                 {
                     // Retagging stops the wreck from being picked up again by lookups by tag.
+                    originalTag = gameObject.tag;
                     gameObject.tag = "Untagged";
                     if (GameRoomManager.instance)
                     {
@@ -134,6 +153,7 @@ namespace dalvinia
                     if (isServer)
                     {
                         explosiveDamageAreaObject.SetActive(true);
+                        StartCoroutine(ExplosionCoroutine());
                     }
                 }
                 if (needToUpdateNavmesh && GameRoomManager.instance.localNavMeshBuilder && GameRoomManager.instance.localNavMeshBuilder.manualUpdate)
