@@ -44,14 +44,27 @@ namespace dalvinia {
         public Button buttonFastSword;
         public Button buttonRevive;
 
+        private GameRoomManager wiredManager;
+
         void OnEnable() {
             // If no GameRoomManager exists at enable time, the buttons stay unwired until the next
             // enable.
             if(GameRoomManager.instance) {
+                wiredManager = GameRoomManager.instance;
                 buttonReload.onClick.AddListener(GameRoomManager.instance.TouchReload);
                 buttonSlide.onClick.AddListener(GameRoomManager.instance.TouchSlide);
                 buttonFastSword.onClick.AddListener(GameRoomManager.instance.TouchFastSword);
                 buttonRevive.onClick.AddListener(GameRoomManager.instance.TouchRevive);
+            }
+        }
+
+        void OnDisable() {
+            if(!ReferenceEquals(wiredManager, null)) {
+                buttonReload.onClick.RemoveListener(wiredManager.TouchReload);
+                buttonSlide.onClick.RemoveListener(wiredManager.TouchSlide);
+                buttonFastSword.onClick.RemoveListener(wiredManager.TouchFastSword);
+                buttonRevive.onClick.RemoveListener(wiredManager.TouchRevive);
+                wiredManager = null;
             }
         }
     }
