@@ -170,7 +170,7 @@ public class LivingForm : MonoBehaviour
         // below.
         if (PlayerInventoryRoom.instance && PhotonGameManager.instance) {
             int powerGAP = 1;
-            if (owner == EWeaponOwner.enemy) {
+            if (owner == EWeaponOwner.enemy && GameRoomManager.instance && GameRoomManager.instance.levelGenerator) {
                     if (PlayerInventoryRoom.instance && GameRoomManager.instance.levelGenerator.useLevelPower){
                     // Enemies on a level-power map take the level's power and ignore the player's.
                     usedPowerLevel = GameRoomManager.instance.levelGenerator.levelPower;
