@@ -34,6 +34,14 @@ namespace dalvinia
 			}
 		}
 
+		private void OnDestroy()
+		{
+			if (eventLootCollection.isValid())
+			{
+				eventLootCollection.release();
+			}
+		}
+
 		public void PickUp(CharacterStats player)
 		{
 			pickedUp = true;
