@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace dalvinia
@@ -15,7 +16,7 @@ namespace dalvinia
         public float damagePerTick = 10;
         public LivingForm livingForm;
 
-        float delay;
+        readonly Dictionary<Collider, float> nextTick = new Dictionary<Collider, float>();
 
         float damage;
 
@@ -46,7 +47,13 @@ namespace dalvinia
                 return;
             }
 
+            nextTick[other] = Time.time + damageDelay;
             DealDamage(other);
+        }
+
+        void OnTriggerExit(Collider other)
+        {
+            nextTick.Remove(other);
         }
 
         void OnTriggerStay(Collider other)
@@ -58,12 +65,13 @@ namespace dalvinia
             }
 
 
-            // A single shared timer covers every collider in the zone, so inside one interval only
-            // the first collider to stay gets a tick.
-            if (this.delay > Time.time)
+            // Each collider keeps its own timer, so every collider in the zone gets a tick
+            // once per interval.
+            float next;
+            if (nextTick.TryGetValue(other, out next) && next > Time.time)
                 return;
 
-            this.delay = Time.time + damageDelay;
+            nextTick[other] = Time.time + damageDelay;
 
 
             DealDamage(other);

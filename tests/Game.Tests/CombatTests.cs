@@ -754,7 +754,9 @@ namespace Game.Tests
             Player.transform.position = floor.position;
             Do("wait 1");
             Assert.Equal(90f, Life.shields, 3);
-            Do("wait 150");
+            Do("wait 50"); // the next tick comes two seconds after the entry's
+            Assert.Equal(90f, Life.shields, 3);
+            Do("wait 100");
             Assert.InRange(100f - Life.shields, 20f, 30f);
             Player.transform.position += Vector3.back * 4f;
             float left = Life.shields;
