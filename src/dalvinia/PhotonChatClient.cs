@@ -356,6 +356,10 @@ namespace dalvinia
                 else if (tmessage.Contains("$invite") && !sender.Equals(PlayFabTesting.instance.playerName))
                 {
                     string[] messageContent = tmessage.Split(char.Parse(":"));
+                    if (messageContent.Length < 2)
+                    {
+                        return;
+                    }
 
                     savedPartyInviteRoom = messageContent[1];
 
@@ -372,7 +376,11 @@ namespace dalvinia
                 }
                 else if (tmessage.Contains("$actInfo") && !sender.Equals(PlayFabTesting.instance.playerName))
                 {
-                    string[] messageContent = tmessage.Split(char.Parse(":"));
+                    string[] messageContent = tmessage.Split(new char[] { char.Parse(":") }, 2);
+                    if (messageContent.Length < 2)
+                    {
+                        return;
+                    }
                     friendsInterface.ChangeFriendActivity(sender, messageContent[1]);
                 }
             }
