@@ -122,13 +122,13 @@ namespace dalvinia
 
         /// <summary>
         /// Returns the first armour entry with this id, or null when none matches. An entry that is
-        /// null itself is not skipped here, unlike in WeaponChanged.
+        /// null itself is skipped here, as in WeaponChanged.
         /// </summary>
         public WeaponNamePair GetArmorData(string id)
         {
             foreach (WeaponNamePair armor in armorDatabase.weapons)
             {
-                if (armor.weaponID.Equals(id))
+                if (armor != null && armor.weaponID.Equals(id))
                 {
                     return armor;
                 }
