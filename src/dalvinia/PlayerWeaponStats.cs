@@ -22,8 +22,9 @@ namespace dalvinia
 
         void Init()
         {
-            // Re-runs on every local player change so the icons follow the new player; each call
-            // adds the handler again.
+            // Re-runs on every local player change so the icons follow the new player; the handler
+            // is kept registered only once.
+            GameRoomManager.instance.delegateLocalPlayerChanged -= Init;
             GameRoomManager.instance.delegateLocalPlayerChanged += Init;
             if (!GameRoomManager.instance.localPlayerObject) return;
 
@@ -31,11 +32,18 @@ namespace dalvinia
             if (characterFight)
             {
                 characterWeapons = characterFight.characterWeapons;
-                // Also subscribes per call, so repeated Init can fire updates more than once.
+                // Also kept subscribed only once, however often Init runs.
+                characterFight.weaponSwapped -= UpdateWeaponStats;
                 characterFight.weaponSwapped += UpdateWeaponStats;
             }
             else
                 Debug.LogError("Cannot find local player CharacterFight");
+        }
+
+        void OnDestroy()
+        {
+            if (GameRoomManager.instance != null)
+                GameRoomManager.instance.delegateLocalPlayerChanged -= Init;
         }
 
         public void SwitchWeapon()
