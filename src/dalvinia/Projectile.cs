@@ -210,6 +210,7 @@ namespace dalvinia
 		public void SweepCheckCollision(float distance)
 		{
 			// sweepHits holds at most 5 hits; further hits along the sweep are dropped.
+			Array.Clear(sweepHits, 0, sweepHits.Length);
 			if (Physics.RaycastNonAlloc(base.transform.position, base.transform.forward, sweepHits, distance, sweepMask) > 0)
 			{
 				RaycastHit[] hits = sweepHits;
