@@ -128,13 +128,16 @@ namespace dalvinia
         /// </summary>
         public void SetStatusInt(int in_status)
         {
-            // For zero only the three single-effect objects are hidden, and the flags and combined
-            // objects are left as they were.
+            // For zero every effect object is hidden and every flag is cleared.
             if (in_status == 0)
             {
                 fireEffectObject.SetActive(false);
                 coldEffectObject.SetActive(false);
                 electroEffectObject.SetActive(false);
+                fireColdEffectObject.SetActive(false);
+                electroFireEffectObject.SetActive(false);
+                electroColdEffectObject.SetActive(false);
+                OnDisable();
                 return;
             }
             if (in_status % 10 >= 1)
