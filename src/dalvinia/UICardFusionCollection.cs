@@ -203,11 +203,15 @@ namespace dalvinia
         public void AcceptSelectedCount()
         {
             int cur = 1;
-            // Unparsable text gives a count of 0.
+            // Unparsable text gives a count of 0; a negative count is raised to 0.
             int.TryParse(inputSelectionCount.text, out cur);
             if (cur > maxSelectionCount)
             {
                 cur = maxSelectionCount;
+            }
+            if (cur < 0)
+            {
+                cur = 0;
             }
             cardSelection.SelectCard(cardSelection, cur);
             countSelectionDialogue.SetActive(false);

@@ -619,7 +619,9 @@ namespace Game.Tests
             string sharp = string.Join(",", PlayFabTesting.instance.playerInventory.Inventory.Where(i => i.ItemId == "card_damage_01").Select(i => i.ItemInstanceId));
             Assert.Contains("[PlayFab] CloudScript SellItems {\"itemInstancesId\":\"" + sharp + "\"}", Printed(() => Do("click SellCards", "wait 2")));
 
-            // A count of 0 typed into the field (it clamps only from above) sells no copy, as its price says.
+            // A count of 0 typed into the field sells no copy, as its price says; a count below 0 is raised to 0.
+            Do("click PickCard#1", "click PickCard#1", "type SelectionCount -2", "click AcceptCount");
+            Assert.Equal("SellingCredits: 0", Show("SellingCredits"));
             Do("click PickCard#1", "click PickCard#1", "type SelectionCount 0", "click AcceptCount");
             Assert.Equal("SellingCredits: 0", Show("SellingCredits"));
             Assert.Contains("[PlayFab] CloudScript SellItems {\"itemInstancesId\":\"\"}", Printed(() => Do("click SellCards", "wait 2")));
