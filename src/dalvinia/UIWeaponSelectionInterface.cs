@@ -412,7 +412,7 @@ namespace dalvinia
             }
             else
             {
-                playerInventory.powerLevel = (meleeLevel + secondaryLevel) / 2;
+                playerInventory.powerLevel = (Math.Max(meleeLevel, secondaryLevel) + Math.Min(primaryLevel, Math.Min(meleeLevel, secondaryLevel))) / 2;
             }
             
             // The room copy of the power level is updated so other code in the room sees the same
