@@ -503,6 +503,7 @@ namespace dalvinia
 							eventInstance_SniperAim.start();
 							firstAfterStarted = false;
 						}
+						firstAfterStarted = false;
 						yield return new WaitForSeconds( attackPrepare );
 					}
 				}
@@ -882,7 +883,7 @@ namespace dalvinia
 				}
 			}else if(weaponOwner == EWeaponOwner.otherplayer && eventInstances_OtherPlayer != null){
 				for(int i = 0; i < instancesCount; i ++){
-					if( eventInstances_OtherPlayer[i] != null && eventInstances_OtherPlayer.Count > i && eventInstances_OtherPlayer[i] != null ){
+					if( eventInstances_OtherPlayer.Count > i && eventInstances_OtherPlayer[i] != null ){
 						eventInstances_OtherPlayer[i].eventInstance.getPlaybackState(out playbackState);
 						bool isNotPlaying = !(playbackState == FMOD.Studio.PLAYBACK_STATE.PLAYING);
 						if( eventInstances_OtherPlayer[i] != null && eventInstances_OtherPlayer[i].eventInstance.isValid() && isNotPlaying ){
@@ -965,11 +966,14 @@ namespace dalvinia
 				}
 			}
 			// With autoreload a reload that was running while disabled completes once its full
-			// time has passed.
+			// time has passed, and starts again otherwise.
 			if(autoreloadAllowed == false){
 				reloadStarted = false;
 			}else if(reloadStarted == true && Time.time - reloadStartedAt > reloadTime){
 				Reload();
+			}else if(reloadStarted == true){
+				reloadStarted = false;
+				StartReloading();
 			}
 
 			if(currentAmmoMagazine == 0 && weaponType != EBaseWeaponStatsWeaponType.melee){
