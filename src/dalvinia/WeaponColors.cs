@@ -29,11 +29,11 @@ namespace dalvinia
          //IF COLORS ARE NOT EMPTY THEN APPLY THEM. IF ARE EMPTY THEM LOAD THEM FROM THE SERVER NOT INVENTORY
          if (_colorsString != null && _colorsString.Length > 0)
          {
-            colorsString = _colorsString;
+            ColorsLoaded(_colorsString);
          }
 
 
-         // A matching stats entry overrides any string passed in, and colors are applied only
+         // A matching stats entry overrides any string passed in, and its colors are applied
          // inside that match.
          if (PhotonGameManager.instance && PhotonGameManager.instance.playersStats.Count > 0 && characterStats)
          {
