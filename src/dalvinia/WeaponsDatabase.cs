@@ -163,18 +163,18 @@ namespace dalvinia
         }
 
         /// <summary>
-        /// Tries the current culture first, then en-US, then invariant, and falls back to
+        /// Tries the "." decimal format first, then en-US, then the current culture, and falls back to
         /// defaultValue if all three fail. NumberStyles.Any also accepts group separators and
         /// currency signs.
         /// </summary>
         public float GetFloat(string value, float defaultValue)
         {
             float floatVal;
-            bool success = float.TryParse(value, NumberStyles.Any, CultureInfo.CurrentCulture, out floatVal);
+            bool success = float.TryParse(value, NumberStyles.Any, numberFormat, out floatVal);
             if (!success)
                 success = float.TryParse(value, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out floatVal);
             if (!success)
-                success = float.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out floatVal);
+                success = float.TryParse(value, NumberStyles.Any, CultureInfo.CurrentCulture, out floatVal);
             if (!success)
                 floatVal = defaultValue;
             return floatVal;

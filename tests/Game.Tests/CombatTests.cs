@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using dalvinia;
 using GameStart;
@@ -460,9 +461,19 @@ namespace Game.Tests
         [Fact]
         public void ACardInsertedInTheHubChangesTheWeaponInTheLevel()
         {
-            ToHub();
-            Do("click ShowModification", "click ModifyPrimaryWeapon", "click InsertCard", "wait 2"); // Sharp rounds: +10% damage
-            ToMap();
+            // On a machine that writes decimals with a comma, the catalogue's "0.1" still reads as a tenth.
+            CultureInfo machine = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            try
+            {
+                ToHub();
+                Do("click ShowModification", "click ModifyPrimaryWeapon", "click InsertCard", "wait 2"); // Sharp rounds: +10% damage
+                ToMap();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = machine;
+            }
             Assert.Equal(12f * 1.1f, Arms.GetMainHandWeapon().damage.damageImpact, 3);
             Assert.Equal(15f * 1.05f, Arms.GetMeleeWeapon().damage.critChance, 3); // the sword's own Weak spot
             Assert.Equal(0.1f, Arms.GetMainHandWeapon().attackPrepare, 3); // the rest of its stats as in the hub
