@@ -112,13 +112,9 @@ namespace dalvinia
             cardsDataPlayFab.CatalogVersion = "cards";
             cardsDataPlayFab.Catalog = new JSONCardPlayFab[cardsData.cards.Length];
 
-            // Index 0 is skipped, so Catalog[0] stays null and the entry for the first loaded card
-            // is left empty in the output.
+            // Every loaded card gets its own catalogue entry, in load order.
             for (int i=0;i<cardsData.cards.Length;i++)
             {
-                if(i == 0)
-                    continue;
-
                 cardsDataPlayFab.Catalog[i] = new JSONCardPlayFab();
 
                 JSONWeaponCurrencyPlayFab currency = new JSONWeaponCurrencyPlayFab();
@@ -205,8 +201,8 @@ namespace dalvinia
         /// </summary>
         public void UpdateDatabaseByPlayFabData()
         {
-            // Only the weapons catalogue is checked here, yet catalogCards is the one read below.
-            if(PlayFabTesting.instance.catalogWeapons == null)
+            // The cards catalogue read below must be loaded first.
+            if(PlayFabTesting.instance.catalogCards == null)
                 return;
             
             foreach(JSONCard card in cardsData.cards)
@@ -223,22 +219,22 @@ namespace dalvinia
                         // bundled one.
                         int.TryParse(weaponcutomdata.slottype,       out card.slottype);
                         int.TryParse(weaponcutomdata.quality,        out card.quality);
-                        // The float parses use the current culture, while the export always writes
-                        // "." as the decimal mark.
-                        float.TryParse(weaponcutomdata.damage,       out card.damage);
-                        float.TryParse(weaponcutomdata.attackspeed,  out card.attackspeed);
-                        float.TryParse(weaponcutomdata.reloadspeed,  out card.reloadspeed);
-                        float.TryParse(weaponcutomdata.magsize,      out card.magsize);
-                        float.TryParse(weaponcutomdata.criticaldamage, out card.criticaldamage);
-                        float.TryParse(weaponcutomdata.criticalchance, out card.criticalchance);
-                        float.TryParse(weaponcutomdata.accuracy,       out card.accuracy);
-                        float.TryParse(weaponcutomdata.ammo,           out card.ammo);
-                        float.TryParse(weaponcutomdata.initialdamage,  out card.initialdamage);
-                        float.TryParse(weaponcutomdata.tickdamage,     out card.tickdamage);
-                        float.TryParse(weaponcutomdata.tickduration,   out card.tickduration);
-                        float.TryParse(weaponcutomdata.effectchance,   out card.effectchance);
-                        float.TryParse(weaponcutomdata.force,          out card.force);
-                        float.TryParse(weaponcutomdata.radius,         out card.radius);
+                        // The float parses use the same fixed "." decimal mark that the export
+                        // writes.
+                        float.TryParse(weaponcutomdata.damage,       NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.damage);
+                        float.TryParse(weaponcutomdata.attackspeed,  NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.attackspeed);
+                        float.TryParse(weaponcutomdata.reloadspeed,  NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.reloadspeed);
+                        float.TryParse(weaponcutomdata.magsize,      NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.magsize);
+                        float.TryParse(weaponcutomdata.criticaldamage, NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.criticaldamage);
+                        float.TryParse(weaponcutomdata.criticalchance, NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.criticalchance);
+                        float.TryParse(weaponcutomdata.accuracy,       NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.accuracy);
+                        float.TryParse(weaponcutomdata.ammo,           NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.ammo);
+                        float.TryParse(weaponcutomdata.initialdamage,  NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.initialdamage);
+                        float.TryParse(weaponcutomdata.tickdamage,     NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.tickdamage);
+                        float.TryParse(weaponcutomdata.tickduration,   NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.tickduration);
+                        float.TryParse(weaponcutomdata.effectchance,   NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.effectchance);
+                        float.TryParse(weaponcutomdata.force,          NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.force);
+                        float.TryParse(weaponcutomdata.radius,         NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.radius);
                         int.TryParse(weaponcutomdata.fire,             out card.fire);
                         int.TryParse(weaponcutomdata.cold,             out card.cold);
                         int.TryParse(weaponcutomdata.electro,          out card.electro);
@@ -246,15 +242,15 @@ namespace dalvinia
                         int.TryParse(weaponcutomdata.fireelectro,      out card.fireelectro);
                         int.TryParse(weaponcutomdata.coldelectro,      out card.coldelectro);
                         int.TryParse(weaponcutomdata.creditprice,      out card.creditprice);
-                        float.TryParse(weaponcutomdata.shielddamage,   out card.shielddamage);
-                        float.TryParse(weaponcutomdata.bodydamage,     out card.bodydamage);
-                        float.TryParse(weaponcutomdata.piercedamage,   out card.piercedamage);
-                        float.TryParse(weaponcutomdata.lowmagdamage,   out card.lowmagdamage);
-                        float.TryParse(weaponcutomdata.fastreload,     out card.fastreload);
-                        float.TryParse(weaponcutomdata.ammoregen,      out card.ammoregen);
-                        float.TryParse(weaponcutomdata.pellets,        out card.pellets);
-                        float.TryParse(weaponcutomdata.duration,       out card.duration);
-                        float.TryParse(weaponcutomdata.attackrange,    out card.attackrange);
+                        float.TryParse(weaponcutomdata.shielddamage,   NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.shielddamage);
+                        float.TryParse(weaponcutomdata.bodydamage,     NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.bodydamage);
+                        float.TryParse(weaponcutomdata.piercedamage,   NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.piercedamage);
+                        float.TryParse(weaponcutomdata.lowmagdamage,   NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.lowmagdamage);
+                        float.TryParse(weaponcutomdata.fastreload,     NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.fastreload);
+                        float.TryParse(weaponcutomdata.ammoregen,      NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.ammoregen);
+                        float.TryParse(weaponcutomdata.pellets,        NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.pellets);
+                        float.TryParse(weaponcutomdata.duration,       NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.duration);
+                        float.TryParse(weaponcutomdata.attackrange,    NumberStyles.Float | NumberStyles.AllowThousands, numberFormat, out card.attackrange);
                         // These two assignments write only to the temporary object, so names and
                         // descriptions always stay as loaded from the bundled data.
                         weaponcutomdata.textname =             card.textname;
