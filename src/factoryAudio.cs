@@ -227,6 +227,12 @@ public class factoryAudio : MonoBehaviour
     {
         stopBattleMusic();
         stopAmbMusic();
+
+        ambMusicEvent.release();
+        battleMusicEvent.release();
+        bossMusicEvent.release();
+        explosionEvent.release();
+        roomToneEvent.release();
     }
 
     public void stopBattleMusic()
