@@ -53,7 +53,10 @@ public class ExplosionSkill : SpecialSkill
     /// </summary>
     private void Start()
     {
-        damage = damageBase;
+        if (!GameRoomManager.instance.levelGenerator)
+        {
+            damage = damageBase;
+        }
         eventInstance_TriggerSound = RuntimeManager.CreateInstance(FMODEvent_TriggerSound);
         eventInstance_ExplosionSound = RuntimeManager.CreateInstance(FMODEvent_ExplosionSound);
     }
@@ -143,7 +146,7 @@ public class ExplosionSkill : SpecialSkill
     {
         // A sphere cast of radius affectRange from the skill's position. Hit objects are filtered
         // only by LivingForm and self, not by affectGroup.
-        RaycastHit[] hitObjects = Physics.SphereCastAll(transform.position, affectRange, Vector3.up, affectMask);
+        RaycastHit[] hitObjects = Physics.SphereCastAll(transform.position, affectRange, Vector3.up, 0f, affectMask);
 
         foreach (var HitObj in hitObjects)
         {

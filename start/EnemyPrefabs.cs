@@ -149,6 +149,7 @@ namespace GameStart
                     s.damageBase = 30f;
                     s.effectTimeInitial = s.effectTimeInitialAfterAnimation = s.effectTimeAfterEffect = 0.05f;
                     s.affectRange = 5f;
+                    s.affectMask = LayerMask.GetMask("Attackable", "AttackableNPC");
                     s.warningObject = Part("Warning", go.transform);
                     s.effectObject = Part("Effect", go.transform);
                     s.FMODEvent_TriggerSound = "event:/enemies/bomber_trigger";
