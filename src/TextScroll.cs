@@ -25,6 +25,11 @@ public class TextScroll : MonoBehaviour
     {
         StartCoroutine(TextAnimation());
     }
+
+    private void OnDisable()
+    {
+        StopAllCoroutines();
+    }
     
     string[] textLines;
     int from;
