@@ -122,5 +122,13 @@ public class baseAudio : MonoBehaviour
     {
         mainMusicEvent.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
         roomToneEvent.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+
+        mainMusicEvent.release();
+        roomToneEvent.release();
+        gui_open_event.release();
+        gui_click_event.release();
+        gui_confirm_event.release();
+        gui_wrong_event.release();
+        gui_close_event.release();
     }
 }
