@@ -102,11 +102,11 @@ namespace dalvinia
                     {
                         if (myItem.CatalogVersion.Equals("weapons"))
                         {
-                            if (myItem.ItemClass.Equals("weapon_primary") || myItem.ItemClass.Equals("weapon_secondary") || myItem.ItemClass.Equals("weapon_melee"))
+                            if (myItem.ItemClass == "weapon_primary" || myItem.ItemClass == "weapon_secondary" || myItem.ItemClass == "weapon_melee")
                             {
                                 descriptionText.text += "type: weapon \n";
                             }
-                            else if (myItem.ItemClass.Equals("loot_box"))
+                            else if (myItem.ItemClass == "loot_box")
                             {
                                 descriptionText.text += "type: data box \n";
                             }
@@ -116,11 +116,11 @@ namespace dalvinia
                             // The number of CustomData entries decides which stats are listed: two
                             // entries give a quality line, four give the level caps. Any other
                             // count adds no stat lines.
-                            if (myItem.CustomData != null && myItem.CustomData.Count == 2 && myItem.ItemClass.Equals("loot_box"))
+                            if (myItem.CustomData != null && myItem.CustomData.Count == 2 && myItem.ItemClass == "loot_box")
                             {
                                 descriptionText.text += "quality: " + itemCollectionUI.selectedItems[0].data.item_quality + "\n";
                             }
-                            else if (myItem.CustomData != null && myItem.CustomData.Count == 4 && myItem.ItemClass.Equals("loot_box"))
+                            else if (myItem.CustomData != null && myItem.CustomData.Count == 4 && myItem.ItemClass == "loot_box")
                             {
                                 descriptionText.text += "level max: " + itemCollectionUI.selectedItems[0].data.item_level + "\n";
                                 descriptionText.text += "primary max: " + itemCollectionUI.selectedItems[0].data.item_level_LvMa + "\n";
