@@ -1057,8 +1057,9 @@ public class AI_StateController : MonoBehaviour
 
             if (count > 0)
             {
-                foreach (RaycastHit hit in hits)
+                for (int i = 0; i < count; i++)
                 {
+                    RaycastHit hit = hits[i];
                     if (hit.collider != null && hit.collider.CompareTag("Player"))
                     {
                         Debug.DrawLine(eyes.position, hit.transform.position + Vector3.up * eyes.position.y, Color.green);
@@ -1138,13 +1139,14 @@ public class AI_StateController : MonoBehaviour
                 StartCoroutine("SlowLookAtTarget");
             }
 
-            // Uses the shared 50-slot cols buffer. The loop below walks the whole buffer and
-            // checks each entry for null and the Player tag.
+            // Uses the shared 50-slot cols buffer. The loop below walks the slots this cast filled
+            // and checks each entry for null and the Player tag.
             int colsCount = Physics.OverlapSphereNonAlloc(eyes.position, GetCurrentWeaponAttackRange(), cols, attackableMask);
             if (colsCount > 0)
             {
-                foreach (Collider col in cols)
+                for (int i = 0; i < colsCount; i++)
                 {
+                    Collider col = cols[i];
                     if (col != null && col.CompareTag("Player"))
                     {
                         if (Physics.Linecast(eyes.position, col.transform.position + Vector3.up * eyes.position.y, mask) == false)
