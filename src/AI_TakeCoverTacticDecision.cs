@@ -70,9 +70,9 @@ public class AI_TakeCoverTacticDecision : AI_Decision
                     && hideOut.CheckAttackAngleOnPlayers()
                     && distance1 < currentBestResult)
                 {
-                    // Points from the cover to the character, so the 5 degree cone checks players
-                    // behind the character, away from the cover.
-                    Vector3 direction = controller.transform.position - hideOut.transform.position;
+                    // Points from the character to the cover, so the 5 degree cone checks players
+                    // on the way to the cover.
+                    Vector3 direction = hideOut.transform.position - controller.transform.position;
                     Vector3 origin = controller.transform.position;
                     Ray ray = new Ray(origin, direction);
 
