@@ -77,9 +77,9 @@ public class AI_TakeProtectiveCover : AI_Decision
                     && hideOut != controller.coverTarget
                     && distance1 < currentBestResult)
                 {
-                    // Points from the cover to the character, so players within 5 degrees of that
+                    // Points from the character to the cover, so players within 5 degrees of that
                     // line block the cover.
-                    Vector3 direction = controller.transform.position - hideOut.transform.position;
+                    Vector3 direction = hideOut.transform.position - controller.transform.position;
                     Vector3 origin = controller.transform.position;
                     Ray ray = new Ray(origin, direction);
 
