@@ -33,13 +33,13 @@ namespace dalvinia
                 {
                     // meshSources 0, 1 and 2 are head, body and legs. They must line up with the
                     // colour ranges below.
-                    characterSkinnedMeshItem.meshSources[0] = PlayerInventoryRoom.instance.weaponParametersHead.skinnedMeshRenderer;
-                    characterSkinnedMeshItem.meshSources[1] = PlayerInventoryRoom.instance.weaponParametersBody.skinnedMeshRenderer;
-                    characterSkinnedMeshItem.meshSources[2] = PlayerInventoryRoom.instance.weaponParametersLegs.skinnedMeshRenderer;
+                    if (PlayerInventoryRoom.instance.weaponParametersHead != null) characterSkinnedMeshItem.meshSources[0] = PlayerInventoryRoom.instance.weaponParametersHead.skinnedMeshRenderer;
+                    if (PlayerInventoryRoom.instance.weaponParametersBody != null) characterSkinnedMeshItem.meshSources[1] = PlayerInventoryRoom.instance.weaponParametersBody.skinnedMeshRenderer;
+                    if (PlayerInventoryRoom.instance.weaponParametersLegs != null) characterSkinnedMeshItem.meshSources[2] = PlayerInventoryRoom.instance.weaponParametersLegs.skinnedMeshRenderer;
                     // Each piece owns three colour slots: head uses 0–2, body 3–5, legs 6–8.
-                    characterSkinnedMeshItem.SetColorsFrom(PlayerInventoryRoom.instance.weaponParametersHead.colorsString, 0, 3);
-                    characterSkinnedMeshItem.SetColorsFrom(PlayerInventoryRoom.instance.weaponParametersBody.colorsString, 3, 3);
-                    characterSkinnedMeshItem.SetColorsFrom(PlayerInventoryRoom.instance.weaponParametersLegs.colorsString, 6, 3);
+                    if (PlayerInventoryRoom.instance.weaponParametersHead != null) characterSkinnedMeshItem.SetColorsFrom(PlayerInventoryRoom.instance.weaponParametersHead.colorsString, 0, 3);
+                    if (PlayerInventoryRoom.instance.weaponParametersBody != null) characterSkinnedMeshItem.SetColorsFrom(PlayerInventoryRoom.instance.weaponParametersBody.colorsString, 3, 3);
+                    if (PlayerInventoryRoom.instance.weaponParametersLegs != null) characterSkinnedMeshItem.SetColorsFrom(PlayerInventoryRoom.instance.weaponParametersLegs.colorsString, 6, 3);
                 }
             }
             else
