@@ -320,7 +320,7 @@ namespace GameStart
 
         /// <summary>The card library's sale and fusion: a tap picks a card (one with copies asks how many),
         /// SellCards sells the picks; the fusion preview opens for one picked card, and its BeginFusion
-        /// is empty in the first commit.</summary>
+        /// is empty.</summary>
         static void BuildCardFusion(Panels p, Transform cards, UICardCollection cardList)
         {
             var fusion = cards.gameObject.AddComponent<UICardFusionCollection>();

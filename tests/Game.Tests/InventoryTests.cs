@@ -626,7 +626,7 @@ namespace Game.Tests
             Assert.Equal("SellingCredits: 0", Show("SellingCredits"));
             Assert.Contains("[PlayFab] CloudScript SellItems {\"itemInstancesId\":\"\"}", Printed(() => Do("click SellCards", "wait 2")));
 
-            // The fusion previews the one picked card; BeginFusion is empty in the first commit.
+            // The fusion previews the one picked card; BeginFusion is empty.
             Do("click OpenFusion");
             Assert.Equal("FusionCardName: Sharp rounds", Show("FusionCardName"));
             Assert.Equal("FusionCredits: 0", Show("FusionCredits"));
