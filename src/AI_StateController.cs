@@ -1,5 +1,3 @@
-using enumerator = System.Collections.IEnumerator;
-
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Events;
@@ -1662,7 +1660,7 @@ public class AI_StateController : MonoBehaviour
         }
     }
 
-    private enumerator LerpPositionEnumerated(float time, Vector3 pos)
+    private IEnumerator LerpPositionEnumerated(float time, Vector3 pos)
     {
         float elapsedTime = 0;
         Vector3 startingPos = transform.position;
@@ -1748,7 +1746,7 @@ public class AI_StateController : MonoBehaviour
         if (lerpRotationEasy != null) StopCoroutine(lerpRotationEasy);
     }
 
-    private enumerator LerpRotationEasyEnumerated(float time, Quaternion rotation)
+    private IEnumerator LerpRotationEasyEnumerated(float time, Quaternion rotation)
     {
         float elapsedTime = 0;
         Quaternion startingRotation = transform.rotation;
@@ -1776,7 +1774,7 @@ public class AI_StateController : MonoBehaviour
             StopCoroutine(movingTowardsDestination);
     }
 
-    private enumerator MovingTowardsDestinationEnumerated(float speed, Vector3 destination)
+    private IEnumerator MovingTowardsDestinationEnumerated(float speed, Vector3 destination)
     {
         while ((Vector3.Distance(transform.position, destination) > 1))
         {
@@ -1980,7 +1978,7 @@ public class AI_StateController : MonoBehaviour
         if (cJumpFrom != null) StopCoroutine(cJumpFrom);
     }
 
-    private enumerator JumpFrom(float distance, float time)
+    private IEnumerator JumpFrom(float distance, float time)
     {
         Transform graphicObjectT = animator.gameObject.transform;
 
