@@ -3,8 +3,7 @@ using UnityEngine;
 using dalvinia;
 
 /// <summary>
-/// Retargets to nearer living players; returns true when the target changed, despite the local
-/// name.
+/// Retargets to nearer living players; returns true when the target changed.
 /// </summary>
 [CreateAssetMenuAttribute(menuName = "PluggableAI/Desitions/SwitchTarget")]
 public class AI_SwitchTargetDecision : AI_Decision
@@ -16,8 +15,7 @@ public class AI_SwitchTargetDecision : AI_Decision
 
     public override bool Decide(AI_StateController controller)
     {
-        bool noTarget = Look(controller);
-        return noTarget;
+        return Look(controller);
     }
 
     public bool Look(AI_StateController controller)

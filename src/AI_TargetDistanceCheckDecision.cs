@@ -20,8 +20,7 @@ public class AI_TargetDistanceCheckDecision : AI_Decision
 
     public override bool Decide(AI_StateController controller)
     {
-        bool noTarget = Look(controller);
-        return noTarget;
+        return Look(controller);
     }
 
     public bool Look(AI_StateController controller)
