@@ -481,9 +481,9 @@ public class AI_StateController : MonoBehaviour
         }
     }
 
-    public void SetupAI(bool aiActivationFromTankManager)
+    public void SetupAI(bool active)
     {
-        aiActive = aiActivationFromTankManager;
+        aiActive = active;
         if (aiActive)
         {
             navMeshAgent.enabled = true;
@@ -1882,7 +1882,7 @@ public class AI_StateController : MonoBehaviour
             // counter walks it in the same order. So the order of stealthObjectRenderers and each
             // renderer's material count must stay as they were in Awake. Example: renderers with 2
             // and 3 materials read entries 0–1, then 2–4.
-            int mentalityHack = 0;
+            int defaultMaterialIndex = 0;
             for (int i = 0; i < stealthObjectRenderers.Count; i++)
             {
                 if (!stealthObjectRenderers[i]) continue;
@@ -1890,8 +1890,8 @@ public class AI_StateController : MonoBehaviour
                 Material[] mats = new Material[stealthObjectRenderers[i].materials.Length];
                 for (int j = 0; j < mats.Length; j++)
                 {
-                    mats[j] = stealthRendererDefaultMaterials[mentalityHack];
-                    mentalityHack++;
+                    mats[j] = stealthRendererDefaultMaterials[defaultMaterialIndex];
+                    defaultMaterialIndex++;
                 }
                 stealthObjectRenderers[i].materials = mats;
             }

@@ -189,7 +189,7 @@ public class GameRoomManager : MonoBehaviour
 		{
 			return;
 		}
-		int pla = 0;
+		int playerIndex = 0;
 		gameRoomControlsManager.player1MapMarker.mapMarkerObject = null;
 		gameRoomControlsManager.player2MapMarker.mapMarkerObject = null;
 		gameRoomControlsManager.player3MapMarker.mapMarkerObject = null;
@@ -204,25 +204,25 @@ public class GameRoomManager : MonoBehaviour
 			CharacterFight characterFight = player.GetComponent<CharacterFight>();
 			if(characterFight)
 			{
-				if(pla==0)
+				if(playerIndex==0)
 				{
 					gameRoomControlsManager.player1MapMarker.mapMarkerObject = player;
 					if(gameRoomControlsManager.player1Emote)
 						gameRoomControlsManager.player1Emote.mapMarkerObject = player;
 				}
-				else if(pla==1)
+				else if(playerIndex==1)
 				{
 					gameRoomControlsManager.player2MapMarker.mapMarkerObject = player;
 					if(gameRoomControlsManager.player2Emote)
 						gameRoomControlsManager.player2Emote.mapMarkerObject = player;
 				}
-				else if(pla==2)
+				else if(playerIndex==2)
 				{
 					gameRoomControlsManager.player3MapMarker.mapMarkerObject = player;
 					if(gameRoomControlsManager.player3Emote)
 						gameRoomControlsManager.player3Emote.mapMarkerObject = player;
 				}
-				pla++;
+				playerIndex++;
 			}
 		}
 	}

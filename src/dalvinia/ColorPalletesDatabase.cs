@@ -95,7 +95,7 @@ namespace dalvinia
                     {
                         // The index is copied into a per-iteration local so each swatch's lambda
                         // reports its own index rather than the loop counter's final value.
-                        string wtf = i.ToString();
+                        string index = i.ToString();
                         GameObject colorButton = Instantiate(colorsPrefab, colorsTransform);
                         ColorSelectorButtonUI colorButtonUI = colorButton.GetComponent<ColorSelectorButtonUI>();
                         if (colorButtonUI)
@@ -105,7 +105,7 @@ namespace dalvinia
                             {
                                 // Reads the image colour at click time, so a colour changed on the
                                 // swatch after creation is what gets reported.
-                                ColorButtonClicked(colorButtonUI.image.color, pallete.name, wtf);
+                                ColorButtonClicked(colorButtonUI.image.color, pallete.name, index);
                             });
                         }
                     }

@@ -28,33 +28,33 @@ namespace dalvinia
         /// </summary>
         public int GetStatusInt()
         {
-            int outstuff = 0;
+            int status = 0;
             if (statusFireEnabled)
             {
-                outstuff += 1;
+                status += 1;
             }
             if (statusColdEnabled)
             {
-                outstuff += 10;
+                status += 10;
             }
             if (statusElectroEnabled)
             {
-                outstuff += 100;
+                status += 100;
             }
 
             if (statusFireColdEnabled)
             {
-                outstuff += 1000;
+                status += 1000;
             }
             if (statusFireElectroEnabled)
             {
-                outstuff += 10000;
+                status += 10000;
             }
             if (statusColdElectroEnabled)
             {
-                outstuff += 100000;
+                status += 100000;
             }
-            return outstuff;
+            return status;
         }
         /// <summary>
         /// Only switches flags on; an effect already showing stays on even if its digit is 0.
