@@ -788,7 +788,7 @@ public class AI_StateController : MonoBehaviour
             if (deathBodyPrefab)
             {
                 // spawn body
-                GameObject bodyClone = (GameObject)Instantiate(deathBodyPrefab);
+                GameObject bodyClone = Instantiate(deathBodyPrefab);
                 bodyClone.transform.position = transform.position;
                 bodyClone.transform.rotation = transform.rotation;
             }

@@ -105,7 +105,7 @@ public class CircleDamageAreaSkill : SpecialSkill
     public void SpreadDamage()
     {
         // Zero-length sweep collects colliders overlapping the sphere, filtered by affectMask.
-        RaycastHit[] hits = Physics.SphereCastAll(this.transform.position, affectRange, Vector3.up, 0f, (int)affectMask);
+        RaycastHit[] hits = Physics.SphereCastAll(this.transform.position, affectRange, Vector3.up, 0f, affectMask);
         foreach (RaycastHit hit in hits)
         {
             if (hit.collider.gameObject.CompareTag("Player"))

@@ -64,7 +64,7 @@ public class CirclePushOutSkill : SpecialSkill
         effectObject.SetActive(true);
         effectObject2.SetActive(true);
         // Zero cast distance: only colliders overlapping the sphere at its start are hit, filtered by the mask.
-        RaycastHit[] hits = Physics.SphereCastAll(transform.position, affectRange, Vector3.up, 0f, (int)affectMask);
+        RaycastHit[] hits = Physics.SphereCastAll(transform.position, affectRange, Vector3.up, 0f, affectMask);
         foreach (RaycastHit hit in hits)
         {
             if (hit.collider.gameObject.CompareTag("Player"))

@@ -156,8 +156,8 @@ namespace dalvinia {
 		public IEnumerator EnemiesSelection() {
 			WaitForSeconds selectionDelay = new WaitForSeconds(0.1f);
 			Transform attackMarkerObjectTransform = attackMarkerObject.transform;
-			LayerMask gatherLayerMask = (LayerMask)LayerMask.GetMask(new string[] { "AttackableNPC" });
-			LayerMask navigationayerMask = (LayerMask)LayerMask.GetMask(new string[] { "Navigation" });
+			LayerMask gatherLayerMask = LayerMask.GetMask(new string[] { "AttackableNPC" });
+			LayerMask navigationayerMask = LayerMask.GetMask(new string[] { "Navigation" });
 			float distance = 10000;
 			GameObject selection = null;
 
@@ -184,7 +184,7 @@ namespace dalvinia {
 						distance = 10000;
 						selection = null;
 
-						int overlapCount = Physics.OverlapSphereNonAlloc(transform.position, 12f, allOverlappingColliders, (int)gatherLayerMask);
+						int overlapCount = Physics.OverlapSphereNonAlloc(transform.position, 12f, allOverlappingColliders, gatherLayerMask);
 						for (int a = 0; a < overlapCount; a++) {
 							if (!allOverlappingColliders[a]) {
 								continue;
@@ -192,7 +192,7 @@ namespace dalvinia {
 
 							float distanceBuffer = Vector3.Distance(allOverlappingColliders[a].transform.position, transform.position + characterMovement.attackJoyVector * 5f);
 							if (distanceBuffer < distance) {
-								if (!Physics.Raycast(allOverlappingColliders[a].transform.position + Vector3.up * 2f, (transform.position - allOverlappingColliders[a].transform.position).normalized, Vector3.Distance(transform.position, allOverlappingColliders[a].transform.position), (int)navigationayerMask)) {
+								if (!Physics.Raycast(allOverlappingColliders[a].transform.position + Vector3.up * 2f, (transform.position - allOverlappingColliders[a].transform.position).normalized, Vector3.Distance(transform.position, allOverlappingColliders[a].transform.position), navigationayerMask)) {
 									if (characterMovement.attackJoyVector.magnitude <= 0 || CheckIfPointInsideLookTriangle(allOverlappingColliders[a].transform.position)) {
 										if (!allOverlappingColliders[a].CompareTag("NonSelectable")) {
 											distance = distanceBuffer;
@@ -345,8 +345,8 @@ namespace dalvinia {
 		}
 
 		public void TouchRevive() {
-			LayerMask attackableLayermask = (LayerMask)LayerMask.GetMask(new string[] { "Attackable" });
-			Collider[] allLF = Physics.OverlapSphere(transform.position, 2f, (int)attackableLayermask);
+			LayerMask attackableLayermask = LayerMask.GetMask(new string[] { "Attackable" });
+			Collider[] allLF = Physics.OverlapSphere(transform.position, 2f, attackableLayermask);
 			foreach (Collider iLf in allLF) {
 				if (iLf.gameObject != this.gameObject) {
 					CharacterStats iCh = iLf.GetComponent<CharacterStats>();
@@ -410,9 +410,9 @@ namespace dalvinia {
 			if (GameRoomManager.instance && GameRoomManager.instance.playerCamera) {
 				ray = GameRoomManager.instance.playerCamera.ScreenPointToRay(Input.mousePosition);
 			}
-			LayerMask gatherLayerMask = (LayerMask)LayerMask.GetMask(new string[] { "Attackable", "AttackableNPC", "UI" });
+			LayerMask gatherLayerMask = LayerMask.GetMask(new string[] { "Attackable", "AttackableNPC", "UI" });
 
-			if (Physics.Raycast(ray, out hit, 250f, (int)gatherLayerMask)) {
+			if (Physics.Raycast(ray, out hit, 250f, gatherLayerMask)) {
 				if (!hit.collider.CompareTag("Player") && !hit.collider.CompareTag("NonSelectable") && !hit.collider.CompareTag("FlyBySoundTrigger")) {
 					attackSelectionLocked = true;
 
@@ -513,8 +513,8 @@ namespace dalvinia {
 				}
 
 				if (Input.GetButtonDown("x") && !attackLocked) {
-					LayerMask attackableLayermask = (LayerMask)LayerMask.GetMask(new string[] { "Attackable" });
-					Collider[] allLF = Physics.OverlapSphere(transform.position, 2f, (int)attackableLayermask);
+					LayerMask attackableLayermask = LayerMask.GetMask(new string[] { "Attackable" });
+					Collider[] allLF = Physics.OverlapSphere(transform.position, 2f, attackableLayermask);
 					foreach (Collider iLf in allLF) {
 						if (iLf.gameObject != this.gameObject) {
 							CharacterStats iCh = iLf.GetComponent<CharacterStats>();
@@ -638,16 +638,16 @@ namespace dalvinia {
 		}
 
 		public void Melee() {
-			LayerMask attackableLayermask = (LayerMask)LayerMask.GetMask(new string[] { "AttackableNPC"});
+			LayerMask attackableLayermask = LayerMask.GetMask(new string[] { "AttackableNPC"});
 			
-			Collider[] allOverlappingColliders = Physics.OverlapSphere(transform.position, 2f, (int)attackableLayermask);
+			Collider[] allOverlappingColliders = Physics.OverlapSphere(transform.position, 2f, attackableLayermask);
 			foreach (Collider c in allOverlappingColliders) {
 				if (c.gameObject != this.gameObject) {
 					Vector3 dir = c.transform.position - transform.position;
 					dir.y = 0;
 					playerTransform.rotation = Quaternion.LookRotation(dir.normalized);
 
-					Collider[] meedTargetColliders = Physics.OverlapSphere(c.transform.position, 2f, (int)attackableLayermask);
+					Collider[] meedTargetColliders = Physics.OverlapSphere(c.transform.position, 2f, attackableLayermask);
 					foreach (Collider dg in meedTargetColliders) {
 						StartCoroutine(SendDamageTo(dg.gameObject, 0.5f));
 					}
@@ -734,8 +734,8 @@ namespace dalvinia {
 			Weapon weap = characterStats.characterWeapons.GetCurrentWeapon();
 			TakeSwordWeapon();
 
-			LayerMask gatherLayerMask = (LayerMask)LayerMask.GetMask(new string[] { "AttackableNPC" });
-			Collider[] allOverlappingColliders = Physics.OverlapSphere(transform.position, 15f, (int)gatherLayerMask);
+			LayerMask gatherLayerMask = LayerMask.GetMask(new string[] { "AttackableNPC" });
+			Collider[] allOverlappingColliders = Physics.OverlapSphere(transform.position, 15f, gatherLayerMask);
 			float dist = 1000f;
 			float _dist = 0f;
 			GameObject nearestOne = null;
@@ -779,8 +779,8 @@ namespace dalvinia {
 		}
 
 		private void TryToUseAlert() {
-			LayerMask recordableLayermask = (LayerMask)LayerMask.GetMask(new string[] { "ScriptEvents" });
-			Collider[] allLF = Physics.OverlapSphere(transform.position, 3f, (int)recordableLayermask);
+			LayerMask recordableLayermask = LayerMask.GetMask(new string[] { "ScriptEvents" });
+			Collider[] allLF = Physics.OverlapSphere(transform.position, 3f, recordableLayermask);
 			foreach (Collider iLf in allLF) {
 				AI_NavigationPoint myNp = iLf.GetComponent<AI_NavigationPoint>();
 				if (myNp) {

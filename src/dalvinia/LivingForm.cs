@@ -120,13 +120,13 @@ public class LivingForm : MonoBehaviour
         if (uiStatsPrefab)
         {
             // The stats UI is parented to this unit, so it moves with it and is destroyed with it.
-            GameObject uiStatsObject = (GameObject) Instantiate(uiStatsPrefab, transform);
+            GameObject uiStatsObject = Instantiate(uiStatsPrefab, transform);
             uiStats = uiStatsObject.GetComponent<LivingFormUI>();
         }
 
         if (statusEffectsPrefab)
         {
-            GameObject seObject = (GameObject) Instantiate(statusEffectsPrefab, transform);
+            GameObject seObject = Instantiate(statusEffectsPrefab, transform);
             statusEffectsManager = seObject.GetComponent<StatusEffects>();
             // The status effects manager needs this back-reference to apply its effects to this
             // unit.
@@ -139,7 +139,7 @@ public class LivingForm : MonoBehaviour
             m_PhotonView = GetComponent<PhotonView>();
 
         if (shieldDamageEffectPrefab)
-            shieldDamageEffectObject = (GameObject)Instantiate(shieldDamageEffectPrefab, transform);
+            shieldDamageEffectObject = Instantiate(shieldDamageEffectPrefab, transform);
     }
 
     /// <summary>
