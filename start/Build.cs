@@ -74,8 +74,7 @@ namespace GameStart
 
         public static TMP_InputField TmpInput(string name, Transform parent)
         {
-            var field = Ui(name, parent).AddComponent<TMP_InputField>();
-            return field;
+            return Ui(name, parent).AddComponent<TMP_InputField>();
         }
 
         public static Canvas Canvas(string name, Transform parent = null, bool active = true)

@@ -138,8 +138,7 @@ namespace dalvinia
             }
             foreach (var friendInfo in _friends)
             {
-                var _parentTransform = friendsListTransform;
-                var _go = Instantiate(friendEntryPrefab, _parentTransform);
+                var _go = Instantiate(friendEntryPrefab, friendsListTransform);
                 var ui_f = _go.GetComponent<UI_Friend>();
                 if (ui_f)
                 {

@@ -213,8 +213,7 @@ namespace dalvinia
 			Array.Clear(sweepHits, 0, sweepHits.Length);
 			if (Physics.RaycastNonAlloc(base.transform.position, base.transform.forward, sweepHits, distance, sweepMask) > 0)
 			{
-				RaycastHit[] hits = sweepHits;
-				foreach (RaycastHit hit in hits)
+				foreach (RaycastHit hit in sweepHits)
 				{
 					if (hit.collider != null)
 					{
