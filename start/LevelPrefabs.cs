@@ -301,7 +301,7 @@ namespace GameStart
         public static AI_StateController BuildEnemy(GameObject go, Weapon rifle, AI_State[] states)
         {
             go.tag = "NPC";
-            go.layer = 9;
+            go.layer = LayerMask.NameToLayer("AttackableNPC");
             GameObject model = Build.Object("Model", go.transform);
             Transform hips = Build.Object("Hips", model.transform).transform;
             hips.localPosition = new Vector3(0f, 1f, 0f);

@@ -1157,7 +1157,7 @@ namespace Game.Tests
             for (int i = 0; i < 300 && stalker.stealthIsActive; i++) { Do("wait 1"); if (i < 50) InFrontOf(stalker, 10f); }
             Assert.False(stalker.stealthIsActive);
             Assert.DoesNotContain("Stealth", skin.sharedMaterial.name);
-            Assert.Equal(9, stalker.gameObject.layer);
+            Assert.Equal(LayerMask.NameToLayer("AttackableNPC"), stalker.gameObject.layer);
             Assert.Equal("StalkerAttack", stalker.currentState.name);
             Assert.Empty(Host.Exceptions);
         }
@@ -1178,7 +1178,7 @@ namespace Game.Tests
             Seconds(1.2f);
             Assert.False(jumper.animator.GetBool("FreeFly"));
             Assert.Equal(Vector3.zero, jumper.animator.transform.localPosition);
-            Assert.Equal(9, jumper.gameObject.layer);
+            Assert.Equal(LayerMask.NameToLayer("AttackableNPC"), jumper.gameObject.layer);
             Seconds(1.2f);
             Assert.Equal("Patrol", jumper.currentState.name);
             Assert.Empty(Host.Exceptions);
