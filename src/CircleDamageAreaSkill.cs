@@ -27,13 +27,6 @@ public class CircleDamageAreaSkill : SpecialSkill
     public ParticleSystem sparksParticles;
 
     private int pulsesDone = 0;
-    private void Start()
-    {
-        if (!GameRoomManager.instance.levelGenerator)
-        {
-            damage = damageBase;
-        }
-    }
     public override void UseEffect()
     {
         StartCoroutine(EffectSequesnce());

@@ -53,10 +53,6 @@ public class ExplosionSkill : SpecialSkill
     /// </summary>
     private void Start()
     {
-        if (!GameRoomManager.instance.levelGenerator)
-        {
-            damage = damageBase;
-        }
         eventInstance_TriggerSound = RuntimeManager.CreateInstance(FMODEvent_TriggerSound);
         eventInstance_ExplosionSound = RuntimeManager.CreateInstance(FMODEvent_ExplosionSound);
     }

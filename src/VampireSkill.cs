@@ -39,12 +39,6 @@ public class VampireSkill : SpecialSkill
     public float effectTimeAfterPulseActivation = 1;
 
 
-    private void Start()
-    {
-        if (damage == 0)
-            damage = damageBase;
-    }
-
     // overriden virtual function from parent script, SpecialSkill.
     public override void UseEffect()
     {
