@@ -143,6 +143,7 @@ namespace Game.Tests
                 Weapon gun = e.weapons.GetCurrentWeapon();
                 gun.currentAmmoMagazine = gun.currentAmmo = 0;
             }
+            Do("wait 25"); // a shot whose prepare had begun still goes off, and lands before the player is healed
             Life.shields = Life.shieldsMax;
             Life.health = Life.healthMax;
             return enemies;
@@ -511,7 +512,9 @@ namespace Game.Tests
             ToHub();
             Do("click ShowModification", "click ModifyPrimaryWeapon", "click InsertCard#3"); // Sharp rounds, Quick hands, Hot rounds
             ToMap();
-            AI_StateController enemy = WakeUnarmedEnemies()[0];
+            AI_StateController[] enemies = WakeUnarmedEnemies();
+            AI_StateController enemy = enemies[0];
+            SendOthersAway(enemies, enemy);
             Aim(enemy.transform.position);
             Do("wait 10", "key Fire1", "wait 10");
             Assert.True(enemy.livingForm.statusEffectsManager.statusEffectsVisual.fireEffectObject.activeSelf);
