@@ -38,12 +38,11 @@ public class MapClickResize : MonoBehaviour
     }
 
     /// <summary>
-    /// The branches test currentSize and not the size argument, so callers must set currentSize
-    /// first. Any value outside 0..2 leaves the map unchanged.
+    /// Any value outside 0..2 leaves the map unchanged.
     /// </summary>
     public void ResizeMap(int size)
     {
-        if (currentSize==0)
+        if (size==0)
         {
             mapRect.sizeDelta = sizeSmall;
 
@@ -52,7 +51,7 @@ public class MapClickResize : MonoBehaviour
                 mapCamera.fieldOfView = fovSmall;
             }
         }
-        else if (currentSize==1)
+        else if (size==1)
         {
             mapRect.sizeDelta = sizeNormal;
 
@@ -61,7 +60,7 @@ public class MapClickResize : MonoBehaviour
                 mapCamera.fieldOfView = fovNormal;
             }
         }
-        else if (currentSize==2)
+        else if (size==2)
         {
             mapRect.sizeDelta = sizeBig;
 
