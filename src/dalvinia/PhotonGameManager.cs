@@ -332,12 +332,8 @@ namespace dalvinia
                 return;
             }
 
-            if (PhotonNetwork.inRoom)
-            {
-                // The party manager and player instance are destroyed over the network because
-                // room cleanup is off and they would otherwise stay in the room.
-                PhotonNetwork.LeaveRoom(true);      //already in other room
-            }
+            // The party manager and player instance are destroyed over the network, while still
+            // in the room, because room cleanup is off and they would otherwise stay in the room.
             if (partyManager)
             {
                 PhotonNetwork.Destroy(this.partyManager.gameObject);
@@ -345,6 +341,10 @@ namespace dalvinia
             if (playerInstance)
             {
                 PhotonNetwork.Destroy(this.playerInstance);
+            }
+            if (PhotonNetwork.inRoom)
+            {
+                PhotonNetwork.LeaveRoom(true);      //already in other room
             }
 
             if (whatToDoAfter != null)
