@@ -73,14 +73,8 @@ namespace dalvinia
             {
                 return;
             }
-            // Here activations run before deactivations. The data-steal and kill-targets tasks run
-            // them in the reverse order.
-            foreach (var ta in phases[phaseId].objectsToActivateCPY)
-            {
-                // objectId is cast to short, so ids outside the short range wrap.
-                levelGenerator.SetAnimationEventAndState(((short)ta.objectId), 0, string.Empty, true);
-            }
-
+            // Deactivation runs first and activation second, as in the data-steal task, so the
+            // listed activations are applied last.
             if (phases[phaseId].deactivateEverythingNotActivated)
             {
                 levelGenerator.SetStateForEverything(0,false);
@@ -91,6 +85,12 @@ namespace dalvinia
                 {
                     levelGenerator.SetAnimationEventAndState(((short)td.objectId), 0, string.Empty, false);
                 }
+            }
+
+            foreach (var ta in phases[phaseId].objectsToActivateCPY)
+            {
+                // objectId is cast to short, so ids outside the short range wrap.
+                levelGenerator.SetAnimationEventAndState(((short)ta.objectId), 0, string.Empty, true);
             }
            
             // Synced once after all state changes, not once per object.
