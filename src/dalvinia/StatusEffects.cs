@@ -220,10 +220,12 @@ namespace dalvinia
                         FloatingTextController.CreateFloatingText(outDamage.ToString("F0"), transform, new Vector3(Random.Range(-sdvig, sdvig), Random.Range(-sdvig, sdvig), Random.Range(-sdvig, sdvig)), Color.yellow);
                         livingForm.TakeDamage(outDamage, in_LivingForm, effectStats.tickDamageBonusToShields, effectStats.tickDamageBonusToHealth);
                     }
-                    // Продолжительность
-                    effectStats.duration -= effectStats.tickDuration;
-
                     yield return new WaitForSeconds(effectStats.tickDuration);
+
+                    // Продолжительность
+                    // Taken after the wait, so the slot's duration stays above 0 while this
+                    // coroutine runs, and a refresh never starts a second one.
+                    effectStats.duration -= effectStats.tickDuration;
                 }
             }
             /*

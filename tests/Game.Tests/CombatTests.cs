@@ -685,6 +685,16 @@ namespace Game.Tests
             Do("wait 110");
             Assert.Equal(100f - 1f - 10f - 4 * 5f, Life.shields, 3);
             Assert.False(flames.activeSelf);
+
+            // Caught again in the wait after its last tick, the fire burns on from there: no second
+            // start, one tick each half second, and its flames stay up to the new end.
+            EnemyShotAtPlayer(new StatusEffectStats { effectType = StatusEffectType.fire, initialDamage = 10f, duration = 2f, tickDuration = 0.5f, tickDamage = 5f });
+            Do("wait 80");
+            float shields = Life.shields;
+            EnemyShotAtPlayer(new StatusEffectStats { effectType = StatusEffectType.fire, initialDamage = 10f, duration = 2f, tickDuration = 0.5f, tickDamage = 5f });
+            Do("wait 76");
+            Assert.True(flames.activeSelf);
+            Assert.Equal(shields - 1f - 3 * 5f, Life.shields, 3);
             Assert.Empty(Host.Exceptions);
         }
 
