@@ -742,7 +742,7 @@ public class AI_Spawner : MonoBehaviour
                                         }
                                         if (!startSpawnIfEnemyAround || oktoSpawn)
                                         {
-                                            if (levelTile.aiSpawnPointsTransform && aiSpawnPoints.Count == 0)
+                                            if (levelTile && levelTile.aiSpawnPointsTransform && aiSpawnPoints.Count == 0)
                                             {
                                                 Transform[] aiSpawnPointsTransform = new Transform[levelTile.aiSpawnPointsTransform.childCount];
                                                 for (int i = 0; i < aiSpawnPointsTransform.Length; i++)
@@ -750,7 +750,7 @@ public class AI_Spawner : MonoBehaviour
                                                     aiSpawnPoints.Add(levelTile.aiSpawnPointsTransform.GetChild(i).GetComponent<AI_SpawnPoint>());
                                                 }
                                             }
-                                            else
+                                            else if (aiSpawnPoints.Count == 0)
                                             {
                                                 aiSpawnPoints = GameRoomManager.instance.aiSpawnPoints;
                                             }
@@ -997,6 +997,8 @@ public class AI_Spawner : MonoBehaviour
                 }
                 else
                 {
+                    // The points may be fewer now than when the index was saved: the last one is taken.
+                    staticPlaceToSpawnNext = Mathf.Min(staticPlaceToSpawnNext, pointsNearPlayers.Count - 1);
                     if (pointsNearPlayers.Count > staticPlaceToSpawnNext)
                     {
                         choosenSpawnPoint = pointsNearPlayers[staticPlaceToSpawnNext];
@@ -1061,7 +1063,7 @@ public class AI_Spawner : MonoBehaviour
     {
         bool result = false;
         new_spawned.livingForm.health = new_spawned.livingForm.healthMax;
-        new_spawned.livingForm.shields = new_spawned.livingForm.healthMax;
+        new_spawned.livingForm.shields = new_spawned.livingForm.shieldsMax;
 
 
         new_spawned.gameObject.SetActive(true);
