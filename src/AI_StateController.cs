@@ -356,7 +356,7 @@ public class AI_StateController : MonoBehaviour
             }
 
             AI_Colors ragDollAiColors = deathBodyRagdollPrefabInstance.GetComponent<AI_Colors>();
-            if (ragDollAiColors)
+            if (ragDollAiColors && aiColors)
             {
                 ragDollAiColors.color1 = aiColors.color1;
                 ragDollAiColors.color2 = aiColors.color2;
@@ -497,6 +497,8 @@ public class AI_StateController : MonoBehaviour
         if (lastDisablePosition == Vector3.zero || Vector3.Distance(transform.position, lastDisablePosition) > 20)
         {
             LayerMask mask = LayerMask.GetMask("ScriptEvents");
+            wayPointList.Clear();
+            coverPointList.Clear();
             Collider[] cols = Physics.OverlapSphere(transform.position, 100, mask);
             foreach (Collider col in cols)
             {
@@ -1571,9 +1573,8 @@ public class AI_StateController : MonoBehaviour
             rotationSpeedAddition = 0.5f;
             lookRotationObject.rotation = Quaternion.RotateTowards(lookRotationObject.rotation, rotTo, Time.deltaTime * slowRotationSpeed);
 
-            // The turn ends once transform.forward is within 1° of the target direction, while the
-            // rotation is applied to lookRotationObject.
-            if (Vector3.Angle(transform.forward, dir) < 1)
+            // The turn ends once the rotated object faces within 1° of the target direction.
+            if (Vector3.Angle(lookRotationObject.forward, dir) < 1)
                 break;
 
             yield return null;
