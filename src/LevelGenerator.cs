@@ -989,6 +989,7 @@ public class LevelGenerator : MonoBehaviour
                         if(possiblelevelTilesUsageCounters[i] != minimalUsage)
                         {
                             possiblelevelTiles.RemoveAt(i);
+                            possiblelevelTilesIndexes.RemoveAt(i);
                         }
                     }
                 }
@@ -1509,7 +1510,7 @@ public class LevelGenerator : MonoBehaviour
                 {
                     for (int y = 0; y < levelSize; y++)
                     {
-                        if (levelTiles[x][y] && levelTiles[x][y].tileIndex == tileId)
+                        if (levelTiles[x][y] && levelTiles[x][y].tileIndex == tileId && data.tileIndex == tileId)
                         {
                             levelTiles[x][y].LevelObjects[data.levelObjectId].SetActive(state);
                             data.state = state;
