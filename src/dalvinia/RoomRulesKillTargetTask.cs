@@ -84,14 +84,16 @@ namespace dalvinia
                     }
                     levelGenerator.AfterGeneration();
                 }
-                // The first special spawner gets no tile. The second is tied to the special tile.
+                // The first special spawner gets no tile. The second is tied to the special tile. Both
+                // stand on the special tile, or on the generator when no tile was added.
+                Vector3 spawnerPosition = specialLevelTile ? specialLevelTile.gameObject.transform.position : levelGenerator.transform.position;
                 if (spawnerName.Length > 0)
                 {
-                    levelGenerator.GenerateSpecialSpawner(spawnerName, specialLevelTile.gameObject.transform.position, null);
+                    levelGenerator.GenerateSpecialSpawner(spawnerName, spawnerPosition, null);
                 }
                 if (spawnerName2.Length > 0)
                 {
-                    levelGenerator.GenerateSpecialSpawner(spawnerName2, specialLevelTile.gameObject.transform.position, specialLevelTile);
+                    levelGenerator.GenerateSpecialSpawner(spawnerName2, spawnerPosition, specialLevelTile);
                 }
                 roomRulesUpdated = true;
             }
@@ -154,6 +156,11 @@ namespace dalvinia
                 killsNeeded = levelGenerator.GetCountOfEnemiesGonnaBeSpawned();
             }
             
+            if (!partyManager)
+            {
+                Debug.Log("No party manager");
+                return;
+            }
             partyManager.currentTaskState.taskType = taskType;
             // Example: 2 targets, 5 saved kills, 1 target alive and killsNeeded 2 gives 7 − 3 = 4
             // of 7 done.
