@@ -74,6 +74,11 @@ namespace dalvinia
 
         public override void UpdateTaskStates()
         {
+            if (!partyManager)
+            {
+                Debug.Log("No party manager");
+                return;
+            }
             partyManager.currentTaskState.taskType = taskType;
             partyManager.currentTaskState.creaturesToKillDone = killsDone;
             partyManager.currentTaskState.creaturesToKillNeed = killsNeeded;

@@ -142,6 +142,11 @@ namespace dalvinia
         }
         public override void UpdateTaskStates()
         {
+            if (!partyManager)
+            {
+                Debug.Log("No party manager");
+                return;
+            }
             partyManager.currentTaskState.taskType = taskType;
             partyManager.currentTaskState.secondsToComplete = surviveTimer;
             partyManager.currentTaskState.creaturesToKillDone = killsNeeded - killCounter;

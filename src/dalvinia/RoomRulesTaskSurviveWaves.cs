@@ -122,6 +122,11 @@ namespace dalvinia
         }
         public override void UpdateTaskStates()
         {
+            if (!partyManager)
+            {
+                Debug.Log("No party manager");
+                return;
+            }
             partyManager.currentTaskState.taskType = taskType;
             // Goes negative if more waves end than needed.
             partyManager.currentTaskState.wavesLeft = wavesNeeded - wavesDone;
