@@ -48,11 +48,13 @@ public class AI_Action_RunAway : AI_Action
 				// try to gather courage before choosing new RunAway target point
 				controller.bravery++;
 				// Adds 5 per tick, capped at regenerateHealthMax, e.g. 97 becomes 100, not 102.
-				// The regenerateHealth flag is not checked here.
-				controller.livingForm.health += 5;
-				if(controller.livingForm.health > regenerateHealthMax)
+				if(regenerateHealth)
 				{
-					controller.livingForm.health = regenerateHealthMax;
+					controller.livingForm.health += 5;
+					if(controller.livingForm.health > regenerateHealthMax)
+					{
+						controller.livingForm.health = regenerateHealthMax;
+					}
 				}
 				if(controller.bravery > controller.enemyStats.bravery)
 				{
