@@ -13,9 +13,8 @@ public class UIItemPlatformShowHide : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Only objects marked mobile stay active; pc objects are switched off on start on every
-        // platform.
-        if (platformType != UIItemPlatformShowHideType.mobile )
+        // Only objects marked for the platform running the game stay active.
+        if (platformType != (Application.isMobilePlatform ? UIItemPlatformShowHideType.mobile : UIItemPlatformShowHideType.pc))
         {
             gameObject.SetActive( false );
         }

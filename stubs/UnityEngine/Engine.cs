@@ -58,6 +58,8 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
+        /// <summary>The console host is a desktop.</summary>
+        public static bool isMobilePlatform { get { return false; } }
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
         public static void Quit() { Host.QuitRequested = true; }
     }

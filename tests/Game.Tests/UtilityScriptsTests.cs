@@ -121,13 +121,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void UIItemPlatformShowHideKeepsMobileItemsAndHidesPcItemsAtStart()
+        public void UIItemPlatformShowHideKeepsTheDesktopsPcItemsAndHidesMobileItemsAtStart()
         {
             var pc = Spawn<UIItemPlatformShowHide>(u => u.platformType = UIItemPlatformShowHide.UIItemPlatformShowHideType.pc);
             var mobile = Spawn<UIItemPlatformShowHide>();
             Host.Frame();
-            Assert.False(pc.gameObject.activeSelf);
-            Assert.True(mobile.gameObject.activeSelf);
+            Assert.True(pc.gameObject.activeSelf);
+            Assert.False(mobile.gameObject.activeSelf);
         }
 
         [Fact]
