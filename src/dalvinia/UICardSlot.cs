@@ -22,7 +22,9 @@ namespace dalvinia
         public void OnDrop(PointerEventData eventData)
         {
             Debug.Log("Drop");
-            cardWeaponCollection.CardDropped(slotId);
+            // Only a card of the slot's type goes in.
+            if (cardWeaponCollection.selectionCard.card.cardData.type == type)
+                cardWeaponCollection.CardDropped(slotId);
         }
     }
 }

@@ -262,6 +262,10 @@ namespace Game.Tests
             Assert.Equal("card_damage_01", rifle.weaponCards[5].cardID);
             Assert.Contains("SlotCard5Name: Sharp rounds", Show("WeaponCards"));
             Assert.Equal(new[] { "Quick hands", "Hot rounds" }, CardNames("CardLibrary"));
+
+            // The Phobos card dropped on it leaves the Deimos card in its place.
+            Do("click PickCard#1", "click DropCardInSlot5");
+            Assert.Equal("card_damage_01", rifle.weaponCards[5].cardID);
             Assert.Empty(Host.Exceptions);
         }
 
