@@ -667,35 +667,23 @@ namespace dalvinia
             }
         }
         /// <summary>
-        /// The head, body and legs variants check and pass the melee weapon's game object while
-        /// using the armor slot's parameters and slot index.
+        /// The head, body and legs variants customise the armor slot on the character view; they
+        /// have no weapon object to pass.
         /// </summary>
         public void OpenCustomisationInterfaceForHead()
         {
             weaponCustomisationInterface.gameObject.SetActive(true);
-            if (weaponSelectionInterface.meleeWeaponGameObject)
-            {
-                Renderer[] weaponMeshRenderer = weaponSelectionInterface.meleeWeaponGameObject.GetComponent<Weapon>().weaponMeshRenderer;
-                weaponCustomisationInterface.CustomizeWeapon(PlayerInventoryRoom.instance.weaponParametersHead.ItemInstanceId, weaponSelectionInterface.meleeWeaponGameObject.GetComponent<Weapon>(), 3, PlayerInventoryRoom.instance.weaponParametersHead.ItemId, PlayerInventoryRoom.instance.weaponParametersHead.colorsString);
-            }
+            weaponCustomisationInterface.CustomizeWeapon(PlayerInventoryRoom.instance.weaponParametersHead.ItemInstanceId, null, 3, PlayerInventoryRoom.instance.weaponParametersHead.ItemId, PlayerInventoryRoom.instance.weaponParametersHead.colorsString);
         }
         public void OpenCustomisationInterfaceForBody()
         {
             weaponCustomisationInterface.gameObject.SetActive(true);
-            if (weaponSelectionInterface.meleeWeaponGameObject)
-            {
-                Renderer[] weaponMeshRenderer = weaponSelectionInterface.meleeWeaponGameObject.GetComponent<Weapon>().weaponMeshRenderer;
-                weaponCustomisationInterface.CustomizeWeapon(PlayerInventoryRoom.instance.weaponParametersBody.ItemInstanceId, weaponSelectionInterface.meleeWeaponGameObject.GetComponent<Weapon>(), 4, PlayerInventoryRoom.instance.weaponParametersBody.ItemId, PlayerInventoryRoom.instance.weaponParametersBody.colorsString);
-            }
+            weaponCustomisationInterface.CustomizeWeapon(PlayerInventoryRoom.instance.weaponParametersBody.ItemInstanceId, null, 4, PlayerInventoryRoom.instance.weaponParametersBody.ItemId, PlayerInventoryRoom.instance.weaponParametersBody.colorsString);
         }
         public void OpenCustomisationInterfaceForLegs()
         {
             weaponCustomisationInterface.gameObject.SetActive(true);
-            if (weaponSelectionInterface.meleeWeaponGameObject)
-            {
-                Renderer[] weaponMeshRenderer = weaponSelectionInterface.meleeWeaponGameObject.GetComponent<Weapon>().weaponMeshRenderer;
-                weaponCustomisationInterface.CustomizeWeapon(PlayerInventoryRoom.instance.weaponParametersLegs.ItemInstanceId, weaponSelectionInterface.meleeWeaponGameObject.GetComponent<Weapon>(), 5, PlayerInventoryRoom.instance.weaponParametersLegs.ItemId, PlayerInventoryRoom.instance.weaponParametersLegs.colorsString);
-            }
+            weaponCustomisationInterface.CustomizeWeapon(PlayerInventoryRoom.instance.weaponParametersLegs.ItemInstanceId, null, 5, PlayerInventoryRoom.instance.weaponParametersLegs.ItemId, PlayerInventoryRoom.instance.weaponParametersLegs.colorsString);
         }
     }
 }
