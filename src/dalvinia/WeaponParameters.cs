@@ -399,9 +399,9 @@ namespace dalvinia
 		/// </summary>
 		public void UpdateWeaponStats()
 		{
-			// Needs either a prefab or an ItemId. With a prefab but an empty ItemId, the base load
-			// is skipped and the buffs are applied to the existing stats.
-			if (weaponPrefab == null && ItemId.Length == 0)
+			// Needs an ItemId and the database to load the base stats from. Without them the stats
+			// stay as they are, since buffs applied to already buffed stats would compound.
+			if (ItemId.Length == 0 || !WeaponsDatabase.instance)
 			{
 				return;
 			}
