@@ -136,8 +136,9 @@ namespace GameStart
             g.levelPower = 1;
             g.levelPowerMax = 10;
             setup?.Invoke(g);
-            // The level's floor under the whole grid, its top just below the ground (the tiles stand at x and z multiples of TileSize).
-            var floor = Build.Add<BoxCollider>("Floor", go.transform);
+            // The level's floor under the whole grid, its top just below the ground (the tiles stand at x and z multiples of TileSize);
+            // on the generator itself, as a layout made again destroys the generator's children.
+            var floor = go.AddComponent<BoxCollider>();
             float side = g.levelSize * TileSize;
             floor.center = new Vector3((side - TileSize) / 2f, -0.55f, (side - TileSize) / 2f);
             floor.size = new Vector3(side, 1f, side);
