@@ -192,6 +192,12 @@ namespace dalvinia
             // Map changes are only made from the base interfaces scene.
             if (SceneManager.GetActiveScene().name.Equals("_BASE_INTERFACES_SCENE"))
             {
+                // A map change already under way, its room being left or its countdown running, is
+                // not started again.
+                if (PhotonNetwork.room == null || Equals(PhotonNetwork.room.CustomProperties["status"], ePartyStatus.loading))
+                {
+                    return;
+                }
 
                 // A solo player looks for an existing room on this map instead of starting one.
                 // forceNew skips that search, which stops the create-then-search loop after no

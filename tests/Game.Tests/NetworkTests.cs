@@ -234,6 +234,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StartClickedAgainWhileTheMapIsBeingEnteredEntersItOnce()
+        {
+            ToHub();
+            // Again while the party room is being left for the map's, then during the countdown.
+            Do("click ShowMap", "click Location01", "click StartMap", "click StartMap", "wait 20", "click StartMapNew", "wait 600");
+            Assert.Equal(MapScene.Name, ActiveScene);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<LevelGenerator>());
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void AKickedPlayerLeavesForANewPartyRoom()
         {
             ToHub();
