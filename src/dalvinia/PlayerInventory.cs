@@ -393,13 +393,14 @@ namespace dalvinia
         }
         /// <summary>
         /// Reloads cards from each weapon's stored custom data, discarding unsaved local card
-        /// placement.
+        /// placement, and the weapon's stats with them.
         /// </summary>
         public void CardsInsertionCancelled()
         {
             foreach (WeaponParameters weapon in weaponParameters)
             {
                 weapon.LoadCards(null,cardSharedScriptable);
+                weapon.UpdateWeaponStats();
             }
         }
         public void TryToEjectSelectedCard()

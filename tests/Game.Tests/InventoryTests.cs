@@ -284,7 +284,11 @@ namespace Game.Tests
 
             // The server keeps its own copy (its CloudScript is not rebuilt): the weapon holds no card
             // when reloaded, and a cancelled placement goes back to that.
-            Do("wait 40", "click ModifyPrimaryWeapon", "click InsertCard#1", "click CancelCards", "click ModifyPrimaryWeapon");
+            Do("wait 40", "click ModifyPrimaryWeapon");
+            float damage = PlayerInventoryRoom.instance.weaponParametersPrimary.weaponStats.damage.damageImpact;
+            Do("click InsertCard#1", "click CancelCards");
+            Assert.Equal(damage, PlayerInventoryRoom.instance.weaponParametersPrimary.weaponStats.damage.damageImpact, 3);
+            Do("click ModifyPrimaryWeapon");
             Assert.Equal("", PlayerInventoryRoom.instance.weaponParametersPrimary.weaponCards[5].cardID);
             Assert.DoesNotContain("SlotCard5Name", Show("WeaponCards"));
             Assert.Equal(new[] { "Sharp rounds", "Quick hands", "Hot rounds" }, CardNames("CardLibrary"));
