@@ -22,8 +22,8 @@ namespace dalvinia
         public void OnDrop(PointerEventData eventData)
         {
             Debug.Log("Drop");
-            // Only a card of the slot's type goes in.
-            if (cardWeaponCollection.selectionCard.card.cardData.type == type)
+            // Only a card of the slot's type goes in, and only while the slot is unlocked.
+            if (cardWeaponCollection.selectionCard.card.cardData.type == type && !cardWeaponCollection.lockedCardsUI[slotId].activeInHierarchy)
                 cardWeaponCollection.CardDropped(slotId);
         }
     }

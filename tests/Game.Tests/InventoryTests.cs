@@ -263,9 +263,10 @@ namespace Game.Tests
             Assert.Contains("SlotCard5Name: Sharp rounds", Show("WeaponCards"));
             Assert.Equal(new[] { "Quick hands", "Hot rounds" }, CardNames("CardLibrary"));
 
-            // The Phobos card dropped on it leaves the Deimos card in its place.
-            Do("click PickCard#1", "click DropCardInSlot5");
+            // The Phobos card dropped on it leaves the Deimos card in its place; a Deimos card dropped on a locked Deimos slot stays out.
+            Do("click PickCard#1", "click DropCardInSlot5", "click PickCard#2", "click DropCardInSlot4");
             Assert.Equal("card_damage_01", rifle.weaponCards[5].cardID);
+            Assert.Equal("", rifle.weaponCards[4].cardID);
             Assert.Empty(Host.Exceptions);
         }
 
