@@ -339,6 +339,8 @@ namespace dalvinia
 		public void ClearBuffs()
 		{
 			weaponStats.damageBuff.Zero();
+			// Zero keeps the effect's force, which the cards add to.
+			weaponStats.damageBuff.statusEffect.additionalForce = 0f;
 			weaponStats.speedBuff = 0f;
 			weaponStats.accuracyBuff = 0f;
 			weaponStats.magazineBuff = 0f;
@@ -467,9 +469,8 @@ namespace dalvinia
 					if (weaponStats.damageBuff.statusEffect.effectType != StatusEffectType.none &&
 					    card.jsonData.duration == 0f)
 					{
-						// The 2s default is written into the card data after the duration has
-						// already been added, so it only counts on a later update.
-						card.jsonData.duration = 2f;
+						// A card with an effect but no duration of its own adds the 2s default.
+						weaponStats.damageBuff.statusEffect.duration += 2f;
 					}
 
 					weaponStats.damageBuff.statusEffect.initialDamage += card.jsonData.initialdamage;
