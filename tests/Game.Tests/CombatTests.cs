@@ -675,8 +675,9 @@ namespace Game.Tests
         [Fact]
         public void FireBurnsAtOnceThenEachTickUntilItsTimeIsUp()
         {
+            StatusEffectStats Fire() => new StatusEffectStats { effectType = StatusEffectType.fire, initialDamage = 10f, duration = 2f, tickDuration = 0.5f, tickDamage = 5f };
             InLevel();
-            EnemyShotAtPlayer(new StatusEffectStats { effectType = StatusEffectType.fire, initialDamage = 10f, duration = 2f, tickDuration = 0.5f, tickDamage = 5f });
+            EnemyShotAtPlayer(Fire());
             // The bullet's 1, the fire's 10 and its first tick of 5, all off the shields.
             Assert.Equal(100f - 1f - 10f - 5f, Life.shields, 3);
             GameObject flames = Life.statusEffectsManager.statusEffectsVisual.fireEffectObject;
@@ -688,10 +689,10 @@ namespace Game.Tests
 
             // Caught again in the wait after its last tick, the fire burns on from there: no second
             // start, one tick each half second, and its flames stay up to the new end.
-            EnemyShotAtPlayer(new StatusEffectStats { effectType = StatusEffectType.fire, initialDamage = 10f, duration = 2f, tickDuration = 0.5f, tickDamage = 5f });
+            EnemyShotAtPlayer(Fire());
             Do("wait 80");
             float shields = Life.shields;
-            EnemyShotAtPlayer(new StatusEffectStats { effectType = StatusEffectType.fire, initialDamage = 10f, duration = 2f, tickDuration = 0.5f, tickDamage = 5f });
+            EnemyShotAtPlayer(Fire());
             Do("wait 76");
             Assert.True(flames.activeSelf);
             Assert.Equal(shields - 1f - 3 * 5f, Life.shields, 3);
